@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Camera for 3D dialogue; its behaviour is all in CameraBase.
+/// </summary>
+public class Dialog3DCamera : CameraBase<Dialog3DCamera> {
+
+}

@@ -1,0 +1,6 @@
+using ProtoBuf;
+
+public class NoPBRequest
+{
+
+}

@@ -1,0 +1,8 @@
+using ProtoBuf;
+
+[ProtoContract]
+public class ServerAccept
+{
+	[ProtoMember (1, IsRequired = true)]
+	public string accStr;
+}
