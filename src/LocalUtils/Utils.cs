@@ -21,7 +21,7 @@ namespace LocalUtils
     /// <summary>
     /// 判断两个point相等：x，y，z分量的差值都小于Eps
     /// </summary>
-    public static bool Equals (UnityEngine.Vector3 a, UnityEngine.Vector3 b, float eps=EPS)
+    public static bool Equals (this UnityEngine.Vector3 a, UnityEngine.Vector3 b, float eps=EPS)
     {
       return Equals(a.x, b.x, eps) && Equals(a.y, b.y, eps) && Equals(a.z, b.z, eps);
     }
@@ -155,7 +155,7 @@ namespace LocalUtils
     /// <summary>
     /// 设置 scale
     /// </summary>
-    public static void SetScale (UnityEngine.Transform trans, float scaleX, float scaleY, float scaleZ)
+    public static void SetScale (this UnityEngine.Transform trans, float scaleX, float scaleY, float scaleZ)
     {
       trans.localScale = new UnityEngine.Vector3 (scaleX, scaleY, scaleZ);
     }
@@ -245,7 +245,7 @@ namespace LocalUtils
     /// <summary>
     /// 使两个Transform具有父子关系，并设置局部变量为0
     /// </summary>
-    public static void MakeRelation (UnityEngine.Transform son, UnityEngine.Transform parent)
+    public static void MakeRelation (this UnityEngine.Transform son, UnityEngine.Transform parent)
     {
       son.parent=parent;
       // The world values read after parenting are written back as local values, so they become
@@ -267,7 +267,7 @@ namespace LocalUtils
     /// <summary>  
     /// 遍历该对象的所有父对象，一直向上，直到找到类型为T的对象，返回该对象
     /// </summary>  
-    public static T FindInParents<T> (UnityEngine.GameObject go) where T : UnityEngine.Component
+    public static T FindInParents<T> (this UnityEngine.GameObject go) where T : UnityEngine.Component
     {
       if (go == null) return null;
       // The search includes go itself before walking up through its parents.
@@ -293,7 +293,7 @@ namespace LocalUtils
       son.localRotation=UnityEngine.Quaternion.Euler(0, 0, 0);
       son.localScale=UnityEngine.Vector3.one;
     }
-    public static void MakeRelation (UnityEngine.GameObject son,
+    public static void MakeRelation (this UnityEngine.GameObject son,
         UnityEngine.GameObject parent,
         bool useTrans=true)
     {
@@ -404,7 +404,7 @@ namespace LocalUtils
     /// <summary>
     /// 释放对象
     /// </summary>
-    public static void Free (UnityEngine.Object obj)
+    public static void Free (this UnityEngine.Object obj)
     {
       if (obj!=null)
       {
@@ -439,7 +439,7 @@ namespace LocalUtils
     /// <summary>
     /// 设置 GameObject 的激活状态
     /// </summary>
-    public static void SetActiveSelf (UnityEngine.GameObject gb, bool active)
+    public static void SetActiveSelf (this UnityEngine.GameObject gb, bool active)
     {
       if (gb)
       {
@@ -507,7 +507,7 @@ namespace LocalUtils
     /// <summary>
     /// 顾名思义：如果没有这个组件，就添加一个，有的话直接返回
     /// </summary>
-    public static T GetOrAddComponent<T> (UnityEngine.GameObject gb) where T : UnityEngine.Component
+    public static T GetOrAddComponent<T> (this UnityEngine.GameObject gb) where T : UnityEngine.Component
     {
       var cam = gb.GetComponent<T>();
       if (cam!=null)
@@ -759,7 +759,7 @@ namespace LocalUtils
     /// <summary>
     /// 将Vec3(x, 0, y) 转换为 Vec2(x,y)
     /// </summary>
-    public static UnityEngine.Vector2 ToVec2 (UnityEngine.Vector3 vec3)
+    public static UnityEngine.Vector2 ToVec2 (this UnityEngine.Vector3 vec3)
     {
       // The y component is dropped.
       return new UnityEngine.Vector2(vec3.x, vec3.z);
@@ -767,7 +767,7 @@ namespace LocalUtils
     /// <summary>
     /// 将Vec2(x,y) 转换为 Vec3(x, 0, y)
     /// </summary>
-    public static UnityEngine.Vector3 ToVec3 (UnityEngine.Vector2 vec2)
+    public static UnityEngine.Vector3 ToVec3 (this UnityEngine.Vector2 vec2)
     {
       return new UnityEngine.Vector3(vec2.x, 0, vec2.y);
     }
@@ -812,7 +812,7 @@ namespace LocalUtils
     /// <summary>
     /// 工作中常用，合并节点
     /// </summary>
-    public static void Combine (UnityEngine.GameObject scene)
+    public static void Combine (this UnityEngine.GameObject scene)
     {
       // Each key maps to its parent as it was before detaching; that parent is restored
       // afterwards.

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the engine afresh: the repository's Assets folder, an empty persistent folder, and the log
+/// kept in <see cref="Logs"/>.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    public static readonly string RepoRoot = FindRoot();
+    protected readonly List<string> Logs = new List<string>();
+    protected readonly string Persistent = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Engine.Reset();
+        Engine.DataPath = Path.Combine(RepoRoot, "Assets");
+        Engine.PersistentDataPath = Persistent;
+        Application.logMessageReceived += Keep;
+    }
+
+    void Keep(string message, string stack, LogType type)
+    {
+        Logs.Add(type == LogType.Log ? message : type + ": " + message);
+    }
+
+    static string FindRoot()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+
+    public virtual void Dispose()
+    {
+        Application.logMessageReceived -= Keep;
+        Engine.Reset();
+        if (Directory.Exists(Persistent)) Directory.Delete(Persistent, true);
+    }
+}
