@@ -502,6 +502,15 @@ public static class MsgDef
 
 
 
+/// <summary>
+/// Connection messages of the UI, after the MsgDef ids (100-134) so the two never meet.
+/// </summary>
+public enum MessageType
+{
+	ReConnect = 200,
+	AfterConnect = 201,
+}
+
 public delegate void OnGetAppMsgFromWXEvent(string title ,string description ,string extInfo, byte[] data);
 public delegate void OnResponseToSentToWXEvent(WXErrCode  errCode);
 

@@ -597,6 +597,14 @@ public static class ResTableContainer
 
 
 
+	// Callers use these names for Init and GetTable.
+	public static void C() { Init(); }
+	public static IResTable Get(string tableName) { return GetTable(tableName); }
+	public static IResTable ecj(string tableName) { return GetTable(tableName); }
+	public static IResTable Instance(string tableName) { return GetTable(tableName); }
+	public static IResTable GetResTable(string tableName) { return GetTable(tableName); }
+	public static IResTable Load(string tableName) { return GetTable(tableName); }
+
 	/// <summary>
 	/// Returns null and logs an error for an unknown name. Callers that call Get straight away need
 	/// the table to exist.
