@@ -721,11 +721,11 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 	/// </summary>
 	public void LoginGame(string deviceIdParam, System.Action<UserLoginResponse> onFinished, System.Action onError = null)
 	{
-		var req = new com.game.module.http.UserLoginRequest();
+		var req = new UserLoginRequest();
 		
 		req.deviceId = deviceIdParam;
 		
-		Post<com.game.module.http.UserLoginRequest, com.game.module.http.UserLoginResponse>(CommandId.CMD_LOGIN, req, delegate(string error, com.game.module.http.UserLoginResponse resp) {
+		Post<UserLoginRequest, UserLoginResponse>(CommandId.CMD_LOGIN, req, delegate(string error, UserLoginResponse resp) {
 			if (error == null) {
 				if (onFinished != null) { onFinished(resp); }
 			} else {

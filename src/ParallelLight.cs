@@ -12,7 +12,7 @@ public class ParallelLight : SingletonBehaviour<ParallelLight>
     /// </summary>
     void Start()
     {
-        if (ShadowSettings.quality == DShadowQuality.Low)
+        if (ShadowSettings.quality == ShadowSettings.Quality.Low)
             light.shadows = LightShadows.None;
         else 
         {
