@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// One attachment slot: icon, color frame, count, name and description.
@@ -16,9 +17,9 @@ public class AttachementProp : ItemBase
     {
         base.Awake();
         // Indexes follow the prefab's container order, and the count label is the third label.
-        UILabel[] ls = base.GetComponent<UILabelContainer>().labels;
-        GameObject[] objs = base.GetComponent<GameObjectContainer>().pars;
-        UISprite[] sps = base.GetComponent<UISpriteContainer>().sprites;
+        List<UILabel> ls = base.GetComponent<UILabelContainer>().labels;
+        List<GameObject> objs = base.GetComponent<GameObjectContainer>().pars;
+        List<UISprite> sps = base.GetComponent<UISpriteContainer>().sprites;
 
         icon = sps[0];
         spItemFrame = sps[1];

@@ -44,7 +44,7 @@ public class EquipItem : ItemBase
     /// <param name="star"></param>
     /// <param name="equipLevel">装备没有解锁传0</param>
     /// <param name="breakLevel"></param>
-    public void BindValue(string equipName, int star, int equipLevel, int breakLevel)
+    public void BindValue(string equipName, int star, int equipLevel, int breakLevel = 0)
     {
         if (!string.IsNullOrEmpty(equipName))
         {

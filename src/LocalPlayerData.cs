@@ -89,7 +89,7 @@ public static class LocalPlayerData
         return defVal;
     }
 
-    static string GetString(string key)
+    public static string GetString(string key)
     {
         return LocalPrefs.GetString(GetKey(key));
     }

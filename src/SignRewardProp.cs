@@ -48,15 +48,15 @@ public class SignRewardProp :ListItemBase<SignReward> {
 		lbName.text = DropHelper.DropTitle(name);
 
 		AtlasHelper.BindDropSprite(logo,name);
-		int color = LocalUtils.DropHelper.DropColor(name);
+		int color = DropHelper.DropColor(name);
 		
 		// Soul and wujiang items use the star frame; only soul items also show the soul marker.
 		if(name.StartsWith("soul_") || name.StartsWith("wujiang_")){
 			soul.SetActive(name.StartsWith("soul_"));
-			spItemFrame.spriteName = LocalUtils.StarHelper.StarFrame(color);
+			spItemFrame.spriteName = StarHelper.StarFrame(color);
 		}else{
 			soul.SetActive(false);
-			spItemFrame.spriteName = LocalUtils.StarHelper.ItemFrame(color);
+			spItemFrame.spriteName = StarHelper.ItemFrame(color);
 		}
 		
 		labelCount.text = "x"+ reward.rewardItem.count ;

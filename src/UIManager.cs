@@ -230,7 +230,7 @@ public class UIManager : MonoBehaviour
 	#region 要与UIController打交道
 
     //if (before3D) then turn into window after 3D is showed
-	public  void TransTo(GameObject sender, string windowName , object[] pars , bool before3D = false ,System.Action onFinished = null)
+	public  void TransTo(GameObject sender, string windowName , object[] pars = null , bool before3D = false ,System.Action onFinished = null)
 	{
 		// Screen moves all go through the UIController singleton, which must exist before these
 		// calls.
@@ -238,13 +238,13 @@ public class UIManager : MonoBehaviour
 	}
 	
     //if (before3D) then turn into window after 3D is showed
-    public  void ShowWindow(GameObject sender, string windowName , object[] pars, bool before3D = false, System.Action onFinished = null)
+    public  void ShowWindow(GameObject sender, string windowName , object[] pars = null, bool before3D = false, System.Action onFinished = null)
 	{
 		UIController.instance.ShowWindow(sender, windowName, pars, before3D, onFinished);
 	}
 	
     //if (before3D) then turn into window after 3D is showed
-    public  void ChangeWindow(GameObject sender, string windowName , object[] pars, bool before3D = false ,System.Action onFinished = null)
+    public  void ChangeWindow(GameObject sender, string windowName , object[] pars = null, bool before3D = false ,System.Action onFinished = null)
 	{
         UIController.instance.ChangeWindow(sender, windowName, pars, before3D , onFinished);
 	}
@@ -263,6 +263,17 @@ public class UIManager : MonoBehaviour
     {
         UIController.instance.ReturnHome(sender , onFinished);
     }
+
+	/// <summary>
+	/// 新手引导时收起顶部栏
+	/// </summary>
+	public void HideTopNav()
+	{
+		if (SysDelegate.hasTopWindow())
+		{
+			SysDelegate.HideTopWindow();
+		}
+	}
 
 	public virtual void AfterReloadValue()
 	{

@@ -44,7 +44,7 @@ public class WangZheBaseWindow : MonoBehaviour {
 		}
 	}
 	
-	public void BindValue(List<Formation> oneFormations, List<WuJiangBase> list, System.Action onRefresh) {
+	public void BindValue(List<Formation> oneFormations, List<WuJiangBase> list, System.Action onRefresh = null) {
 		this.oneFormations = oneFormations;
 		this.list = list;
 		this.onRefresh = onRefresh;

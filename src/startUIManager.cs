@@ -267,6 +267,15 @@ public class startUIManager : UIManager
         }
     }
 
+    // 连接服务器期间 U9 登录按钮不能点
+    private void setU9GameBtnStatus(bool enable)
+    {
+        foreach (UIButton btn in u9login.GetComponentsInChildren<UIButton>(true))
+        {
+            btn.isEnabled = enable;
+        }
+    }
+
     void UpdateDone(bool updated, bool updateCode)
     {
         if (SingletonBehaviour<DownloadManager>.instance != null)
