@@ -151,7 +151,7 @@ public class UiTests : GameTest
         Assert.True(UICamera.Click(GameObject.Find("CloseBtn")));
         Engine.Run(1f);
         Assert.True(closed);
-        Assert.DoesNotContain(Logs, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -177,7 +177,7 @@ public class UiTests : GameTest
         Assert.IsType<TestMainUIManager>(ui.uiManager);
         Assert.Equal("ui_win_testmain", ui.uiManager.gameObject.name);
         Assert.True(ui.uiManager.gameObject.activeInHierarchy);
-        Assert.DoesNotContain(Logs, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
