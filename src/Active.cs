@@ -266,6 +266,10 @@ public class GiftCodeResp
                       //4 code不匹配
                       //5 该code不能再领取
                       //6 礼包类型未知
+    public enum EType
+    {
+        Sucess = 0,
+    }
     [ProtoMember(2, IsRequired = true)]
     public List<RewardItem> items = new List<RewardItem>();
     [ProtoMember(3, IsRequired = true)]
@@ -287,6 +291,14 @@ public class GrowthFundLevelItem
     public int level;
     [ProtoMember(3, IsRequired = true)]
     public int gold;//领取的金额
+
+    public enum EType
+    {
+        Wrong = 0,
+        Right = 1,
+        Received = 2,
+    }
+    public const int CAN_RECEIVE = (int)EType.Right;
 
     public void CopyFrom(GrowthFundLevelItem sou)
     {

@@ -11,4 +11,12 @@ public class BuyLieZhuanCountReq
     public string wuJiangName;
     [ProtoMember(2, IsRequired = true)]
     public int xiaoguanId;
+
+    public BuyLieZhuanCountReq() { }
+
+    public BuyLieZhuanCountReq(int liezhuanId, int xiaoguanId)
+    {
+        this.wuJiangName = liezhuanId.ToString();
+        this.xiaoguanId = xiaoguanId;
+    }
 }

@@ -9,6 +9,10 @@ public class ByteRequest
 	[ProtoMember(1, IsRequired = true)]
 	public byte[] bytes;
 
+	public ByteRequest ()
+	{
+	}
+
 	public ByteRequest (byte[] bytes)
 	{
 		this.bytes = bytes;

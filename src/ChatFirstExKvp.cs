@@ -94,4 +94,10 @@ public class ChatHeadsInfo
 	/// </summary>
 	[ProtoMember(1, IsRequired = true)]
 	public System.Collections.Generic.List<string> wujiangIds;
+
+	/// <summary>
+	/// 可选的头像
+	/// </summary>
+	[ProtoMember(2, IsRequired = true)]
+	public System.Collections.Generic.List<ChatHeadInfo> headInfoList = new System.Collections.Generic.List<ChatHeadInfo> ();
 }

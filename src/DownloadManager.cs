@@ -225,7 +225,7 @@ public class DownloadManager : SingletonBehaviour<DownloadManager>
                         size += bytesDownloaded;
                         if (showDownloadState != null)
                         {
-                            showDownloadState(UpdateState.Extract, size, totalBytes);
+                            showDownloadState(UpdateState.unZip, size, totalBytes);
                         }
                     }
                     else

@@ -39,6 +39,7 @@ public class Formation
     public string name;
     [ProtoMember(2, IsRequired = true)]
     public List<FormationPos> wuJiangs;
+    public List<FormationPos> positions { get { return wuJiangs; } }
 
     public Formation()
     {

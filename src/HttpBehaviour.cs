@@ -10,7 +10,7 @@ using ProtoBuf;
 public partial class HttpBehaviour: SingletonBehaviour<HttpBehaviour>
 {
 	// 服务器地址列表
-	public string[] ServerURLList = new string[]{ "http://localhost:8080/zhmjServer/"};
+	public string[] urls = new string[]{ "http://localhost:8080/zhmjServer/"};
 
 	// 超时可重试
 	private const float TimeoutRetry = 20f;

@@ -15,16 +15,19 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="count">扫荡次数上限</param>
 	/// <param name="onFinished">有奖励的回调</param>
 	/// <param name="onError">无奖励的回调</param>
-	public void LieZhuanSaoDang(string wujiangName, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError) {
+	public void LieZhuanSaoDang(string wujiangName, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError = null) {
 		LieZhuanSaoDangReq req = new LieZhuanSaoDangReq();
 		req.wuJiangName = wujiangName;
 		req.xiaoguanId = xiaoguanID;
 		req.count = count;
 		HttpRequest<LieZhuanSaoDangReq, LieZhuanBattleResp>("LieZhuanSaoDang", req, resp => {
+			playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
+			LieZhuanItem lieZhuanItem = wuJCache.UpdateLieZhuanItem(resp.lieZhuan);
+			wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+			List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+			List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
 			if (onFinished != null) {
-				// The mode-specific battle response is converted to the common BattleEndResp, so
-				// every sweep caller handles a single result type.
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.battleEndResp.resp);
 			}
 		}, onError, true, true, true);
 	}
@@ -37,14 +40,20 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="count">扫荡次数上限</param>
 	/// <param name="onFinished">有奖励的回调</param>
 	/// <param name="onError">无奖励的回调</param>
-	public void HengSaoSaoDang(int daguanID, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError) {
+	public void HengSaoSaoDang(int daguanID, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError = null) {
 		HengSaoSaoDangReq req = new HengSaoSaoDangReq();
 		req.daguanID = daguanID;
 		req.xiaoguanID = xiaoguanID;
 		req.count = count;
 		HttpRequest<HengSaoSaoDangReq, HengSaoBattleEndResp>("HengSaoSaoDang", req, resp => {
+			playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
+			hengsaoCache.UpdateXiaoGuanInfo(resp.xiaoGuanInfo);
+			hengsaoCache.UpdateDaGuanInfo(resp.daGuanInfo);
+			wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+			List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+			List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.battleEndResp.resp);
 			}
 		}, onError, true, true, true);
 	}
@@ -57,14 +66,20 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="count">扫荡次数上限</param>
 	/// <param name="onFinished">有奖励的回调</param>
 	/// <param name="onError">无奖励的回调</param>
-	public void QunXiongSaoDang(int daguanID, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError) {
+	public void QunXiongSaoDang(int daguanID, int xiaoguanID, int count, Action<BattleEndResp> onFinished, Action onError = null) {
 		QunXiongSaoDangReq req = new QunXiongSaoDangReq();
 		req.daguanID = daguanID;
 		req.xiaoguanID = xiaoguanID;
 		req.count = count;
 		HttpRequest<QunXiongSaoDangReq, QunXiongBattleEndResp>("QunXiongSaoDang", req, resp => {
+			playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
+			qunxiongCache.UpdateXiaoGuanInfo(resp.xiaoGuanInfo);
+			qunxiongCache.UpdateDaGuanInfo(resp.daGuanInfo);
+			wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+			List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+			List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.battleEndResp.resp);
 			}
 		}, onError, true, true, true);
 	}
@@ -76,7 +91,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="xiaoguanID"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void GetPVESaoDangInfo(int daguanID, int xiaoguanID, Action<XiaoGuan> onFinished, Action onError) {
+	public void GetPVESaoDangInfo(int daguanID, int xiaoguanID, Action<XiaoGuan> onFinished, Action onError = null) {
 		// The cache is checked first. On a miss the whole big-stage detail is requested, and the
 		// small stage is read from the cache again once the reply arrives. This relies on the
 		// reply handling filling pveCache before this callback runs.
@@ -103,7 +118,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="xiaoguanID"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void GetLieZhuanSaoDangInfo(string wujiangName, int xiaoguanID, Action<LieZhuanXiaoGuan> onFinished, Action onError) {
+	public void GetLieZhuanSaoDangInfo(string wujiangName, int xiaoguanID, Action<LieZhuanXiaoGuan> onFinished, Action onError = null) {
 		// Same order as the PVE lookup: read the cached item first, and only on a miss request
 		// LieZhuanDetail, then look in the cache again inside the callback.
 		LieZhuanItem lieZhuanItem = this.wuJCache.FindLieZhuanItem(wujiangName);
@@ -170,13 +185,15 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="xiaoguanID"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void BuyPVECount(int daguanID, int xiaoguanID, Action<bool> onFinished, Action onError) {
+	public void BuyPVECount(int daguanID, int xiaoguanID, Action<bool> onFinished, Action onError = null) {
 		BuyPVECountReq req = new BuyPVECountReq();
 		req.daguanID = daguanID;
 		req.xiaoguanID = xiaoguanID;
 		HttpRequest<BuyPVECountReq, BuyPVECountResp>("BuyPVECount", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			resp.xiaoGuan = pveCache.UpdateXiaoGuan(resp.xiaoGuan);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
@@ -189,9 +206,15 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="req"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void CheckGuide(GuideListPB req, Action<GuideListPB> onFinished, Action onError) {
+	public void CheckGuide(GuideListPB req, Action<GuideListPB> onFinished, Action onError = null) {
 		// A null response is routed to onError, so onFinished only ever receives a non-null list.
-		SingletonBehaviour<HttpBehaviour>.instance.Request<GuideListPB, GuideListPB>("CheckGuide", req, resp => {
+		SingletonBehaviour<HttpBehaviour>.instance.Request<GuideListPB, GuideListPB>("CheckGuide", req, (err, resp) => {
+			if (err != null) {
+				if (onError != null) {
+					onError.Invoke();
+				}
+				return;
+			}
 			if (resp != null) {
 				if (onFinished != null) {
 					onFinished.Invoke(resp);
@@ -211,7 +234,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="wuJiang4"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void ChangeFormation(string wuJiang1, string wuJiang2, string wuJiang3, string wuJiang4, Action onFinished, Action onError) {
+	public void ChangeFormation(string wuJiang1, string wuJiang2, string wuJiang3, string wuJiang4, Action onFinished, Action onError = null) {
 		ChangeFormationReq req = new ChangeFormationReq();
 		req.wuJiang1 = wuJiang1;
 		req.wuJiang2 = wuJiang2;
@@ -228,10 +251,8 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// 引导步骤通知服务器
 	/// </summary>
 	public void GuideStepFinished(GuideListPB list) {
-		// The response is ignored; this call only reports progress to the server.
-		SingletonBehaviour<HttpBehaviour>.instance.Request<GuideListPB, GuideStepFinishResp>("GuideStepFinished", list, resp => {
-			//空
-		}, true, true, false, false, false, false);
+		// The reply is merged into the caches by OnGuideStepFinish.
+		SingletonBehaviour<HttpBehaviour>.instance.Request<GuideListPB, GuideStepFinishResp>("GuideStepFinished", list, OnGuideStepFinish, true, true, false, false, false, false);
 	}
 	#endregion
 
@@ -256,7 +277,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="itemName"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void DropGuide(string itemName, Action<DropGuideResp> onFinished, Action onError) {
+	public void DropGuide(string itemName, Action<DropGuideResp> onFinished, Action onError = null) {
 		DropGuideReq req = new DropGuideReq();
 		req.itemName = itemName;
 		HttpRequest<DropGuideReq, DropGuideResp>("DropGuide", req, onFinished, onError, true, true, true, true);
@@ -269,7 +290,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// </summary>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void GetPVPInfo(Action<PVPInfo> onFinished, Action onError) {
+	public void GetPVPInfo(Action<PVPInfo> onFinished, Action onError = null) {
 		PVPReq req = new PVPReq();
 		req.playerId = this.playerInfo.playerId;
 		HttpRequest<PVPReq, PVPInfo>("GetPVPInfo", req, resp => {
@@ -286,7 +307,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="count"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void InitPVPLadder(int start, int count, Action<PVPInitResp> onFinished, Action onError) {
+	public void InitPVPLadder(int start, int count, Action<PVPInitResp> onFinished, Action onError = null) {
 		PVPInitReq req = new PVPInitReq();
 		req.start = start;
 		req.count = count;
@@ -307,7 +328,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		return _baseItem;
 	}
 
-	public void listPackageItems(Action<PackagePlayerItems> onFinished, Action onError) {
+	public void listPackageItems(Action<PackagePlayerItems> onFinished, Action onError = null) {
 		PackagePlayerItems items = new PackagePlayerItems();
 		// Ordinary items come first and soul entries are appended after them.
 		items.items = GetPackageItems(null);
@@ -324,32 +345,41 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void useItem(string itemId, int count, Action<bool> onFinished, Action onError) {
+	public void useItem(string itemId, int count, Action<bool> onFinished, Action onError = null) {
 		PackageUseItem req = new PackageUseItem();
 		req.itemId = itemId;
 		req.useCount = count;
 		HttpRequest<PackageUseItem, PackageResp>("useItem", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			List<PackageItemInfo> temp = wuJCache.UpdatePackageItems(resp.items);
+			List<WuJiangBase> wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
 
-	public void sellItem(string itemId, int count, Action<bool> onFinished, Action onError) {
+	public void sellItem(string itemId, int count, Action<bool> onFinished, Action onError = null) {
 		PackageSellItem req = new PackageSellItem();
 		req.itemId = itemId;
 		req.sellCount = count;
 		HttpRequest<PackageSellItem, PackageResp>("sellItem", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			List<PackageItemInfo> temp = wuJCache.UpdatePackageItems(resp.items);
+			List<WuJiangBase> wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
 
-	public void sellItems(PackageSellItems req, Action<bool> onFinished, Action onError) {
+	public void sellItems(PackageSellItems req, Action<bool> onFinished, Action onError = null) {
 		HttpRequest<PackageSellItems, PackageResp>("sellItems", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			List<PackageItemInfo> temp = wuJCache.UpdatePackageItems(resp.items);
+			List<WuJiangBase> wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
@@ -362,7 +392,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="typeId"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void InitStore(string typeId, Action<StoreResp> onFinished, Action onError) {
+	public void InitStore(string typeId, Action<StoreResp> onFinished, Action onError = null) {
 		StoreReq req = new StoreReq();
 		req.typeId = typeId;
 		HttpRequest<StoreReq, StoreResp>("InitStore", req, resp => {
@@ -378,7 +408,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="typeId"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void RefreshStore(string typeId, Action<StoreRefreshResp> onFinished, Action onError) {
+	public void RefreshStore(string typeId, Action<StoreRefreshResp> onFinished, Action onError = null) {
 		StoreReq req = new StoreReq();
 		req.typeId = typeId;
 		HttpRequest<StoreReq, StoreRefreshResp>("RefreshStore", req, resp => {
@@ -402,12 +432,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="id"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void buyStoreItem(int id, int count, Action<bool> onFinished, Action onError) {
+	public void buyStoreItem(int id, int count, Action<bool> onFinished, Action onError = null) {
 		StoreBuyItemReq req = new StoreBuyItemReq();
 		req.id = id;
 		HttpRequest<StoreBuyItemReq, StoreBuyItemResp>("buyStoreItem", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			PackageItemInfo temp = wuJCache.UpdatePackageItem(resp.item);
+			WuJiangBase temp1 = wuJCache.UpdateWuJiangInfo(resp.info);
+			StoreItem temp2 = wuJCache.UpdateStoreItem(resp.storeItem);
+			fightSoulCache.UpdateFightSoul(resp.fightSoulItem);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
@@ -420,7 +455,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="req"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void getChatHeads(ServerAccept req, Action<ChatHeadsInfo> onFinished, Action onError) {
+	public void getChatHeads(ServerAccept req, Action<ChatHeadsInfo> onFinished, Action onError = null) {
 		ChatHeadsInfo chatHeadsInfo = new ChatHeadsInfo();
 
 		// This reorders the shared general cache, so any later GetAllWuJiangs call elsewhere also
@@ -458,7 +493,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="req"></param>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void chooseChatHead(ServerAccept2 req, Action<ChatInfo> onFinished, Action onError) {
+	public void chooseChatHead(ServerAccept2 req, Action<ChatInfo> onFinished, Action onError = null) {
 		HttpRequest<ServerAccept2, ChatInfo>("chooseChatHead", req, resp => {
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
@@ -468,7 +503,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	#endregion
 
 	#region 竞技场
-	public void CheckOpponent(int count, Action<PVPOppResp> onFinished, Action onError) {
+	public void CheckOpponent(int count, Action<PVPOppResp> onFinished, Action onError = null) {
 		PVPOppReq req = new PVPOppReq();
 		req.count = count;
 		HttpRequest<PVPOppReq, PVPOppResp>("CheckOpponent", req, onFinished, onError, true, true, true, true);
@@ -478,8 +513,8 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// 获取未领取的奖励
 	/// </summary>
 	/// <returns></returns>
-	public CheckRewardResp GetPVPReward() {
-		CheckRewardResp resp = new CheckRewardResp();
+	public RankRewardListResp GetPVPReward() {
+		RankRewardListResp resp = new RankRewardListResp();
 		// The records are copied into a new list, so changing resp.records does not change
 		// pvpCache.rewards. The record objects themselves are shared.
 		foreach (RewardRecord record in this.pvpCache.rewards) {
@@ -490,32 +525,39 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		return resp;
 	}
 
-	public void BuyPvpCount(Action<bool> onFinished, Action onError) {
+	public void BuyPvpCount(Action<bool> onFinished, Action onError = null) {
 		BuyPvpCountReq req = new BuyPvpCountReq();
 		req.val = 0;
 		HttpRequest<BuyPvpCountReq, BuyPvpCountResp>("BuyPvpCount", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			PVPInfo pvp = pvpCache.UpdatePvpInfo(resp.info);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
 
-	public void PVPResetCD(Action<bool> onFinished, Action onError) {
+	public void PVPResetCD(Action<bool> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		HttpRequest<ServerAccept, PVPResetCDResp>("PVPResetCD", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			PVPInfo pvp = pvpCache.UpdatePvpInfo(resp.info);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.r);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
 
-	public void PVPBattleEnd(string oppId, bool isWin, Action<BattleEndResp> onFinished, Action onError) {
+	public void PVPBattleEnd(string oppId, bool isWin, Action<BattleEndResp> onFinished, Action onError = null) {
 		PVPBattleEndReq req = new PVPBattleEndReq();
 		req.opponentId = oppId;
 		req.isWin = isWin;
 		HttpRequest<PVPBattleEndReq, PVPBattleEndResp>("PVPBattleEnd", req, resp => {
+			playerInfo.CopyFrom(resp.battleEnd.playerInfo);
+			PVPInfo pvp = pvpCache.UpdatePvpInfo(resp.pvpInfo);
+			isInited = true;
 			if (onFinished != null) {
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.battleEnd.resp);
 			}
 		}, onError, true, true, true, true);
 	}
@@ -523,7 +565,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 
 	#region 烈传
 
-	public void InitLieZhuan(string wuJiangName, Action<LieZhuanInitResp> onFinished, Action onError) {
+	public void InitLieZhuan(string wuJiangName, Action<LieZhuanInitResp> onFinished, Action onError = null) {
 		// When no name is given, the general in the first formation slot is used.
 		if (string.IsNullOrEmpty(wuJiangName)) {
 			wuJiangName = this.wuJCache.formation.wuJiangs[0].wuJiang;
@@ -558,7 +600,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void LieZhuanDetail(string wuJiangName, Action<LieZhuanItem> onFinished, Action onError) {
+	public void LieZhuanDetail(string wuJiangName, Action<LieZhuanItem> onFinished, Action onError = null) {
 		LieZhuanItem item = this.wuJCache.FindLieZhuanItem(wuJiangName);
 		if (item != null) {
 			if (onFinished != null) {
@@ -576,26 +618,35 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void BuyLieZhuanCount(string wuJiangName, int xiaoguanID, Action<bool> onFinished, Action onError) {
+	public void BuyLieZhuanCount(string wuJiangName, int xiaoguanID, Action<bool> onFinished, Action onError = null) {
 		BuyLieZhuanCountReq req = new BuyLieZhuanCountReq();
 		req.wuJiangName = wuJiangName;
 		req.xiaoguanId = xiaoguanID;
 		HttpRequest<BuyLieZhuanCountReq, BuyLieZhuanCountResp>("BuyLieZhuanCount", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			LieZhuanXiaoGuan liezhuanxiao = wuJCache.UpdateLieZhuanXiaoGuan(resp.xiaoGuan);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
 
-	public void LieZhuanBattleEnd(string wuJiangName, int xiaoguanID, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError) {
+	public void LieZhuanBattleEnd(string wuJiangName, int xiaoguanID, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError = null) {
 		LieZhuanEndReq req = new LieZhuanEndReq();
 		req.wuJiangName = wuJiangName;
 		req.xiaoguanId = xiaoguanID;
 		req.isWin = isWin;
 		req.activeCount = activeCount;
 		HttpRequest<LieZhuanEndReq, LieZhuanBattleResp>("LieZhuanBattleEnd", req, resp => {
+			playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
+			wuJCache.formation.CopyFrom(resp.battleEndResp.formation);
+			LieZhuanItem lieZhuanItem = wuJCache.UpdateLieZhuanItem(resp.lieZhuan);
+			wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+			List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+			List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
+			isInited = true;
 			if (onFinished != null) {
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.battleEndResp.resp);
 			}
 		}, onError, true, true, true, true);
 	}
@@ -604,7 +655,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	#region 支付
 	public GiftItem GetGiftItem(string id) {
 		// This returns null when no cached gift has a matching id.
-		return this.payCache.gifts.Find(p => p.id == id);
+		return this.payCache.gifts.Find(p => p.itemId == id);
 	}
 
 	/// <summary>
@@ -612,7 +663,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// </summary>
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
-	public void GetGiftList(Action<List<GiftItem>> onFinished, Action onError) {
+	public void GetGiftList(Action<List<GiftItem>> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.gifts);
 		}
@@ -655,7 +706,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		lastCheckTime = 0;
 	}
 
-	public void CreateBuyOrder(CreateOrderReq req, Action<CreateOrderResp> onFinished, Action onError) {
+	public void CreateBuyOrder(CreateOrderReq req, Action<CreateOrderResp> onFinished, Action onError = null) {
 		HttpRequest<CreateOrderReq, CreateOrderResp>("createOrder", req, resp => {
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
@@ -673,11 +724,11 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// post-payment check would be lost.
 	/// </summary>
 	private IEnumerator DoOnPayBack() {
-		Logger.Log("wait for check order");
+		Debug.Log("wait for check order");
 		while (isCheckOrder) {
 			yield return null;
 		}
-		Logger.Log("-END- wait for check order");
+		Debug.Log("-END- wait for check order");
 		DoCheckOrder(() => {
 		});
 	}
@@ -713,7 +764,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		SingletonBehaviour<U9SDKHelper>.instance.pay(item.price, item.id.ToString(), fields[0], desc, SingletonBehaviour<HttpWrapper>.instance.serverDbName, orderId, item.count);
 	}
 
-	public void BuyGiftItem(int giftItemId, Action<BuyGiftItemResp> onFinished, Action onError) {
+	public void BuyGiftItem(int giftItemId, Action<BuyGiftItemResp> onFinished, Action onError = null) {
 		BuyGiftItemReq req = new BuyGiftItemReq();
 		req.id = giftItemId;
 		HttpRequest<BuyGiftItemReq, BuyGiftItemResp>("BuyGiftItem", req, resp => {
@@ -723,14 +774,14 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}, onError, true, true, true);
 	}
 
-	public void InitBuySilver(Action<BuyResp> onFinished, Action onError) {
+	public void InitBuySilver(Action<BuyResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			// The cached buy-silver data is returned directly, with no request. The same holds for
 			// the power, gift, VIP and first-pay reads below.
 			onFinished.Invoke(this.payCache.buySilver);
 		}
 	}
-	public void BuySilver(Action<BuySilverResp> onFinished, Action onError) {
+	public void BuySilver(Action<BuySilverResp> onFinished, Action onError = null) {
 		BuyReq req = new BuyReq();
 		HttpRequest<BuyReq, BuySilverResp>("BuySilver", req, resp => {
 			if (onFinished != null) {
@@ -739,28 +790,32 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}, onError, true, true, true);
 	}
 
-	public void InitBuyPower(Action<BuyResp> onFinished, Action onError) {
+	public void InitBuyPower(Action<BuyResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.buyPower);
 		}
 	}
-	public void BuyPower(Action<BuyResp> onFinished, Action onError) {
+	public void BuyPower(Action<BuyResp> onFinished, Action onError = null) {
 		BuyReq req = new BuyReq();
 		HttpRequest<BuyReq, BuyPowerResp>("BuyPower", req, resp => {
+			resp.resp = payCache.UpdateBuyPower(resp.resp);
+			playerInfo.CopyFrom(resp.playerInfo);
 			if (onFinished != null) {
-				onFinished.Invoke(resp);
+				onFinished.Invoke(resp.resp);
 			}
 		}, onError, true, true, true);
 	}
 	#endregion
 
 	#region 扫荡令
-	public void BuySaodangling(int count, Action<bool> onFinished, Action onError) {
+	public void BuySaodangling(int count, Action<bool> onFinished, Action onError = null) {
 		BuySaodanglingReq req = new BuySaodanglingReq();
 		req.count = count;
 		HttpRequest<BuySaodanglingReq, BuySaodanglingResp>("BuySaodangling", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			var item = wuJCache.UpdatePackageItem(resp.item);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true);
 	}
@@ -773,7 +828,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void InitAlwaysAttack(Action<AlwaysAttackInitResp> onFinished, Action onError) {
+	public void InitAlwaysAttack(Action<AlwaysAttackInitResp> onFinished, Action onError = null) {
 		// Both fields point at the cached objects, so changes made by the caller also change the
 		// cache.
 		AlwaysAttackInitResp resp = new AlwaysAttackInitResp();
@@ -784,21 +839,25 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void PayGift(Action<PayGiftResp> onFinished, Action onError) {
+	public void PayGift(Action<PayGiftResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.payGiftResp);
 		}
 	}
 
-	public void GetPayGift(int id, Action<bool> onFinished, Action onError) {
+	public void GetPayGift(int id, Action<bool> onFinished, Action onError = null) {
 		GetPayGiftReq req = new GetPayGiftReq();
 		// The activity id comes from the cached pay-gift data, so that cache must already be
 		// filled before this is called.
 		req.activityID = this.payCache.payGiftResp.activityID;
 		req.giftID = id;
 		HttpRequest<GetPayGiftReq, GetPayGiftResp>("GetPayGift", req, resp => {
+			var giftItemInfo = payCache.UpdatePayGift(resp.gift);
+			playerInfo.CopyFrom(resp.playerInfo);
+			var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+			var items = wuJCache.UpdatePackageItems(resp.packageItems);
 			if (onFinished != null) {
-				onFinished.Invoke(resp.b);
+				onFinished.Invoke(resp.success);
 			}
 		}, onError, true, true, true, true);
 	}
@@ -812,7 +871,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		return wuJiangName;
 	}
 
-	public void AlwaysAttackFormation(Action<FormationResp<AlwaysAttackWuJiangEx>> onFinished, Action onError) {
+	public void AlwaysAttackFormation(Action<FormationResp<AlwaysAttackWuJiangEx>> onFinished, Action onError = null) {
 		FormationResp<AlwaysAttackWuJiangEx> resp = new FormationResp<AlwaysAttackWuJiangEx>();
 		AlwaysAttackInfo info = this.alwaysAttackCache.alwaysAttackInfo;
 		// This picks every cached general whose name matches one of the four slots. The list order
@@ -862,23 +921,32 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}
 	}
 
-	public void AlwaysAttackBattleEnd(AlwaysAttackBattleEndReq req, Action<AlwaysAttackBattleEndResp> onFinished, Action onError) {
+	public void AlwaysAttackBattleEnd(AlwaysAttackBattleEndReq req, Action<AlwaysAttackBattleEndResp> onFinished, Action onError = null) {
 		HttpRequest<AlwaysAttackBattleEndReq, AlwaysAttackBattleEndRespEx>("AlwaysAttackBattleEnd", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			var alwaysAttackInfo = alwaysAttackCache.UpdateAlwaysAttackInfo(resp.alwaysAttackInfo);
+			alwaysAttackCache.UpdateAlwaysAttackWuJiangs(resp.resp.wuJiangs);
+			var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+			var items = wuJCache.UpdatePackageItems(resp.packageItems);
+			if (resp.resp.isGameOver) {
+				alwaysAttackCache.ClearWuJiangs();
+			}
+			isInited = true;
 			if (onFinished != null) {
-				onFinished.Invoke(resp.ToEndResp());
+				onFinished.Invoke(resp.resp);
 			}
 		}, onError, true, true, true, true);
 	}
 	#endregion
 
 	#region VIP系统
-	public void InitMonthCard(Action<MonthCardResp> onFinished, Action onError) {
+	public void InitMonthCard(Action<MonthCardResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.monthCard);
 		}
 	}
 
-	public void RefreshMonthCard(Action<MonthCardResp> onFinished, Action onError) {
+	public void RefreshMonthCard(Action<MonthCardResp> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		// Unlike InitMonthCard, which reads the cache, this asks the server through the
 		// InitMonthCard request.
@@ -889,7 +957,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}, onError, true, true, true, true);
 	}
 
-	public void GetMonthCard(string id, Action<RewardMonthCardResp> onFinished, Action onError) {
+	public void GetMonthCard(string id, Action<RewardMonthCardResp> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		req.accStr = id;
 		HttpRequest<ServerAccept, RewardMonthCardResp>("GetMonthCard", req, resp => {
@@ -899,13 +967,13 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}, onError, true, true, true, true);
 	}
 
-	public void InitVIPGift(Action<VIPGiftResp> onFinished, Action onError) {
+	public void InitVIPGift(Action<VIPGiftResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.vipGiftResp);
 		}
 	}
 
-	public void RewardVIPGift(Action<RewardVIPGiftResp> onFinished, Action onError) {
+	public void RewardVIPGift(Action<RewardVIPGiftResp> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		HttpRequest<ServerAccept, RewardVIPGiftResp>("RewardVIPGift", req, resp => {
 			if (onFinished != null) {
@@ -914,13 +982,13 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		}, onError, true, true, true, true);
 	}
 
-	public void FirstPayGift(Action<FirstPayGiftResp> onFinished, Action onError) {
+	public void FirstPayGift(Action<FirstPayGiftResp> onFinished, Action onError = null) {
 		if (onFinished != null) {
 			onFinished.Invoke(this.payCache.firstPayGift);
 		}
 	}
 
-	public void GetFirstPayGift(Action<RewardFirstPayGiftResp> onFinished, Action onError) {
+	public void GetFirstPayGift(Action<RewardFirstPayGiftResp> onFinished, Action onError = null) {
 		RewardFirstPayGiftReq req = new RewardFirstPayGiftReq();
 		req.val = 0;
 		HttpRequest<RewardFirstPayGiftReq, RewardFirstPayGiftResp>("GetFirstPayGift", req, resp => {
@@ -932,7 +1000,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	#endregion
 
 	#region 闯关扫荡
-	public void AlwaysAttackSaoDang(Action<AlwaysAttackSaoDangResp> onFinished, Action onError) {
+	public void AlwaysAttackSaoDang(Action<AlwaysAttackSaoDangResp> onFinished, Action onError = null) {
 		AlwaysAttackSaoDangReq req = new AlwaysAttackSaoDangReq();
 		req.val = 0;
 		HttpRequest<AlwaysAttackSaoDangReq, AlwaysAttackSaoDangResp>("AlwaysAttackSaoDang", req, resp => {
@@ -944,22 +1012,25 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	#endregion
 
 	#region 闯关-重新开始
-	public void AlwaysAttackRestart(Action<bool> onFinished, Action onError) {
+	public void AlwaysAttackRestart(Action<bool> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		HttpRequest<ServerAccept, AlwaysAttackRestartResp>("AlwaysAttackRestart", req, p => {
+			playerInfo.CopyFrom(p.playerInfo);
+			var alwaysAttackInfo = alwaysAttackCache.UpdateAlwaysAttackInfo(p.info);
+			alwaysAttackCache.ClearWuJiangs();
 			if (onFinished != null) {
-				onFinished.Invoke(p.r);
+				onFinished.Invoke(p.success);
 			}
 		}, onError, true, true, true);
 	}
 	#endregion
 
 	#region 聊天同步
-	public void syncChatInfo(ServerAccept request, Action<ChatInfo> onFinished, Action onError) {
+	public void syncChatInfo(ServerAccept request, Action<ChatInfo> onFinished, Action onError = null) {
 		HttpRequest<ServerAccept, ChatInfo>("syncChatInfo", request, onFinished, onError, true, true, true, true);
 	}
 
-	public void doChat(ServerAccept2 req, Action<ChatInfo> onFinished, Action onError) {
+	public void doChat(ServerAccept2 req, Action<ChatInfo> onFinished, Action onError = null) {
 		HttpRequest<ServerAccept2, ChatInfo>("doChat", req, onFinished, onError, true, true, true);
 	}
 	#endregion

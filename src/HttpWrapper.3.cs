@@ -56,7 +56,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return true;
     }
 
-    public void syncDailyTask( Action<DailyTaskInfo> onFinished, Action onError )
+    public void syncDailyTask( Action<DailyTaskInfo> onFinished, Action onError = null )
     {
         // The list is built from the local cache without any server request. onError is never
         // called here.
@@ -79,39 +79,28 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             onFinished( info );
     }
 
-    public void clickDailyTaskReward( string taskId, Action<bool, bool> onFinished, Action onError )
+    public void clickDailyTaskReward( string taskId, Action<bool, bool> onFinished, Action onError = null )
     {
         ServerAccept acc = new ServerAccept();
         acc.accStr = taskId;
         HttpRequest<ServerAccept, DailyTaskResp>( "clickReward", acc, delegate( DailyTaskResp resp )
         {
-            foreach(TaskContent item in resp.taskContents)
-            {
-                taskCache.UpdateTask( item );
-            }
-            // The server sends needRefresh as an int, and only the value 1 counts as true.
-            int needRefresh = resp.needRefresh;
-            bool isAllReward = resp.isAllReward;
-            foreach(AwardContent r in resp.awds)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-                // The event is dispatched after the prop update, so listeners already see the new
-                // quantity.
-                EventBox.Local.dispatch("dailytask.consume",FormatAwardContent.Format(r.type), r.propId);
-            }
+            playerInfo.CopyFrom(resp.playerInfo);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
             if ( onFinished != null )
-                onFinished( isAllReward, 1 == needRefresh );
+                onFinished( resp.success, resp.levelup );
         }, onError, true, true, true, false );
     }
 
-    public void getMailList(Action<PlayerMailInfo> onFinished, Action onError)
+    public void getMailList(Action<PlayerMailInfo> onFinished, Action onError = null)
     {
         PlayerMailInfo mailInfo = new PlayerMailInfo();
         var mails = mailCache.FindMails(delegate( PlayerMailDetail mail)
         {
             // Only mails whose deadline (in millisecond timestamps) is still in the future are
             // kept. A mail whose deadline equals the current time is dropped.
-            return mail.deadline - DateTimeExt.Now().MSTimeStamp() > 0;
+            return mail.deadline - (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds > 0;
         }
         );
 
@@ -124,129 +113,96 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             onFinished(mailInfo);
     }
 
-    public void clickMailAttachement(bool isPersonal, long mailId, Action<int> onFinished, Action onError)
+    public void clickMailAttachement(bool isPersonal, long mailId, Action<int> onFinished, Action onError = null)
     {
         MailReq req = new MailReq();
         req.isPersonal = isPersonal;
         req.mailId = mailId;
         HttpRequest <MailReq, ClickMailAttachementResp>( "clickMailAttachement",  req, delegate(ClickMailAttachementResp resp)
         {
-            // Awards are applied only when the server marks the attachment as valid.
-            if ( resp.isAttachementValided )
-            {
-                foreach( AwardContent r in resp.awds )
-                {
-                    playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-                }
-            }
+            playerInfo.CopyFrom(resp.playerInfo);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
+            if ( resp.mail != null )
+                mailCache.UpdateMail(resp.mail);
             if ( onFinished != null )
-                onFinished(resp.isAttachementValided ? 1 : 2);
+                onFinished(resp.status);
         }, onError, true, true, true, false);
     }
 
-    public void readMail( bool isPersonal, long mailId, Action onFinished, Action onError )
+    public void readMail( bool isPersonal, long mailId, Action onFinished, Action onError = null )
     {
         MailReq req = new MailReq();
         req.isPersonal = isPersonal;
         req.mailId = mailId;
         HttpRequest<MailReq, PlayerMailDetail>( "readMail", req, delegate(PlayerMailDetail detail)
         {
-            mailCache.SaveMailDetail( detail );
+            mailCache.UpdateMail( detail );
             if ( onFinished != null )
                 onFinished();
         }, onError, true, true, true, false );
     }
 
-    public void syncSysInfo(ServerAccept req, Action<SysNotice> onFinished, Action onError)
+    public void syncSysInfo(ServerAccept req, Action<SysNotice> onFinished, Action onError = null)
     {
         HttpRequest<ServerAccept, SysNoticeEx>( "syncSysInfo", req, delegate ( SysNoticeEx resp )
         {
-            // Prop updates are posted to the main thread, but onFinished runs right away. The
-            // callback can therefore run before the props change.
-            Utils.runOnMainThread(delegate()
-            {
-                foreach(AwardContent r in resp.notice.awds)
-                {
-                    playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-                }
-            });
+            UpdateTimeInfo(resp.time);
+            playerInfo.CopyFrom(resp.playerInfo);
             if ( onFinished != null )
                 onFinished(resp.notice);
         }, onError, true, true, false, false);
     }
 
     //签到
-    public void GetSignInitResp(Action<SignInitResp> onFinished, Action onError)
+    public void GetSignInitResp(Action<SignInitResp> onFinished, Action onError = null)
     {
         if(onFinished != null)
             onFinished(signCache.signInitResp);
     }
-    public void SignToday(int day, Action<bool> onFinished, Action onError)
+    public void SignToday(int day, Action<bool> onFinished, Action onError = null)
     {
         SignReq req = new SignReq();
         req.day = day;
         HttpRequest<SignReq, SignResp>("SignToday", req, delegate(SignResp resp)
         {
-            // A code of 0 means the sign-in succeeded. Any other code reports false and applies no
-            // rewards.
-            if( 0 == resp.code)
-            {
-                foreach(AwardContent item in resp.rewards )
-                {
-                    playerInfo.UpdateProp(item.type, item.propId, item.quantity);
-                }
-                // The bool passed on is reSign == 1, not a plain success flag.
-                if ( onFinished != null )
-                    onFinished(1 == resp.reSign);
-            }
-            else
-            {
-                // 未达到签到条件
-                if( onFinished != null )
-                    onFinished(false);
-            }
+            playerInfo.CopyFrom(resp.playerInfo);
+            var wjInfo = wuJCache.UpdateWuJiangInfo(resp.info);
+            var itemInfo = wuJCache.UpdatePackageItem(resp.packageItem);
+            signCache.UpdateSignInitResp(day, resp);
+            if ( onFinished != null )
+                onFinished(resp.success);
         }, onError,true,true,true,true);
     }
 
     //玩家等级提升
-    public void getPlayerLevelUp(ServerAccept req, Action<PlayerLevelUpInfo> onFinished, Action onError)
+    public void getPlayerLevelUp(ServerAccept req, Action<PlayerLevelUpInfo> onFinished, Action onError = null)
     {
         HttpRequest<ServerAccept, PlayerLevelupInfoExt>( "getPlayerLevelUp", req, delegate ( PlayerLevelupInfoExt resp)
         {
-            // The player update is posted to the main thread while onFinished is called
-            // immediately with the same info.
-            Utils.runOnMainThread(delegate()
-            {
-                playerInfo.UpdatePlayer( resp.info );
-            });
+            playerInfo.CopyFrom(resp.playerInfo);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
             if ( onFinished != null )
-                onFinished( resp.info );
+                onFinished( resp.levelupInfo );
         }, onError );
     }
 
-    public void InitSummon( Action<List<WuJiangBase>> onFinished, Action onError )
+    public void InitSummon( Action<List<WuJiangBase>> onFinished, Action onError = null )
     {
         if ( onFinished != null )
             onFinished( GetSummonWuJiangs() );
     }
 
-    public void SummonWuJiang( string wuJiangName, Action<bool> onFinished, Action onError )
+    public void SummonWuJiang( string wuJiangName, Action<bool> onFinished, Action onError = null )
     {
         SummonReq req = new SummonReq(){ name = wuJiangName };
 
         HttpRequest<SummonReq, SummonResp>( "SummonWuJiang", req, delegate(SummonResp resp)
         {
-            bool isNewWu = resp.isNewWu;
-            foreach(AwardContent r in resp.diaoluos)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-            }
-            // When the response carries a hero, UpdateWuJiang's out value replaces the server's
-            // isNewWu flag.
-            if( null != resp.wuJiang )
-                ModuleManager.instance.getModule<WuJiangManagerModule>().UpdateWuJiang(resp.wuJiang, out isNewWu);
+            var wujInfo = wuJCache.UpdateWuJiangInfo(resp.wuJiangBase);
             if ( onFinished != null )
-                onFinished( isNewWu );
+                onFinished( resp.success );
         }, onError, true, true, true, true );
     }
 
@@ -270,32 +226,33 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return wuJiangs;
     }
 
-    public void InitFreePower( Action<FreePowerResp> onFinished, Action onError )
+    public void InitFreePower( Action<FreePowerResp> onFinished, Action onError = null )
     {
         if ( onFinished != null )
             onFinished(freePowerInit);
     }
 
-    public void GetFreePower( int id, string wuJiangName, Action<GetFreePowerResp> onFinished, Action onError )
+    public void GetFreePower( int id, string wuJiangName, Action<GetFreePowerResp> onFinished, Action onError = null )
     {
         GetFreePowerReq req = new GetFreePowerReq();
         req.id = id;
         req.wuJiangName = wuJiangName;
         HttpRequest<GetFreePowerReq, GetFreePowerResp>( "GetFreePower", req, delegate ( GetFreePowerResp resp )
         {
-            wuJCache.UpdateWuJiang( resp.wuJiang );
+            freePowerInit.CopyFrom(resp.freePowerResp);
+            playerInfo.CopyFrom(resp.playerInfo);
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void LoadHengSaoDaGuanInfo( Action<HengSaoDaGuanAll, HengSaoDaGuanAll> onFinished, Action onError )
+    public void LoadHengSaoDaGuanInfo( Action<HengSaoDaGuanAll, HengSaoDaGuanAll> onFinished, Action onError = null )
     {
         // onFinished is called without a null check, so callers must pass one.
         onFinished( hengsaoCache.initPb.changbanpo, hengsaoCache.initPb.qixingguan );
     }
 
-    public void HengSaoBattleEnd(int daGuanId, int xiaoGuanId, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError)
+    public void HengSaoBattleEnd(int daGuanId, int xiaoGuanId, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError = null)
     {
         HengSaoEndPB req = new HengSaoEndPB();
         req.daguanID = daGuanId;
@@ -304,10 +261,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.activePlayerCount = activeCount;
         HttpRequest<HengSaoEndPB, HengSaoBattleEndResp>( "HengSaoBattleEnd", req, delegate( HengSaoBattleEndResp resp )
         {
-            hengsaoCache.Update( resp.body.changbanpo );
-            hengsaoCache.Update( resp.body.qixingguan );
+            var battleEnd = resp.battleEndResp;
+            playerInfo.CopyFrom(battleEnd.playerInfo);
+            wuJCache.UpdateWuJiangDetails(battleEnd.wuJiangDetails);
+            var wujiangs = wuJCache.UpdateWuJiangs(battleEnd.infos);
+            var items = wuJCache.UpdatePackageItems(battleEnd.packageItems);
+            wuJCache.formation.CopyFrom(battleEnd.formation);
+            hengsaoCache.UpdateDaGuanInfo(resp.daGuanInfo);
+            hengsaoCache.UpdateXiaoGuanInfo(resp.xiaoGuanInfo);
+            isInited = true;
             if ( onFinished != null )
-                onFinished( resp.resp );
+                onFinished( battleEnd.resp );
         }, onError );
     }
 
@@ -316,13 +280,13 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return qunxiongCache.initPb.FindFormation( daguanID );
     }
 
-    public void LoadQunXiongInfo( Action<QunXiongInitPB> onFinished, Action onError )
+    public void LoadQunXiongInfo( Action<QunXiongInitPB> onFinished, Action onError = null )
     {
         // onFinished must be non-null because it is invoked directly.
         onFinished( qunxiongCache.initPb );
     }
 
-    public void QunXiongBattleEnd(int daGuanId, int xiaoGuanId, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError)
+    public void QunXiongBattleEnd(int daGuanId, int xiaoGuanId, bool isWin, int activeCount, Action<BattleEndResp> onFinished, Action onError = null)
     {
         QunXiongEndPB req = new QunXiongEndPB();
         req.daguanID = daGuanId;
@@ -331,13 +295,20 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.activePlayerCount = activeCount;
         HttpRequest<QunXiongEndPB, QunXiongBattleEndResp>( "QunXiongBattleEnd", req, delegate( QunXiongBattleEndResp resp )
         {
-            qunxiongCache.UpdateChain( resp.body.qunxiong );
+            var battleEnd = resp.battleEndResp;
+            playerInfo.CopyFrom(battleEnd.playerInfo);
+            wuJCache.UpdateWuJiangDetails(battleEnd.wuJiangDetails);
+            var wujiangs = wuJCache.UpdateWuJiangs(battleEnd.infos);
+            var items = wuJCache.UpdatePackageItems(battleEnd.packageItems);
+            qunxiongCache.UpdateDaGuanInfo(resp.daGuanInfo);
+            qunxiongCache.UpdateXiaoGuanInfo(resp.xiaoGuanInfo);
+            isInited = true;
             if ( onFinished != null )
-                onFinished( resp.resp );
+                onFinished( battleEnd.resp );
         }, onError );
     }
 
-    public void InitMoWangResp( Action<MoWangResp> onFinished, Action onError )
+    public void InitMoWangResp( Action<MoWangResp> onFinished, Action onError = null )
     {
         // onFinished must be non-null because it is invoked directly.
         onFinished( moWangCache.resp );
@@ -348,7 +319,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return moWangCache.resp;
     }
 
-    public void LoadMoWangResp( Action<MoWangResp> onFinished, Action onError )
+    public void LoadMoWangResp( Action<MoWangResp> onFinished, Action onError = null )
     {
         MoWangReq req = new MoWangReq();
         req.playerId = playerInfo.playerId;
@@ -359,34 +330,35 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }, onError, true, true, true, false );
     }
 
-    public void MoWangBattleEnd(int hurt, Action<MoWangBattleEndResp> onFinished, Action onError)
+    public void MoWangBattleEnd(int hurt, Action<MoWangBattleEndResp> onFinished, Action onError = null)
     {
         MoWangBattleEndReq req = new MoWangBattleEndReq();
         req.hurt = hurt;
         HttpRequest<MoWangBattleEndReq, MoWangBattleEndResp>( "MoWangBattleEnd", req, delegate( MoWangBattleEndResp resp )
         {
-            moWangCache.UpdateMoWang( resp.getMoWang, resp.sysTime );
+            moWangCache.UpdateMoWangResp(resp.moWangResp);
+            isInited = true;
             if ( onFinished != null )
                 onFinished(resp);
         }, onError );
     }
 
-    public void MoWangBuff(int buffType, Action<bool> onFinished, Action onError)
+    public void MoWangBuff(int buffType, Action<bool> onFinished, Action onError = null)
     {
         MoWangBuffReq req = new MoWangBuffReq();
         req.buffType = buffType;
         HttpRequest<MoWangBuffReq, MoWangBuffResp>( "MoWangBuff", req, delegate( MoWangBuffResp resp )
         {
-            // The buff cost is subtracted from the player's prop by passing a negative quantity.
-            playerInfo.UpdateProp(3, 0, -resp.usedLiliang);
+            playerInfo.CopyFrom(resp.playerInfo);
+            moWangCache.UpdateMoWangResp(resp.moWangResp);
             if ( onFinished != null )
-                onFinished( resp.status == 0 );
+                onFinished( resp.success );
         }, onError, true, true, true, false );
     }
 
-    public CheckRewardResp GetMoWangReward()
+    public RankRewardListResp GetMoWangReward()
     {
-        CheckRewardResp resp = new CheckRewardResp();
+        RankRewardListResp resp = new RankRewardListResp();
         foreach(RewardRecord record in moWangCache.rewards)
         {
             resp.records.Add( record );
@@ -396,9 +368,9 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return resp;
     }
 
-    public CheckRewardResp GetWangZheReward()
+    public RankRewardListResp GetWangZheReward()
     {
-        CheckRewardResp resp = new CheckRewardResp();
+        RankRewardListResp resp = new RankRewardListResp();
         foreach(RewardRecord record in wangZheCache.wangZheInfo.records)
         {
             resp.records.Add( record );
@@ -408,7 +380,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return resp;
     }
 
-    public void GetMoWangRank( int start, int count, Action<MoWangRankResp> onFinished, Action onError )
+    public void GetMoWangRank( int start, int count, Action<MoWangRankResp> onFinished, Action onError = null )
     {
         MoWangRankReq req = new MoWangRankReq();
         req.start = start;
@@ -458,7 +430,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         ).Count;
     }
 
-    public void EquipFightSoul( string wuJiang, int pos, int soulId, Action<bool> onFinished, Action onError )
+    public void EquipFightSoul( string wuJiang, int pos, int soulId, Action<bool> onFinished, Action onError = null )
     {
         EquipFightSoulReq req = new EquipFightSoulReq();
         req.wuJiang = wuJiang;
@@ -466,16 +438,15 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.soulId = soulId;
         HttpRequest<EquipFightSoulReq, EquipFightSoulResp>( "EquipFightSoul", req, delegate( EquipFightSoulResp resp )
         {
-            wuJCache.Update( resp.wujs );
-            WuJiangBase w = wuJCache.FindWuJiangInfo( wuJiang );
-            // pos is 1-based for the server and converted to a 0-based index for the cache.
-            fightSoulCache.EquipFightSoulResp( w, pos - 1, resp );
+            var wujiang = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            fightSoulCache.clear();
+            fightSoulCache.UpdateFightSouls(resp.soulItems);
             if ( onFinished != null )
-                onFinished( resp.code == 0 );
+                onFinished( resp.success );
         }, onError, true, true, true, true );
     }
 
-    public void eatFightSoul( string wuJiang, int pos, List<int> eatIds, Action<bool, bool> onFinished, Action onError )
+    public void eatFightSoul( string wuJiang, int pos, List<int> eatIds, Action<bool, bool> onFinished, Action onError = null )
     {
         EatFightSoulReq req = new EatFightSoulReq();
         req.wuJiang = wuJiang;
@@ -483,45 +454,37 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.eatSoulIds = eatIds;
         HttpRequest <EatFightSoulReq, EatFightSoulResp>( "EatFightSoul", req, delegate( EatFightSoulResp resp )
         {
-            playerInfo.setCoin(resp.coin);
-            wuJCache.Update( resp.wu );
-            if ( resp.fsInfo != null )
-            {
-                WuJiangBase wuJiang_ = wuJCache.FindWuJiangInfo( wuJiang );
-                // pos is shifted by one to a 0-based index, as in EquipFightSoul.
-                fightSoulCache.EatFightSoulResp( wuJiang_, pos - 1, resp );
-            }
+            var wujiang = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            foreach (var soulId in resp.removedSoulIds)
+                fightSoulCache.removeFightSoul(soulId);
             if ( onFinished != null )
-                onFinished( resp.status != 1, resp.playJinjingAnim == 1 );
+                onFinished( resp.success, resp.isLevelup );
         }, onError, true, true, true, true );
     }
 
-    public void equipFightSoulOne( string wuJiang, Action<bool> onFinished, Action onError )
+    public void equipFightSoulOne( string wuJiang, Action<bool> onFinished, Action onError = null )
     {
         EquipFightSoulOneReq req = new EquipFightSoulOneReq();
         req.wuJiang = wuJiang;
         HttpRequest<EquipFightSoulOneReq, EquipFightSoulOneResp>( "EquipFightSoulOne", req, delegate ( EquipFightSoulOneResp resp )
         {
-            wuJCache.Update( resp.wu );
-            if ( resp.fsInfo != null )
-            {
-                WuJiangBase wuJiang_ = wuJCache.FindWuJiangInfo( wuJiang );
-				fightSoulCache.updateEquipItems( wuJiang_, resp.fsInfo );
-				fightSoulCache.updateNotEquipItems ( resp.allUnusedIds );
-            }
+            var wujiang = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            fightSoulCache.UpdateFightSouls(resp.addedSoulItems);
+            foreach (var soulId in resp.removedSoulIds)
+                fightSoulCache.removeFightSoul(soulId);
             if ( onFinished != null )
-                onFinished( resp.status == 1 );
+                onFinished( resp.success );
         }, onError, true, true, true, true );
     }
 
     // Hu Bao
-    public void InitHuBao( Action<HuBaoResp> onFinished, Action onError )
+    public void InitHuBao( Action<HuBaoResp> onFinished, Action onError = null )
     {
         // onFinished must be non-null because it is invoked directly.
         onFinished( huBaoCache.resp );
     }
 
-    public void LoadHuBao( Action<HuBaoResp> onFinished, Action onError )
+    public void LoadHuBao( Action<HuBaoResp> onFinished, Action onError = null )
     {
         HuBaoReq req = new HuBaoReq();
         req.playerId = playerInfo.playerId;
@@ -540,33 +503,31 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return huBaoCache.huSongItems;
     }
 
-    public void StartHuSong(StartHuSongReq req, Action<bool> onFinished, Action onError)
+    public void StartHuSong(StartHuSongReq req, Action<bool> onFinished, Action onError = null)
     {
         HttpRequest<StartHuSongReq, EndHuSongResp>( "StartHuSong", req, delegate ( EndHuSongResp resp )
         {
-            huBaoCache.UpdateHuBao( resp.items );
+            huBaoCache.UpdateHuBaoItem( resp.item );
             if ( onFinished != null )
-                onFinished( resp.status == 1 );
+                onFinished( resp.success );
         }, onError );
     }
 
-    public void GetHuBaoReward(int pos, Action<HuBaoRewardResp> onFinished, Action onError)
+    public void GetHuBaoReward(int pos, Action<HuBaoRewardResp> onFinished, Action onError = null)
     {
         HuBaoRewardReq req = new HuBaoRewardReq();
         req.pos = pos;
         HttpRequest<HuBaoRewardReq, HuBaoRewardResp>( "GetHuBaoReward", req, delegate( HuBaoRewardResp resp )
         {
-            huBaoCache.UpdateHuBao( resp.items );
-            // Rewards are added to the current balances here. Other handlers set absolute values
-            // from the server instead.
-            playerInfo.setCoin( playerInfo.coin + resp.coinReward );
-            playerInfo.setHeroCoin( playerInfo.heroCoin + resp.heroCoinReward );
+            huBaoCache.UpdateHuBaoItem( resp.item );
+            playerInfo.CopyFrom( resp.playerInfo );
+            var item = wuJCache.UpdatePackageItem( resp.packageItem );
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void HuBaoSearch(Action<HuBaoSearchResp> onFinished, Action onError)
+    public void HuBaoSearch(Action<HuBaoSearchResp> onFinished, Action onError = null)
     {
         HuBaoSearchReq req = new HuBaoSearchReq();
         req.playerId = playerInfo.playerId;
@@ -577,20 +538,22 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }, onError );
     }
 
-    public void HuBaoBattleEnd(string playerId, bool isWin, Action<HuBaoBattleEndResp> onFinished, Action onError)
+    public void HuBaoBattleEnd(string playerId, bool isWin, Action<HuBaoBattleEndResp> onFinished, Action onError = null)
     {
         HuBaoBattleEndReq req = new HuBaoBattleEndReq();
         req.playerId = playerId;
         req.isWin = isWin;
         HttpRequest<HuBaoBattleEndReq, HuBaoBattleEndResp>( "HuBaoBattleEnd", req, delegate( HuBaoBattleEndResp resp )
         {
-            huBaoCache.UpdateHuBao( resp.items );
+            playerInfo.CopyFrom( resp.playerInfo );
+            huBaoCache.UpdateHuBaoResp( resp.resp );
+            isInited = true;
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void GetRobRecords(int count, Action<RobRecordResp> onFinished, Action onError)
+    public void GetRobRecords(int count, Action<RobRecordResp> onFinished, Action onError = null)
     {
         RobRecordReq req = new RobRecordReq();
         req.count = count;
@@ -652,14 +615,12 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return tongTianCache.findFloor(floorID);
     }
 
-    public void ResetTongTian(Action onFinished, Action onError)
+    public void ResetTongTian(Action onFinished, Action onError = null)
     {
         ServerAccept req = new ServerAccept();
         HttpRequest<ServerAccept, TongTianResetResp>( "ResetTongTian", req, delegate(TongTianResetResp resp)
         {
-            playerInfo.UpdateProp(2, 1, 0);
-            playerInfo.setCoin( resp.coin );
-            tongTianCache.info.resetCount = resp.resetCount;
+            tongTianCache.UpdateTongTianInfo(resp.info);
             if ( onFinished != null )
                 onFinished();
         }, onError, true, true, true, true );
@@ -678,7 +639,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return name;
     }
 
-    public void TongTianFormation( Action<FormationResp<TongTianWuJiangEx>> onFinished, Action onError )
+    public void TongTianFormation( Action<FormationResp<TongTianWuJiangEx>> onFinished, Action onError = null )
     {
         FormationResp<TongTianWuJiangEx> resp = new FormationResp<TongTianWuJiangEx>();
         TongTianInfo info = tongTianCache.info;
@@ -722,38 +683,31 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             onFinished( resp );
     }
 
-    public void TongTianBattleEnd(TongTianBattleEndReq req, Action<TongTianBattleEndRespEx> onFinished, Action onError)
+    public void TongTianBattleEnd(TongTianBattleEndReq req, Action<TongTianBattleEndRespEx> onFinished, Action onError = null)
     {
         HttpRequest<TongTianBattleEndReq, TongTianBattleEndRespEx>( "TongTianBattleEnd", req, delegate( TongTianBattleEndRespEx resp )
         {
-            // The current floor advances only when the finished battle was on the current floor.
-            if ( tongTianCache.info.currentFloor.floorID == resp.body.id )
-                tongTianCache.info.setCurrentFloor();
-            // The floor table is refreshed before the player, and both happen before the callback
-            // sees the response.
-            tongTianCache.info.floorIDInfo.Update(resp.body.arr);
-            playerInfo.UpdatePlayer(resp.player);
+            playerInfo.CopyFrom(resp.playerInfo);
+            tongTianCache.UpdateTongTianInfo(resp.info);
+            tongTianCache.UpdateFloorItems(resp.floors);
+            fightSoulCache.UpdateFightSouls(resp.fightSoulItems);
+            if ( resp.resp.isGameOver )
+                tongTianCache.clearBattleInfo();
+            isInited = true;
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void TongTianSaoDang(Action<TongTianSaoDangResp> onFinished, Action onError)
+    public void TongTianSaoDang(Action<TongTianSaoDangResp> onFinished, Action onError = null)
     {
         TongTianSaoDangReq req = new TongTianSaoDangReq();
         req.playerId = playerInfo.playerId;
         HttpRequest<TongTianSaoDangReq, TongTianSaoDangResp>( "TongTianSaoDang", req, delegate( TongTianSaoDangResp resp )
         {
-            // Coin and exp are set to the server's today-record values, not added to the current
-            // balances.
-            playerInfo.setCoin( resp.todayRecord.coin );
-            playerInfo.setExp( resp.todayRecord.exp );
-            foreach(AwardContent r in resp.todayRecord.rewards)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-            }
-            tongTianCache.info.todayRecord = resp.todayRecord;
-            tongTianCache.info.trajectories = resp.trajectories;
+            playerInfo.CopyFrom(resp.playerInfo);
+            tongTianCache.UpdateTongTianInfo(resp.info);
+            fightSoulCache.UpdateFightSouls(resp.fightSoulItems);
             if ( onFinished != null )
                 onFinished( resp );
         }, onError, true, true, true, false );
@@ -765,47 +719,43 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return wangZheCache.wangZheInfo.Copied();
     }
 
-    public void wangzheChangeFormation(List<Formation> formations, Action<bool> onFinished, Action onError)
+    public void wangzheChangeFormation(List<Formation> formations, Action<bool> onFinished, Action onError = null)
     {
         WangZheChangeFormationReq req = new WangZheChangeFormationReq();
         req.formations = formations;
         HttpRequest<WangZheChangeFormationReq, WangZheChangeFormationResp>( "WangZheChangeFormation", req, delegate( WangZheChangeFormationResp resp )
         {
+            if ( resp.success )
+                wangZheCache.UpdateFormation(formations);
             if ( onFinished != null )
-                onFinished( resp.status == 0 );
+                onFinished( resp.success );
         }, onError );
     }
 
-    public void LoadWangZheRank(Action<int> onFinished, Action onError)
+    public void LoadWangZheRank(Action<int> onFinished, Action onError = null)
     {
         ServerAccept req = new ServerAccept();
         HttpRequest<ServerAccept, WangZheRank>( "LoadWangZheRank", req, delegate( WangZheRank resp )
         {
-            wangZheCache.wangZheInfo.info.rank = resp.myrank;
+            wangZheCache.UpdateRank(resp.rank);
             if ( onFinished != null )
-                onFinished( resp.firstRank );
+                onFinished( resp.rank );
         }, onError );
     }
 
-    public void BuyWangZheCount(Action<bool> onFinished, Action onError)
+    public void BuyWangZheCount(Action<bool> onFinished, Action onError = null)
     {
         ServerAccept req = new ServerAccept();
         HttpRequest<ServerAccept, BuyWangZheResp>( "BuyWangZheCount", req, delegate( BuyWangZheResp resp )
         {
-            // The cost is deducted and the counts are updated only when status is 0. Otherwise the
-            // cache is left untouched.
-            if ( resp.status == 0 )
-            {
-                playerInfo.UpdateProp(1, 5, -resp.costXianshi);
-                wangZheCache.wangZheInfo.info.count = resp.count;
-                wangZheCache.wangZheInfo.info.buyCount = resp.buyCount;
-            }
+            wangZheCache.UpdateInfo(resp.wangZheInfo);
+            playerInfo.CopyFrom(resp.playerInfo);
             if ( onFinished != null )
-                onFinished( resp.status == 0 );
+                onFinished( resp.success );
         }, onError );
     }
 
-    public void LoadOpp(List<Formation> formations, bool changed, Action<SelectWangZheOppResp> onFinished, Action onError)
+    public void LoadOpp(List<Formation> formations, bool changed, Action<SelectWangZheOppResp> onFinished, Action onError = null)
     {
         WangZheSelectOppReq req = new WangZheSelectOppReq();
         req.changeFormation = changed;
@@ -826,7 +776,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }, onError );
     }
 
-    public void StartWangZheBattle(string oppId, List<Formation> formations, bool changed, Action<WangZheBattleResp> onFinished, Action onError)
+    public void StartWangZheBattle(string oppId, List<Formation> formations, bool changed, Action<WangZheBattleResp> onFinished, Action onError = null)
     {
         WangZheBattleReq req = new WangZheBattleReq();
         req.changeFormation = changed;
@@ -847,7 +797,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }, onError );
     }
 
-    public void WangZheBattleEnd(string oppId, int winCount, int loseCount, Action<WangZheBattleEndResp> onFinished, Action onError)
+    public void WangZheBattleEnd(string oppId, int winCount, int loseCount, Action<WangZheBattleEndResp> onFinished, Action onError = null)
     {
         WangZheBattleEndReq req = new WangZheBattleEndReq();
         req.oppId = oppId;
@@ -855,17 +805,13 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.loseCount = loseCount;
         HttpRequest<WangZheBattleEndReq, WangZheBattleEndResp>( "WangZheBattleEnd", req, delegate ( WangZheBattleEndResp resp )
         {
-            // The formation is restored before the player and opponents are updated, and the
-            // callback runs after all three.
-            wangZheCache.wangZheInfo.UpdateFormation( resp.agoFormation );
-            playerInfo.UpdatePlayerOppo( resp.player, resp.oppos );
-            wangZheCache.wangZheInfo.UpdateOppos( resp.oppos );
+            wangZheCache.UpdateInfo(resp.wangZheInfo);
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void LoadRank(int type, int count, Action<RankInfos> onFinished, Action onError)
+    public void LoadRank(int type, int count, Action<RankInfos> onFinished, Action onError = null)
     {
         RankReq req = new RankReq();
         req.rankType = type;
@@ -877,7 +823,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }, onError, true, true, true, true );
     }
 
-    public void PVPChangeFormation(string wuJiang1, string wuJiang2, string wuJiang3, string wuJiang4, Action onFinished, Action onError)
+    public void PVPChangeFormation(string wuJiang1, string wuJiang2, string wuJiang3, string wuJiang4, Action onFinished, Action onError = null)
     {
         ChangeFormationReq req = new ChangeFormationReq();
         req.wuJiang1 = wuJiang1;
@@ -886,28 +832,25 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.wuJiang4 = wuJiang4;
         HttpRequest<ChangeFormationReq, Formation>( "PVPChangeFormation", req, delegate(Formation formation)
         {
-            wangZheCache.wangZheInfo.UpdateFormation(formation);
+            pvpCache.UpdateFormation(formation);
             if ( onFinished != null )
                 onFinished();
         }, onError );
     }
 
     //充值返奖
-    public void RewardVIPLevelGift(int vipLevel, Action<bool> onFinished, Action onError)
+    public void RewardVIPLevelGift(int vipLevel, Action<bool> onFinished, Action onError = null)
     {
         RewardVIPLevelGiftReq req = new RewardVIPLevelGiftReq();
         req.vipLevel = vipLevel;
         HttpRequest<RewardVIPLevelGiftReq, RewardVIPLevelGiftResp>( "RewardVIPLevelGift", req, delegate( RewardVIPLevelGiftResp resp)
         {
-            foreach(VIPLevelGiftItem it in resp.items)
-                payCache.vipLevelGiftResp.Update(it);
-            foreach(AwardContent r in resp.awds)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-            }
-
+            payCache.UpdateVIPLevelGiftItem(resp.item);
+            playerInfo.CopyFrom(resp.playerInfo);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
             if ( onFinished != null )
-                onFinished( resp.code == 0 );
+                onFinished( resp.success );
         }, onError );
     }
     public VIPLevelGiftItem GetVIPLevelGiftItem(int vipLevel)
@@ -919,17 +862,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     //Daguan Reward
-    public void GetDaguanReward(int daguanId, Action<bool> onFinished, Action onError)
+    public void GetDaguanReward(int daguanId, Action<bool> onFinished, Action onError = null)
     {
         GetDaguanRewardReq req = new GetDaguanRewardReq();
         req.daguanID = daguanId;
         HttpRequest<GetDaguanRewardReq, GetDaguanRewardResp>( "GetDaguanReward", req, delegate( GetDaguanRewardResp resp ) {
-            foreach(AwardContent r in resp.awds)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-            }
+            var daguan = pveCache.UpdateDaGuanDetailInfo(resp.daguan);
+            playerInfo.CopyFrom(resp.playerInfo);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
             if ( onFinished != null )
-                onFinished( resp.code == 0 );
+                onFinished( resp.success );
         }, onError );
     }
 
@@ -939,54 +882,49 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         return rewardWuJiangInit;
     }
 
-    public void RewardWuJiang(Action<bool> onFinished, Action onError)
+    public void RewardWuJiang(Action<bool> onFinished, Action onError = null)
     {
         ServerAccept req = new ServerAccept();
         HttpRequest<ServerAccept, RewardWuJiangResp>( "RewardWuJiang", req, delegate(RewardWuJiangResp resp)
         {
-            // All four currency values are set as absolute server values.
-            playerInfo.setHuafu(resp.huafu);
-            playerInfo.setHuafuExchange(resp.huafuExchange);
-            playerInfo.setYinpiao(resp.yinpiao);
-            playerInfo.setYinpiaoExchange(resp.yinpiaoExchange);
-            if ( resp.addWu != null )
-                wuJCache.Update( resp.addWu );
-            if (onFinished != null)
-                onFinished( resp.code == 0 );
+            rewardWuJiangInit.rewardWuJiangStatus = resp.rewardWuJiangStatus;
+            var wuJ = wuJCache.UpdateWuJiangInfo(resp.info);
+            if ( onFinished != null )
+                onFinished( resp.success );
         }, onError );
     }
 
-    public void U9Login(U9LoginRequest req, Action<UserLoginResponse> onFinished, Action onError)
+    public void U9Login(U9LoginRequest req, Action<UserLoginResponse> onFinished, Action onError = null)
     {
-        // This call goes straight to HttpBehaviour, not through HttpRequest. onError is never
-        // passed on, and onFinished must be non-null.
-        SingletonBehaviour<HttpBehaviour>.instance.Request<U9LoginRequest, UserLoginResponse>("u9Login", req, delegate(UserLoginResponse resp) {
+        // This call goes straight to HttpBehaviour, not through HttpRequest; onFinished must be
+        // non-null.
+        SingletonBehaviour<HttpBehaviour>.instance.Request<U9LoginRequest, UserLoginResponse>("u9Login", req, delegate(string err, UserLoginResponse resp) {
+            if (err != null)
+            {
+                if (onError != null)
+                    onError();
+                return;
+            }
             onFinished(resp);
         },
         true, true, true, false, false, false);
     }
 
-    public void RewardGiftCode(string code, Action<GiftCodeResp> onFinished, Action onError)
+    public void RewardGiftCode(string code, Action<GiftCodeResp> onFinished, Action onError = null)
     {
         GiftCodeReq req = new GiftCodeReq();
         req.code = code;
         HttpRequest<GiftCodeReq, GiftCodeResp>( "RewardGiftCode", req, delegate( GiftCodeResp resp )
         {
-            // Awards are applied only when status is 0, but the response is always handed to the
-            // callback.
-            if ( resp.status == 0 )
-            {
-                foreach(AwardContent r in resp.awds)
-                {
-                    playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-                }
-            }
+            playerInfo.CopyFrom(resp.playerInfo);
+            var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+            var items = wuJCache.UpdatePackageItems(resp.packageItems);
             if ( onFinished != null )
                 onFinished( resp );
         }, onError );
     }
 
-    public void InitGrowthFund( string id, Action<GrowthFundResp> onFinished, Action onError )
+    public void InitGrowthFund( string id, Action<GrowthFundResp> onFinished, Action onError = null )
     {
         // Reads only the local cache, and passes on whatever FindGrowthFundResp returns for the
         // id.
@@ -995,17 +933,15 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     //成长基金
-    public void RewardGrowthFund(string id, int level, Action<RewardGrowthFundResp> onFinished, Action onError)
+    public void RewardGrowthFund(string id, int level, Action<RewardGrowthFundResp> onFinished, Action onError = null)
     {
         RewardGrowthFundReq req = new RewardGrowthFundReq();
         req.id = id;
         req.level = level;
         HttpRequest<RewardGrowthFundReq, RewardGrowthFundResp>( "RewardGrowthFund", req, delegate ( RewardGrowthFundResp resp )
         {
-            foreach(AwardContent r in resp.awds)
-            {
-                playerInfo.UpdateProp(r.type, r.propId, r.quantity);
-            }
+            payCache.UpdateGrowthFund(resp.resp);
+            playerInfo.CopyFrom(resp.playerInfo);
             if ( onFinished != null )
                 onFinished( resp );
         }, onError, true, true, true, true );

@@ -185,7 +185,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }
     }
 
-    class WuJiangCache
+    partial class WuJiangCache
     {
         public List<WuJiangBase> wuJiangs;
         public Dictionary<string, LieZhuanItem> liezhuanItems;

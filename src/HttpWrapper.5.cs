@@ -564,6 +564,8 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     {
         public HuBaoResp resp;
         public List<HuSongItem> huSongItems;
+        // 每次重新加载后加一
+        public int updateIndex;
         public HuBaoCache()
         {
             resp = new HuBaoResp();
@@ -720,7 +722,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     public class ObjPackage<T>
     {
         /// <summary>
-        /// Field numbers 1 to 3 form the wire layout; renumbering breaks decoding of data written
+        /// Field numbers 1 to 5 form the wire layout; renumbering breaks decoding of data written
         /// with the current numbers.
         /// </summary>
         [ProtoMember(1, IsRequired = true)]
@@ -729,5 +731,12 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         public List<TaskContent> taskContents;
         [ProtoMember(3, IsRequired = true)]
         public bool finishTask;
+        // 0 = CommonErrors.Success
+        [ProtoMember(4, IsRequired = true)]
+        public int errorCode;
+        [ProtoMember(5, IsRequired = true)]
+        public PlayerInfo playerInfo;
+
+        public T respObj { get { return obj; } }
     }
 }

@@ -11,10 +11,18 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         HttpRequester requester = new HttpRequester(false, ProtocolIDs.MAIN_INIT, new MainInitData());
         StartCoroutine(requester.Request<MainPBRespExt>(delegate(MainPBRespExt resp)
         {
+            OnLoadMainData(resp, onFinished);
+        }));
+    }
+
+    // 主同步的回复: 填充全部缓存, 启动计时
+    void OnLoadMainData(MainPBRespExt resp, Action<MainPBResponse> onFinished)
+    {
+        {
             // The refresh timer is stopped by name before the caches are cleared, so it never
             // ticks against half-reset state. It is restarted by the same name once loading ends,
             // because a coroutine started by name can only be stopped by that name.
-            StopCoroutine("RefreshTime");
+            StopCoroutine("CheckTimer");
             // Clearing first means every cache below is rebuilt from this reply alone. Anything
             // the reply leaves out stays empty rather than keeping data from an earlier session.
             Clear();
@@ -111,13 +119,13 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             reStart = false;
             Debug.Log("MAIN_INIT Finish.");
 
-            Coroutine co = StartCoroutine("RefreshTime");
+            Coroutine co = StartCoroutine("CheckTimer");
 
             if (onFinished != null)
             {
                 onFinished(mainPBResp);
             }
-        }));
+        }
     }
 
     public void MainInit(Action<MainPBResponse> onFinished)
@@ -864,7 +872,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     {
         // The request carries the stored order id and the receipt data as they stand when this
         // method is called.
-        HttpRequester requester = new HttpRequester(false, ProtocolIDs.CHECK_ORDER, new CheckOrderReq(puaOrderID, type, GetReceiptData()));
+        HttpRequester requester = new HttpRequester(false, ProtocolIDs.CHECK_ORDER, new CheckOrderReq(orderId, type, GetReceiptData()));
         StartCoroutine(requester.Request(delegate(CheckOrderResp resp) {
             // The pay caches and player info change only when the server confirms the order. A
             // failed check still clears the flag and calls back.

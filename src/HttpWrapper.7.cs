@@ -110,7 +110,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		
 		req.alwaysAttackWuJiang.AddRange(wujiangList);
 		
-		HttpRequest<AlwaysAttackStartResp>(CommandId.CMD_ALWAYS_ATTACK_START, req, onFinished);
+		HttpRequest<AlwaysAttackStartReq, AlwaysAttackStartResp>(CommandId.CMD_ALWAYS_ATTACK_START, req, onFinished);
 	}
 	
 	/// <summary>
@@ -145,7 +145,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		// this runs.
 		request.allPowerResult = CalcAllPowerResult(FightManager.campStats[camp], allAttackPowerPercent, allDefensePowerPercent, allHpPowerPercent);
 		
-		HttpRequest<AlwaysAttackBattleEndRespEx>(CommandId.CMD_ALWAYS_ATTACK_BATTLE_END, request, delegate(AlwaysAttackBattleEndRespEx resp) {
+		HttpRequest<AlwaysAttackBattleEndRequestEx, AlwaysAttackBattleEndRespEx>(CommandId.CMD_ALWAYS_ATTACK_BATTLE_END, request, delegate(AlwaysAttackBattleEndRespEx resp) {
 			playerInfo.CopyFrom(resp.playerInfo);
 			var alwaysAttackInfo = alwaysAttackCache.UpdateAlwaysAttackInfo(resp.alwaysAttackInfo);
 			
@@ -249,7 +249,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		});
 	}
 	
-	public void ClickMailAttachment(PlayerMail mail, System.Action<int> onFinished)
+	public void ClickMailAttachment(PlayerMailInfo mail, System.Action<int> onFinished)
 	{
 		var req = new ClickMailAttachmentReq();
 		req.mail = mail;
@@ -757,5 +757,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 			
 			if (onFinished != null) { onFinished(resp); }
 		});
+	}
+
+	// 无请求参数的命令
+	void HttpRequest<RespT>(string cmd, System.Action<RespT> onFinished)
+	{
+		HttpRequest<ServerAccept, RespT>(cmd, new ServerAccept(), onFinished);
+	}
+
+	// 回复不带 ObjPackage
+	void Post<ReqT, RespT>(string cmd, ReqT req, OnServerResponse<RespT> onResponse)
+	{
+		SingletonBehaviour<HttpBehaviour>.instance.Request<ReqT, RespT>(cmd, req, onResponse);
 	}
 }

@@ -432,14 +432,14 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     //主界面需要的信息：武将等级，背包物品个数，邮件数量，签到信息，任务数量
-    public void LoadMain(Action<MainPBResponse> onFinished, Action onError)
+    public void LoadMain(Action<MainPBResponse> onFinished, Action onError = null)
     {
         DoLoadMain(onFinished, onError);
 
         if (!isStartCheckOrder)
         {
             isStartCheckOrder = true;
-            StartCoroutine(CheckOrder());
+            StartCoroutine(CheckHeartBeat());
         }
     }
 
@@ -511,7 +511,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
     public bool HasQunXiong()
     {
-        return playerInfo.Level >= sysInfo.unLockQunXiongLevel && qunxiongCache.initPb.daGuans.Exists(item => item.lefttimes > 0);
+        return playerInfo.Level >= sysInfo.unLockQunXiongLevel && qunxiongCache.initPb.daGuans.Exists(item => item.info.leaveCount > 0);
     }
 
     public bool HasMoWang()
@@ -683,14 +683,22 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     void HttpRequest<ReqT, RespT>(string url, 
         ReqT req, 
         Action<RespT> onFinished,
-        Action onError, 
+        Action onError = null, 
         bool er = true, 
         bool dr = true, 
         bool showLoading = true,
         bool retry = true)
     {
-        SingletonBehaviour<HttpBehaviour>.instance.Request<ReqT, ObjPackage<RespT>>(url, req, delegate(ObjPackage<RespT> response)
+        SingletonBehaviour<HttpBehaviour>.instance.Request<ReqT, ObjPackage<RespT>>(url, req, delegate(string httpErr, ObjPackage<RespT> response)
         {
+            if (httpErr != null)
+            {
+                if (onError != null)
+                {
+                    onError();
+                }
+                return;
+            }
             if (response.playerInfo != null)
             {
                 this.playerInfo.CopyFrom(response.playerInfo);
@@ -743,7 +751,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     //招募
-    public void InitLookFor(Action<LookForInitResp> onFinished, Action onError)
+    public void InitLookFor(Action<LookForInitResp> onFinished, Action onError = null)
     {
         if (onFinished != null)
         {
@@ -752,7 +760,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     //挖宝
-    public void InitHuntSoul(Action<HuntSoulInitResp> onFinished, Action onError)
+    public void InitHuntSoul(Action<HuntSoulInitResp> onFinished, Action onError = null)
     {
         if (onFinished != null)
         {
@@ -760,7 +768,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }
     }
 
-    public void DoLookFor(int count, bool isSilverLookFor, Action<LookForResp> onFinished, Action onError)
+    public void DoLookFor(int count, bool isSilverLookFor, Action<LookForResp> onFinished, Action onError = null)
     {
         var req = new LookForReq();
         req.count = count;
@@ -768,41 +776,20 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
         HttpRequest<LookForReq, LookForRespExt>("DoLookFor", req, delegate(LookForRespExt resp)
         {
-            // Paid draws reduce the local free counters by the draw count; the counter may go
-            // negative when count exceeds what is left, because only its sign is checked first.
-            if (!resp.isFree)
-            {
-                if (isSilverLookFor)
-                {
-                    if (lookForInit.silverFreeCount > 0)
-                    {
-                        lookForInit.silverFreeCount -= count;
-                    }
-                    if (playerInfo.Stone < resp.sysInfo.silverHuntSoulStone)
-                    {
-                        TongJiHelper.TrackRecharge("SilverLookFor");
-                    }
-                }
-                else
-                {
-                    if (lookForInit.freeCount > 0)
-                    {
-                        lookForInit.freeCount -= count;
-                    }
-                }
-            }
-
-            // Timer sync runs after the counters change and before the caller is notified.
-            UpdateTimeInfo(resp.timeInfo);
+            // 免费次数和倒计时都以服务器的初始化数据为准
+            lookForInit.CopyFrom(resp.initResp);
+            playerInfo.CopyFrom(resp.playerInfo);
+            wuJCache.UpdateWuJiangs(resp.infos);
+            wuJCache.UpdatePackageItems(resp.packageItems);
 
             if (onFinished != null)
             {
-                onFinished(resp);
+                onFinished(resp.resp);
             }
         }, onError);
     }
 
-    public void DoHuntSoul(int count, bool isSilverHuntSoul, Action<HuntSoulResp> onFinished, Action onError)
+    public void DoHuntSoul(int count, bool isSilverHuntSoul, Action<HuntSoulResp> onFinished, Action onError = null)
     {
         HuntSoulReq req = new HuntSoulReq();
         req.count = count;
@@ -823,9 +810,9 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
     /// <summary>
     /// The first call after start-up, Clear or ShowError fetches everything from the server; later
-    /// calls rebuild the result from cache, where hasLoginReward stays at its default.
+    /// calls rebuild the result from cache.
     /// </summary>
-    void DoLoadMain(Action<MainPBResponse> onFinished, Action onError)
+    void DoLoadMain(Action<MainPBResponse> onFinished, Action onError = null)
     {
         if (!isInited)
         {
@@ -837,20 +824,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
             HttpRequest<MainPBReq, MainPBRespExt>("syncMainInfo", req, delegate(MainPBRespExt resp)
             {
-                // Set before the time update so a failing callback still leaves the service
-                // initialised.
-                isInited = true;
-
-                UpdateTimeInfo(resp.timeInfo);
-                var result = new MainPBResponse();
-                result.formation = resp.formation;
-                result.playerInfo = resp.playerInfo;
-                result.hasLoginReward = resp.hasLoginReward;
-
-                if (onFinished != null)
-                {
-                    onFinished(result);
-                }
+                OnLoadMainData(resp, onFinished);
             }, onError);
         }
         else
@@ -869,7 +843,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
 
 
-    public void LoadInitWuJiangDetail(string wuJiangName, Action<WuJiangInitResp> onFinished, Action onError)
+    public void LoadInitWuJiangDetail(string wuJiangName, Action<WuJiangInitResp> onFinished, Action onError = null)
     {
         // An empty name means the first formation hero; this throws when the formation is empty.
         if (string.IsNullOrEmpty(wuJiangName))
@@ -910,7 +884,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }
     }
 
-    public void LoadWuJiangDetail(string wuJiangName, Action<WuJiang> onFinished, Action onError)
+    public void LoadWuJiangDetail(string wuJiangName, Action<WuJiang> onFinished, Action onError = null)
     {
         WuJiang wuJiang = wuJCache.FindWuJiangDetail(wuJiangName);
         if (wuJiang != null)
@@ -934,22 +908,23 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }
     }
 
-    public void WuJiangStarup(string wuJiangName, int star, Action<int> onFinished, Action onError)
+    public void WuJiangStarup(string wuJiangName, int star, Action<int> onFinished, Action onError = null)
     {
         WuJiangBreakupReq req = new WuJiangBreakupReq();
         req.name = wuJiangName;
         req.star = star;
         HttpRequest<WuJiangBreakupReq, WuJiangBreakupResp>("WuJiangBreakup", req, delegate(WuJiangBreakupResp resp)
         {
-            wuJCache.WuJiangBreakup(resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.detail);
+            WuJiangBase temp = wuJCache.UpdateWuJiangInfo(resp.wuJiangBase);
             if (onFinished != null)
             {
-                onFinished(resp.addYaoshui);
+                onFinished(resp.breakupStatus);
             }
         }, onError, true, true, true, false);
     }
 
-    public void WuJiangLevelup(string wuJiangName, int level, int yaoshuiID, Action<int> onFinished, Action onError)
+    public void WuJiangLevelup(string wuJiangName, int level, int yaoshuiID, Action<int> onFinished, Action onError = null)
     {
         WuJiangLevelupReq req = new WuJiangLevelupReq();
         req.wuJiangName = wuJiangName;
@@ -957,30 +932,33 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.level = level;
         HttpRequest<WuJiangLevelupReq, WuJiangLevelupResp>("WuJiangLevelup", req, delegate(WuJiangLevelupResp resp)
         {
-            wuJCache.WuJiangLevelup(resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            PackageItemInfo temp = wuJCache.UpdatePackageItem(resp.yaoshui);
             if (onFinished != null)
             {
-                onFinished(resp.usedYaoshui);
+                onFinished(resp.status);
             }
         }, onError, true, true, true, false);
     }
 
-    public void WeaponBreakup(string owner, int breakLevel, Action<int> onFinished, Action onError)
+    public void WeaponBreakup(string owner, int breakLevel, Action<int> onFinished, Action onError = null)
     {
         WeaponBreakupReq req = new WeaponBreakupReq();
         req.owner = owner;
         req.breakLevel = breakLevel;
         HttpRequest<WeaponBreakupReq, WeaponBreakupResp>("WeaponBreakup", req, delegate(WeaponBreakupResp resp)
         {
-            wuJCache.WeaponBreakup(resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            PackageItemInfo temp1 = wuJCache.UpdatePackageItem(resp.mat1);
+            PackageItemInfo temp2 = wuJCache.UpdatePackageItem(resp.mat2);
             if (onFinished != null)
             {
-                onFinished(resp.costGold);
+                onFinished(resp.status);
             }
         }, onError);
     }
 
-    public void LevelupEquip(string owner, int level, int equipType, Action<int> onFinished, Action onError)
+    public void LevelupEquip(string owner, int level, int equipType, Action<int> onFinished, Action onError = null)
     {
         EquipLevelupReq req = new EquipLevelupReq();
         req.owner = owner;
@@ -988,16 +966,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.equipType = equipType;
         HttpRequest<EquipLevelupReq, EquipLevelupResp>("LevelupEquip", req, delegate(EquipLevelupResp resp)
         {
-            wuJCache.WuJiangLevelupEquip(resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            playerInfo.CopyFrom(resp.playerInfo);
             if (onFinished != null)
             {
-                onFinished(resp.usedGold);
+                onFinished(resp.status);
             }
         }, onError, true, true, true, false);
     }
 
     //装备自动强化
-    public void AutoLevelupEquip(string owner, int level, int equipType, Action<EquipAutoLevelupResp> onFinished, Action onError)
+    public void AutoLevelupEquip(string owner, int level, int equipType, Action<EquipAutoLevelupResp> onFinished, Action onError = null)
     {
         EquipLevelupReq req = new EquipLevelupReq();
         req.owner = owner;
@@ -1005,15 +984,16 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.equipType = equipType;
         HttpRequest<EquipLevelupReq, EquipAutoLevelupRespExt>("AutoLevelupEquip", req, delegate(EquipAutoLevelupRespExt resp)
         {
-            wuJCache.WuJiangSetLevelupEquip(equipType, resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            playerInfo.CopyFrom(resp.playerInfo);
             if (onFinished != null)
             {
-                onFinished(resp);
+                onFinished(resp.resp);
             }
         }, onError, true, true, true, false);
     }
 
-    public void SkillLevelup(string owner, int level, int type, Action<int> onFinished, Action onError)
+    public void SkillLevelup(string owner, int level, int type, Action<int> onFinished, Action onError = null)
     {
         SkillLevelupReq req = new SkillLevelupReq();
         req.owner = owner;
@@ -1021,15 +1001,19 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.level = level;
         HttpRequest<SkillLevelupReq, SkillLevelupResp>("SkillLevelup", req, delegate(SkillLevelupResp resp)
         {
-            wuJCache.WuJiangSkillLevelup(resp);
+            WuJiang detail = wuJCache.UpdateWuJiangDetail(resp.wuJiang);
+            if (resp.mat != null)
+            {
+                PackageItemInfo temp = wuJCache.UpdatePackageItem(resp.mat);
+            }
             if (onFinished != null)
             {
-                onFinished(resp.usedGold);
+                onFinished(resp.status);
             }
         }, onError, true, true, true, false);
     }
 
-    public void InitPVE(int daGuanID, int xiaoGuanID, Action<InitPVEResp> onFinished, Action onError)
+    public void InitPVE(int daGuanID, int xiaoGuanID, Action<InitPVEResp> onFinished, Action onError = null)
     {
         DaGuanDetail daGuan = null;
         // Positive ids load that chapter, 0 loads the current one, negative ids always go to the
@@ -1074,7 +1058,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         }
     }
 
-    public void LoadPVEDaGuanDetail(int daguanID, Action<DaGuanDetail> onFinished, Action onError)
+    public void LoadPVEDaGuanDetail(int daguanID, Action<DaGuanDetail> onFinished, Action onError = null)
     {
         //如果是传了0则加载当前这关
         if (daguanID == 0)
@@ -1110,7 +1094,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     public void LoadFormation(Formation formation, Func<WuJiangBase, bool> cond,
-        Action<FormationResp<FormationWuJiangEx>> onFinished, Action onError)
+        Action<FormationResp<FormationWuJiangEx>> onFinished, Action onError = null)
     {
         FormationResp<FormationWuJiangEx> resp = new FormationResp<FormationWuJiangEx>();
 
@@ -1150,7 +1134,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     public void DoPVEBattleEnd(int daguanID, int xiaoguanID, bool isWin, int activeCount,
-        Action<BattleEndResp> onFinished, Action onError)
+        Action<BattleEndResp> onFinished, Action onError = null)
     {
         var req = new PVEBattleEndReq();
         req.daguanID = daguanID;
@@ -1159,29 +1143,36 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.activePlayerCount = activeCount;
         HttpRequest<PVEBattleEndReq, PVEBattleResp>("PVEBattleEnd", req, delegate(PVEBattleResp resp)
         {
-            playerInfo.CopyFrom(resp.playerInfo);
+            playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
 
-            // Only a win advances stage progress and adds drops; a loss keeps only the power
-            // change.
-            if (isWin)
+            DaGuanInfo daguan = pveCache.UpdateDaGuanDetailInfo(resp.currentDaGuan);
+            XiaoGuan xiaoguan = pveCache.UpdateXiaoGuan(resp.currentXiaoGuan);
+            if (resp.nextXiaoGuan != null)
             {
-                pveCache.OnXiaoGuanWin(daguanID, xiaoguanID);
-                playerInfo.CopyFrom(resp.playerInfo);
-                wuJCache.OnPVEBattleWin(isWin, resp.repoWujiang, resp.repoWeapon);
+                XiaoGuan next_xiaoguan = pveCache.UpdateXiaoGuan(resp.nextXiaoGuan);
             }
-            else
+            if (resp.newDaGuan != null)
             {
-                playerInfo.Power = resp.playerInfo.Power;
+                DaGuanDetail newDaGuan = pveCache.UpdateDaGuanDetail(resp.newDaGuan);
             }
+            pveCache.currentDaGuanIndex = resp.currentDaGuanIndex;
+            pveCache.currentXiaoGuanIndex = resp.currentXiaoGuanIndex;
+
+            wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+            List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+            List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
+            wuJCache.formation.CopyFrom(resp.battleEndResp.formation);
+            isInited = true;
+
             if (onFinished != null)
             {
-                onFinished(resp.battleEndResp);
+                onFinished(resp.battleEndResp.resp);
             }
         }, onError);
     }
 
     public void PVESaoDang(int daguanID, int xiaoguanID, int count,
-        Action<BattleEndResp> onFinished, Action onError)
+        Action<BattleEndResp> onFinished, Action onError = null)
     {
         var req = new PVESaoDangReq();
         req.daguanID = daguanID;
@@ -1189,10 +1180,15 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         req.count = count;
         HttpRequest<PVESaoDangReq, PVEBattleResp>("PVESaoDang", req, delegate(PVEBattleResp resp)
         {
-            playerInfo.CopyFrom(resp.playerInfo);
+            playerInfo.CopyFrom(resp.battleEndResp.playerInfo);
+
+            XiaoGuan xiaoguan = pveCache.UpdateXiaoGuan(resp.currentXiaoGuan);
+            wuJCache.UpdateWuJiangDetails(resp.battleEndResp.wuJiangDetails);
+            List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.battleEndResp.infos);
+            List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.battleEndResp.packageItems);
             if (onFinished != null)
             {
-                onFinished(resp.battleEndResp);
+                onFinished(resp.battleEndResp.resp);
             }
         }, onError, true, true, true, false);
     }

@@ -27,40 +27,40 @@ public class LocalVerison : SingletonScriptable<LocalVerison>
     protected override void OnDestroy() { }
 
 
-    public int LocalMainVersion
+    public uint LocalMainVersion
     {
-        set { LocalPrefs.SetInt("mainVersion", value); }
-        get { return LocalPrefs.GetInt("mainVersion"); }
+        set { LocalPrefs.SetInt("mainVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("mainVersion"); }
     }
 
-    public int LocalSubVersion
+    public uint LocalSubVersion
     {
-        set { LocalPrefs.SetInt("subVersion", value); }
-        get { return LocalPrefs.GetInt("subVersion"); }
+        set { LocalPrefs.SetInt("subVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("subVersion"); }
     }
 
-    public int LocalMacroVersion
+    public uint LocalMacroVersion
     {
-        set { LocalPrefs.SetInt("macroVersion", value); }
-        get { return LocalPrefs.GetInt("macroVersion"); }
+        set { LocalPrefs.SetInt("macroVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("macroVersion"); }
     }
 
-    public int BackMainVersion
+    public uint BackMainVersion
     {
-        set { LocalPrefs.SetInt("BackMainVersion", value); }
-        get { return LocalPrefs.GetInt("BackMainVersion"); }
+        set { LocalPrefs.SetInt("BackMainVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("BackMainVersion"); }
     }
 
-    public int BackSubVersion
+    public uint BackSubVersion
     {
-        set { LocalPrefs.SetInt("BackSubVersion", value); }
-        get { return LocalPrefs.GetInt("BackSubVersion"); }
+        set { LocalPrefs.SetInt("BackSubVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("BackSubVersion"); }
     }
 
-    public int BackMacroVersion
+    public uint BackMacroVersion
     {
-        set { LocalPrefs.SetInt("BackMacroVersion", value); }
-        get { return LocalPrefs.GetInt("BackMacroVersion"); }
+        set { LocalPrefs.SetInt("BackMacroVersion", (int)value); }
+        get { return (uint)LocalPrefs.GetInt("BackMacroVersion"); }
     }
 
     public int ConfigVersion

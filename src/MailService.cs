@@ -53,6 +53,9 @@ public class PlayerMailDetail
         get;
         set;
     }
+    // 过期时间 (毫秒时间戳)
+    [ProtoMember(14, IsRequired = true)]
+    public long deadline;
 
     public void CopyFrom(PlayerMailDetail sou)
     {
@@ -67,6 +70,7 @@ public class PlayerMailDetail
         this.abs = sou.abs;
         this.content = sou.content;
         this.sender = sou.sender;
+        this.deadline = sou.deadline;
         // With the same count, the attachments are updated in place; otherwise they are replaced
         // with fresh copies.
         if (this.attachements.Count == sou.attachements.Count)

@@ -215,6 +215,8 @@ public class DaGuanDetail
     [ProtoMember(2, IsRequired = true)]
     public List<XiaoGuan> xiaoGuans;
 
+    public int id { get { return info.id; } }
+
     public DaGuanDetail()
     {
         this.xiaoGuans = new List<XiaoGuan>();
@@ -342,6 +344,13 @@ public class BuyPVECountReq
     public int daguanID;
     [ProtoMember(2, IsRequired = true)]
     public int xiaoguanID;
+
+    public BuyPVECountReq() { }
+
+    public BuyPVECountReq(int xiaoguanID)
+    {
+        this.xiaoguanID = xiaoguanID;
+    }
 }
 
 //购买PVE次数返回
@@ -366,6 +375,8 @@ public class GetDaguanRewardReq
 {
     [ProtoMember(1, IsRequired = true)]
     public int daguanID;
+    [ProtoMember(2, IsRequired = true)]
+    public string daguanName;
 }
 //领取大关星级奖励返回
 [ProtoContract]

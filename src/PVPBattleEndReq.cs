@@ -11,6 +11,13 @@ public class PVPBattleEndReq
     public string opponentId;
     [ProtoMember(2, IsRequired = true)]
     public bool isWin;
+
+    public PVPBattleEndReq() { }
+
+    public PVPBattleEndReq(int opponentId)
+    {
+        this.opponentId = opponentId.ToString();
+    }
 }
 
 [ProtoContract]

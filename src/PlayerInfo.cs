@@ -24,6 +24,8 @@ public class PlayerInfo
     [ProtoMember(16, IsRequired = true)] public int moneyWZ;
     [ProtoMember(17, IsRequired = true)] public string headTexture;
 
+    public int Power { get { return power; } set { power = value; } }
+
     /// <summary>
     /// Field-by-field copy, so callers holding this instance see the new values; strings are
     /// shared, not duplicated.

@@ -8,4 +8,6 @@ public class SummonReq
 {
 	[ProtoMember(1, IsRequired = true)]
 	public string name;
+	[ProtoMember(2, IsRequired = true)]
+	public int type;
 }

@@ -68,6 +68,30 @@ public class SysInfo
     /// </summary>
     public VIPLevelInfo CurrentVIPLevelInfo { get { return vipLevelInfos.Find(levelInfo => levelInfo.vip == SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.VipLevel); } }
 
+    /// <summary>
+    /// 当前玩家的体力上限
+    /// </summary>
+    public int MaxPower { get { return SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.maxPower; } }
+
+    /// <summary>
+    /// 恢复一点体力后的值 (不超过上限)
+    /// </summary>
+    public FightRecoverDYN GetFightRecoverDyn(int power)
+    {
+        FightRecoverDYN recover = new FightRecoverDYN();
+        recover.power = Mathf.Min(power + 1, MaxPower);
+        return recover;
+    }
+
+    /// <summary>
+    /// 给玩家加体力; 返回下次恢复的间隔(毫秒), 已满时返回0
+    /// </summary>
+    public int AddPower(PlayerInfo player, int count)
+    {
+        player.power = Mathf.Min(player.power + count, player.maxPower);
+        return player.power < player.maxPower ? (int)HttpWrapper.reconvertime : 0;
+    }
+
 
 
     /// <summary>
@@ -111,4 +135,12 @@ public class VIPLevelInfo
     [ProtoMember(3, IsRequired = true)] public int pvpCount;        //每日PVP购买次数
     [ProtoMember(4, IsRequired = true)] public int alwaysAttackCount;  //每日自动攻城次数
     [ProtoMember(5, IsRequired = true)] public int tongTianCount;      //每日识破次数
+}
+
+/// <summary>
+/// 体力恢复结果
+/// </summary>
+public class FightRecoverDYN
+{
+    public int power;
 }

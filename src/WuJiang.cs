@@ -44,6 +44,8 @@ public class WuJiang
     [ProtoMember(28, IsRequired = true)] public UseMaterial autoSkill2Mat;
     [ProtoMember(29, IsRequired = true)] public SkillAttr autoSkill2NextAttr;
     [ProtoMember(30, IsRequired = true)] public List<FightSoul> fightSouls;
+    [ProtoMember(31, IsRequired = true)] public int quality;                 //品质
+    [ProtoMember(32, IsRequired = true)] public int index;                   //序号
 
     /// <summary>
     /// Starts with an empty soul list so CopyFrom and callers can use Count before any server data

@@ -22,6 +22,17 @@ public class WuJiangBase
     [ProtoMember(13, IsRequired = true)] public int price;
     [ProtoMember(14, IsRequired = true)] public int life;
     [ProtoMember(15, IsRequired = true)] public int soulRescruit;
+    [ProtoMember(16, IsRequired = true)] public int loyalty;                //好感值
+    [ProtoMember(17, IsRequired = true)] public string groupImage;          //头像框
+    [ProtoMember(18, IsRequired = true)] public string icon;                //头像
+    [ProtoMember(19, IsRequired = true)] public string prefab;              //模型
+
+    // 还未招募, 只有兵魂
+    public bool isSoul { get { return !isWuJiang; } }
+    // 兵魂已够招募
+    public bool isSummon { get { return !isWuJiang && !(soulCount < soulRescruit); } }
+    public int exchangeToWuJiangCount { get { return soulRescruit; } }
+    public int combat { get { return fight; } }
 
     /// <summary>
     /// Field-by-field copy from another summary, including price, life and soulRescruit.
@@ -43,6 +54,10 @@ public class WuJiangBase
         this.price = info.price;
         this.life = info.life;
         this.soulRescruit = info.soulRescruit;
+        this.loyalty = info.loyalty;
+        this.groupImage = info.groupImage;
+        this.icon = info.icon;
+        this.prefab = info.prefab;
     }
 
     /// <summary>

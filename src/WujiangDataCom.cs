@@ -53,6 +53,13 @@ public class WuJiangLevelupReq
     public int yaoshuiID;
     [ProtoMember(3, IsRequired = true)]
     public int level;
+
+    public WuJiangLevelupReq() { }
+
+    // HttpWrapper.6 按武将序号和物品id; 本协议按武将名, 这两项没有对应的字段
+    public WuJiangLevelupReq(int index, string itemId = null)
+    {
+    }
 }
 
 /// <summary>

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The client's transport (HttpWrapper → HttpBehaviour) against the server stand-in on a free loopback port, with
+/// the data files each test writes.
+/// </summary>
+public class NetTests : GameTest
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "net-tests-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> served = new List<string>();
+    readonly GameServer server;
+    readonly HttpBehaviour http;
+    readonly HttpWrapper wrapper;
+
+    public NetTests()
+    {
+        Directory.CreateDirectory(data);
+        server = new GameServer(data, 0).Start();
+        server.Log = line => { lock (served) served.Add(line); };
+        http = new GameObject("HttpBehaviour").AddComponent<HttpBehaviour>();
+        http.urls = new[] { server.BaseUrl };
+        wrapper = new GameObject("httpWrapper").AddComponent<HttpWrapper>();
+        new GameObject("Loading").AddComponent<Loading>();
+    }
+
+    public override void Dispose()
+    {
+        server.Dispose();
+        Directory.Delete(data, true);
+        base.Dispose();
+    }
+
+    void Answer(string url, string json)
+    {
+        File.WriteAllText(Path.Combine(data, url + ".json"), json);
+    }
+
+    void Connect()
+    {
+        string error = "none";
+        http.ConnectServer((err, config) => error = err);
+        Engine.Step();
+        Assert.Null(error);
+    }
+
+    [Fact]
+    public void AReplyThroughHttpWrapperFillsTheCacheAndAppliesPlayerInfo()
+    {
+        Connect();
+        long tomorrow = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeMilliseconds();
+        Answer("readMail", "{\"type\":\"PlayerMailDetail\",\"obj\":{\"id\":7,\"isPersonal\":true,\"title\":\"hello\",\"deadline\":"
+            + tomorrow + ",\"attachements\":[]},\"playerInfo\":{\"nickName\":\"Zhao\",\"gold\":42}}");
+
+        bool read = false;
+        wrapper.readMail(true, 7, () => read = true);
+        Engine.Step();
+
+        Assert.True(read, string.Join("\n", served));
+        Assert.Equal("Zhao", wrapper.PlayerInfo.nickName);
+        Assert.Equal(42, wrapper.PlayerInfo.gold);
+        PlayerMailInfo mails = null;
+        wrapper.getMailList(m => mails = m);
+        Assert.Equal("hello", Assert.Single(mails.mails).title);
+    }
+
+    [Fact]
+    public void AServerErrorCodeReachesOnError()
+    {
+        Connect();
+        Answer("readMail", "{\"type\":\"PlayerMailDetail\",\"errorCode\":3}");
+
+        bool read = false, failed = false;
+        wrapper.readMail(true, 7, () => read = true, () => failed = true);
+        Engine.Step();
+
+        Assert.False(read);
+        Assert.True(failed);
+    }
+
+    [Fact]
+    public void AfterTheFirstConnectRequestsAreEncryptedAndStillUnderstood()
+    {
+        Connect();
+        Answer("u9Login", "{\"type\":\"UserLoginResponse\",\"obj\":{\"playerId\":\"p1\"}}");
+
+        UserLoginResponse login = null;
+        wrapper.U9Login(new U9LoginRequest { token = U9Token.Issue("user1") }, resp => login = resp, null);
+        Engine.Step();
+
+        Assert.Equal("p1", login.playerId);
+        Assert.Contains("200 u9Login er dr", served);
+    }
+
+    [Fact]
+    public void U9LoginWithATokenTheSdkDidNotIssueFails()
+    {
+        Connect();
+        bool failed = false;
+        wrapper.U9Login(new U9LoginRequest { token = "user1.forged" }, resp => { }, () => failed = true);
+        Engine.Step();
+
+        Assert.True(failed);
+    }
+
+    [Fact]
+    public void ARequestWithoutSessionSendsTheGameBackToReconnect()
+    {
+        MsgCenterT<int> center = new GameObject("MsgCenter").AddComponent<MsgCenterT<int>>();
+        bool reconnect = false;
+        center.Subscribe((int)MessageType.ReConnect, o => reconnect = true);
+
+        wrapper.readMail(true, 7, () => { });
+        Engine.Step();
+
+        Assert.True(reconnect);
+    }
+}
