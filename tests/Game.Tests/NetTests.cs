@@ -119,4 +119,28 @@ public class NetTests : GameTest
 
         Assert.True(reconnect);
     }
+    [Fact]
+    public void TheMainSyncFillsTheCaches()
+    {
+        Connect();
+        new GameObject("LevelBehaviour").AddComponent<LevelBehaviour>();
+        new GameObject("TalkingData").AddComponent<TalkingData>();
+        new GameObject("U9SDKHelper").AddComponent<U9SDKHelper>();
+        Answer("syncMainInfo", "{\"type\":\"MainPBRespExt\",\"obj\":{"
+            + "\"resp\":{\"playerInfo\":{\"nickName\":\"Zhao\",\"power\":5,\"maxPower\":10},\"formation\":{\"wuJiangs\":[]}},"
+            + "\"packageItems\":[{\"itemId\":\"item_a\",\"count\":3}],"
+            + "\"mails\":{\"mails\":[]},\"sysInfo\":{},\"refreshTime\":3600000,"
+            + "\"lookForInit\":{},\"huntSoulInitResp\":{},\"freePowerResp\":{},\"payGiftResp\":{},\"buyPower\":{},\"buySilver\":{},"
+            + "\"firstPayGift\":{},\"monthCard\":{},\"vipGiftResp\":{},\"vipLevelGiftResp\":{},\"pvpInfo\":{},\"alwaysAttackInfo\":{},"
+            + "\"signInitResp\":{},\"hengSaoInitPb\":{},\"qunxiong\":{},\"mowang\":{},\"initHuBaoResp\":{\"resp\":{}},"
+            + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
+
+        MainPBResponse main = null;
+        wrapper.LoadMain(r => main = r, null);
+        Engine.Step();
+
+        Assert.True(main != null, string.Join("\n", served) + string.Join("\n", Logs));
+        Assert.Equal("Zhao", main.playerInfo.nickName);
+        Assert.Equal(3, wrapper.GetPackageItems(null)[0].count);
+    }
 }
