@@ -654,7 +654,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 
 	#region 支付
 	public GiftItem GetGiftItem(string id) {
-		// This returns null when no cached gift has a matching id.
+		// This returns null when no cached gift has a matching item id.
 		return this.payCache.gifts.Find(p => p.itemId == id);
 	}
 
