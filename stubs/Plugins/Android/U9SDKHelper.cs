@@ -1,14 +1,10 @@
 // Plain stand-in for the U9 SDK's Java plugin (com.DrasaVan.u9.U9SDKHelper), reached through AndroidJavaClass.
-// init answers with this device's channel data; login answers at once with a token the game server can check:
-//   token = lowercase hex of HMAC-SHA256(key = UTF-8 of the secret, data = UTF-8 of the uuid)
-// where the secret is the environment variable U9_SDK_SECRET, or "u9-sdk-secret" when it is unset, and the uuid is
-// the one init reported (kept in Application.persistentDataPath/u9_uuid.txt). There is no payment here: pay always
+// init answers with this device's channel data; login answers at once with a token for the uuid init reported (kept in
+// Application.persistentDataPath/u9_uuid.txt), made by U9Token, which the game server checks. There is no payment here: pay always
 // reports a failure and never a payment. The role reports (createRole, levelUp, enterGame) are only kept.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Json;
 using com.unity3d.player;
 using UnityEngine;
@@ -26,8 +22,6 @@ namespace com.DrasaVan.u9
 
         static string goName, onInitFinished, onUserCenterLogout, onLoginSuccess, onLoginFail, onPaySuccess, onPayFail, onPayBack, onGameQuit;
 
-        public static string Secret { get { return Environment.GetEnvironmentVariable("U9_SDK_SECRET") ?? "u9-sdk-secret"; } }
-
         /// <summary>This device's id, made once and kept.</summary>
         public static string Uuid
         {
@@ -37,11 +31,6 @@ namespace com.DrasaVan.u9
                 if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
                 return File.ReadAllText(file).Trim();
             }
-        }
-
-        public static string Token(string uuid)
-        {
-            return Convert.ToHexStringLower(HMACSHA256.HashData(Encoding.UTF8.GetBytes(Secret), Encoding.UTF8.GetBytes(uuid)));
         }
 
         public static void init(string go, string initFinished, string userCenterLogout, string loginSuccess, string loginFail,
@@ -56,7 +45,7 @@ namespace com.DrasaVan.u9
 
         public static void login()
         {
-            var info = new Dictionary<string, string> { { "token", Token(Uuid) } };
+            var info = new Dictionary<string, string> { { "token", U9Token.Issue(Uuid) } };
             UnityPlayer.UnitySendMessage(goName, onLoginSuccess, JsonSerializer.Serialize(info));
         }
 
