@@ -425,6 +425,7 @@ public enum EmailType : int
 {
 	GONGGAO = 1,
 	JIANGLI=2,
+	ACTIVITY = JIANGLI,
 }
 
 public enum QunXiongType : int

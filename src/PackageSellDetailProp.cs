@@ -50,7 +50,7 @@ public class PackageSellDetailProp : MonoBehaviour
 
     void SetTotal(int n)
     {
-        total = Mathf.Clamp(n, 1, Mathf.Max(1, item.count));
+        total = System.Math.Min(System.Math.Max(n, 1), System.Math.Max(1, item.count));
         countLabel.text = total + "/" + item.count;
         silver.text = (item.price * total).ToString();
     }

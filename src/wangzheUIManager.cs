@@ -122,7 +122,7 @@ public class wangzheUIManager : UIManager {
 	}
 	
 	private void OnEnemyBtnClick(GameObject sender) {
-		CheckRewardResp resp = SingletonBehaviour<HttpWrapper>.instance.GetWangZheReward();
+		RankRewardListResp resp = SingletonBehaviour<HttpWrapper>.instance.GetWangZheReward();
 		ShowWindow (gameObject, "ui_win_rankreward", new object[] {resp});
 	}
 	
