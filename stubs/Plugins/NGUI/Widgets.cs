@@ -71,6 +71,7 @@ public class UILabel : UIWidget
     public enum Effect { None, Shadow, Outline }
 
     public int fontSize = 20;
+    /// <summary>Fits the text unless the prefab says otherwise: callers read width right after setting text.</summary>
     public Overflow overflowMethod = Overflow.ResizeFreely;
     public Effect effectStyle;
     public Color effectColor = new Color(0f, 0f, 0f);
