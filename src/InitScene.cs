@@ -244,7 +244,7 @@ public class InitScene {
 		// Clearing the "first" group drops the cached prefabs so the CacheAssets call below loads
 		// the updated ones.
 		if (updated) {
-			cache1.ClearGroup ("first", false);
+			cache1.ClearGroup ("first", true);
 		}
 		
 		if (updated) {

@@ -207,7 +207,7 @@ public class ResourceManager : SingletonBehaviour<ResourceManager>
 
             // app will set some record of assetbundle
             // so only app can update asset bundle
-            cache.UpdateBundle(bundleName, bundle);
+            cache.AddCache(bundleName, bundle);
 
             bundleLoaded(bundle);
         }
