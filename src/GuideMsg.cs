@@ -28,7 +28,7 @@ public class GuidePB
 	[ProtoMember(4, IsRequired = true)]
 	public int unlockLevel;
 	[ProtoMember(5, IsRequired = true)]
-	public string unlockLevelId;
+	public int unlockLevelId;
 
 	public GuidePB()
 	{
