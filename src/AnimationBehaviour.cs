@@ -25,6 +25,7 @@ public class AnimationBehaviour : CoroutineBehaviour
     public AnimationState state;
     public float fadeLength;
     public string fxName;
+    public AnimationState vj { get { return state; } }
 
     public AniInfo(int id, string aniName, AnimationState state, float fadeLength, string fxName)
     {
@@ -374,6 +375,37 @@ public class AnimationBehaviour : CoroutineBehaviour
     {
       FXManager.instance.CreateFX(info.fxName, transform, loopTag, onFinish);
     }
+  }
+
+  // 短名
+  public IEnumerator A(int id, bool needPlayEndFx, Action<GameObject, List<ParticleSystem>> setParticleSystems, Func<AnimationState, bool> endTag, Action onFinish, bool isFxPlay = true, float aniSpeed = 1f)
+  {
+    return AsyncPlayAni(id, needPlayEndFx, setParticleSystems, endTag, onFinish, isFxPlay, aniSpeed);
+  }
+
+  public void A(int id, Action<AnimationState> startTag, Func<AnimationState, bool> endTag = null, Action onFinish = null, bool isFxPlay = true, float aniSpeed = 1f)
+  {
+    AsyncPlayAni(id, startTag, endTag, onFinish, isFxPlay, aniSpeed);
+  }
+
+  public void A(int id, bool randomStart = false, bool isCrossFade = true)
+  {
+    PlayAni(id, randomStart, isCrossFade);
+  }
+
+  public GameObject A(int id, Vector3 pos, Action<GameObject, List<ParticleSystem>> setParticleSystems, Func<bool> loopTag, Action onFinish)
+  {
+    return CreateFxByAniId(id, pos, setParticleSystems, loopTag, onFinish);
+  }
+
+  public bool C(int id)
+  {
+    return DoesHaveAnimation(id);
+  }
+
+  public void Bind(int id, string aniName, float fadeLength, string fxName)
+  {
+    AddAnimation(id, aniName, fadeLength, fxName);
   }
 
   #region Animation dict

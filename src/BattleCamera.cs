@@ -1113,4 +1113,42 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
         m_closeupTarget = null;
         m_closeupTarget2 = Utils.Infinity;
     }
+
+    /// <summary>
+    /// 视口点 viewport 的视线与地面 y = 0 的交点
+    /// </summary>
+    private Vector3 GroundPoint(Vector3 viewport)
+    {
+        Ray ray = camera.ViewportPointToRay(viewport);
+        float enter;
+        new Plane(Vector3.up, 0).Raycast(ray, out enter);
+        return ray.GetPoint(enter);
+    }
+
+    // 画面左边中点、左上角落在地面上的点；halfWidth 是地面可见深度（Z）的一半
+    public Vector3 halfLeft { get { return GroundPoint(new Vector3(0f, 0.5f, 0f)); } }
+    public Vector3 farLeft { get { return GroundPoint(new Vector3(0f, 1f, 0f)); } }
+    public float halfWidth { get { return m_zDistanceMax; } }
+    public Vector3 CurrentCameraPos { get { return transform.position; } }
+
+    public void PreLevelStart(LevelBehaviour.Mode levelMode) { OnDataLoaded(levelMode); }
+    public void StartToWatch() { On(); }
+    public void SetLevelCameraFollow() { StartCamera(); }
+    public void SectionSlow(float timeScale, float seconds, Action<float> ondone) { DoTransFocus(timeScale, seconds, ondone); }
+    public void MoveAway(float to, float speed, TweenType tweenType) { DoTrans(to, speed, tweenType, true, null); }
+    public void A(Soldier target) { OnCloseUpTargetWillDestroy(target); }
+
+    /// <summary>
+    /// 受击震屏：shake 是时长（秒），strength 是幅度
+    /// </summary>
+    public void dzw(string shake, float strength) { WinnerShake(strength, Utils.TryParse(shake, 0f)); }
+
+    public void Deactivate() { Off(); }
+    public void D() { Off(); }
+    public void E() { On(); }
+    public void DisableCamera() { Off(); }
+    public void SwitchTo2DCamera() { Off(); }
+    public void LookAtHero() { Off(); }
+    public void RegainPosition() { Off(); }
+    public void SetMenuSplitMode() { Off(); }
 }

@@ -155,17 +155,17 @@ public class BuffFxPlayer
         switch (posId)
         {
             case POS_HEAD:
-                p1 = owner.A;
+                p1 = owner.SkillTransform;
                 break;
             case POS_CHEST:
-                p1 = owner.B;
+                p1 = owner.BodyTransform;
                 break;
             case POS_FOOT:
-                p1 = owner.C;
+                p1 = owner.FeetTransform;
                 break;
             case POS_DOUBLE_HAND:
-                p1 = owner.D;
-                p2 = owner.E;
+                p1 = owner.AttackTransform;
+                p2 = owner.AttackTransform;
                 break;
             default:
                 p1 = null;

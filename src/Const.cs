@@ -341,11 +341,8 @@ public enum FightHUDInfoType{
 	Enbuff =5,
 	Debuff = 6,
 	Interupted = 7,
-}
-
-public enum FightHUDTrackType{
-	Up = 0,
-	Parabola = 1,
+	BUFF = Enbuff,
+	DEBUFF = Debuff,
 }
 
 public enum WXErrCode : int

@@ -276,6 +276,22 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
         return EasyCoroutine(id, 1u, param);
     }
 
+    // 短名
+    public Coroutine B(int id, params object[] param)
+    {
+        return EasyCoroutine(id, 0u, param);
+    }
+
+    public bool A(int id, out int eventId, out object[] outData)
+    {
+        return NextRoutineEvent(id, out eventId, out outData);
+    }
+
+    public void D(int routineId, int groupId = -1)
+    {
+        Repair(routineId, groupId);
+    }
+
     private Coroutine ClonedCoroutineWithFrameDelay(int fromId, int toId, uint frameDelay, params object[] param)
     {
         RoutineRec fromRec;

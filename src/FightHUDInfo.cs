@@ -2,28 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-/// <summary>
-/// Kind of floating combat text; each camp has at most one table row per kind.
-/// </summary>
-public enum FightHUDInfoType
-{
-    None        = 0,    //无
-    Damage      = 1,    //伤害
-    Cure        = 2,    //治疗
-    Miss        = 3,    //闪避
-    Kill        = 4,    //击杀
-    BeKilled    = 5,    //被击杀
-    CampKilled  = 6,    //阵营大胜击杀
-    SomeKilled  = 7,    //有人死亡
-    SomeBeKilled= 8,    //有人被击杀
-    Kill3       = 9,    //三杀
-    Kill4       = 10,   //四杀
-    Kill5       = 11,   //五杀
-    Spark       = 12,   //点燃
-    Poison      = 13,   //中毒
-    Ice         = 14    //冰冻
-}
-
 public enum FightHUDTrackType
 {
     VerticalTop = 0, //上浮
@@ -148,7 +126,7 @@ public class FightHUDInfo : SingletonBehaviour<FightHUDInfo>
         InfoRec info = (camp == Soldier.CampType.RedCamp) ? redInfo[redIndex[type]] : blackInfo[blackIndex[type]];
         // Only horizontal tracks use the caller's direction; a vertical track ignores
         // fromLeftToRight.
-        FlyType flyType = info.track == FightHUDTrackType.VerticalTop ? FlyType.VerticalTop : fromLeftToRight ? FlyType.FromLeftToRight : FlyType.FromRightToLeft;
+        FlyType flyType = info.track == FightHUDTrackType.VerticalTop ? FlyType.flyUp : fromLeftToRight ? FlyType.flyDownRight : FlyType.flyDownLeft;
 
         SingletonBehaviour<HUDTextManager>.instance.AddText(target, new object[] { type, flyType, info.zoomEffect, info.effect, val, info.bottomColor, info.topColor, info.shadowColor, camp }, typeof(HudDecreaseBloodText));
     }

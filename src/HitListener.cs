@@ -65,6 +65,11 @@ public class HitListener : DecorateBehaviour
         return hl;
 	}
 
+    public void SetRadiusHeight(float capsuleHeight, float capsuleRadius)
+    {
+        Init(capsuleHeight, capsuleRadius);
+    }
+
     public void Init(float capsuleHeight, float capsuleRadius)
     {
 		// The center uses the unscaled half height, then the height is scaled by 1.2. For example,

@@ -672,6 +672,16 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         public enum Type {
             Bold,
             Light,
+            A = Bold,
+            B = Light,
+        }
+
+        public void A(Soldier s, Type ty) {
+            Push(s, ty);
+        }
+
+        public void A() {
+            Pop();
         }
 
         private const float BoldFactor       = 1.5f;
@@ -751,7 +761,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     private float                roadWidth;
     private float                roadOriginOffset;
     private string               battleAssetGroup;
-    private Mode                 mode;
+    public Mode                  mode;
     private float                mapOffset;
     private LocalUtils.SlowTime  slowTimer;
     private Highlight            hl;
@@ -1452,7 +1462,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                 }
                 GlobalDelegate.debate.Invoke("PVE_PROLOGUE_DEAD", null, () => {
                     SingletonBehaviour<FXManager>.instance.PlayFX("fx_ui_leidian1", boss.transform, null, null);
-                    boss.Freeze();
+                    boss.StopAiControl();
                     boss.StopAllCoroutines();
                     boss.PlayAnimation(9, null, null, () => {
                         GlobalDelegate.debate.Invoke("PVE_PROLOGUE_END", null, () => {
@@ -1495,7 +1505,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                     }
                 }
                 LocalUtils.Utils.WaitFor(this, 0.8f, () => {
-                    Soldier boss = Soldier.Create(s, bossData);
+                    Soldier boss = Soldier.Clone(s, bossData);
                     soldierB.Add(boss);
                     SingletonBehaviour<FXManager>.instance.PlayFX("fx_ui_person_zhangjiao_mobosscx2", s.transform.position, null, null);
                     SingletonBehaviour<FXManager>.instance.PlayFX("fx_scene_cq2_hj", LocalUtils.Utils.Find(sceneRoot.transform, "scene_cq2"), null, null);
@@ -2117,4 +2127,43 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             return rnd;
         }
     }
+    // 其它写法里的名字
+    public float zc = 1f;
+    public float zd = 1f;
+
+    public Mode __Mode { get { return CurrentMode; } }
+    public Mode m_Mode { get { return CurrentMode; } }
+    public bool m_OnBattle { get { return IsStarted; } }
+    public bool isHitEnable { get { return IsStarted; } }
+    public XSRandom random { get { return RandomGenerator; } }
+    public XSRandom RandomCombat { get { return RandomGenerator; } }
+
+    public Vector2 eaj(Soldier.CampType ty) { return Forward(ty); }
+    public Vector2 GetRoadDirection(Soldier.CampType ty) { return Forward(ty); }
+    public Vector2 GetTeamDir(Soldier.CampType ty) { return Forward(ty); }
+    public Vector2 GetDownDir(Soldier.CampType ty) { return Forward(ty); }
+    public bool eai(Soldier.CampType ty) { return OnLeftSide(ty); }
+    public bool GetCampColor(Soldier.CampType ty) { return OnLeftSide(ty); }
+    public bool GetTeamSpawn(Soldier.CampType ty) { return OnLeftSide(ty); }
+    public Soldier.CampType eah(Soldier.CampType ty) { return GetOppositeType(ty); }
+    public List<Soldier> eag(Soldier.CampType ty) { return GetAliveSoldier(ty); }
+    public bool eap(Soldier.CampType ty) { return IsLocalBattle(ty); }
+    public List<Soldier> B(Soldier.CampType ty) { return GetOppositeSoldier(ty); }
+    public List<Soldier> C(Soldier.CampType ty) { return GetAliveSoldier(ty); }
+    public List<Soldier> GetUnitsByCamp(Soldier.CampType ty) { return GetOppositeSoldier(ty); }
+    public List<Soldier> GetEnemyFormat(Soldier.CampType ty) { return GetOppositeSoldier(ty); }
+    public List<Soldier> GetSelfFormat(Soldier.CampType ty) { return GetAliveSoldier(ty); }
+    public List<Soldier> GetToShowSoldiers(Soldier.CampType ty) { return GetAliveSoldier(ty); }
+    public List<Soldier> GetLoseToShowSoldiers(Soldier.CampType ty) { return extraSoldier.FindAll(s => s.MyCampType == ty); }
+    public WarriorData[] GetWarriors(Soldier.CampType ty) { return TryGetWD(ty); }
+    public void B(Soldier s) { RecondingSoldier(s); }
+    public void C(Soldier s) { ClearRecondingSoldier(s); }
+    public bool B(ref Vector2 point) { return RegularPosForCamera(ref point); }
+    public bool CorrectPos(ref Vector2 point) { return RegularPosForCamera(ref point); }
+    public void ForeachSoldiers(Soldier.CampType ty, bool optionalCamp1, bool optionalCamp2, Action<Soldier> doAction) { ForeachSoldier(ty, optionalCamp1, optionalCamp2, doAction); }
+    public bool GetWalkCenterXZTarget(out Vector2 center) { return GetWholeSceneCenter(out center); }
+    public bool GetWalkCenterZTarget(out float center) { return GetWholeSceneZCenter(out center); }
+    public void TimeOut() { ForceGameOver(); }
+    public void C() { ResetKeepScene(); }
+    public void D() { ClearSkillBuffer(); }
 }

@@ -281,7 +281,7 @@ public static class ModelWrapper
 
     public static AnimationBehaviour BindAni(GameObject gb, int id, string actionName, float fadeLength = 0.1f)
     {
-        AnimationBehaviour ab = AnimationBehaviour.Decorate(gb);
+        AnimationBehaviour ab = AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
         ab.Bind(id, actionName, fadeLength, null);
         return ab;
     }
@@ -297,7 +297,7 @@ public static class ModelWrapper
         string actionFullName = ResTableFullNameWrapper.GetResFullNameFromStateTbl(job, stateName, ResType.Action);
         string fxFullName = ResTableFullNameWrapper.GetResFullNameFromStateTbl(job, stateName, ResType.Fx);
 
-        AnimationBehaviour ab = AnimationBehaviour.Decorate(gb);
+        AnimationBehaviour ab = AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
         ab.Bind(id, actionFullName, fadeLength, fxFullName);
         return ab;
     }

@@ -15,7 +15,7 @@ using UnityEngine;
 /**
  * 消息中心对象，用于不同游戏对象之间进行消息通讯
  */
-public class MsgCenterT<TMessage> : MonoBehaviour
+public partial class MsgCenterT<TMessage> : MonoBehaviour
 {
     private static MsgCenterT<TMessage> _instance;
     public static MsgCenterT<TMessage> instance

@@ -244,6 +244,26 @@ public class SkillData
     // Note： dam就是伤害系数，无需另外+100%
     [ProtoMember(17, IsRequired = true)]
     public float damFactor;
+    [ProtoMember(18, IsRequired = true)]
+    public int tipType;
+    [ProtoMember(19, IsRequired = true)]
+    public float cooldownTime;
+    // 抛物线飞向目标
+    [ProtoMember(20, IsRequired = true)]
+    public bool madeBodyFxWorldPos;
+    [ProtoMember(21, IsRequired = true)]
+    public float madeFlyTime;
+    [ProtoMember(22, IsRequired = true)]
+    public bool cannotFlyTarget_life;
+    [ProtoMember(23, IsRequired = true)]
+    public string parabolaStartLocator;
+    [ProtoMember(24, IsRequired = true)]
+    public string parabolaTargetLocator;
+    [ProtoMember(25, IsRequired = true)]
+    public string parabolaTrailFxDown;
+    [ProtoMember(26, IsRequired = true)]
+    public string parabolaTrailFxUp;
+    public const float TRANS_FLY_SPEED_SCALE = 1f;
 
     public SkillData()
     {

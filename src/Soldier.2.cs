@@ -42,7 +42,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 	}
 
-	private class BuffRec
+	private partial class BuffRec
 	{
 		public Soldier caster;
 
@@ -147,7 +147,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			BuffRec buffRec = records[index];
 			records.RemoveAt(index);
-			OnRecordRemoved(buffRec);
+			EndToRecord(buffRec);
 		}
 
 		/// <summary>
@@ -175,7 +175,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		/// End runs only when the last record leaves, which stops the tick coroutine and hides the
 		/// tip.
 		/// </summary>
-		protected virtual void OnRecordRemoved(BuffRec rec)
+		protected virtual void EndToRecord(BuffRec rec)
 		{
 			owner.StopCoroutine(rec.coroutine);
 			if (onRemove != null)
@@ -200,10 +200,10 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 				}
 			}
-			AddRecord(rec);
+			Apply(rec);
 		}
 
-		internal virtual void AddRecord(BuffRec rec)
+		internal virtual void Apply(BuffRec rec)
 		{
 			// Begin fires only on the inactive-to-active edge, so tips show once however many
 			// records stack.
@@ -276,7 +276,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		/// Stops coroutines and clears records without onRemove or End; applied effects and tips
 		/// stay as they were.
 		/// </summary>
-		public virtual void Reset()
+		public virtual void EndAll()
 		{
 			if (tickCoroutine != null)
 			{
@@ -431,7 +431,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				GameObject hitFx = SingletonBehaviour<FXManager>.instance.A(text, ada, null, null);
 			}
-			if (this.A)
+			if (!Controlled)
 			{
 				aeu = true;
 				PlayLoopAnimation(3, EndAtk);
@@ -473,7 +473,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void GiveDamage(Skill skill)
 	{
-		if (!ValueValid(this) || skill.A == null || !ValueValid(skill.A))
+		if (!ValueValid(this) || skill.Owner == null || !ValueValid(skill.Owner))
 		{
 			return;
 		}
@@ -504,17 +504,17 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return adq.A;
+			return adq.IsShown;
 		}
 	}
 
 	public void BossEnter()
 	{
-		adq.A();
+		adq.Show();
 		Vector3 vector = Vector3.one;
 		// World boss scale and camera focus come from a table row keyed by the object's name:
 		// columns 0..2 are the scale, 3 the focus length. float.Parse throws on malformed cells.
-		if (SingletonBehaviour<LevelBehaviour>.instance.A == LevelBehaviour.Mode.PVE_WORLDBOSS)
+		if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_WORLDBOSS)
 		{
 			IResTable resTable = ResTableContainer.ecj("deploy_world_boss");
 			string[] rowAll = resTable.GetRowAll(base.name);
@@ -536,7 +536,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void BossQuit()
 	{
-		adq.B();
+		adq.Hide();
 	}
 
 	private void eat(bool eat)
@@ -577,9 +577,9 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			base.D(i, -1);
 		}
-		for (int j = 0; j < adt.C; j++)
+		for (int j = 0; j < adt.Count; j++)
 		{
-			base.D(adt.ebu(j).B, -1);
+			base.D(adt.ebu(j).UseCount, -1);
 		}
 	}
 
@@ -592,7 +592,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void ResetCurSkillDelValue()
 	{
-		Skill currentSkill = adt.A;
+		Skill currentSkill = adt.Active;
 		if (currentSkill != null)
 		{
 			currentSkill.L();
@@ -784,11 +784,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.A == null)
+			if (adt.Active == null)
 			{
 				return null;
 			}
-			return adt.A.A;
+			return adt.Active.Name;
 		}
 	}
 
@@ -796,11 +796,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.A == null)
+			if (adt.Active == null)
 			{
 				return false;
 			}
-			return adt.A.ebg();
+			return adt.Active.ebg();
 		}
 	}
 
@@ -808,10 +808,10 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			Skill currentSkill = adt.A;
+			Skill currentSkill = adt.Active;
 			if (currentSkill != null && currentSkill.ebg())
 			{
-				return currentSkill.G;
+				return currentSkill.HasDamage;
 			}
 			return false;
 		}
@@ -821,19 +821,19 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.A == null)
+			if (adt.Active == null)
 			{
 				return false;
 			}
-			return adt.A.C();
+			return adt.Active.C();
 		}
 	}
 
 	public void Revive()
 	{
-		if (adt.A != null)
+		if (adt.Active != null)
 		{
-			adt.A.F();
+			adt.Active.F();
 		}
 	}
 
@@ -846,11 +846,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.A == null)
+			if (adt.Active == null)
 			{
 				return 0f;
 			}
-			return adt.A.ebf();
+			return adt.Active.ebf();
 		}
 	}
 
@@ -1144,7 +1144,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcSkillHit(Soldier attacker, Skill skill, out int damage)
 	{
-		if (!H)
+		if (adx.A(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
@@ -1158,7 +1158,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		// above.
 		float dodgeLimit = 1f - hitChance;
 		float normalRange = hitChance * (1f - critPercent);
-		float roll = SingletonBehaviour<LevelBehaviour>.instance.A.Randf();
+		float roll = SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf();
 		if (roll <= dodgeLimit)
 		{
 			damage = 0;
@@ -1173,12 +1173,12 @@ public sealed partial class Soldier : AnimationBehaviour
 		if (roll > dodgeLimit + normalRange)
 		{
 			// Skill crits deal 1.2x the skill value, far less than the 2x of a basic attack crit.
-			value = 1.2f * skill.D;
+			value = 1.2f * skill.Power;
 			result = HitDamType.Crit;
 		}
 		else
 		{
-			value = skill.D;
+			value = skill.Power;
 			result = HitDamType.Normal;
 		}
 		// Plus or minus 5% spread applied after the crit multiplier, so a 100 hit lands in 95..105
@@ -1201,7 +1201,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcHit(Soldier attacker, out int damage)
 	{
-		if (!H)
+		if (adx.A(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
@@ -1210,7 +1210,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		float critPercent = attacker.acn.critPercent;
 		float dodgeLimit = 1f - hitChance;
 		float normalRange = hitChance * (1f - critPercent);
-		float roll = SingletonBehaviour<LevelBehaviour>.instance.A.Randf();
+		float roll = SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf();
 		if (roll <= dodgeLimit)
 		{
 			damage = 0;
@@ -1233,7 +1233,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		// Reflect runs on the pre-defence value, so the reflected amount ignores this unit's
 		// defence.
 		ReflectBuff reflectBuff = (ReflectBuff)adx.A(17);
-		reflectBuff.F(attacker, damType, value);
+		reflectBuff.Reflect(attacker, damType, value);
 		damage = ApplyDefense(damType, value);
 		return result;
 	}
@@ -1270,7 +1270,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			adt.A(damage);
 			PhyBite phyBite = (PhyBite)attacker.adx.A(12);
 			// Lifesteal is driven by post-defence damage on the attacker's buff, not the target's.
-			phyBite.F(damage);
+			phyBite.Bite(damage);
 		}
 		return damage;
 	}

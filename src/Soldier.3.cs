@@ -14,21 +14,21 @@ public sealed partial class Soldier : AnimationBehaviour {
             this.m_Soldier = soldier;
             m_BuffFx = new BuffFxPlayer(soldier);
             this.m_Buffs = new Buff[41];
-            m_Buffs[0] = new AdditiveBuff(soldier, On_Add_Speed, On_Remove_Speed, null);
-            m_Buffs[19] = new AdditiveBuff(soldier, On_Add_SpeedSlow, On_Remove_SpeedSlow, null);
-            m_Buffs[1] = new AdditiveBuff(soldier, On_Add_AtkSpeed, On_Remove_AtkSpeed, null);
-            m_Buffs[20] = new AdditiveBuff(soldier, On_Add_AtkSpeedSlow, On_Remove_AtkSpeedSlow, null);
-            m_Buffs[2] = new AdditiveBuff(soldier, On_Add_PhyAtk, On_Remove_PhyAtk, null);
-            m_Buffs[21] = new AdditiveBuff(soldier, On_Add_PhyAtkSlow, On_Remove_PhyAtkSlow, null);
-            m_Buffs[3] = new AdditiveBuff(soldier, On_Add_MagAtk, On_Remove_MagAtk, null);
-            m_Buffs[22] = new AdditiveBuff(soldier, On_Add_MagAtkSlow, On_Remove_MagAtkSlow, null);
-            m_Buffs[7] = new AdditiveBuff(soldier, On_Add_PhyDef, On_Remove_PhyDef, null);
-            m_Buffs[25] = new AdditiveBuff(soldier, On_Add_PhyDefSlow, On_Remove_PhyDefSlow, null);
-            m_Buffs[4] = new AdditiveBuff(soldier, On_Add_MagDef, On_Remove_MagDef, null);
-            m_Buffs[6] = new AdditiveBuff(soldier, On_Add_MagDefSlow, On_Remove_MagDefSlow, null);
-            m_Buffs[24] = new AdditiveBuff(soldier, On_Add_Heal, On_Remove_Heal, null);
-            m_Buffs[5] = new AdditiveBuff(soldier, On_Add_Tonic, On_Remove_Tonic, null);
-            m_Buffs[23] = new AdditiveBuff(soldier, On_Add_TonicSlow, On_Remove_TonicSlow, null);
+            m_Buffs[0] = new AdditiveBuff(soldier, inc_atk, un_inc_atk, null);
+            m_Buffs[19] = new AdditiveBuff(soldier, dec_atk, un_dec_atk, null);
+            m_Buffs[1] = new AdditiveBuff(soldier, inc_phydef, un_inc_phydef, null);
+            m_Buffs[20] = new AdditiveBuff(soldier, dec_phydef, un_dec_phydef, null);
+            m_Buffs[2] = new AdditiveBuff(soldier, inc_magdef, un_inc_magdef, null);
+            m_Buffs[21] = new AdditiveBuff(soldier, dec_magdef, un_dec_magdef, null);
+            m_Buffs[3] = new AdditiveBuff(soldier, inc_hit, un_inc_hit, null);
+            m_Buffs[22] = new AdditiveBuff(soldier, dec_hit, un_dec_hit, null);
+            m_Buffs[7] = new AdditiveBuff(soldier, inc_crit, un_inc_crit, null);
+            m_Buffs[25] = new AdditiveBuff(soldier, dec_crit, un_dec_crit, null);
+            m_Buffs[4] = new AdditiveBuff(soldier, inc_dodge, un_inc_dodge, null);
+            m_Buffs[6] = new AdditiveBuff(soldier, inc_ap_reply, un_inc_ap_reply, null);
+            m_Buffs[24] = new AdditiveBuff(soldier, dec_ap_reply, un_dec_ap_reply, null);
+            m_Buffs[5] = new AdditiveBuff(soldier, inc_move_velocity, un_inc_move_velocity, null);
+            m_Buffs[23] = new AdditiveBuff(soldier, dec_move_velocity, un_dec_move_velocity, null);
             this.m_Buffs[8] = new HpShield(soldier);
             this.m_Buffs[9] = new MagShield(soldier);
             this.m_Buffs[10] = new CtrlShield(soldier);
@@ -77,9 +77,9 @@ public sealed partial class Soldier : AnimationBehaviour {
                     SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Soldier.m_Owner),
                     FightHUDInfoType.HealHp,
                     val);
-                MsgCenterT<int>.instance.Broadcast(115, 
-                    m_Soldier, 
-                    Soldier.HitDamType.Buff, -val);
+                MsgCenterT<int>.instance.Broadcast(115, new object[] {
+                    m_Soldier,
+                    Soldier.HitDamType.Buff, -val });
             }
         }
 
@@ -227,7 +227,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         internal override void Apply(BuffRec record) {
             var wasRunning = IsRunning;
             if (m_OnAdd != null) m_OnAdd(record);
-            Add(record);
+            StartRecord(record);
             // Only finite durations take this path, and only when this record starts the buff.
             // Later stacks go through Add alone.
             if (record.m_Duration >= 0 && !wasRunning) {
@@ -274,7 +274,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         internal override void Apply(BuffRec record) {
-            Add(record);
+            StartRecord(record);
             if (m_Running == null) {
                 m_Running = record;
                 m_OnAdd(m_Running);
@@ -426,9 +426,9 @@ public sealed partial class Soldier : AnimationBehaviour {
                         SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Soldier.m_Owner),
                         FightHUDInfoType.BiteHp, hp);
                     // The healing is broadcast as negative damage on the same message as hits.
-                    MsgCenterT<int>.instance.Broadcast(115, 
-                        m_Soldier, 
-                        Soldier.HitDamType.Buff, -hp);
+                    MsgCenterT<int>.instance.Broadcast(115, new object[] {
+                        m_Soldier,
+                        Soldier.HitDamType.Buff, -hp });
                 }
             }
         }
@@ -459,12 +459,12 @@ public sealed partial class Soldier : AnimationBehaviour {
                             m_Records[i].m_Src.m_Owner,
                             SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Records[i].m_Src.m_Owner),
                             FightHUDInfoType.BiteHp, hp);
-                        MsgCenterT<int>.instance.Broadcast(115, 
-                        m_Records[i].m_Src, 
-                        Soldier.HitDamType.Buff, -hp);
-                        MsgCenterT<int>.instance.Broadcast(115, 
-                            m_Soldier, 
-                            Soldier.HitDamType.Buff, hp);
+                        MsgCenterT<int>.instance.Broadcast(115, new object[] {
+                        m_Records[i].m_Src,
+                        Soldier.HitDamType.Buff, -hp });
+                        MsgCenterT<int>.instance.Broadcast(115, new object[] {
+                            m_Soldier,
+                            Soldier.HitDamType.Buff, hp });
                     }
                 }
                 else Remove(i);
@@ -594,7 +594,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             if (m_Soldier.HitState != Soldier.HitBySkillState.None) {
                 return;
             }
-            m_Soldier.PlayAnimate(CharacterState.run, false, true);
+            m_Soldier.PlayAnimate(Ani_Soldier.N, false, true);
             m_Soldier.m_NavPath.MoveToOppPos();
             m_Soldier.m_NavPath.Update();
 
@@ -744,7 +744,7 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         private void OnBegin(int index) {
             m_Soldier.ChangeRenderShaderTo(ShaderType.Invisible);
-            m_Soldier.PlayAnimate(CharacterState.show, false, true);
+            m_Soldier.PlayAnimate(Ani_Soldier.M, false, true);
             // The controller is disabled while hidden and re-enabled at the end.
             m_Soldier.m_Controller.enabled = false;
         }

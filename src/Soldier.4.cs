@@ -1,4 +1,5 @@
 using LocalEvent;
+using LocalUtils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -201,7 +202,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 // Slot 40 of the buff table is cast to ImmuneDebuff, so that slot must always hold
                 // that type.
                 ImmuneDebuff imDebuff = (ImmuneDebuff)afv[40];
-                if (imDebuff.Immune(id))
+                if (imDebuff.IsImmune(id))
                 {
                     return;
                 }
@@ -232,7 +233,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
             // The caster and skill are stored with the record so the buff can be traced back to
             // its source.
-            b.AddBuff(new BuffRec(who, sk, context, time));
+            b.AddBuff(new BuffRec(who, sk, time, context));
         }
 
         /// <summary>
@@ -243,7 +244,7 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             for (int i = afv.Length - 1; i >= 0; --i)
             {
-                afv[i].Clear();
+                afv[i].EndAll();
             }
             afw.StopAll();
         }
@@ -395,7 +396,7 @@ public sealed partial class Soldier : AnimationBehaviour
             // Operation ids are offset by skill_id, so each skill on a soldier gets its own slot.
             // The ranges 9+, 20+ and 30+ must not overlap for the skill counts in use.
             delaySkillOperation = 9 + skill_id;
-            owner.RegisterOperation(delaySkillOperation, DelaySkill, true);
+            owner.BindRoutine(delaySkillOperation, Cast, true);
 
             if (!string.IsNullOrEmpty(mSkActionName))
             {
@@ -677,7 +678,7 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             if (mScopeHint != null)
             {
-                mScopeHint.Free();
+                mScopeHint.Release();
             }
 
             if (hasAbilityTrigger)
@@ -1304,7 +1305,7 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 // Direction 0 is left and 1 is right. Any other value is derived from where the
                 // target lies relative to the owner.
-                direction = targetPos.x < mSoldier.mCachedTrans.localPosition.x_2d() ? 0 : 1;
+                direction = targetPos.x < mSoldier.mCachedTrans.localPosition.x_2d().x ? 0 : 1;
             }
             Transform mTransUsed;
             UnityEngine.Vector2 speedDelta;
@@ -1343,14 +1344,14 @@ public sealed partial class Soldier : AnimationBehaviour
             // left to right
             if (direction == 1)
             {
-                p0.mStart = mSoldier.HandleOwnerPoint(mSkillData.parabolaStartLocator).localPosition;
+                p0.mStart = mSoldier.HandleOwnerPoint(mSkillData.parabolaStartLocator).localPosition.x_2d();
                 p0.mEnd = tarPosDelta;
                 p1.mStart = tarPosDelta;
                 p1.mEnd = p0.mStart;
             }
             else
             {
-                p1.mEnd = mSoldier.HandleOwnerPoint(mSkillData.parabolaStartLocator).localPosition;
+                p1.mEnd = mSoldier.HandleOwnerPoint(mSkillData.parabolaStartLocator).localPosition.x_2d();
                 p0.mEnd = tarPosDelta;
                 p1.mStart = tarPosDelta;
                 p0.mStart = p1.mEnd;

@@ -10,7 +10,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	/// <summary>
 	/// 每个士兵自带的skillManager
 	/// </summary>
-	private sealed class SkillManager
+	private sealed partial class SkillManager
 	{
 		/// <summary>
 		/// Skills are kept in the order of the incoming data, so a skill's list index equals its
@@ -200,7 +200,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			// again each cycle.
 			if (pound == 1)//只有1个
 			{
-				return TryActiavtePound(pound_next) ? skills[pound_next].WatchConditionCount : -1;
+				return TryActiavtePound(pound_next) ? skills[pound_next].UseCount : -1;
 			}
 			// With several pound skills, only the skill at pound_next is watched; the others wait
 			// their turn.
@@ -208,7 +208,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return -1;
 			}
-			int predicateTyoe = skills[pound_next].WatchConditionCount;
+			int predicateTyoe = skills[pound_next].UseCount;
 			int n;
 			//must try!
 			do
@@ -245,13 +245,13 @@ public sealed partial class Soldier : AnimationBehaviour
 			round_count++;
 			if (round == 1)
 			{
-				return TryActiavteRound(round_next) ? skills[round_next].WatchConditionCount : -1;
+				return TryActiavteRound(round_next) ? skills[round_next].UseCount : -1;
 			}
 			if (!TryActiavteRound(round_next))
 			{
 				return -1;
 			}
-			int watchPredicateType = skills[round_next].WatchConditionCount;
+			int watchPredicateType = skills[round_next].UseCount;
 			int n;
 			//must try!
 			do
@@ -731,7 +731,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						bms.agb = 2;
 						// A soldier for whom D is already set is marked as interrupted and goes
 						// straight to cleanup.
-						if (this.bms.afy.D)
+						if (this.bms.afy.Controlled)
 						{
 							this.bms.ahp = true;
 							state = 7u;
@@ -739,7 +739,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						else
 						{
 							this.bms.ahp = false;
-							if (SingletonBehaviour<LevelBehaviour>.instance.A != LevelBehaviour.Mode.PVP)
+							if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode != LevelBehaviour.Mode.PVP)
 							{
 								this.bms.aga = 0f;
 							}
@@ -835,19 +835,19 @@ public sealed partial class Soldier : AnimationBehaviour
 					if ((object)this.blu == this.bms)
 					{
 						SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.afy);
-						this.bma = this.bms.G;
+						this.bma = this.bms.HasDamage;
 						this.bms.ahm = true;
-						this.bms.ahs?.A(this.blx, this.bms.aht);
-						SingletonBehaviour<LevelBehaviour>.instance.A.A(this.bms.afy, LevelBehaviour.Highlight.Type.A);
+						this.bms.ahs?.Show(this.blx, this.bms.aht);
+						SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(this.bms.afy, LevelBehaviour.Highlight.Type.A);
 
 						if (this.bma)
 						{
 							//准备开招
 							this.bmb = UnityEngine.Time.timeScale < 1f;
-							SingletonBehaviour<LevelBehaviour>.instance.A.SlowOne();
+							SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.SlowOne();
 							MsgCenterT<int>.instance.Broadcast(132, this.bms);
 							SingletonBehaviour<BattleCamera>.instance.StartCloseup(this.bms.afy, this.blz);
-							this.bmc = SingletonBehaviour<LevelBehaviour>.instance.A.Scale;
+							this.bmc = SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.Scale;
 							this.bms.A(this.bmc, this.bmb);
 
 							((AnimationBehaviour)this.bms.afy).A(this.bms.agd, delegate (UnityEngine.AnimationState A)
@@ -883,7 +883,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						// s.
 						this.F = 0.8f * this.blz;
 
-						this.bmf = SingletonBehaviour<LevelBehaviour>.instance.A == LevelBehaviour.Mode.PVE_PROLOGUE;
+						this.bmf = SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_PROLOGUE;
 						state = 2u;
 					}
 					else
@@ -901,7 +901,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						((CoroutineBehaviour)this.bms.afy).B(6, new object[0]);
 						this.bmd = true;
 					}
-					else if (this.bms.afy.D ||
+					else if (this.bms.afy.Controlled ||
 						(this.blx != null && !this.bms.afy.B(this.blx)))
 					{
 						this.bms.ahp = true;
@@ -978,13 +978,13 @@ public sealed partial class Soldier : AnimationBehaviour
 					// slow motion are released if they were started, and the highlight is cleared.
 					this.bms.afy.transform.localScale = this.bms.afy.acf;
 					this.bms.ahm = false;
-					this.bms.ahs?.B();
+					this.bms.ahs?.Hide();
 					if (this.bma)
 					{
-						SingletonBehaviour<LevelBehaviour>.instance.A.StopOne();
+						SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.StopOne();
 						SingletonBehaviour<BattleCamera>.instance.A(this.bms.afy);
 					}
-					SingletonBehaviour<LevelBehaviour>.instance.A.A();
+					SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A();
 					state = this.bmd ? 7u : 5u;
 				}
 
@@ -1068,7 +1068,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							// unlinks the skill from the weapons, and releases this part's agb
 							// count.
 							this.bms.agb--;
-						}, false, this.bms.afy.B);//ATTACK!!!
+						}, false, this.bms.afy.AtkSpeed);//ATTACK!!!
 					}
 					else if (this.bms.agc >= 0)
 					{
@@ -1154,7 +1154,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					if (Soldier.C(this.bms.afy))
 					{
-						if (this.bms.afy.D)
+						if (this.bms.afy.Controlled)
 						{
 							this.bms.ahp = true;
 						}
@@ -1192,7 +1192,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					SingletonBehaviour<LevelBehaviour>.instance.C(bms.afy);
 					if (this.bms.ahp)
 					{
-						GlobalDelegate.showFightHUDText.Invoke(this.bms.A.gameObject, this.bms.A.acp, SingletonBehaviour<LevelBehaviour>.instance.eai(this.bms.A.acp), FightHUDInfoType.Interupted, 0);
+						GlobalDelegate.showFightHUDText.Invoke(this.bms.Owner.gameObject, this.bms.Owner.acp, SingletonBehaviour<LevelBehaviour>.instance.eai(this.bms.Owner.acp), FightHUDInfoType.Interupted, 0);
 						bms.afy.aeg.A();
 					}
 				}
@@ -1211,7 +1211,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				this.bms.agb = 0;
 				this.bms.afy.adu = false;
 				this.bms.aho = true;
-				if (SingletonBehaviour<LevelBehaviour>.instance.A == LevelBehaviour.Mode.PVE_SHOWSKILL)
+				if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_SHOWSKILL)
 				{
 					MsgCenterT<int>.instance.Broadcast(128, null);
 				}

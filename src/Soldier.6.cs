@@ -176,7 +176,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					break;
 				}
 			}
-			if (!E)
+			if (!IsKinematic)
 			{
 				if (act != FightMode.A)
 				{
@@ -224,8 +224,8 @@ public sealed partial class Soldier : AnimationBehaviour
 		int waitFrames = 0;
 		int retries = 0;
 		// While detouring, ach is widened to 1.2 times A; it is set back to A when the loop ends.
-		ach = A * 1.2f;
-		float acv = SingletonBehaviour<LevelBehaviour>.instance.A;
+		ach = WALK_SPEED * 1.2f;
+		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
 			if (!R)
@@ -247,7 +247,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					break;
 				}
 			}
-			if (!E)
+			if (!IsKinematic)
 			{
 				if (Soldier.C(target))
 				{
@@ -307,7 +307,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (!blocked)
 					{
 						bool hit = A(moveDirection, 2f) != null;
-						if (hit || stuckFrames > 4 || acl.A || acl.B)
+						if (hit || stuckFrames > 4 || acl.A || acl.isCollideRight)
 						{
 							if (A(-moveDirection, 2f) == null)
 							{
@@ -364,7 +364,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			yield return null;
 		}
 		// This reset runs only after a break; the yield break exits earlier skip it.
-		ach = A;
+		ach = WALK_SPEED;
 	}
 
 	private IEnumerator MoveRoutine(int handle, object[] args)
@@ -375,7 +375,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		int stuckFrames = 0;
 		int waitFrames = 0;
 		bool canMove = true;
-		float acv = SingletonBehaviour<LevelBehaviour>.instance.A;
+		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
 			if (!R)
@@ -416,17 +416,17 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				// Every exit from this routine puts ach back to A, undoing the widening
 				// DetourRoutine applies.
-				ach = A;
+				ach = WALK_SPEED;
 				yield break;
 			}
-			if (!E)
+			if (!IsKinematic)
 			{
 				if (Soldier.C(target))
 				{
 					if (eax(target))
 					{
 						StartAttack(target);
-						ach = A;
+						ach = WALK_SPEED;
 						yield break;
 					}
 				}
@@ -438,7 +438,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (attackTarget != null)
 					{
 						StartAttack(attackTarget);
-						ach = A;
+						ach = WALK_SPEED;
 						yield break;
 					}
 				}
@@ -447,7 +447,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				if (stuckFrames > 5)
 				{
 					((CoroutineBehaviour)this).B(7, new object[] { target });
-					ach = A;
+					ach = WALK_SPEED;
 					yield break;
 				}
 				if (moveType != MoveType.B)
@@ -512,7 +512,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						else
 						{
 							((CoroutineBehaviour)this).B(4, new object[0]);
-							ach = A;
+							ach = WALK_SPEED;
 							yield break;
 						}
 					}
@@ -696,7 +696,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				break;
 			}
-			if (!F)
+			if (!IsRandMove)
 			{
 				if (ady >= 0)
 				{
@@ -720,7 +720,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					{
 						if (!Soldier.C(target))
 						{
-							if (act == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.A)
+							if (act == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.IsEnemyCleared)
 							{
 								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(acp) });
 							}
@@ -772,7 +772,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						float now = Time.time;
 						// The interval is divided by B, so a larger B gives faster attacks; with
 						// an interval of 2 and B at 2, the unit attacks once a second.
-						if (now - aei >= acn.attackInterval / B)
+						if (now - aei >= acn.attackInterval / AtkSpeed)
 						{
 							aei = now;
 							aeh = AttackState.A;

@@ -26,7 +26,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		float flyHeight = 3f;
 		float riseRate = 0.5f;
 		// In the prologue this named unit always dies with the plain fall, whatever args say.
-		if (SingletonBehaviour<LevelBehaviour>.instance.A == LevelBehaviour.Mode.PVE_PROLOGUE && name == "wujiang_zhangjiao")
+		if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_PROLOGUE && name == "wujiang_zhangjiao")
 		{
 			dieType = DieType.A;
 		}
@@ -88,7 +88,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 		}
 		bool flag = false;
-		if (SingletonBehaviour<LevelBehaviour>.instance.A == LevelBehaviour.Mode.PVE_PROLOGUE)
+		if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_PROLOGUE)
 		{
 			// In the prologue the body is never sunk or its shadow hidden, and this branch
 			// broadcasts no 113.
@@ -263,18 +263,22 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		A,
 		B,
-		C
+		C,
+		None = C
 	}
 	public enum CampType
 	{
 		A,
-		B
+		B,
+		Player = A, my = A, camp0 = A, Red = A, RedCamp = A,
+		Enemy = B, ENEMY = B
 	}
 	public enum DamType
 	{
 		A,
 		B,
-		C
+		C,
+		Phi = A, Phy = A, Mag = B, Real = C
 	}
 	private enum DieType
 	{
@@ -288,7 +292,8 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		A,
 		B,
-		C
+		C,
+		Passive = A, Warnning = A, ActiveAndMove = B, Moving = B, Active = C
 	}
 	private enum FlyTargetType
 	{
@@ -302,13 +307,15 @@ public sealed partial class Soldier : AnimationBehaviour
 		B,
 		C,
 		D,
-		E
+		E,
+		None = A, Push = C, Air = D, Bounce = D, Floating = E
 	}
 	public enum HitDamType
 	{
 		A,
 		B,
-		C
+		C,
+		Dodge = A, Miss = A, Normal = B, Hit = B, Buff = B, Crit = C
 	}
 	private enum HitReactionType
 	{
@@ -316,19 +323,22 @@ public sealed partial class Soldier : AnimationBehaviour
 		B,
 		C,
 		D,
-		E
+		E,
+		STAND = A, HURT = B, Bee_3 = B, GROUND_BURST_HURT = C, Stun = C, SKY = D, Key_3 = D, GROUND = E, Burn = E
 	}
 	public enum MoveType
 	{
 		A,
 		B,
-		C
+		C,
+		Forward = A, Target = B, Running = B, Back = C
 	}
 	private enum ShaderType
 	{
 		A,
 		B,
 		C,
-		D
+		D,
+		Normal = A, Default = A, TintedColor = B, Highlight = B, Alpha = C, Invisible = C, Dissolve = C, Silhouette = D
 	}
 }

@@ -49,7 +49,7 @@ public sealed partial class Soldier
 					// Configure the teleport atom with the target and direction before it is
 					// applied, so the apply call uses those values.
 					Teleport td = (Teleport)this.afy.adx.A(36);
-					td.F(target, aht);
+					td.SetData(target, aht);
 					this.afy.ads = target;
 					this.afy.adx.A(36, this.afy, this, 0f, 0f);
 					ahq = true;
@@ -150,7 +150,7 @@ public sealed partial class Soldier
 				case HitBySkillState.A:
 					if (target.G) {
 						target.aev = HitBySkillState.B;
-						if (target.C) {
+						if (target.IsStunned) {
 							target.K ();
 						} else {
 							// 判定是否已经播放
@@ -223,14 +223,14 @@ public sealed partial class Soldier
 			}
 			ShowImpactFx(target);
 			// A dead target takes the death reaction and skips every hit reaction below.
-			if (target.C <= 0) {
+			if (target.Life <= 0) {
 				Vector2 dir;
 				switch (aha) {
 					case DieType.A:
 						((CoroutineBehaviour)target).B (6);
 						break;
 					case DieType.B:
-						((CoroutineBehaviour)target).B (6, aha, afy.A, ahy, ahz);
+						((CoroutineBehaviour)target).B (6, aha, afy.Direction, ahy, ahz);
 						break;
 					case DieType.C:
 						// Types C and E push the target along the line from the attacker to the
@@ -239,7 +239,7 @@ public sealed partial class Soldier
 						((CoroutineBehaviour)target).B (6, aha, dir, ahy, ahz);
 						break;
 					case DieType.D:
-						((CoroutineBehaviour)target).B (6, aha, afy.A, aia, aib, aic);
+						((CoroutineBehaviour)target).B (6, aha, afy.Direction, aia, aib, aic);
 						break;
 					case DieType.E:
 						dir = (target.acd - afy.acd).normalized;
@@ -255,11 +255,11 @@ public sealed partial class Soldier
 								// The reaction triggers with probability agz, so 0.3 succeeds for
 								// about 30% of hits. After that, a control shield or an immunity
 								// to this reaction type can still block it.
-								if (SingletonBehaviour<LevelBehaviour>.instance.A.Randf() < agz) {
+								if (SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf() < agz) {
 									CtrlShield shield = (CtrlShield)target.adx.A (10);
-									if (!shield.F ()) {
+									if (!shield.TryBlock ()) {
 										ImmuneDebuff immune = (ImmuneDebuff)target.adx.A (40);
-										if (!immune.F (agy)) {
+										if (!immune.IsImmune (agy)) {
 											reacted = true;
 											// Animation 3 is the default reaction; only a launch
 											// (case D) switches it to 15.
@@ -271,7 +271,7 @@ public sealed partial class Soldier
 													// The knockback coroutine is not started while aen
 													// is set, but the state still changes to C.
 													if (!target.aen) {
-														target.StartCoroutine (target.A (afy.A, ahw, ahx, true));
+														target.StartCoroutine (target.A (afy.Direction, ahw, ahx, true));
 													}
 													break;
 												//（近距离）击退
@@ -382,8 +382,6 @@ public sealed partial class Soldier
 				}
 			}
 		}
-
-		public Soldier Owner { get { return afy;} }
 
 		/// <summary>
 		/// 技能标识（跨客户端通用）
@@ -526,7 +524,7 @@ public sealed partial class Soldier
 					// when its centre is inside it.
 					if (range.IsCircleInterBox(audienceEffs[num].acd, audienceEffs[num].acm.radius))
 					{
-						SingletonBehaviour<LevelBehaviour>.instance.A.A(audienceEffs[num], LevelBehaviour.Highlight.Type.B);
+						SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(audienceEffs[num], LevelBehaviour.Highlight.Type.B);
 					}
 					num++;
 				}
@@ -544,12 +542,12 @@ public sealed partial class Soldier
 
 			public override void Show(Soldier target, Vector2 pos)
 			{
-				SingletonBehaviour<LevelBehaviour>.instance.A.A(target, LevelBehaviour.Highlight.Type.B);
+				SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(target, LevelBehaviour.Highlight.Type.B);
 				Utils.SetActive(this.aimObj, true);
 				// Reset the position before attaching the marker to the target, so it sits at the
 				// attachment point.
 				this.aimObj.transform.position = Vector3.zero;
-				this.aimObj.transform.MakeRelation(target.A);
+				this.aimObj.transform.MakeRelation(target.SkillTransform);
 			}
 
 			public override void Hide()
@@ -583,10 +581,10 @@ public sealed partial class Soldier
 				int num = 0;
 				while (num < audienceEffs.Count)
 				{
-					SingletonBehaviour<LevelBehaviour>.instance.A.A(audienceEffs[num], LevelBehaviour.Highlight.Type.B);
+					SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(audienceEffs[num], LevelBehaviour.Highlight.Type.B);
 					GameObject gameObject = SingletonBehaviour<ObjectCache>.instance.CreateObject("sh_aim", true) as GameObject;
 					gameObject.transform.position = Vector3.zero;
-					gameObject.transform.MakeRelation(audienceEffs[num].A);
+					gameObject.transform.MakeRelation(audienceEffs[num].SkillTransform);
 					this.aimObjs.Add(gameObject);
 					num++;
 				}
@@ -883,10 +881,10 @@ public sealed partial class Soldier
 				int num = 0;
 				while (num < this.targets.Count)
 				{
-					SingletonBehaviour<LevelBehaviour>.instance.A.A(this.targets[num], LevelBehaviour.Highlight.Type.B);
+					SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(this.targets[num], LevelBehaviour.Highlight.Type.B);
 					GameObject gameObject = SingletonBehaviour<ObjectCache>.instance.CreateObject("sh_aim", true) as GameObject;
 					gameObject.transform.position = Vector3.zero;
-					gameObject.transform.MakeRelation(this.targets[num].A);
+					gameObject.transform.MakeRelation(this.targets[num].SkillTransform);
 					this.aimObjs.Add(gameObject);
 					num++;
 				}

@@ -245,7 +245,7 @@ public sealed partial class Soldier : AnimationBehaviour
     }
     public void Disappear()
     {
-        Disappear(ShaderType.Dissolve);
+        SetShader(ShaderType.Dissolve);
     }
 
     public void ReturnToPool()
@@ -278,7 +278,7 @@ public sealed partial class Soldier : AnimationBehaviour
         stepIdentification = 0;
         stepElapData = 0;
         nIsArrive = false;
-        SetFXModelTransparency(1f);
+        SetShader(ShaderType.Normal);
     }
 
     private bool IsStepTypeDefault(int step)
@@ -295,11 +295,11 @@ public sealed partial class Soldier : AnimationBehaviour
         steer = new SoldierSteer(this);
         skillManager = new SkillManager(this);
 
-        AddTransition((int)State.Idle, IdleState, true);
-        AddTransition((int)State.Attack, AttackRoutine, true);
-        AddTransition((int)State.RunMove, RunMove, false);
-        AddTransition((int)State.Moving, Moving, true);
-        AddTransition((int)State.KeepAway, KeepAway, true);
+        BindRoutine(RoutineId_Soldier.A, IdleRoutine, true);
+        BindRoutine(RoutineId_Soldier.C, AttackRoutine, true);
+        BindRoutine(RoutineId_Soldier.D, (id, args) => DieSelf(args), false);
+        BindRoutine(RoutineId_Soldier.F, MoveRoutine, true);
+        BindRoutine(RoutineId_Soldier.E, DetourRoutine, true);
 
         buffs = new Buffs(this);
     }
@@ -326,7 +326,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
         }
         atkActor.myFightMode = back.myFightMode;
-        atkActor.SetPosition(back.myPosition.x, back.myPosition.y, back.forward);
+        atkActor.SetPosition(back.myPosition.x, back.myPosition.y, back.Direction);
         atkActor.ReturnToIdleState();   // change to the idle state.
         // In the prologue this boss spawns petrified for 10000 seconds and no spawn message is
         // sent for it.
@@ -358,7 +358,7 @@ public sealed partial class Soldier : AnimationBehaviour
         // here.
         atkActorObj.hitListener = listeners[0];
         atkActorObj.hitListener.rigidbody.isKinematic = true;
-        atkActorObj.bossInfo.CalcLayer();
+        atkActorObj.bossInfo.Hide();
         return atkActorObj;
     }
 
@@ -519,7 +519,7 @@ public sealed partial class Soldier : AnimationBehaviour
         }
 
         // trigger
-        hitListener = HitListener.Create(this, mass, data.height, bodyRadius + 0.1f);
+        hitListener = HitListener.Attach(this, mass, data.height, bodyRadius + 0.1f);
         rigidbody.isKinematic = true;
 
         int count = 0;
@@ -728,13 +728,13 @@ public sealed partial class Soldier : AnimationBehaviour
         attackInterval = 0f;
         int count = 0;
         if (isRange)
-            ModeAnimationStandardCalc(GetActionState((int)ActionSet.astIdle), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.G), ref attackInterval, ref count);
         else
         {
-            ModeAnimationStandardCalc(GetActionState((int)ActionSet.astIdle), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState((int)ActionSet.astRightAttack), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState((int)ActionSet.astLeftAttack), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState((int)ActionSet.astRunAttack), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.G), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.A), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.B), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.C), ref attackInterval, ref count);
         }
         // Average of the sampled clip lengths doubled, never shorter than the table's attack
         // interval; e.g. four clips totalling 4s give 4*2/4 = 2s. If no clip is found, count is 0
@@ -758,13 +758,13 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         float realAtkValue = atkValue;
         var magShield = (MagShield)buffs.Get((int)Buffs.State.MagShield);
-        realAtkValue = magShield.Calc(realAtkValue, type);
+        realAtkValue = magShield.Hitted(realAtkValue, type);
 
         // The HP shield only absorbs what the magic shield lets through.
         if (realAtkValue != 0)
         {
             var hpShield = (HpShield)buffs.Get((int)Buffs.State.HpShield);
-            realAtkValue = hpShield.Calc(realAtkValue);
+            realAtkValue = hpShield.Hitted(realAtkValue);
         }
         
         // Damage soaked by the shields shows an Enbuff popup; the 8 passed is a fixed value and
@@ -786,7 +786,7 @@ public sealed partial class Soldier : AnimationBehaviour
         if( atkValue > 0)
         {
             fightData.life -= atkValue;
-            MsgCenterT<int>.instance.Broadcast((int)MsgType.ChangeHP, this, damType, atkValue);
+            MsgCenterT<int>.instance.Broadcast((int)MsgType.ChangeHP, new object[] { this, damType, atkValue });
         }
             
         // those code are for FIGHT HUd display engine.
@@ -1039,7 +1039,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
     private void StartAttack(Soldier target)
     {
-        UnityEngine.Coroutine coroutine = StartCoroutine((int)State.Attack, target);
+        UnityEngine.Coroutine coroutine = EasyCoroutine(RoutineId_Soldier.C, target);
     }
 
     private void CalcNextUnitForward()

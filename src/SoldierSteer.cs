@@ -84,7 +84,7 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calCharacterAvoidVec(Vector2 characterPos)
 	{
-		Vector2 dir = (characterPos - _owner.position).normalized * _owner.speed;
+		Vector2 dir = (characterPos - _owner.position).normalized * _owner.Speed;
 		return dir - _owner.velocity;
 	}
 
@@ -93,7 +93,7 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calCharacterHeaderAvoidVec(Vector2 characterPos)
 	{
-		Vector2 dir = (_owner.position - characterPos).normalized * _owner.speed;
+		Vector2 dir = (_owner.position - characterPos).normalized * _owner.Speed;
 		return dir - _owner.velocity;
 	}
 
@@ -103,13 +103,13 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calAvoidVec(Soldier other)
 	{
-		float t = (other.position - _owner.position).magnitude / _owner.speed;
+		float t = (other.position - _owner.position).magnitude / _owner.Speed;
         return _calCharacterAvoidVec(other.position + other.velocity * t);
 	}
 
 	Vector2 _calOtherHeaderAvoidVec(Soldier other)
 	{
-		float t = (other.position - _owner.position).magnitude / _owner.speed;
+		float t = (other.position - _owner.position).magnitude / _owner.Speed;
         return _calCharacterHeaderAvoidVec(other.position + other.velocity * t);
 	}
 
@@ -128,7 +128,7 @@ public class SoldierSteer
 		if (length > 2.0f) {
 			return _calCharacterAvoidVec(pos);
 		}
-		Vector2 vec = dis * _owner.speed / 2.0f;
+		Vector2 vec = dis * _owner.Speed / 2.0f;
 		return vec - _owner.velocity;
 	}
 
@@ -214,7 +214,7 @@ public class SoldierSteer
 
 	Vector2 _calDownVec(Vector2 charPos)
 	{
-		return charPos * _owner.speed;
+		return charPos * _owner.Speed;
 	}
 
 	/// <summary>
@@ -227,7 +227,7 @@ public class SoldierSteer
         if (Mathf.Abs(pos.x - height) < DOWN_DISTANCE_L) return Vector2.zero;
 
         Vector2 tempPos = new Vector2(height, _owner.position.y + _owner.velocity.y * Time.deltaTime);
-        Vector2 dir = (tempPos - _owner.position).normalized * _owner.speed;
+        Vector2 dir = (tempPos - _owner.position).normalized * _owner.Speed;
         return dir;
 	}
 	
@@ -242,7 +242,7 @@ public class SoldierSteer
 			return Vector2.zero;
 		}
 		
-        Vector2 steer = -downDir * (down2 - dot) * _owner.speed * Mathf.Max(0, _owner.velocity.y);
+        Vector2 steer = -downDir * (down2 - dot) * _owner.Speed * Mathf.Max(0, _owner.velocity.y);
 		return steer;
 	}
 
@@ -365,7 +365,7 @@ public class SoldierSteer
             _accumulateSteering(temp, ref _steering, ref maxm);
         }
 
-        _owner.velocity = Vector2.ClampMagnitude(_owner.velocity + _steering * Time.deltaTime, _owner.speed);
+        _owner.velocity = Vector2.ClampMagnitude(_owner.velocity + _steering * Time.deltaTime, _owner.Speed);
         if ((_steerFlag & FLAG_DOUBLE_JUMP_SWING) > 0)
         {
             _changeGravityVelocity(_swingInput);
@@ -461,6 +461,19 @@ public class SoldierSteer
     /// The getter re-normalizes because a mean of unit vectors can be shorter than 1. The setter
     /// clears the filter so old directions stop weighing in.
     /// </summary>
+    // 短名
+    public Vector2 F { get { return normalizedVelocity; } }
+    public Vector2 forward { get { return normalizedVelocity; } }
+    public Vector2 m_Dir { get { return normalizedVelocity; } }
+    public bool A { get { return isCollideLeft; } }
+    public void ecc(float upX, float upY) { AvoidWallAndGrids(upX, upY); }
+    public void ecg(Vector2 friction) { KeepFriction(friction); }
+    public void ebx(Vector2 pos) { AvoidPathSimple(pos); }
+    public void ecf() { Pull(); }
+    public void B(float t) { KeepJumpSwing(t); }
+    public void C(float down) { KeepDoubleJumpSwing(down); }
+    public void MoveToOppPos() { KeepGravityDown(); }
+
     public Vector2 normalizedVelocity { get { return _filterNormalizedVelocity.normalized; } set { _filterNormalizedVelocity = _normalizedVelocity = value; _velocityFilter.Clear(); } }
     public Vector2 steering { get { return _steering; } }
     public bool isCollideLeft { get { return _isCollideLeft; } }

@@ -167,6 +167,7 @@ namespace LocalUtils
             Enable,
             Disable,
             Ended,
+            NotReached,
         }
 
         private float[]         points;
@@ -191,7 +192,7 @@ namespace LocalUtils
             this.points[3] = float.MaxValue;
         }
 
-        public FrameTest(int[] startFrame, int[] endFrame, int frameRate)
+        public FrameTest(int[] startFrame, int[] endFrame, int frameRate = 30)
         {
             int frmCnt = startFrame.Length;
             if ( frmCnt == 0 )
@@ -295,7 +296,7 @@ namespace LocalUtils
                 {
                     Utils.SetTimeScale(1f);
                     // The end notice is sent only on the final matching stop, not from Clear.
-                    MsgCenterT<int>.instance.Broadcast( MsgType.SlowTimeEnd, null );
+                    MsgCenterT<int>.instance.Broadcast( (int)MsgType.SlowTimeEnd, null );
                 }
             }
         }

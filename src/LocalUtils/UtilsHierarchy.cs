@@ -71,5 +71,13 @@ namespace LocalUtils
     {
       return float.IsNaN(f);
     }
+
+    /// <summary>
+    /// 同 ToVec2
+    /// </summary>
+    public static UnityEngine.Vector2 x_2d (this UnityEngine.Vector3 v)
+    {
+      return ToVec2(v);
+    }
   }
 }
