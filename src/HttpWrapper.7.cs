@@ -110,7 +110,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		
 		req.alwaysAttackWuJiang.AddRange(wujiangList);
 		
-		HttpRequest<AlwaysAttackStartResp>(CommandId.CMD_ALWAYS_ATTACK_START, req, onFinished);
+		HttpRequest<AlwaysAttackStartReq, AlwaysAttackStartResp>(CommandId.CMD_ALWAYS_ATTACK_START, req, onFinished);
 	}
 	
 	/// <summary>
@@ -145,7 +145,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		// this runs.
 		request.allPowerResult = CalcAllPowerResult(FightManager.campStats[camp], allAttackPowerPercent, allDefensePowerPercent, allHpPowerPercent);
 		
-		HttpRequest<AlwaysAttackBattleEndRespEx>(CommandId.CMD_ALWAYS_ATTACK_BATTLE_END, request, delegate(AlwaysAttackBattleEndRespEx resp) {
+		HttpRequest<AlwaysAttackBattleEndRequestEx, AlwaysAttackBattleEndRespEx>(CommandId.CMD_ALWAYS_ATTACK_BATTLE_END, request, delegate(AlwaysAttackBattleEndRespEx resp) {
 			playerInfo.CopyFrom(resp.playerInfo);
 			var alwaysAttackInfo = alwaysAttackCache.UpdateAlwaysAttackInfo(resp.alwaysAttackInfo);
 			
@@ -249,7 +249,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 		});
 	}
 	
-	public void ClickMailAttachment(PlayerMail mail, System.Action<int> onFinished)
+	public void ClickMailAttachment(PlayerMailInfo mail, System.Action<int> onFinished)
 	{
 		var req = new ClickMailAttachmentReq();
 		req.mail = mail;
@@ -721,11 +721,11 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 	/// </summary>
 	public void LoginGame(string deviceIdParam, System.Action<UserLoginResponse> onFinished, System.Action onError = null)
 	{
-		var req = new com.game.module.http.UserLoginRequest();
+		var req = new UserLoginRequest();
 		
 		req.deviceId = deviceIdParam;
 		
-		Post<com.game.module.http.UserLoginRequest, com.game.module.http.UserLoginResponse>(CommandId.CMD_LOGIN, req, delegate(string error, com.game.module.http.UserLoginResponse resp) {
+		Post<UserLoginRequest, UserLoginResponse>(CommandId.CMD_LOGIN, req, delegate(string error, UserLoginResponse resp) {
 			if (error == null) {
 				if (onFinished != null) { onFinished(resp); }
 			} else {
@@ -757,5 +757,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>{
 			
 			if (onFinished != null) { onFinished(resp); }
 		});
+	}
+
+	// 无请求参数的命令
+	void HttpRequest<RespT>(string cmd, System.Action<RespT> onFinished)
+	{
+		HttpRequest<ServerAccept, RespT>(cmd, new ServerAccept(), onFinished);
+	}
+
+	// 回复不带 ObjPackage
+	void Post<ReqT, RespT>(string cmd, ReqT req, OnServerResponse<RespT> onResponse)
+	{
+		SingletonBehaviour<HttpBehaviour>.instance.Request<ReqT, RespT>(cmd, req, onResponse);
 	}
 }
