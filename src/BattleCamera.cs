@@ -207,6 +207,26 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 
 		static Dictionary<LevelBehaviour.Mode, CamRotation> m_map;
 
+		// 读取配置文件：每行一个关卡模式
+		static CamRotationInfo()
+		{
+			IResTable strReader = ResTableContainer.GetTable(fileName);
+
+			m_map = new Dictionary<LevelBehaviour.Mode, CamRotation>();
+
+			string[] modes = strReader.GetCol(c_levelMode);
+			for (int i = 0; i < modes.Length; i++)
+			{
+				CamRotation info = new CamRotation();
+				info.minXAngle = float.Parse(strReader.Get(modes[i], c_minX));
+				info.minYAngle = float.Parse(strReader.Get(modes[i], c_minY));
+				info.maxXAngle = float.Parse(strReader.Get(modes[i], c_maxX));
+				info.maxYAngle = float.Parse(strReader.Get(modes[i], c_maxY));
+				info.tweenType = Utils.ParseEnum<TweenType>(strReader.Get(modes[i], c_tweenType));
+				m_map[(LevelBehaviour.Mode)int.Parse(modes[i])] = info;
+			}
+		}
+
 		public static bool IsContain(LevelBehaviour.Mode mode)
 		{
 			return m_map.ContainsKey(mode);
@@ -237,6 +257,12 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
         public static string c_distanceMax;
 
 		static Dictionary<LevelBehaviour.Mode, CamZoom> m_map;
+
+		// 没有表名，所以没有缩放配置
+		static CamZoomInfo()
+		{
+			m_map = new Dictionary<LevelBehaviour.Mode, CamZoom>();
+		}
 
 		public static bool IsContain(LevelBehaviour.Mode mode)
 		{
@@ -1139,9 +1165,9 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
     public void A(Soldier target) { OnCloseUpTargetWillDestroy(target); }
 
     /// <summary>
-    /// 受击震屏：shake 是时长（秒），strength 是幅度
+    /// 受击震屏：seconds 秒，幅度 strength
     /// </summary>
-    public void dzw(string shake, float strength) { WinnerShake(strength, Utils.TryParse(shake, 0f)); }
+    public void dzw(float seconds, float strength) { WinnerShake(strength, seconds); }
 
     public void Deactivate() { Off(); }
     public void D() { Off(); }

@@ -114,14 +114,14 @@ public sealed partial class Soldier : AnimationBehaviour
 	private Transform mBodyParent { get { return bodyBone; } }
 	private Transform mFootLParent { get { return footL; } }
 	private Transform mFootRParent { get { return footR; } }
-	private Soldier mEventDispatcher { get { return this; } }
+	private AudioSource mEventDispatcher { get { return sound; } }
 	private Skill mSkillDbg_triggerBreakSkill1 { get { return skillManager.Active; } }
 	private Vector2 offset { get { return Vector2.zero; } }
 	private List<Soldier> mTargeted = new List<Soldier>();
 
-	private static void DispatchShake(Soldier dispatcher, string shake, float percent = 1f)
+	private static void DispatchShake(AudioSource source, string clipName, float time = 0f)
 	{
-		SingletonBehaviour<BattleCamera>.instance.dzw(shake, percent);
+		setFx(source, clipName, time);
 	}
 
 	/// <summary>
@@ -266,8 +266,8 @@ public sealed partial class Soldier : AnimationBehaviour
 		public void TutoredUpdate(int damage) { AddTriggerByDamage(damage); }
 		public void UpdatePassiveAffectorUntouched() { UpdateTriggerByTime(); }
 		public void GetPassivePerformance(out float phyDam, out float skillDam, out float divisor) { CalcAvgDamage(out phyDam, out skillDam, out divisor); }
-		public void RegisterAttackEffect() { PlayHitCameraShake(); }
-		public void PlayAttackSound() { Soldier.A(mSoldier.aea, S, agx); }
+		public void RegisterAttackEffect() { playActionFxForMissileSprite(); }
+		public void PlayAttackSound() { PlayHitCameraShake(); }
 		private void sendBuffFyi(Soldier target) { mSoldier.PlayFlyBuffSkillFyi(target); }
 		private void addHpLifeWhenTargetIsAlly(Soldier target) { ShowImpactFx(target); }
 

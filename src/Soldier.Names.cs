@@ -190,7 +190,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	public void Die() { EasyCoroutine(RoutineId_Soldier.D); }
 	public void Highlight(float intensity) { SetLocalIntensity(intensity); }
 	public void ResetSoldier() { ReturnToPool(); }
-	public void Release() { Destroy(); }
+	public void Release() { ReturnToPool(); }
 	public void PlayAnimation(int id, Action<AnimationState> startTag, Func<AnimationState, bool> endTag, Action onFinish, bool isFxPlay, float aniSpeed) { AsyncPlayAni(id, startTag, endTag, onFinish, isFxPlay, aniSpeed); }
 	public bool isPlaying { get { return ValueValid(this) && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
@@ -299,13 +299,13 @@ public sealed partial class Soldier : AnimationBehaviour
 		internal ref int agc => ref hitActionFramesCount;
 		internal ref int agd => ref hitBodyFramesCount;
 		internal ref int agf => ref delaySkillOperation;
-		internal ref string agv => ref mSkActionFxName;
-		internal float agx;
+		internal ref string agv => ref mBodyMeshMatName;
+		internal ref float agx => ref mLauchFxSpeedPercent;
 		private ref HitReactionType agy => ref mHitReactionType;
 		internal ref float agz => ref mHitReactionRadius;
 		private ref DieType aha => ref mDieHitType;
-		internal ref float ahb => ref mHitCameraShakePercent;
-		internal ref string ahc => ref mHitCameraShake;
+		internal ref float ahb => ref mDieHitSpeed;
+		internal ref float ahc => ref mDieHitTime;
 		internal ref ISkillCollider ahd => ref mSkillCollider;
 		internal ref FlyBinder ahe => ref mFlyBinder;
 		internal ref bool ahf => ref mIsWorldFlyBinder;
@@ -328,14 +328,14 @@ public sealed partial class Soldier : AnimationBehaviour
 		internal ref float aia => ref mBodyActionBoxZ;
 		internal ref float aib => ref mBodyActionOffX;
 		internal ref float aic => ref mBodyActionOffY;
-		internal ref string P => ref mHitBodyFxPrefabName;
-		internal ref string Q => ref mBodyActionFxPrefabName;
-		internal ref string R => ref mHitFxPrefabName;
-		internal ref string S => ref mBodyCircleSFXPrefab;
-		internal ref string T => ref mHitFxPrefabName;
-		internal ref string U => ref mHitBodyFxPrefabName;
+		internal ref string P => ref mAreaBodyFxPrefabName;
+		internal ref string Q => ref mFootFxPrefabName;
+		internal ref string R => ref mHitBodyFxPrefabName;
+		internal ref string S => ref mLauchFxAngleDir;
+		internal ref string T => ref mPassiveCameraShakeRes;
+		internal ref string U => ref mBodyCircleSFXPrefab;
 		internal ref string V => ref mBodyActionFxPrefabName;
-		internal ref string W => ref mAreaBodyFxPrefabName;
+		internal ref string W => ref mHitFxPrefabName;
 		internal ref Vector2 m_TargetPos => ref mTargetPos;
 		public Soldier owner { get { return mSoldier; } }
 		public Soldier adder { get { return mSoldier; } }

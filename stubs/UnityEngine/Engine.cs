@@ -19,8 +19,8 @@ namespace UnityEngine
         /// <summary>Writable folder for PlayerPrefs and downloads (Application.persistentDataPath).</summary>
         public static string PersistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), ".persistent");
 
-        /// <summary>Called once per frame after physics; the battle's trigger checks hook in here.</summary>
-        public static event Action FixedStep;
+        /// <summary>Called once per frame; the trigger checks of Physics run here.</summary>
+        public static event Action FixedStep = Physics.StepTriggers;
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -168,6 +168,7 @@ namespace UnityEngine
             ticking.Clear();
             while (posted.TryDequeue(out _)) { }
             Scheduler.Clear();
+            Physics.Reset();
             Resources.ClearCache();
             PlayerPrefs.Reload();
             Input.Clear();
