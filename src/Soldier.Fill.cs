@@ -201,6 +201,21 @@ public sealed partial class Soldier : AnimationBehaviour
 		ChangeTintColorLightState(isStart);
 	}
 
+	// 战斗界面用的
+	public bool IsHero { get { return skillManager.Active != null; } }
+	public bool needDeBuff { get { return skillManager.Active != null && skillManager.Active.IsAimSelected; } }
+	public WujiangType wujiangType { get { return (WujiangType)ActorType; } }
+	public ESoldierType soldierType { get { return (ESoldierType)ActorType; } }
+	private int ActorType { get { return Utils.TryParse(ResTableContainer.Get("actor").Get(name, ResTableContainer.actorType), 0); } }
+
+	public void CurrentSkill()
+	{
+		if (skillManager.Active != null)
+		{
+			skillManager.Active.Trigger();
+		}
+	}
+
 	private sealed class MinLifeSoldierSearcher
 	{
 		public bool mMax;

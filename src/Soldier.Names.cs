@@ -194,6 +194,25 @@ public sealed partial class Soldier : AnimationBehaviour
 	public void PlayAnimation(int id, Action<AnimationState> startTag, Func<AnimationState, bool> endTag, Action onFinish, bool isFxPlay, float aniSpeed) { AsyncPlayAni(id, startTag, endTag, onFinish, isFxPlay, aniSpeed); }
 	public bool isPlaying { get { return ValueValid(this) && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
+	// 战斗界面用的名字
+	public float Height { get { return CurrentHeight; } }
+	public int HP { get { return MaxLife; } }
+	public int hp { get { return MaxLife; } }
+	public int totalHp { get { return MaxLife; } }
+	public int MP { get { return Life; } }
+	public int realHp { get { return Life; } }
+	public int currentHp { get { return Life; } }
+	public int Type { get { return (int)Camp; } }
+	public CampType caimp { get { return Camp; } }
+	public bool isBoss { get { return myIsMainBossRole; } }
+	public bool isActive { get { return IsBossDead; } }
+	public bool Alive { get { return IsBossDead; } }
+	public float nuqi { get { return CurSkillReqPower; } }
+	public float PerSkillCD { get { return CurSkillReqPower; } }
+	public string nuqiName { get { return CurSkillName; } }
+	public bool SkillRoundReady { get { return IsWaitingForAtk; } }
+	public int star { get { return Star; } }
+
 	private sealed partial class DubManager
 	{
 		private ref AudioClip aiz => ref clip1;

@@ -128,8 +128,8 @@ public class prologueUIManager : UIManager
 
 		// A soldier with M set is treated as the boss, unless its A is REFERENCE_ONEWJ; the boss
 		// bar opens only once.
-		if(soldier.A != ESoldierType.REFERENCE_ONEWJ){
-			if (soldier.M == true) {
+		if(soldier.soldierType != ESoldierType.REFERENCE_ONEWJ){
+			if (soldier.isBoss == true) {
 				if (boss.activeSelf == false) {
 					OnBoss (soldier);
 				}
@@ -137,13 +137,13 @@ public class prologueUIManager : UIManager
 		}
 
 		// The HUD offset is F plus 0.2, raising the text slightly above that height.
-		float adjusttype = soldier.F + 0.2f;
+		float adjusttype = soldier.Height + 0.2f;
 
         HUDText dec = SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", adjusttype, 16);
 
-		if(soldier.A != ESoldierType.REFERENCE_ONEWJ){
-			if (soldier.M == true) {
-		        HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.D, soldier.A ,soldier.C}, adjusttype, typeof(HudBloodTitle));
+		if(soldier.soldierType != ESoldierType.REFERENCE_ONEWJ){
+			if (soldier.isBoss == true) {
+		        HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.HP, soldier.soldierType ,soldier.MP}, adjusttype, typeof(HudBloodTitle));
 			}
 		}
     }
@@ -198,7 +198,7 @@ public class prologueUIManager : UIManager
     private void DecreaseBossBlood()
     {
         // C over the total taken at boss entry, e.g. 300 of 1200 gives a quarter-full bar.
-        bossXue.fillAmount = bossSoldier.C / (float)bossTotalHp;
+        bossXue.fillAmount = bossSoldier.currentHp / (float)bossTotalHp;
     }
 
     private IEnumerator ShowBoss()
@@ -207,7 +207,7 @@ public class prologueUIManager : UIManager
 
         // Polls every frame while R is true and hides the bar once it turns false or the window is
         // disabled.
-        while (bossSoldier.R == true && enabled)
+        while (bossSoldier.isActive == true && enabled)
         {
             DecreaseBossBlood();
 
@@ -219,12 +219,12 @@ public class prologueUIManager : UIManager
 
     private IEnumerator BossNuqi()
     {
-        for (; bossSoldier.R == true && enabled; )
+        for (; bossSoldier.isActive == true && enabled; )
         {
 			// Only rewrites the fill when it differs by more than 0.02, avoiding a redraw each
 			// frame.
-			if(!LocalUtils.Utils.Equals(bossNuqi.fillAmount,bossSoldier.C,0.02f))
-            bossNuqi.fillAmount = bossSoldier.C;
+			if(!LocalUtils.Utils.Equals(bossNuqi.fillAmount,bossSoldier.nuqi,0.02f))
+            bossNuqi.fillAmount = bossSoldier.nuqi;
 
             yield return null;
         }
@@ -236,7 +236,7 @@ public class prologueUIManager : UIManager
 
         bossSoldier = (Soldier)obj;
         // Total HP is captured once at entry; later changes to D do not rescale the bar.
-        bossTotalHp = bossSoldier.D;
+        bossTotalHp = bossSoldier.totalHp;
 
         bossXue.fillAmount = 1.0f;
 
@@ -245,7 +245,7 @@ public class prologueUIManager : UIManager
         bossName.text = ResTableFullNameWrapper.GetItem("actor", bossSoldier.name, "title");
         AtlasHelper.BindDropSprite(bossIcon, bossSoldier.name);
 
-        if (string.IsNullOrEmpty(bossSoldier.A) == false)
+        if (string.IsNullOrEmpty(bossSoldier.nuqiName) == false)
         {
             // Started by name so StopCoroutine by the same name can cancel an earlier run before
             // restarting.
