@@ -207,6 +207,26 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 
 		static Dictionary<LevelBehaviour.Mode, CamRotation> m_map;
 
+		// 读取配置文件：每行一个关卡模式
+		static CamRotationInfo()
+		{
+			IResTable strReader = ResTableContainer.GetTable(fileName);
+
+			m_map = new Dictionary<LevelBehaviour.Mode, CamRotation>();
+
+			string[] modes = strReader.GetCol(c_levelMode);
+			for (int i = 0; i < modes.Length; i++)
+			{
+				CamRotation info = new CamRotation();
+				info.minXAngle = float.Parse(strReader.Get(modes[i], c_minX));
+				info.minYAngle = float.Parse(strReader.Get(modes[i], c_minY));
+				info.maxXAngle = float.Parse(strReader.Get(modes[i], c_maxX));
+				info.maxYAngle = float.Parse(strReader.Get(modes[i], c_maxY));
+				info.tweenType = Utils.ParseEnum<TweenType>(strReader.Get(modes[i], c_tweenType));
+				m_map[(LevelBehaviour.Mode)int.Parse(modes[i])] = info;
+			}
+		}
+
 		public static bool IsContain(LevelBehaviour.Mode mode)
 		{
 			return m_map.ContainsKey(mode);
@@ -237,6 +257,12 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
         public static string c_distanceMax;
 
 		static Dictionary<LevelBehaviour.Mode, CamZoom> m_map;
+
+		// 没有表名，所以没有缩放配置
+		static CamZoomInfo()
+		{
+			m_map = new Dictionary<LevelBehaviour.Mode, CamZoom>();
+		}
 
 		public static bool IsContain(LevelBehaviour.Mode mode)
 		{
@@ -1113,4 +1139,42 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
         m_closeupTarget = null;
         m_closeupTarget2 = Utils.Infinity;
     }
+
+    /// <summary>
+    /// 视口点 viewport 的视线与地面 y = 0 的交点
+    /// </summary>
+    private Vector3 GroundPoint(Vector3 viewport)
+    {
+        Ray ray = camera.ViewportPointToRay(viewport);
+        float enter;
+        new Plane(Vector3.up, 0).Raycast(ray, out enter);
+        return ray.GetPoint(enter);
+    }
+
+    // 画面左边中点、左上角落在地面上的点；halfWidth 是地面可见深度（Z）的一半
+    public Vector3 halfLeft { get { return GroundPoint(new Vector3(0f, 0.5f, 0f)); } }
+    public Vector3 farLeft { get { return GroundPoint(new Vector3(0f, 1f, 0f)); } }
+    public float halfWidth { get { return m_zDistanceMax; } }
+    public Vector3 CurrentCameraPos { get { return transform.position; } }
+
+    public void PreLevelStart(LevelBehaviour.Mode levelMode) { OnDataLoaded(levelMode); }
+    public void StartToWatch() { On(); }
+    public void SetLevelCameraFollow() { StartCamera(); }
+    public void SectionSlow(float timeScale, float seconds, Action<float> ondone) { DoTransFocus(timeScale, seconds, ondone); }
+    public void MoveAway(float to, float speed, TweenType tweenType) { DoTrans(to, speed, tweenType, true, null); }
+    public void A(Soldier target) { OnCloseUpTargetWillDestroy(target); }
+
+    /// <summary>
+    /// 受击震屏：seconds 秒，幅度 strength
+    /// </summary>
+    public void dzw(float seconds, float strength) { WinnerShake(strength, seconds); }
+
+    public void Deactivate() { Off(); }
+    public void D() { Off(); }
+    public void E() { On(); }
+    public void DisableCamera() { Off(); }
+    public void SwitchTo2DCamera() { Off(); }
+    public void LookAtHero() { Off(); }
+    public void RegainPosition() { Off(); }
+    public void SetMenuSplitMode() { Off(); }
 }
