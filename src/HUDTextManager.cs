@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using LocalUtils;
 
 /// <summary>
 /// Keeps one HUDText per target object and reuses it when the same target is bound again.
@@ -14,7 +15,7 @@ public class HUDTextManager : SingletonBehaviour<HUDTextManager> {
     protected override void Awake()
     {
         base.Awake();
-        hudCamera = gameObject.layer.FindCameraForLayer();
+        hudCamera = Utils.FindCameraForLayer(gameObject.layer);
         HudTextDict = new System.Collections.Generic.Dictionary<GameObject, HUDText>();
     }
 

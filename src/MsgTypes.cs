@@ -66,3 +66,11 @@ public partial class MsgCenterT<TMessage>
 		SET_BOSS = GlobalMsgT.Battle_Boss_Enter,
 	}
 }
+
+public static class GameCommon
+{
+	public enum TipType
+	{
+		LevelLoaded = (int)MsgTypeInLevelBehaviour.SendWD,
+	}
+}

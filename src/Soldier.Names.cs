@@ -212,6 +212,9 @@ public sealed partial class Soldier : AnimationBehaviour
 	public string nuqiName { get { return CurSkillName; } }
 	public bool SkillRoundReady { get { return IsWaitingForAtk; } }
 	public int star { get { return Star; } }
+	public int Weak { get { return HP; } }
+	public int Guard { get { return Type; } }
+	public int OriWeak { get { return MP; } }
 
 	private sealed partial class DubManager
 	{

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using LocalUtils;
 
 /// <summary>
 /// Scripted opening battle: builds hero cards, floating damage text and the boss bar from battle
@@ -284,7 +285,7 @@ public class prologueUIManager : UIManager
             
             for (int i = 0; i < infos.Length; i++)
             {
-                infos[i].B = 5; 
+                infos[i].AtkSpeed = 5; 
 
                 GameObject go = cache.CreateObject("ui_item_battlewujiang", false) as GameObject;
 

@@ -137,7 +137,7 @@ public class pvpbattleUIManager : BattleBaseUIManager {
 
         var soldier = (Soldier)obj;
 
-        if(soldier.caimp == CampType.my)
+        if(soldier.caimp == Soldier.CampType.my)
         {
             mySoldiers.Add(soldier);
             // Each bar's denominator is the sum of D over all soldiers added for that side; a side
@@ -157,7 +157,7 @@ public class pvpbattleUIManager : BattleBaseUIManager {
 
         var soldier = (Soldier)((object[])obj)[0];
 
-        if(soldier.caimp == CampType.my)
+        if(soldier.caimp == Soldier.CampType.my)
         {
             int my = 0;
             // The sum of current C over the side is recomputed each hit, so the fill is the share

@@ -24,8 +24,8 @@ public class BattleTests : GameTest
         { "dub_res", "actorFullName,c1,d1\n" },
         { "wujiangfx", "wujiang,head,chest,shoulderL,shoulderR,waist,forearmL,forearmR\n" },
         { "equip_mod", "equipFullName,modFullName,matFullName,fxName\nequipbt_dao,mod_equipbt_dao,,\n" },
-        { "skill_res", "skillFullName,prepareActionFullName\n" },
-        { "skill_buff_res", "buffId,fxFullName,posId,tip\n" },
+        { "skill_res", "skillFullName,c0,c1,c2,c3,c4,c5,c6,c7,c8,c9,c10,c11,c12,c13,c14,c15,c16,c17,c18,c19,c20,c21,c22,c23,c24,c25,c26,c27,c28,c29,c30,c31,c32,c33,c34,c35,c36,c37,c38,c39,c40,c41,c42,c43,c44\nskill_jobbt_poison,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,\nskill_jobbt_rally,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,\n" },
+        { "skill_buff_res", "buffId,fxFullName,posId,tip\n0,,,atk\n" },
         { "spec_fx_res", "id,fxFullName\n0,\n1,\n2,\n3,\n4,\n5,\n6,\n7,\n8,\n9,\n10,\n" },
         { "scene_fx", "fxName,fx1,fx2\n" },
         { "gameover", "name,beginSlowF\n" },
@@ -33,6 +33,7 @@ public class BattleTests : GameTest
     };
 
     readonly List<object[]> hpChanges = new List<object[]>();
+    readonly List<KeyValuePair<GameObject, FightHUDInfoType>> huds = new List<KeyValuePair<GameObject, FightHUDInfoType>>();
     readonly List<Soldier> dead = new List<Soldier>();
     BattleEndInfo end;
 
@@ -64,7 +65,7 @@ public class BattleTests : GameTest
         SysDelegate.loadResRoot = (name, decode) => root;
         ResTableContainer.Reset();
         ResTableContainer.Init();
-        GlobalDelegate.showFightHUDText = (target, camp, fromLeft, type, val) => { };
+        GlobalDelegate.showFightHUDText = (target, camp, fromLeft, type, val) => huds.Add(new KeyValuePair<GameObject, FightHUDInfoType>(target, type));
 
         GameObject init = new GameObject("InitManager");
         init.AddComponent<ResourceManager>();
@@ -105,29 +106,48 @@ public class BattleTests : GameTest
         return w;
     }
 
-    static LevelInfo Duel()
+    /// <summary>A PVP level: the player's warriors side by side at z -10, the enemy's at z 10.</summary>
+    static LevelInfo Level(bool offensive, List<WarriorData> players, params WarriorData[] enemies)
     {
         LevelInfo info = new LevelInfo();
         info.mode = (int)LevelBehaviour.Mode.PVP;
         info.randomSeed = 7;
         info.map = new MapInfo { name = "btcastle", fxName = "none", roadWidth = 10 };
-        info.playerWarrior.Add(SwordFighter());
-        info.enemyWarrior.Add(SwordFighter());
-        info.playerFlockData = new FlockData { typeId = 0, dirY = 1f, isOffensive = true };
-        info.playerFlockData.warriorId.Add(0);
-        FlockData enemy = new FlockData { typeId = 3, dirY = -1f, isOffensive = true };
+        info.playerWarrior.AddRange(players);
+        info.enemyWarrior.AddRange(enemies);
+        info.playerFlockData = new FlockData { typeId = 0, dirY = 1f, isOffensive = offensive };
+        FlockData enemy = new FlockData { typeId = 3, dirY = -1f, isOffensive = offensive };
         enemy.warriorId.Add(-1);
-        enemy.warriorId.Add(0);
+        for (int i = 0; i < players.Count; i++) info.playerFlockData.warriorId.Add(i);
+        for (int i = 0; i < enemies.Length; i++) enemy.warriorId.Add(i);
         info.enemyFlockData.Add(enemy);
         return info;
+    }
+
+    static LevelInfo Duel(WarriorData player, WarriorData enemy)
+    {
+        return Level(true, new List<WarriorData> { player }, enemy);
+    }
+
+    /// <summary>A skill that, on entering battle, puts buff id on the allies of the given target type.</summary>
+    static SkillData BeginBuff(string name, int target, int buff, int context, int milliseconds)
+    {
+        SkillData skill = new SkillData { name = name, triggerType = SkillData.TRIGGER_BEGIN };
+        skill.enbuffs.AddRange(new[] { target, buff, context, milliseconds });
+        return skill;
+    }
+
+    void Fight(LevelInfo info, float seconds)
+    {
+        StartGame();
+        SingletonBehaviour<LevelBehaviour>.instance.StartSeqLevel(info, false);
+        for (float t = 0; t < seconds && end == null; t += 1f) Engine.Run(1f);
     }
 
     [Fact]
     public void PvpDuelIsFoughtWithWeaponHitsUntilOneSideDies()
     {
-        StartGame();
-        SingletonBehaviour<LevelBehaviour>.instance.StartSeqLevel(Duel(), false);
-        for (int i = 0; i < 60 && end == null; i++) Engine.Run(1f);
+        Fight(Duel(SwordFighter(), SwordFighter()), 60f);
 
         Assert.NotNull(end);
         Soldier loser = Assert.Single(dead);
@@ -137,5 +157,59 @@ public class BattleTests : GameTest
         List<object[]> onLoser = hpChanges.FindAll(c => c[0] == loser);
         Assert.True(onLoser.Count >= 3, "hits on the loser: " + onLoser.Count);
         Assert.All(onLoser, c => Assert.InRange((int)c[2], 90, 103));
+    }
+
+    [Fact]
+    public void DodgedHitsShowMissAndChangeNoLifeWhileCritsDealDouble()
+    {
+        WarriorData striker = SwordFighter();
+        striker.data.critRate = 500;
+        WarriorData dodger = SwordFighter();
+        dodger.data.dodgeRate = 400;
+        dodger.data.normalDamage = 1;
+        dodger.data.life = 3000;
+        Fight(Duel(striker, dodger), 20f);
+
+        GameObject target = SingletonBehaviour<LevelBehaviour>.instance.GetAliveSoldier(Soldier.CampType.B)[0].gameObject;
+        List<FightHUDInfoType> shown = huds.FindAll(h => h.Key == target).ConvertAll(h => h.Value);
+        List<int> damage = hpChanges.FindAll(c => ((Soldier)c[0]).gameObject == target).ConvertAll(c => (int)c[2]);
+        Assert.Contains(FightHUDInfoType.Miss, shown);
+        Assert.Equal(shown.Count - shown.FindAll(t => t == FightHUDInfoType.Miss).Count, damage.Count);
+        Assert.Contains(damage, d => d < 110);
+        Assert.Contains(damage, d => d > 180);
+    }
+
+    [Fact]
+    public void PoisonFromASkillTicksEverySecondUntilItsTimeRunsOut()
+    {
+        WarriorData caster = SwordFighter();
+        caster.skill.Add(BeginBuff("poison", 1, SkillData.BuffIds.poison, 500, 2500));
+        Fight(Level(false, new List<WarriorData> { caster }, SwordFighter()), 8f);
+
+        Soldier self = SingletonBehaviour<LevelBehaviour>.instance.GetAliveSoldier(Soldier.CampType.A)[0];
+        List<int> ticks = hpChanges.FindAll(c => c[0] == self).ConvertAll(c => (int)c[2]);
+        // context 500 of attack 100 is 50, less the 20 defence: 49 a second for 2.5 seconds.
+        Assert.Equal(new[] { 49, 49, 49 }, ticks);
+        Assert.Equal(300 - 3 * 49, self.Life);
+    }
+
+    [Theory]
+    [InlineData(SkillData.ENBUFF_TARGET_LOWEST_HP_RATE, 0)]
+    [InlineData(SkillData.ENBUFF_TARGET_LOWEST_HP, 1)]
+    public void BuffGoesToTheAllyTheTargetTypeChooses(int targetType, int chosen)
+    {
+        WarriorData low = SwordFighter();
+        low.data.life = 150;
+        low.data.totalLife = 600;
+        WarriorData hurt = SwordFighter();
+        hurt.data.life = 120;
+        hurt.data.totalLife = 150;
+        WarriorData caster = SwordFighter();
+        caster.skill.Add(BeginBuff("rally", targetType, SkillData.BuffIds.incAtk, 500, 2000));
+        Fight(Level(false, new List<WarriorData> { low, hurt, caster }, SwordFighter()), 3f);
+
+        List<Soldier> allies = SingletonBehaviour<LevelBehaviour>.instance.GetAliveSoldier(Soldier.CampType.A);
+        GameObject buffed = Assert.Single(huds.FindAll(h => h.Value == FightHUDInfoType.BUFF)).Key;
+        Assert.Equal(allies.Find(a => a.MaxLife == (chosen == 0 ? 600 : 150)).gameObject, buffed);
     }
 }
