@@ -408,6 +408,37 @@ public class AnimationBehaviour : CoroutineBehaviour
     AddAnimation(id, aniName, fadeLength, fxName);
   }
 
+  // 界面里的名字：BindAni 绑的是 1 号动画
+  public enum One
+  {
+    None = 1,
+  }
+
+  public void Play(int id, Action<AnimationState> startTag, Func<AnimationState, bool> endTag = null, Action onFinish = null, bool isFxPlay = true, float aniSpeed = 1f)
+  {
+    AsyncPlayAni(id, startTag, endTag, onFinish, isFxPlay, aniSpeed);
+  }
+
+  public void PlayOnce(int id, Action<AnimationState> startTag, Func<AnimationState, bool> endTag = null, Action onFinish = null, bool isFxPlay = true, float aniSpeed = 1f)
+  {
+    AsyncPlayAni(id, startTag, endTag, onFinish, isFxPlay, aniSpeed);
+  }
+
+  public void Play(int id, bool randomStart = false, bool isCrossFade = true)
+  {
+    PlayAni(id, randomStart, isCrossFade);
+  }
+
+  public void PlayCycle(int id, bool randomStart = false, bool isCrossFade = true)
+  {
+    PlayAni(id, randomStart, isCrossFade);
+  }
+
+  public void SetWrapMode(int id, bool randomStart, bool isCrossFade)
+  {
+    PlayAni(id, randomStart, isCrossFade);
+  }
+
   #region Animation dict
 
   public bool IsInDict(int id)
