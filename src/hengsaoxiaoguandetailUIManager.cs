@@ -179,9 +179,9 @@ public class hengsaoxiaoguandetailUIManager : UIManager
 					() => {
 						ReturnBack(gameObject, 
 							() => {
-								MsgCenterT<int>.instance.Broadcast((int)MessageID.FormationFight, 
+								MsgCenterT<int>.instance.Broadcast((int)MessageID.FormationFight, new object[] {
 						          formation.checkWuJiangName(1), formation.checkWuJiangName(2), 
-						          formation.checkWuJiangName(3), formation.checkWuJiangName(4));
+						          formation.checkWuJiangName(3), formation.checkWuJiangName(4) });
 							});
 					});
 			}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using LocalUtils;
 
 /// <summary>
 /// Scripted opening battle: builds hero cards, floating damage text and the boss bar from battle
