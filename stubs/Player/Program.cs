@@ -1,7 +1,6 @@
 // Plain stand-in for the host program (the Unity player): points the data folders, runs the frame loop and reads
-// one command a line on standard input: wait <seconds>, quit.
+// one command a line on standard input (see Device): screen, click <path>, input <path> <text>, wait <seconds>, quit.
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -13,15 +12,7 @@ static class Program
         Engine.DataPath = Path.Combine(root, "Assets");
         Engine.PersistentDataPath = Path.Combine(root, ".persistent");
         Engine.Step();
-        string line;
-        while ((line = Console.In.ReadLine()) != null)
-        {
-            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) continue;
-            if (words[0] == "quit") break;
-            if (words[0] == "wait") Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
-            else Console.WriteLine("unknown command: " + words[0]);
-        }
+        Device.Run(Console.In, Console.Out);
         Engine.Quit();
         return 0;
     }
