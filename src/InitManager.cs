@@ -18,6 +18,7 @@ public class InitManager : SingletonBehaviour<InitManager>
 		// CodeHelper creates the ResourceManager that InitScene reads.
 		gameObject.AddComponent<CodeHelper>();
 		gameObject.AddComponent<Localization>();
+		gameObject.AddComponent<AtlasManager>();
 		gameObject.AddComponent<ReachWrapper>();
 
 		initScene = new InitScene();

@@ -85,12 +85,6 @@ public class InitScene {
 		
 		// InitObjectCache
 		ObjectCache loader = gameObject.AddComponent<ObjectCache>();
-
-		// InitLocalization
-		Localization local = gameObject.AddComponent<Localization>();
-
-		// InitAtlas
-		AtlasManager atlas = gameObject.AddComponent<AtlasManager>();
 		
 		// InitMsgCenter
 		MsgCenter msg = gameObject.AddComponent<MsgCenter>();
