@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Battles of the placeholder sword fighter (Assets/Resources/art: mod_jobbt_dao, @jobbt_*, mod_equipbt_dao,
+/// Battles of the placeholder fighters (Assets/Resources/art: mod_jobbt_dao, @jobbt_*, mod_equipbt_dao, fx_bt_arrow,
 /// scene_btcastle), built the way LevelBehaviour builds them; the tables are made here.
 /// </summary>
 public class BattleTests : GameTest
@@ -13,9 +13,9 @@ public class BattleTests : GameTest
 
     static readonly Dictionary<string, string> tables = new Dictionary<string, string>
     {
-        { "actor", "actorName,job,modName\nbt_dao,jobbt,dao\n" },
+        { "actor", "actorName,job,modName\nbt_dao,jobbt,dao\nbt_gong,jobbt,dao\n" },
         { "actor_mod", "modFullName,allMatFullName,headMatFullName,bodyMatFullName\nmod_jobbt_dao,mat_bt_dao,,\n" },
-        { "actor_res", "actorName,fx0,fx1,fx2,fx16\n" },
+        { "actor_res", "actorName,fx0,fx1,fx2,fx16\nbt_gong,fx_bt_arrow,,,\n" },
         { "job", "jobName,range1StartF,range3StartF,melee1StartF,melee1EndF\njobbt,0,0,6,18\n" },
         { "jobbt_state", "state," + States + "\n" +
             "actionFullName,jobbt_atk,jobbt_atk,jobbt_atk,jobbt_hit,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_die,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_win,jobbt_run,jobbt_stand,jobbt_die,jobbt_atk\n" +
@@ -157,6 +157,21 @@ public class BattleTests : GameTest
         List<object[]> onLoser = hpChanges.FindAll(c => c[0] == loser);
         Assert.True(onLoser.Count >= 3, "hits on the loser: " + onLoser.Count);
         Assert.All(onLoser, c => Assert.InRange((int)c[2], 90, 103));
+    }
+
+    [Fact]
+    public void ArcherStrikesFirstWithArrowsAndWinsTheDuel()
+    {
+        WarriorData archer = SwordFighter();
+        archer.warriorName = "bt_gong";
+        archer.atkRange = 6f;
+        archer.rangeSpeed1 = 8f;
+        Fight(Duel(archer, SwordFighter()), 60f);
+
+        Soldier swordsman = Assert.Single(dead);
+        Assert.Equal(Soldier.CampType.B, swordsman.MyCampType);
+        Assert.True(end.isWin);
+        Assert.Same(swordsman, hpChanges[0][0]);
     }
 
     [Fact]
