@@ -162,7 +162,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	private AnimationState GetActionState(int id) { return GetAnimationState(id); }
 	private void AddState(int id, string aniName, float fadeLength, string fxName) { AddAnimation(id, aniName, fadeLength, fxName); }
 	private void AddHitFrame(int id, string aniName, float fadeLength) { AddAnimation(id, aniName, fadeLength); }
-	private void PlayOperation(int id, params object[] param) { EasyCoroutine(id, param); }
+	private void PlayOperation(int id, params object[] param) { SendMsgToAllPublicRoutine(id, param); }
 	private bool isRendering { get { return IsBossDead && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
 	// SoldierSteer、FlyBinder、HitListener 用的名字
