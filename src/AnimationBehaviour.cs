@@ -439,6 +439,11 @@ public class AnimationBehaviour : CoroutineBehaviour
     PlayAni(id, randomStart, isCrossFade);
   }
 
+  public void PlayPartialAni(int id, bool randomStart, bool isCrossFade)
+  {
+    PlayAni(id, randomStart, isCrossFade);
+  }
+
   #region Animation dict
 
   public bool IsInDict(int id)

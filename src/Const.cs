@@ -418,6 +418,30 @@ public enum ESaodangType
 	qunxiong = 3,
 }
 
+/// <summary>
+/// DropTableItem.type: where an item drops. 1-6 are the numbers dropGuideItem shows; the two sweep
+/// chains come after them.
+/// </summary>
+public enum EDropType : int
+{
+	PveXiaoGuan = 1,
+	LieZhuanXiaoGuan = 2,
+	Pvp = 3,
+	GoldTreasure = 4,
+	Jingji = 5,
+	Lilian = 6,
+	HengSaoXiaoGuan = 7,
+	QunXiongXiaoGuan = 8,
+}
+
+/// <summary>
+/// RankReq.rankType: which ranking the rank window loads.
+/// </summary>
+public enum ERankType : int
+{
+	WangZhe = 1,
+}
+
 public enum EmailType : int
 {
 	GONGGAO = 1,

@@ -102,7 +102,7 @@ public class HudTitleManager : SingletonBehaviour<HudTitleManager> {
     /// <summary>
     /// Targets without a title are ignored silently.
     /// </summary>
-    public void UpdateValue(GameObject targetGameObj, object[] pars) {
+    public void UpdateValue(GameObject targetGameObj, object[] pars = null) {
         if (!HudTextDict.ContainsKey(targetGameObj)) {
             return;
         }

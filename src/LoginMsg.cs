@@ -22,6 +22,9 @@ public class UserLoginRequest
 
     [ProtoMember(2, IsRequired = true)]
     public byte[] pwd;
+
+    [ProtoMember(3, IsRequired = true)]
+    public string deviceId;
 }
 
 [ProtoContract]

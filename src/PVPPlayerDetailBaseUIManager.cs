@@ -232,7 +232,7 @@ public class PVPPlayerDetailBaseUIManager : UIManager
                 {
                     // Titles follow PVPPlayerCamera, so this needs the camera made in DoEnable to
                     // still exist when loading finishes.
-                    var hudTitle = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(PVPPlayerCamera, obj, "ui_hud_pvpwuJianginfo", DropHelper.DropTitle(wuJiang.wuJiangName), wuJiang.level, wuJiang.star, 2.2f, typeof(HudWuJiangTitle));
+                    var hudTitle = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(PVPPlayerCamera, obj, "ui_hud_pvpwuJianginfo", new object[] { DropHelper.DropTitle(wuJiang.wuJiangName), wuJiang.level, wuJiang.star }, 2.2f, typeof(HudWuJiangTitle));
                     SingletonBehaviour<HudTitleManager>.instance.UpdateValue(obj);
 
                     DoAni(obj, infos);

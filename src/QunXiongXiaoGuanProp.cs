@@ -48,7 +48,7 @@ public class QunXiongXiaoGuanProp : MonoBehaviour
     /// </summary>
     public void BindValue(QunXiongXiaoGuanInfo xiaoGuan, Action<QunXiongXiaoGuanInfo> onXiaoGuanClick)
     {
-        var ResTbl = ResTableContainer.Get(EResTable.qunxiong);
+        var ResTbl = ResTableContainer.Get(QunXiongTbl.QunXiong_tbl);
         var key = QunXiongTbl.GetXiaoGuanKey(xiaoGuan.daguanId, xiaoGuan.id);
 
         var level = SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.Level;

@@ -599,6 +599,8 @@ public static class ResTableContainer
 
 	// Callers use these names for Init and GetTable.
 	public static void C() { Init(); }
+	// The battle's tables come from the same file.
+	public static void InitBattle() { Init(); }
 	public static IResTable Get(string tableName) { return GetTable(tableName); }
 	public static IResTable ecj(string tableName) { return GetTable(tableName); }
 	public static IResTable Instance(string tableName) { return GetTable(tableName); }

@@ -31,13 +31,13 @@ public class dropGuideItem : ListItemBase<DropSourceItem> {
             string title = ResTableFullNameWrapper.GetItem("pve_daguan", daguanKey, "title");
             return String.Format("【{0}】{1}", Localization.instance.Get("ZhuXian"), title);
         }
-        if (val.dropSource.type == (int) PVEType.HENG_SAO_PIN_BAN_PVE) {
+        if (val.dropSource.type == (int) EDropType.HengSaoXiaoGuan) {
             int seqID = int.Parse(val.dropSource.id1);
             var daGuanKey = HengSaoTbl.GetDaGuanKey(seqID);
             var title = ResTableFullNameWrapper.GetItem("hengsao", daGuanKey, "title");
             return String.Format("【{0}】", title);
         }
-        if (val.dropSource.type == (int)PVEType.QUN_XIONG_GUN_ZHU_PVE) {
+        if (val.dropSource.type == (int)EDropType.QunXiongXiaoGuan) {
             int seqID = int.Parse(val.dropSource.id1);
             var daGuanKey = QunXiongTbl.GetDaGuanKey(seqID);
             var title = ResTableFullNameWrapper.GetItem("qunxiong", daGuanKey, "title");
@@ -69,28 +69,28 @@ public class dropGuideItem : ListItemBase<DropSourceItem> {
     /// id1 and id2 must be numeric where parsed.
     /// </summary>
     public static string DropXiaoGuanTitle(DropSourceItem val) {
-        if (val.dropSource.type == (int)PVEType.PVE) {
+        if (val.dropSource.type == (int)EDropType.PveXiaoGuan) {
             int daguanID = int.Parse(val.dropSource.id1);
             int xiaoguanID = int.Parse(val.dropSource.id2);
             string xiaoguanKey = PVEHelper.GetXiaoGuanKey(daguanID, xiaoguanID);
             string xiaoguanTitle = ResTableFullNameWrapper.GetItem("pve_xiaoguan", xiaoguanKey, "title");
             return xiaoguanTitle;
         }
-        if (val.dropSource.type == (int)PVEType.HENG_SAO_PIN_BAN_PVE) {
+        if (val.dropSource.type == (int)EDropType.HengSaoXiaoGuan) {
             int daguanID = int.Parse(val.dropSource.id1);
             int xiaoguanID = int.Parse(val.dropSource.id2);
             string xiaoguanKey = HengSaoTbl.GetXiaoGuanKey(daguanID, xiaoguanID);
             string xiaoguanTitle = ResTableFullNameWrapper.GetItem("hengsao", xiaoguanKey, "title");
             return String.Format("【{0}】", xiaoguanTitle);
         }
-        if (val.dropSource.type == (int)PVEType.QUN_XIONG_GUN_ZHU_PVE) {
+        if (val.dropSource.type == (int)EDropType.QunXiongXiaoGuan) {
             int daguanID = int.Parse(val.dropSource.id1);
             int xiaoguanID = int.Parse(val.dropSource.id2);
             string xiaoguanKey = QunXiongTbl.GetXiaoGuanKey(daguanID, xiaoguanID);
             string xiaoguanTitle = ResTableFullNameWrapper.GetItem("qunxiong", xiaoguanKey, "title");
             return String.Format("【{0}】", xiaoguanTitle);
         }
-        if (val.dropSource.type == (int)PVEType.LIEZHUANPVE) {
+        if (val.dropSource.type == (int)EDropType.LieZhuanXiaoGuan) {
             string id = val.dropSource.id1;
             int level = int.Parse(val.dropSource.id2);
             string lieZhuanKey = PVEHelper.GetLieZhuanKey(id, level);

@@ -144,7 +144,7 @@ public class qunxiongUIManager : UIManager
     {
         if (daguan.info.islocked)
         {
-            var ResTbl = ResTableContainer.Get(EResTable.qunxiong);
+            var ResTbl = ResTableContainer.Get(QunXiongTbl.QunXiong_tbl);
             desp.text = ResTbl.Get(QunXiongTbl.GetDaGuanKey(daguan.info.id), "desp");
 
             //掉落物品最多显示4个,并且不重复。

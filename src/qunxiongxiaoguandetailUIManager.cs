@@ -83,7 +83,7 @@ public class qunxiongxiaoguandetailUIManager : UIManager
 
     private void LoadValue()
     {
-        var ResTbl = ResTableContainer.Get(EResTable.qunxiong);
+        var ResTbl = ResTableContainer.Get(QunXiongTbl.QunXiong_tbl);
 
         // Stars are cleared at zero so stars left over from an earlier stage do not stay on
         // screen.

@@ -275,7 +275,7 @@ public class summonUIManager : UIManager {
 	
 	string[] LoadAni(string characterName)
 	{
-		IResTable resTable = ResTableContainer.Get(ResTableType.mainAni);
+		IResTable resTable = ResTableContainer.Get(ResTableContainer.mainAni);
 		// Columns come back in request order: 0 playing, 1 playing sound, 2 kneel, 3 kneel sound;
 		// only the two action names need full-name adjustment.
 		string[] strs = resTable.GetRow(characterName, new string[] { "playing", "playingsound", "kneel", "kneelsound" });
