@@ -147,8 +147,10 @@ namespace UnityEngine
             GameObject go = new GameObject(e.TryGetProperty("name", out JsonElement n) ? n.GetString() : "GameObject", false);
             go.isAsset = true;
             if (e.TryGetProperty("active", out JsonElement active)) go.activeSelfValue = active.GetBoolean();
+            // A child is on its parent's layer unless it names its own.
             if (e.TryGetProperty("layer", out JsonElement layer))
                 go.layer = layer.ValueKind == JsonValueKind.Number ? layer.GetInt32() : LayerMask.NameToLayer(layer.GetString());
+            else if (parent != null) go.layer = parent.gameObject.layer;
             if (e.TryGetProperty("tag", out JsonElement tag)) go.tag = tag.GetString();
             if (e.TryGetProperty("position", out JsonElement pos)) go.transform.localPosition = (Vector3)Value(pos, typeof(Vector3), null, links);
             if (e.TryGetProperty("rotation", out JsonElement rot)) go.transform.localRotation = Quaternion.Euler((Vector3)Value(rot, typeof(Vector3), null, links));
