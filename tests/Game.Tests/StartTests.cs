@@ -1,0 +1,52 @@
+using System.IO;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The boot with the shipped data (Assets/, the server's stubs/GameServer/data): InitManager builds everything, the
+/// start window comes up with the notice over it, and closing the notice logs in and shows the zone choice.
+/// </summary>
+public class StartTests : GameTest
+{
+    readonly GameServer server = new GameServer(Path.Combine(RepoRoot, "stubs", "GameServer", "data"), 0).Start();
+
+    public override void Dispose()
+    {
+        server.Dispose();
+        base.Dispose();
+    }
+
+    static string Label(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void BootShowsTheNoticeOverTheStartWindowAndClosingItLogsIn()
+    {
+        // Other tests leave their tables loaded and their folders in PathManager.
+        ResTableContainer.Reset();
+        Object.DestroyImmediate(SingletonScriptable<PathManager>.instance);
+        new GameObject("InitManager").AddComponent<InitManager>();
+        // config.json names port 8080; this server took a free port.
+        SingletonBehaviour<HttpBehaviour>.instance.urls = new[] { server.BaseUrl };
+        Engine.Run(3f);
+
+        Assert.IsType<noticeUIManager>(SingletonBehaviour<UIController>.instance.uiManager);
+        string notice = File.ReadAllText(Path.Combine(RepoRoot, "Assets", "LocalResource.bundle", "Config", "notice.txt"));
+        Assert.Equal(notice, Label("ui_win_notice/Content"));
+        Assert.NotNull(GameObject.Find("ui_win_start/U9Login/LoginGame"));
+        Assert.NotEmpty(Label("ui_win_start/NameLabel"));
+
+        Assert.True(UICamera.Click(GameObject.Find("ui_win_notice/CloseBtn")));
+        Engine.Run(2f);
+
+        Assert.IsType<startUIManager>(SingletonBehaviour<UIController>.instance.uiManager);
+        Assert.Equal("一区", Label("ui_win_start/Zone/zoneName"));
+        Assert.Equal("流畅", Label("ui_win_start/Zone/ZoneStatus"));
+        Assert.Null(GameObject.Find("ui_win_start/U9Login"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+}
