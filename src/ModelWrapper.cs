@@ -281,7 +281,8 @@ public static class ModelWrapper
 
     public static AnimationBehaviour BindAni(GameObject gb, int id, string actionName, float fadeLength = 0.1f)
     {
-        AnimationBehaviour ab = AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
+        // All ids of a model go on one behaviour, so the one returned plays any of them.
+        AnimationBehaviour ab = gb.GetComponent<AnimationBehaviour>() ?? AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
         ab.Bind(id, actionName, fadeLength, null);
         return ab;
     }
@@ -297,7 +298,8 @@ public static class ModelWrapper
         string actionFullName = ResTableFullNameWrapper.GetResFullNameFromStateTbl(job, stateName, ResType.Action);
         string fxFullName = ResTableFullNameWrapper.GetResFullNameFromStateTbl(job, stateName, ResType.Fx);
 
-        AnimationBehaviour ab = AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
+        // All ids of a model go on one behaviour, so the one returned plays any of them.
+        AnimationBehaviour ab = gb.GetComponent<AnimationBehaviour>() ?? AnimationBehaviour.Decorate<AnimationBehaviour>(gb);
         ab.Bind(id, actionFullName, fadeLength, fxFullName);
         return ab;
     }

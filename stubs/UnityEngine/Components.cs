@@ -257,6 +257,9 @@ namespace UnityEngine
     {
         Color[] pixels;
 
+        // For blank texture assets read from a file.
+        Texture2D() : this(0, 0) { }
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)

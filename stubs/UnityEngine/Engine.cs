@@ -28,6 +28,7 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         internal static readonly List<Behaviour> ticking = new List<Behaviour>();
+        internal static readonly List<ScriptableObject> scriptables = new List<ScriptableObject>();
 
         public static int frameCount { get; private set; }
 
@@ -162,6 +163,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
+            foreach (ScriptableObject so in scriptables) so.destroyed = true;
+            scriptables.Clear();
             objects.Clear();
             behaviours.Clear();
             destroyQueue.Clear();

@@ -193,6 +193,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.scriptables.Add(so);
             Engine.Invoke(so, "Awake");
             Engine.Invoke(so, "OnEnable");
             return so;

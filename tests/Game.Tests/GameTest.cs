@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts the engine afresh: the repository's Assets folder, an empty persistent folder, and the log
+/// Each test starts the engine afresh: the repository's Assets folder, an empty persistent folder, no tables loaded, and the log
 /// kept in <see cref="Logs"/>.
 /// </summary>
 public abstract class GameTest : IDisposable
@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Engine.Reset();
+        // The tables stay loaded between tests unless dropped.
+        ResTableContainer.Reset();
         Engine.DataPath = Path.Combine(RepoRoot, "Assets");
         Engine.PersistentDataPath = Persistent;
         Application.logMessageReceived += Keep;

@@ -26,9 +26,6 @@ public class StartTests : GameTest
     [Fact]
     public void BootShowsTheNoticeOverTheStartWindowAndClosingItLogsIn()
     {
-        // Other tests leave their tables loaded and their folders in PathManager.
-        ResTableContainer.Reset();
-        Object.DestroyImmediate(SingletonScriptable<PathManager>.instance);
         new GameObject("InitManager").AddComponent<InitManager>();
         // config.json names port 8080; this server took a free port.
         SingletonBehaviour<HttpBehaviour>.instance.urls = new[] { server.BaseUrl };
