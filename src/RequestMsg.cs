@@ -228,9 +228,26 @@ public class AlwaysAttackStartResp
 {
 }
 
+/// <summary>
+/// AlwaysAttack 战斗结束: 胜负, 己方武将与敌方的失血, 当前敌军波次
+/// </summary>
 [ProtoContract]
 public class AlwaysAttackBattleEndReq
 {
+	[ProtoMember(1, IsRequired = true)]
+	public bool isWin;
+	[ProtoMember(2, IsRequired = true)]
+	public List<AlwaysAttackWuJiang> wuJiangs;
+	[ProtoMember(3, IsRequired = true)]
+	public List<EnemyInfoOnBattleEnd> enemies;
+	[ProtoMember(4, IsRequired = true)]
+	public int nowEnemyFlockId;
+
+	public AlwaysAttackBattleEndReq()
+	{
+		wuJiangs = new List<AlwaysAttackWuJiang>();
+		enemies = new List<EnemyInfoOnBattleEnd>();
+	}
 }
 
 [ProtoContract]
