@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -38,8 +39,25 @@ public abstract class GameTest : IDisposable
         return dir;
     }
 
+    /// <summary>The server stand-in of <see cref="Boot"/>.</summary>
+    protected GameServer Server;
+
+    /// <summary>
+    /// Starts the game as the Player does (InitManager on the first object) against a server stand-in on a free
+    /// port answering from serverData, and runs it until the start window is up.
+    /// </summary>
+    protected void Boot(string serverData)
+    {
+        Server = new GameServer(serverData, 0).Start();
+        new GameObject("InitManager").AddComponent<InitManager>();
+        // config.json names port 8080; this server took a free port.
+        SingletonBehaviour<HttpBehaviour>.instance.urls = new[] { Server.BaseUrl };
+        Engine.Run(3f);
+    }
+
     public virtual void Dispose()
     {
+        if (Server != null) Server.Dispose();
         Application.logMessageReceived -= Keep;
         Engine.Reset();
         if (Directory.Exists(Persistent)) Directory.Delete(Persistent, true);

@@ -13,26 +13,22 @@ public class NetTests : GameTest
 {
     readonly string data = Path.Combine(Path.GetTempPath(), "net-tests-" + Guid.NewGuid().ToString("N"));
     readonly List<string> served = new List<string>();
-    readonly GameServer server;
     readonly HttpBehaviour http;
     readonly HttpWrapper wrapper;
 
     public NetTests()
     {
         Directory.CreateDirectory(data);
-        server = new GameServer(data, 0).Start();
-        server.Log = line => { lock (served) served.Add(line); };
-        http = new GameObject("HttpBehaviour").AddComponent<HttpBehaviour>();
-        http.urls = new[] { server.BaseUrl };
-        wrapper = new GameObject("httpWrapper").AddComponent<HttpWrapper>();
-        new GameObject("Loading").AddComponent<Loading>();
+        Boot(data);
+        Server.Log = line => { lock (served) served.Add(line); };
+        http = SingletonBehaviour<HttpBehaviour>.instance;
+        wrapper = SingletonBehaviour<HttpWrapper>.instance;
     }
 
     public override void Dispose()
     {
-        server.Dispose();
-        Directory.Delete(data, true);
         base.Dispose();
+        Directory.Delete(data, true);
     }
 
     void Answer(string url, string json)
@@ -78,6 +74,9 @@ public class NetTests : GameTest
         wrapper.readMail(true, 7, () => read = true, () => failed = true);
         Engine.Step();
 
+        // The error is shown first; onError runs when the player confirms it.
+        Assert.False(failed);
+        Assert.True(UICamera.Click(GameObject.Find("alertview/Window/Sure")));
         Assert.False(read);
         Assert.True(failed);
     }
@@ -108,24 +107,25 @@ public class NetTests : GameTest
     }
 
     [Fact]
-    public void ARequestWithoutSessionSendsTheGameBackToReconnect()
+    public void ARequestTheServerHasNoSessionForSendsTheGameBackToReconnect()
     {
-        MsgCenterT<int> center = new GameObject("MsgCenter").AddComponent<MsgCenterT<int>>();
         bool reconnect = false;
-        center.Subscribe((int)MessageType.ReConnect, o => reconnect = true);
-
-        wrapper.readMail(true, 7, () => { });
+        MsgCenterT<int>.instance.Subscribe((int)MessageType.ReConnect, o => reconnect = true);
+        // A restarted server knows no session.
+        using (GameServerStandIn.GameServer restarted = new GameServerStandIn.GameServer(data, 0).Start())
+        {
+            http.urls = new[] { restarted.BaseUrl };
+            wrapper.readMail(true, 7, () => { });
+            Engine.Step();
+        }
         Engine.Step();
 
         Assert.True(reconnect);
     }
+
     [Fact]
     public void TheMainSyncFillsTheCaches()
     {
-        Connect();
-        new GameObject("LevelBehaviour").AddComponent<LevelBehaviour>();
-        new GameObject("TalkingData").AddComponent<TalkingData>();
-        new GameObject("U9SDKHelper").AddComponent<U9SDKHelper>();
         Answer("syncMainInfo", "{\"type\":\"MainPBRespExt\",\"obj\":{"
             + "\"resp\":{\"playerInfo\":{\"nickName\":\"Zhao\",\"power\":5,\"maxPower\":10},\"formation\":{\"wuJiangs\":[]}},"
             + "\"packageItems\":[{\"itemId\":\"item_a\",\"count\":3}],"

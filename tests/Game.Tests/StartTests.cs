@@ -1,5 +1,4 @@
 using System.IO;
-using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -9,14 +8,6 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
-    readonly GameServer server = new GameServer(Path.Combine(RepoRoot, "stubs", "GameServer", "data"), 0).Start();
-
-    public override void Dispose()
-    {
-        server.Dispose();
-        base.Dispose();
-    }
-
     static string Label(string path)
     {
         GameObject go = GameObject.Find(path);
@@ -26,10 +17,7 @@ public class StartTests : GameTest
     [Fact]
     public void BootShowsTheNoticeOverTheStartWindowAndClosingItLogsIn()
     {
-        new GameObject("InitManager").AddComponent<InitManager>();
-        // config.json names port 8080; this server took a free port.
-        SingletonBehaviour<HttpBehaviour>.instance.urls = new[] { server.BaseUrl };
-        Engine.Run(3f);
+        Boot(Path.Combine(RepoRoot, "stubs", "GameServer", "data"));
 
         Assert.IsType<noticeUIManager>(SingletonBehaviour<UIController>.instance.uiManager);
         string notice = File.ReadAllText(Path.Combine(RepoRoot, "Assets", "LocalResource.bundle", "Config", "notice.txt"));
