@@ -7,6 +7,15 @@ using ProtoBuf;
 [ProtoContract]
 public class RewardRecord
 {
+	[ProtoMember(1, IsRequired = true)]
+	public int rank;
+	[ProtoMember(2, IsRequired = true)]
+	public List<RewardItem> rewardItems;
+
+	public RewardRecord()
+	{
+		rewardItems = new List<RewardItem>();
+	}
 }
 
 /// <summary>
@@ -47,6 +56,8 @@ public class RankPlayerInfo
 	public List<Formation> formations;
 	[ProtoMember(3, IsRequired = true)]
 	public List<WuJiangBase> wuJiangs;
+	[ProtoMember(4, IsRequired = true)]
+	public int rank;
 
 	public RankPlayerInfo()
 	{
@@ -58,6 +69,13 @@ public class RankPlayerInfo
 [ProtoContract]
 public class RankInfos
 {
+	[ProtoMember(1, IsRequired = true)]
+	public List<RankPlayerInfo> infos;
+
+	public RankInfos()
+	{
+		infos = new List<RankPlayerInfo>();
+	}
 }
 
 [ProtoContract]

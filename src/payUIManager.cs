@@ -103,7 +103,7 @@ public class payUIManager : UIManager
         bool showVip = pars.Length > 1 && (bool)pars[1];
 
         List<string> assets = new List<string>();
-        AddAsset(assets, "ui_item_pay", "ui_item_paygift_reward", "ui_win_receiveditemview", "ui_item_receiveditem");
+        AddAsset(assets, "ui_item_pay", "ui_win_receiveditemview", "ui_item_receiveditem");
         SingletonBehaviour<ObjectCache>.instance.CacheAssets(false, groupName, null, delegate()
         {
             SingletonBehaviour<HttpWrapper>.instance.GetGiftList(delegate(List<GiftItem> gifts)
