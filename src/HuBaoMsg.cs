@@ -120,6 +120,11 @@ public class HuBaoSearchResp
 	public int searchMoney;
 	[ProtoMember(3, IsRequired = true)]
 	public PlayerInfo playerInfo;
+	// 搜到的玩家和他护送的宝物
+	[ProtoMember(4, IsRequired = true)]
+	public PlayerBaseInfo oppInfo;
+	[ProtoMember(5, IsRequired = true)]
+	public HuBaoItem item;
 }
 
 [ProtoContract]
