@@ -96,6 +96,18 @@ public sealed class ObjectCache : SingletonBehaviour<ObjectCache> {
 	/// </summary>
 	IEnumerator DoCacheAssets(bool isPermanent, string groupName, string[] assetNames, System.Action<float> onCaching, System.Action onfinished)
 	{
+		// 全部已缓存时当场完成，不等一帧 (WuJiangDetailUIBase.CreateObj 在调用内就要对象)
+		if (System.Array.TrueForAll(assetNames, n => !string.IsNullOrEmpty(n) && assets.ContainsKey(n)))
+		{
+			foreach (string n in assetNames)
+				DoCacheAsset(isPermanent, groupName, n, () => { });
+			if (null != onCaching)
+				onCaching(1);
+			if (null != onfinished)
+				onfinished();
+			yield break;
+		}
+
 		int TotalCount = assetNames.Length;
 		int curschCount = 0;
 		int HandleCountPerFrame = TotalCount / 5;

@@ -155,6 +155,8 @@ public class wujiangdetailUIManager : UIManager {
     void CheckAssets(List<string> assets) {
         AddAsset(assets, "ui_item_liezhuanwujiang");
         AddAsset(assets, "ui_item_exp");
+        // The sub-panels are created inside the click (WuJiangDetailUIBase.CreateObj), so they are cached here.
+        AddAsset(assets, "ui_win_starup", "ui_win_weaponupgrade", "ui_win_equipupgrade", "ui_win_skillupgrade", "ui_win_fightsoul");
     }
 
     void DoAni(GameObject obj, string[] actions) {
