@@ -729,7 +729,9 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 			yield return null;
 		}
 		Debug.Log("-END- wait for check order");
+		// The paid order is then taken (delivered), which nothing else starts.
 		DoCheckOrder(() => {
+			StartCoroutine(DoTakeOrder());
 		});
 	}
 
