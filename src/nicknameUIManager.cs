@@ -76,6 +76,7 @@ public class nicknameUIManager : UIManager
 		
 		SetNicknameRequest request = new SetNicknameRequest();
 		var name = label.text;
+		request.nickname = name;
 		// Checked after the length test, so an over-long name with spaces only reports the length
 		// warning.
 		if (name.Contains(" "))

@@ -1,6 +1,6 @@
 // Plain stand-in for the device's screen and touch: the screen is the active UI as text (each visible object under a
-// root with its label text, sprite name, input value, and whether it takes clicks); a touch is NGUI's click on an
-// object named by its path. The Player's command loop and the tests use the same calls.
+// root with its label text, sprite name, input value, and whether it takes clicks); a touch is NGUI's click (or a
+// swipe) on an object named by its path. The Player's command loop and the tests use the same calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,6 +68,13 @@ public static class Device
         return go != null && UICamera.Click(go);
     }
 
+    /// <summary>A swipe on the object by dx, dy pixels.</summary>
+    public static bool Drag(string path, float dx, float dy)
+    {
+        GameObject go = Find(path);
+        return go != null && UICamera.Drag(go, new Vector2(dx, dy));
+    }
+
     /// <summary>Types text into the object's UIInput.</summary>
     public static bool Input(string path, string text)
     {
@@ -78,7 +85,7 @@ public static class Device
         return true;
     }
 
-    /// <summary>Reads commands one a line until quit: screen, click path, input path text, wait seconds.</summary>
+    /// <summary>Reads commands one a line until quit: screen, click path, drag path dx dy, input path text, wait seconds.</summary>
     public static void Run(TextReader commands, TextWriter output)
     {
         string line;
@@ -93,11 +100,16 @@ public static class Device
                 case "screen": output.Write(Screen()); break;
                 case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "click": output.WriteLine(Click(arg) ? "clicked " + arg : "no clickable object " + arg); break;
+                case "drag":
+                    string[] pathDelta = arg.Split(' ');
+                    bool dragged = pathDelta.Length == 3 && Drag(pathDelta[0], float.Parse(pathDelta[1], CultureInfo.InvariantCulture), float.Parse(pathDelta[2], CultureInfo.InvariantCulture));
+                    output.WriteLine(dragged ? "dragged " + pathDelta[0] : "no draggable object " + arg);
+                    break;
                 case "input":
                     string[] pathText = arg.Split(new[] { ' ' }, 2);
                     output.WriteLine(Input(pathText[0], pathText.Length > 1 ? pathText[1] : "") ? "typed into " + pathText[0] : "no input " + pathText[0]);
                     break;
-                default: output.WriteLine("commands: screen | click <path> | input <path> <text> | wait <seconds> | quit"); break;
+                default: output.WriteLine("commands: screen | click <path> | drag <path> <dx> <dy> | input <path> <text> | wait <seconds> | quit"); break;
             }
             output.Flush();
         }

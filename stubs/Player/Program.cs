@@ -1,6 +1,7 @@
 // Plain stand-in for the host program (the Unity player): points the data folders, creates the first scene's object,
 // runs the frame loop and reads
-// one command a line on standard input (see Device): screen, click <path>, input <path> <text>, wait <seconds>, quit.
+// one command a line on standard input (see Device): screen, click <path>, drag <path> <dx> <dy>, input <path> <text>,
+// wait <seconds>, quit.
 using System;
 using System.IO;
 using UnityEngine;

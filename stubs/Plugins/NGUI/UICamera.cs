@@ -1,6 +1,7 @@
 // Plain stand-in for NGUI (Tasharen Entertainment's UI library): UICamera, the event source, and NGUITools. With no
 // screen to raycast, a click is injected on a named object: Click sends OnPress(true), OnPress(false) and OnClick to
-// it with SendMessage, as NGUI's UICamera does for a touch on its collider. An object takes clicks when it is active,
+// it with SendMessage, as NGUI's UICamera does for a touch on its collider; Drag sends OnPress(true), OnDrag(delta),
+// OnPress(false). An object takes clicks when it is active,
 // has an enabled collider and its layer is in the event mask of an active UICamera.
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,6 +43,16 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);
+        return true;
+    }
+
+    /// <summary>A touch down on the object, a drag by delta (pixels) and the touch up, with no click.</summary>
+    public static bool Drag(GameObject go, Vector2 delta)
+    {
+        if (!IsClickable(go)) return false;
+        Notify(go, "OnPress", true);
+        Notify(go, "OnDrag", delta);
+        Notify(go, "OnPress", false);
         return true;
     }
 }
