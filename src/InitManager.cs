@@ -20,6 +20,9 @@ public class InitManager : SingletonBehaviour<InitManager>
 		gameObject.AddComponent<Localization>();
 		gameObject.AddComponent<AtlasManager>();
 		gameObject.AddComponent<ReachWrapper>();
+		// Android only: the daily reminder and the WeChat share.
+		gameObject.AddComponent<NotificationBehaviour>();
+		gameObject.AddComponent<WXBehaviour>();
 
 		initScene = new InitScene();
 		initScene.Init(gameObject);

@@ -159,7 +159,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) if (mb.awoken) InvokeWith(mb, "OnApplicationPause", paused);
         }
 
-        /// <summary>Drops every object, coroutine and cached asset, and starts time again (tests).</summary>
+        /// <summary>Drops every object, coroutine and cached asset, and starts time and the random numbers again (tests).</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
@@ -176,6 +176,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Input.Clear();
             Time.Reset();
+            Random.InitState(0);
             frameCount = 0;
         }
 
