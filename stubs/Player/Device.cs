@@ -89,7 +89,8 @@ public static class Device
     public static void Run(TextReader commands, TextWriter output)
     {
         string line;
-        while ((line = commands.ReadLine()) != null)
+        // The game may quit itself (Application.Quit, e.g. the SDK's quit confirmed).
+        while (!Application.quitRequested && (line = commands.ReadLine()) != null)
         {
             string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;

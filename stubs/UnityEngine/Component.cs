@@ -104,7 +104,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Scheduler.Stop(routine); }
         public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -156,8 +155,8 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScaleValue.x), Div(v.y, localScaleValue.y), Div(v.z, localScaleValue.z));
         }
 
+
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
@@ -225,19 +224,6 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue) if (ReferenceEquals(t, p)) return true;
-            return false;
-        }
-
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray()) c.parent = null;
-        }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
         public TransparencySortMode transparencySortMode;
-        public Color backgroundColor;
 
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
         public float aspect { get { return Screen.width * rect.width / (Screen.height * rect.height); } }
@@ -73,13 +72,6 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewport(position)); }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewport(position)); }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3((rect.x + v.x * rect.width) * Screen.width, (rect.y + v.y * rect.height) * Screen.height, v.z);
-        }
     }
 
     public class Light : Behaviour
@@ -103,7 +95,6 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public int priority = 128;
-        public bool mute;
         float playedFor = -1f;
         float delay;
 
@@ -196,12 +187,6 @@ namespace UnityEngine
             s.wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode;
         }
 
-        public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
-
-        public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
-
-        public int GetClipCount() { return States.Count; }
-
         public bool isPlaying { get { return States.Exists(s => s.playing); } }
 
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.playing; }
@@ -227,8 +212,6 @@ namespace UnityEngine
         public void Stop() { foreach (AnimationState s in States) { s.playing = false; s.time = 0f; } }
 
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.playing = false; s.time = 0f; } }
-
-        public void Sample() { }
 
         void ITick.Tick(float dt)
         {
@@ -333,7 +316,6 @@ namespace UnityEngine
         public static Shader Find(string name) { return new Shader { name = name }; }
         public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public static bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
         public static void SetGlobalFloat(string propertyName, float value) { globals[propertyName] = value; }
         public static void WarmupAllShaders() { }
     }
@@ -355,7 +337,6 @@ namespace UnityEngine
         public void SetVector(string propertyName, Vector4 vector) { properties[propertyName] = vector; }
         public void SetColor(string propertyName, Color c) { properties[propertyName] = c; }
         public float GetFloat(string propertyName) { return properties.TryGetValue(propertyName, out object v) && v is float f ? f : 0f; }
-        public bool HasProperty(string propertyName) { return true; }
     }
 
     public class Renderer : Component
@@ -365,8 +346,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material sharedMaterial = new Material();
         public int lightmapIndex = -1;
-        public bool castShadows;
-        public bool receiveShadows;
 
         public Material material
         {

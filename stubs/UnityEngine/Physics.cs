@@ -47,7 +47,6 @@ namespace UnityEngine
         public float slopeLimit = 45f;
         public float stepOffset = 0.3f;
         public CollisionFlags collisionFlags { get; private set; }
-        public bool isGrounded { get { return true; } }
         public Vector3 velocity { get; private set; }
 
         public CollisionFlags Move(Vector3 motion)

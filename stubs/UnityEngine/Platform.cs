@@ -20,17 +20,13 @@ namespace UnityEngine
         public static string loadedLevelName { get { return "Main"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath { get { return Engine.DataPath; } }
-        public static string streamingAssetsPath { get { return Path.Combine(Engine.DataPath, "StreamingAssets"); } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
         public static string temporaryCachePath
         {
             get { string p = Path.Combine(Engine.PersistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; }
         }
 
-        /// <summary>URLs the game asked to open (there is no browser).</summary>
-        public static readonly List<string> openedURLs = new List<string>();
-
-        public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
         public static bool quitRequested { get; private set; }
 
@@ -62,8 +58,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message, null); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); Output.WriteLine(e.StackTrace); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Screen
@@ -96,11 +90,8 @@ namespace UnityEngine
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return mouseButtons.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return mouseButtonsDown.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return false; }
 
         internal static void Clear()
         {
@@ -156,8 +147,6 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 
-        public static void DeleteAll() { Values.Clear(); Save(); }
-
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 
         /// <summary>Reads the file again on the next access (the host changed the folder).</summary>
@@ -178,8 +167,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 
         public static int GetMask(params string[] layerNames)
         {
