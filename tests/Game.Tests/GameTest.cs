@@ -44,15 +44,33 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// Starts the game as the Player does (InitManager on the first object) against a server stand-in on a free
-    /// port answering from serverData, and runs it until the start window is up.
+    /// port answering from serverData, and runs it until the start window is up. Extra prefabs (name → JSON) go
+    /// beside the shipped ones, in a copy of the Assets folder.
     /// </summary>
-    protected void Boot(string serverData)
+    protected void Boot(string serverData, IDictionary<string, string> prefabs = null)
     {
+        if (prefabs != null)
+        {
+            string assets = Path.Combine(Persistent, "Assets");
+            Copy(Path.Combine(RepoRoot, "Assets"), assets);
+            foreach (KeyValuePair<string, string> p in prefabs)
+                File.WriteAllText(Path.Combine(assets, "Resources", "art", p.Key + ".prefab"), p.Value);
+            Engine.DataPath = assets;
+        }
         Server = new GameServer(serverData, 0).Start();
         new GameObject("InitManager").AddComponent<InitManager>();
         // config.json names port 8080; this server took a free port.
         SingletonBehaviour<HttpBehaviour>.instance.urls = new[] { Server.BaseUrl };
         Engine.Run(3f);
+    }
+
+    static void Copy(string from, string to)
+    {
+        foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+            Directory.CreateDirectory(dir.Replace(from, to));
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            File.Copy(file, file.Replace(from, to));
     }
 
     public virtual void Dispose()

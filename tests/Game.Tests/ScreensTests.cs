@@ -1,26 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The windows that had no class (star-up panel, pay window) on the window system as UiTests builds it, against the
-/// server stand-in filled by the main sync.
+/// The windows that had no class (star-up panel, pay window) in the game as it starts, against the server stand-in
+/// filled by the main sync.
 /// </summary>
 public class ScreensTests : GameTest
 {
     static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
     {
         ["ui_win_testmain"] = @"{""components"": [{""type"": ""UIPanel""}, {""type"": ""TestMainUIManager"", ""hideTopWindow"": true}]}",
-        ["Loading"] = @"{""components"": [{""type"": ""GameObjectContainer"", ""pars"": [""Shadow/Spinner"", ""Shadow"", ""Collider""]},
-                                           {""type"": ""UIPanelContainer"", ""panels"": [""Shadow"", ""Collider""]}],
-            ""children"": [{""name"": ""Shadow"", ""active"": false, ""components"": [{""type"": ""UIPanel""}],
-                            ""children"": [{""name"": ""Spinner"", ""components"": [{""type"": ""UISprite""}]}]},
-                           {""name"": ""Collider"", ""active"": false, ""components"": [{""type"": ""UIPanel""}, {""type"": ""BoxCollider""}]}]}",
-        ["shadow"] = @"{""components"": [{""type"": ""UIPanelContainer"", ""panels"": [""Window""]}, {""type"": ""OnClickContainer"", ""onClickWrappers"": [""Window""]}],
-            ""children"": [{""name"": ""Window"", ""active"": false, ""components"": [{""type"": ""UIPanel""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]}]}",
         // Containers in StarupUIManager's order; one label and one star object stand for all of theirs.
         ["ui_win_starup"] = @"{""components"": [
                 {""type"": ""UIPanelContainer"", ""panels"": [""Main"", ""Success""]},
@@ -69,23 +61,25 @@ public class ScreensTests : GameTest
                            {""name"": ""Buy"", ""components"": [{""type"": ""UISprite""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]}]}",
     };
 
-    readonly string assets = Path.Combine(Path.GetTempPath(), "screens-tests-" + Guid.NewGuid().ToString("N"));
     readonly string data = Path.Combine(Path.GetTempPath(), "screens-data-" + Guid.NewGuid().ToString("N"));
     readonly List<string> served = new List<string>();
-    GameServer server;
 
-    /// <summary>The window system (as UiTests), the net objects (as NetTests), the "item" table, and the main sync.</summary>
-    UIController Boot(string mainJson)
+    /// <summary>
+    /// Boots the game with the test windows beside the shipped prefabs, adds an "item" table to the shipped ones,
+    /// syncs the main data from the server and enters the test main window.
+    /// </summary>
+    UIController OpenMain(string mainJson)
     {
-        string art = Path.Combine(assets, "Resources", "art");
-        Directory.CreateDirectory(art);
-        foreach (KeyValuePair<string, string> p in Prefabs) File.WriteAllText(Path.Combine(art, p.Key + ".prefab"), p.Value);
-        Engine.DataPath = assets;
         Directory.CreateDirectory(data);
-        server = new GameServer(data, 0).Start();
-        server.Log = line => { lock (served) served.Add(line); };
+        File.WriteAllText(Path.Combine(data, "syncMainInfo.json"), "{\"type\":\"MainPBRespExt\",\"obj\":{" + mainJson
+            + ",\"mails\":{\"mails\":[]},\"lookForInit\":{},\"huntSoulInitResp\":{},\"freePowerResp\":{},\"payGiftResp\":{},\"buyPower\":{},\"buySilver\":{},"
+            + "\"firstPayGift\":{},\"monthCard\":{},\"vipGiftResp\":{},\"vipLevelGiftResp\":{},\"pvpInfo\":{},\"alwaysAttackInfo\":{},"
+            + "\"signInitResp\":{},\"hengSaoInitPb\":{},\"qunxiong\":{},\"mowang\":{},\"initHuBaoResp\":{\"resp\":{}},"
+            + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
+        Boot(data, Prefabs);
+        Server.Log = line => { lock (served) served.Add(line); };
 
-        ResTableContainer.ResRoot root = new ResTableContainer.ResRoot();
+        ResTableContainer.ResRoot root = SysDelegate.loadResRoot("resRoot", true);
         root.tableNames.Add("item");
         ResTableContainer.ResFile item = new ResTableContainer.ResFile();
         foreach (string col in new[] { "id", "name", "desc1", "desc2", "atlasName", "logo" })
@@ -97,93 +91,27 @@ public class ScreensTests : GameTest
         root.tableFile.Add(item);
         SysDelegate.loadResRoot = (name, decode) => root;
         ResTableContainer.Reset();
-        ResTableContainer.Init();
 
-        GameObject init = new GameObject("InitManager");
-        init.AddComponent<CodeHelper>();
-        UIDelegate.CalcDepthOffset = MarkChangedHelper.CalcDepthOffset;
-        UIDelegate.CreatePanel = MarkChangedHelper.CreatePanel;
-        UIDelegate.Invalidate = MarkChangedHelper.Invalidate;
-        UIDelegate.LateUpdate = MarkChangedHelper.LateUpdate;
-        UIDelegate.MarkChanged = MarkChangedHelper.MarkChanged;
-        UIDelegate.MarkPanelChanged = MarkChangedHelper.MarkPanelChanged;
-        UIDelegate.RebuildMesh = MarkChangedHelper.RebuildMesh;
-        UIDelegate.ResetAnchor = MarkChangedHelper.ResetAnchor;
-        UIDelegate.ResetPanelDepth = MarkChangedHelper.ResetPanelDepth;
-        UIDelegate.Reshow = MarkChangedHelper.Reshow;
-        UIDelegate.Update = MarkChangedHelper.Update;
-        ObjectCache cache = init.AddComponent<ObjectCache>();
-        init.AddComponent<MsgCenter>();
-        init.AddComponent<AtlasManager>();
-        SingletonScriptable<PathManager>.Init();
-        new GameObject("ScaleManager").AddComponent<ScaleManager>().Init();
-        GameObject cam = new GameObject("UICamera");
-        cam.AddComponent<Camera>();
-        cam.AddComponent<UICamera>().eventReceiverMask = LayerMask.GetMask("UILayer", "BeforeUILayer");
-
-        HttpBehaviour http = new GameObject("HttpBehaviour").AddComponent<HttpBehaviour>();
-        http.urls = new[] { server.BaseUrl };
-        HttpWrapper wrapper = new GameObject("httpWrapper").AddComponent<HttpWrapper>();
-
-        GameObject uiRoot = new GameObject("root");
-        uiRoot.AddComponent<MyUIRoot>();
-        UIController controller = uiRoot.AddComponent<UIController>();
-        controller.MainWindow = "ui_win_testmain";
-        cache.CacheAssets(true, "first", null, () => {
-            GameObject loadObj = (GameObject)cache.CreateObject("Loading", false);
-            loadObj.SetActive(true);
-            loadObj.AddComponent<MyUIRoot>();
-            Loading loading = loadObj.AddComponent<Loading>();
-            GameObject shadowObj = (GameObject)cache.CreateObject("shadow", false);
-            shadowObj.SetActive(true);
-            shadowObj.AddComponent<MyUIRoot>();
-            Shadow shadow = shadowObj.AddComponent<Shadow>();
-            SysDelegate.showLoading = loading.ShowLoading;
-            SysDelegate.hideLoading = loading.HideLoading;
-            SysDelegate.hideLoadAll = loading.HideAll;
-            SysDelegate.showLoadCollider = loading.ShowCollider;
-            SysDelegate.hideLoadCollider = loading.HideCollider;
-            SysDelegate.isLoadShow = loading.isLoading;
-            SysDelegate.showShadow = shadow.Show;
-            SysDelegate.hideShadow = shadow.Hide;
-            SysDelegate.OnClick = controller.OnClick;
-            SysDelegate.hasTopWindow = () => false;
-            SysDelegate.BindValue = () => { };
-            SysDelegate.hasNewGuide = () => false;
-        }, "Loading", "shadow");
-        Engine.Run(1f);
-
-        string error = "none";
-        http.ConnectServer((err, config) => error = err);
-        Engine.Step();
-        Assert.Null(error);
-        new GameObject("LevelBehaviour").AddComponent<LevelBehaviour>();
-        new GameObject("TalkingData").AddComponent<TalkingData>();
-        new GameObject("U9SDKHelper").AddComponent<U9SDKHelper>();
-        File.WriteAllText(Path.Combine(data, "syncMainInfo.json"), "{\"type\":\"MainPBRespExt\",\"obj\":{" + mainJson
-            + ",\"mails\":{\"mails\":[]},\"lookForInit\":{},\"huntSoulInitResp\":{},\"freePowerResp\":{},\"payGiftResp\":{},\"buyPower\":{},\"buySilver\":{},"
-            + "\"firstPayGift\":{},\"monthCard\":{},\"vipGiftResp\":{},\"vipLevelGiftResp\":{},\"pvpInfo\":{},\"alwaysAttackInfo\":{},"
-            + "\"signInitResp\":{},\"hengSaoInitPb\":{},\"qunxiong\":{},\"mowang\":{},\"initHuBaoResp\":{\"resp\":{}},"
-            + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
         bool loaded = false;
-        wrapper.LoadMain(r => loaded = true, null);
+        SingletonBehaviour<HttpWrapper>.instance.LoadMain(r => loaded = true, null);
         Engine.Step();
         Assert.True(loaded, string.Join("\n", served) + string.Join("\n", Logs));
+        UIController controller = SingletonBehaviour<UIController>.instance;
+        controller.ResetMain("ui_win_testmain");
+        Engine.Run(1f);
         return controller;
     }
 
     public override void Dispose()
     {
-        if (server != null) server.Dispose();
         base.Dispose();
-        if (Directory.Exists(assets)) Directory.Delete(assets, true);
         if (Directory.Exists(data)) Directory.Delete(data, true);
     }
 
     [Fact]
     public void StarupIsSentOnlyOnceTheHeroHasTheSoulsForTheNextStar()
     {
-        UIController ui = Boot("\"resp\":{\"playerInfo\":{\"Level\":20},\"formation\":{\"wuJiangs\":[]}},"
+        UIController ui = OpenMain("\"resp\":{\"playerInfo\":{\"Level\":20},\"formation\":{\"wuJiangs\":[]}},"
             + "\"sysInfo\":{\"starupLevel\":10,\"maxWuJiangStar\":5},\"wuJiangs\":[{\"name\":\"wujiang_a\",\"isWuJiang\":true,\"soulCount\":8}]");
         WuJiang hero = new WuJiang { name = "wujiang_a", nextStarupSoul = 10, detail = new WuJiangAttrDetail { star = 2 }, nextStarAttr = new WuJiangAttrDetail { star = 3 } };
         // wujiangdetail caches its sub-panels when it opens.
@@ -208,7 +136,7 @@ public class ScreensTests : GameTest
     [Fact]
     public void BuyingGoldOrdersAndHandsTheOrderToTheSdkWhichNeverPays()
     {
-        UIController ui = Boot("\"resp\":{\"playerInfo\":{\"Level\":20,\"gold\":5},\"formation\":{\"wuJiangs\":[]}},\"sysInfo\":{\"maxVipLevel\":10},"
+        UIController ui = OpenMain("\"resp\":{\"playerInfo\":{\"Level\":20,\"gold\":5},\"formation\":{\"wuJiangs\":[]}},\"sysInfo\":{\"maxVipLevel\":10},"
             + "\"gifts\":[{\"id\":3,\"itemId\":\"item_gold_60\",\"price\":6,\"count\":60}]");
         com.DrasaVan.u9.U9SDKHelper.calls.Clear();
         int updates = 0;

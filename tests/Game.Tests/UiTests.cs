@@ -21,8 +21,8 @@ public class TestRowList : ScrollList<int>
 }
 
 /// <summary>
-/// The window system as InitScene wires it: a "root" with MyUIRoot and UIController, CodeHelper, ObjectCache,
-/// the alertview, Loading and shadow prefabs, the SysDelegate hooks; prefabs are files in a temporary Assets folder.
+/// The window system as the game starts it (InitManager → InitScene), with a test main window and list row beside
+/// the shipped prefabs.
 /// </summary>
 public class UiTests : GameTest
 {
@@ -30,112 +30,32 @@ public class UiTests : GameTest
     {
         ["ui_win_testmain"] = @"{""components"": [{""type"": ""UIPanel""}, {""type"": ""TestMainUIManager"", ""hideTopWindow"": true}],
             ""children"": [{""name"": ""Go"", ""components"": [{""type"": ""BoxCollider""}, {""type"": ""UIEvent""}]}]}",
-        // No UIManager in the prefab: UIController finds noticeUIManager by the window's name.
-        ["ui_win_notice"] = @"{""components"": [{""type"": ""UIPanel""}, {""type"": ""UILabelContainer"", ""labels"": [""Content""]}],
-            ""children"": [{""name"": ""Content"", ""components"": [{""type"": ""UILabel""}]},
-                           {""name"": ""CloseBtn"", ""components"": [{""type"": ""BoxCollider""}, {""type"": ""UIEvent""}]}]}",
         ["ui_item_testrow"] = @"{""components"": [{""type"": ""UILabel"", ""width"": 200, ""height"": 40}]}",
-        ["alertview"] = @"{""components"": [
-                {""type"": ""UILabelContainer"", ""labels"": [""Window/Title"", ""Window/Content"", ""Window/Cancel"", ""Window/Sure"", ""Window/Cost""]},
-                {""type"": ""GameObjectContainer"", ""pars"": [""Window"", ""Window/Cancel"", ""Window/Sure"", ""Window/Cost""]},
-                {""type"": ""UISpriteContainer"", ""sprites"": [""Window/Cost/Icon""]},
-                {""type"": ""OnClickContainer"", ""onClickWrappers"": [""Window/Cancel"", ""Window/Sure""]},
-                {""type"": ""UIPanelContainer"", ""panels"": [""Window""]}],
-            ""children"": [{""name"": ""Window"", ""components"": [{""type"": ""UIPanel""}], ""children"": [
-                {""name"": ""Title"", ""components"": [{""type"": ""UILabel""}]},
-                {""name"": ""Content"", ""components"": [{""type"": ""UILabel""}]},
-                {""name"": ""Cancel"", ""components"": [{""type"": ""UILabel""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]},
-                {""name"": ""Sure"", ""components"": [{""type"": ""UILabel""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]},
-                {""name"": ""Cost"", ""components"": [{""type"": ""UILabel""}], ""children"": [{""name"": ""Icon"", ""components"": [{""type"": ""UISprite""}]}]}]}]}",
-        ["Loading"] = @"{""components"": [{""type"": ""GameObjectContainer"", ""pars"": [""Shadow/Spinner"", ""Shadow"", ""Collider""]},
-                                           {""type"": ""UIPanelContainer"", ""panels"": [""Shadow"", ""Collider""]}],
-            ""children"": [{""name"": ""Shadow"", ""active"": false, ""components"": [{""type"": ""UIPanel""}],
-                            ""children"": [{""name"": ""Spinner"", ""components"": [{""type"": ""UISprite""}]}]},
-                           {""name"": ""Collider"", ""active"": false, ""components"": [{""type"": ""UIPanel""}, {""type"": ""BoxCollider""}]}]}",
-        ["shadow"] = @"{""components"": [{""type"": ""UIPanelContainer"", ""panels"": [""Window""]}, {""type"": ""OnClickContainer"", ""onClickWrappers"": [""Window""]}],
-            ""children"": [{""name"": ""Window"", ""active"": false, ""components"": [{""type"": ""UIPanel""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]}]}",
     };
 
-    readonly string assets = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string data = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
 
-    UIController Boot(string mainWindow)
+    /// <summary>Boots the game, then makes the test window the main one, as entering the game does.</summary>
+    UIController OpenMain(string mainWindow)
     {
-        string art = Path.Combine(assets, "Resources", "art");
-        Directory.CreateDirectory(art);
-        foreach (KeyValuePair<string, string> p in Prefabs) File.WriteAllText(Path.Combine(art, p.Key + ".prefab"), p.Value);
-        Engine.DataPath = assets;
-
-        GameObject init = new GameObject("InitManager");
-        init.AddComponent<CodeHelper>();
-        UIDelegate.CalcDepthOffset = MarkChangedHelper.CalcDepthOffset;
-        UIDelegate.CreatePanel = MarkChangedHelper.CreatePanel;
-        UIDelegate.Invalidate = MarkChangedHelper.Invalidate;
-        UIDelegate.LateUpdate = MarkChangedHelper.LateUpdate;
-        UIDelegate.MarkChanged = MarkChangedHelper.MarkChanged;
-        UIDelegate.MarkPanelChanged = MarkChangedHelper.MarkPanelChanged;
-        UIDelegate.RebuildMesh = MarkChangedHelper.RebuildMesh;
-        UIDelegate.ResetAnchor = MarkChangedHelper.ResetAnchor;
-        UIDelegate.ResetPanelDepth = MarkChangedHelper.ResetPanelDepth;
-        UIDelegate.Reshow = MarkChangedHelper.Reshow;
-        UIDelegate.Update = MarkChangedHelper.Update;
-        ObjectCache cache = init.AddComponent<ObjectCache>();
-        init.AddComponent<MsgCenter>();
-        SingletonScriptable<PathManager>.Init();
-        new GameObject("ScaleManager").AddComponent<ScaleManager>().Init();
-        GameObject cam = new GameObject("UICamera");
-        cam.AddComponent<Camera>();
-        cam.AddComponent<UICamera>().eventReceiverMask = LayerMask.GetMask("UILayer", "BeforeUILayer");
-
-        GameObject root = new GameObject("root");
-        root.AddComponent<MyUIRoot>();
-        UIController controller = root.AddComponent<UIController>();
-        controller.MainWindow = mainWindow;
-
-        cache.CacheAssets(true, "first", null, () => {
-            GameObject alertObj = (GameObject)cache.CreateObject("alertview", false);
-            alertObj.SetActive(true);
-            alertObj.AddComponent<MyUIRoot>();
-            AlertView alert = alertObj.AddComponent<AlertView>();
-            GameObject loadObj = (GameObject)cache.CreateObject("Loading", false);
-            loadObj.SetActive(true);
-            loadObj.AddComponent<MyUIRoot>();
-            Loading loading = loadObj.AddComponent<Loading>();
-            GameObject shadowObj = (GameObject)cache.CreateObject("shadow", false);
-            shadowObj.SetActive(true);
-            shadowObj.AddComponent<MyUIRoot>();
-            Shadow shadow = shadowObj.AddComponent<Shadow>();
-            SysDelegate.showLoading = loading.ShowLoading;
-            SysDelegate.hideLoading = loading.HideLoading;
-            SysDelegate.hideLoadAll = loading.HideAll;
-            SysDelegate.showLoadCollider = loading.ShowCollider;
-            SysDelegate.hideLoadCollider = loading.HideCollider;
-            SysDelegate.isLoadShow = loading.isLoading;
-            SysDelegate.showAlertView = alert.ShowAlertView;
-            SysDelegate.showWarning = alert.ShowWarning;
-            SysDelegate.showShadow = shadow.Show;
-            SysDelegate.hideShadow = shadow.Hide;
-            SysDelegate.OnClick = controller.OnClick;
-            SysDelegate.OnPress = controller.OnPress;
-            SysDelegate.OnRelease = controller.OnRelease;
-            // No top bar (TopWindowContent) and no tutorial in these tests.
-            SysDelegate.hasTopWindow = () => false;
-            SysDelegate.BindValue = () => { };
-            SysDelegate.hasNewGuide = () => false;
-        }, "alertview", "Loading", "shadow");
+        Directory.CreateDirectory(data);
+        Boot(data, Prefabs);
+        UIController ui = SingletonBehaviour<UIController>.instance;
+        ui.ResetMain(mainWindow);
         Engine.Run(1f);
-        return controller;
+        return ui;
     }
 
     public override void Dispose()
     {
         base.Dispose();
-        if (Directory.Exists(assets)) Directory.Delete(assets, true);
+        if (Directory.Exists(data)) Directory.Delete(data, true);
     }
 
     [Fact]
     public void AClickReachesTheHandlerOfTheCurrentWindowOnly()
     {
-        UIController ui = Boot("ui_win_testmain");
+        UIController ui = OpenMain("ui_win_testmain");
         TestMainUIManager main = Assert.IsType<TestMainUIManager>(ui.uiManager);
         Assert.True(UICamera.Click(GameObject.Find("Go")));
         Assert.Equal(1, main.goClicks);
@@ -157,7 +77,7 @@ public class UiTests : GameTest
     [Fact]
     public void ReturnBackShowsThePreviousWindowAgain()
     {
-        UIController ui = Boot("ui_win_testmain");
+        UIController ui = OpenMain("ui_win_testmain");
         UIManager main = ui.uiManager;
         ui.ShowWindow(main.gameObject, "ui_win_notice", null);
         Engine.Run(1f);
@@ -183,7 +103,7 @@ public class UiTests : GameTest
     [Fact]
     public void AListKeepsAFewRowsAndRebindsThemAsItScrolls()
     {
-        Boot("ui_win_testmain");
+        OpenMain("ui_win_testmain");
         GameObject view = new GameObject("view");
         UIPanel panel = view.AddComponent<UIPanel>();
         panel.baseClipRegion = new Vector4(0, -30, 200, 100);
@@ -215,7 +135,7 @@ public class UiTests : GameTest
     [Fact]
     public void AnAlertClosesBeforeItsButtonRunsItsAction()
     {
-        UIController ui = Boot("ui_win_testmain");
+        UIController ui = OpenMain("ui_win_testmain");
         GameObject window = AlertView.instance.transform.Find("Window").gameObject;
         Assert.False(window.activeSelf);
         int cancels = 0;
