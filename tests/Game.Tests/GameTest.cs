@@ -64,6 +64,54 @@ public abstract class GameTest : IDisposable
         Engine.Run(3f);
     }
 
+    /// <summary>The server's data folder of <see cref="EnterMain"/>: a copy of stubs/GameServer/data.</summary>
+    protected string Data;
+    /// <summary>What the server of <see cref="EnterMain"/> answered, a line a request ("200 url er dr").</summary>
+    protected readonly List<string> Served = new List<string>();
+
+    /// <summary>
+    /// The README's start on the shipped files: boots against a copy of stubs/GameServer/data (a test changes it
+    /// first through <see cref="Answer"/>, in the setup it passes), closes the notice (the SDK login), enters the zone
+    /// and runs until the main window is up.
+    /// </summary>
+    protected void EnterMain(Action setup = null)
+    {
+        Data = Path.Combine(Persistent, "data");
+        Copy(Path.Combine(RepoRoot, "stubs", "GameServer", "data"), Data);
+        if (setup != null) setup();
+        Boot(Data);
+        Server.Log = line => { lock (Served) Served.Add(line); };
+        Assert.True(Click("ui_win_notice/CloseBtn"));
+        Engine.Run(2f);
+        Assert.True(Click("Zone/gotoGame"));
+        Engine.Run(3f);
+    }
+
+    /// <summary>Writes the server's answer to url into <see cref="Data"/>.</summary>
+    protected void Answer(string url, string json)
+    {
+        File.WriteAllText(Path.Combine(Data, url + ".json"), json);
+    }
+
+    protected static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    /// <summary>Touches the object as the Player's click does; false when the touch does not reach it.</summary>
+    protected static bool Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, path + " not found");
+        return UICamera.Click(go);
+    }
+
+    /// <summary>The window UIController shows now.</summary>
+    protected static UIManager Window
+    {
+        get { return SingletonBehaviour<UIController>.instance.uiManager; }
+    }
+
     static void Copy(string from, string to)
     {
         foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))

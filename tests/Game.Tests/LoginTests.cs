@@ -10,44 +10,22 @@ using Xunit;
 /// </summary>
 public class LoginTests : GameTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "login-tests-" + Guid.NewGuid().ToString("N"));
-
     const string Player = "{\"playerId\": \"7\", \"nickName\": \"Tester\", \"Level\": 3, \"NextExp\": 100, \"gold\": 7, \"silver\": 1500, \"power\": 9, \"maxPower\": 60}";
 
     public LoginTests()
     {
-        Directory.CreateDirectory(data);
+        Data = Path.Combine(Persistent, "data");
+        Directory.CreateDirectory(Data);
         Answer("u9Login", "{\"type\": \"UserLoginResponse\", \"obj\": {\"playerId\": \"7\", \"zones\": [{\"name\": \"z1\", \"chName\": \"一区\", \"status\": 1, \"zoneId\": 1},"
             + "{\"name\": \"z2\", \"chName\": \"二区\", \"status\": 5, \"zoneId\": 2}]}}");
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Directory.Delete(data, true);
-    }
-
-    void Answer(string url, string json)
-    {
-        File.WriteAllText(Path.Combine(data, url + ".json"), json);
     }
 
     /// <summary>Boots, closes the notice (which logs in through the SDK) and waits on the zone choice.</summary>
     void LogIn()
     {
-        Boot(data);
+        Boot(Data);
         Assert.True(Click("ui_win_notice/CloseBtn"));
         Engine.Run(1f);
-    }
-
-    static string Label(string path)
-    {
-        return GameObject.Find(path).GetComponent<UILabel>().text;
-    }
-
-    static bool Click(string path)
-    {
-        return UICamera.Click(GameObject.Find(path));
     }
 
     static void Type(string path, string text)
