@@ -479,6 +479,8 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 				chatHeadInfo.level = p.loyalty;
 				chatHeadInfo.locked = false;
 				chatHeadsInfo.headInfoList.Add(chatHeadInfo);
+				// The chat window lists the heads by these ids.
+				chatHeadsInfo.wujiangIds.Add(p.name);
 			}
 		});
         if (onFinished != null)

@@ -42,11 +42,10 @@ public class mailmainUIManager : UIManager
 		// objs[0] is the refresh callback, and it is later called without a null check in
 		// UpdateValue.
 		this.onUpdate = (objs[0] as Action);
-		this.initMailInfo();
-        onFinished();
+		this.initMailInfo(onFinished);
 	}
 
-	public void initMailInfo()
+	public void initMailInfo(Action onFinished = null)
 	{
 		SingletonBehaviour<HttpWrapper>.instance.getMailList(delegate(PlayerMailInfo resp)
 		{
@@ -59,6 +58,11 @@ public class mailmainUIManager : UIManager
 				this.InitList((!hasGongGao) ? EmailType.ACTIVITY : EmailType.GONGGAO);
 				this.pageTable.Check((!hasGongGao) ? 2 : 1);
 				this.LoadHint();
+				// The window is shown only once the list is filled, since DoShowUI repositions it.
+				if (onFinished != null)
+				{
+					onFinished();
+				}
 			}, new string[]
 			{
 				"ui_win_mail_content"
