@@ -396,6 +396,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		StoreReq req = new StoreReq();
 		req.typeId = typeId;
 		HttpRequest<StoreReq, StoreResp>("InitStore", req, resp => {
+			wuJCache.UpdateStoreResp(resp);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}
@@ -412,6 +413,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		StoreReq req = new StoreReq();
 		req.typeId = typeId;
 		HttpRequest<StoreReq, StoreRefreshResp>("RefreshStore", req, resp => {
+			wuJCache.UpdateStoreResp(resp.storeResp);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}

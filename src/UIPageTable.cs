@@ -22,9 +22,18 @@ public class UIPageTable : MonoBehaviour
 	/// </summary>
 	public void Check(int index)
 	{
+		items[index - 1].OnChecked(true);
+	}
+
+	/// <summary>
+	/// 标签 item 被选中：其余标签取消选中，调用 doOnShow(页号, 标签)
+	/// </summary>
+	public void Show(UIPageItem item)
+	{
 		for (int i = 0; i < items.Count; i++)
-			items[i].OnChecked(i + 1 == index);
+			if (items[i] != item)
+				items[i].OnChecked(false);
 		if (doOnShow != null)
-			doOnShow(index, items[index - 1].gameObject);
+			doOnShow(items.IndexOf(item) + 1, item.gameObject);
 	}
 }

@@ -79,19 +79,6 @@ public class ScreensTests : GameTest
         Boot(data, Prefabs);
         Server.Log = line => { lock (served) served.Add(line); };
 
-        ResTableContainer.ResRoot root = SysDelegate.loadResRoot("resRoot", true);
-        root.tableNames.Add("item");
-        ResTableContainer.ResFile item = new ResTableContainer.ResFile();
-        foreach (string col in new[] { "id", "name", "desc1", "desc2", "atlasName", "logo" })
-        {
-            ResTableContainer.ResItem column = new ResTableContainer.ResItem { name = col };
-            column.values.Add(col == "id" ? "item_gold_60" : col);
-            item.items.Add(column);
-        }
-        root.tableFile.Add(item);
-        SysDelegate.loadResRoot = (name, decode) => root;
-        ResTableContainer.Reset();
-
         bool loaded = false;
         SingletonBehaviour<HttpWrapper>.instance.LoadMain(r => loaded = true, null);
         Engine.Step();
