@@ -826,10 +826,10 @@ public partial class UIController : SingletonBehaviour<UIController> {
                         //4.2加入窗口记录队列
                         if (clear)
                         {
-                            // After clear, the window being replaced is added to the history only
-                            // if it is not the main window.
-                            if (!MainWindow.Equals(currentWindow))
-                            { //当主窗口需要destroy时，主窗口不用加入窗口队列里面
+                            // After clear, only the main window being replaced is added, so the
+                            // history keeps the main window at its bottom and Home goes back to it.
+                            if (MainWindow.Equals(currentWindow))
+                            {
                                 WindowRecord windowRecord = new WindowRecord();
                                 windowRecord.windowName = currentWindow;
                                 windowRecord.depthOffset = currentDepthOffset;

@@ -80,6 +80,12 @@ public class BagAndShopTests : GameTest
         Assert.Equal("银两", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Name"));
         Assert.Equal("150", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Count"));
         Assert.Equal(36150, Player.silver);
+
+        // The main window opened the bag with ChangeWindow: Home goes back to it.
+        Engine.Run(3f);
+        Assert.True(Click("ui_win_package/Home"));
+        Engine.Run(2f);
+        Assert.IsType<mainUIManager>(Window);
     }
 
     [Fact]
