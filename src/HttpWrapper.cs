@@ -676,7 +676,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     }
 
     /// <summary>
-    /// Common wrapper for all server calls. Server player data is applied before success or failure
+    /// Common wrapper for all server calls. Server player data and task updates are applied before success or failure
     /// is handled, so even failed calls update the player. er, dr, showLoading and retry are passed
     /// on to the transport; the last two flags are fixed.
     /// </summary>
@@ -702,6 +702,11 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             if (response.playerInfo != null)
             {
                 this.playerInfo.CopyFrom(response.playerInfo);
+            }
+            if (response.taskContents != null)
+            {
+                for (int i = 0; i < response.taskContents.Count; ++i)
+                    taskCache.UpdateTaskContent(response.taskContents[i]);
             }
 
             if (showLoading)

@@ -179,10 +179,12 @@ public class playerlevelupUIManager : UIManager
         closed = true;
 
 		if (myUnlock != null) {
-			CloseWindow (sender);
+			// The unlock window opens once going back has finished: UIController ignores an open
+			// while a back is still running.
+			ReturnBack (sender, () =>
 				ShowWindow(sender, "ui_win_playerlevelupunlock", new object[]{
 					myUnlock
-				});
+				}));
 		} else {
 			CloseWindow (sender);
 		}

@@ -2,6 +2,7 @@
 // session, key, AES, protobuf, the ObjPackage envelope) and answers each url from a data file of its folder.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,7 +18,7 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// A url's answer is the file &lt;folder&gt;/&lt;url&gt;.json: {"type": response class, "obj": its fields,
-    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer. The server keeps no
+    /// "errorCode": 0, "playerInfo": {...}, "taskContents": [...]}; a url with no file gets an empty success answer. The server keeps no
     /// game rules; only the handshake, the update check, the SDK login and the billing urls are its own.
     /// </summary>
     public sealed class GameServer : IDisposable
@@ -33,11 +34,12 @@ namespace GameServerStandIn
 
         class Session { public byte[] Key, IV; }
 
-        /// <summary>Wire form of the client's ObjPackage&lt;T&gt;: 1 obj, 4 errorCode, 5 playerInfo.</summary>
+        /// <summary>Wire form of the client's ObjPackage&lt;T&gt;: 1 obj, 2 taskContents, 4 errorCode, 5 playerInfo.</summary>
         [ProtoContract]
         class Envelope
         {
             [ProtoMember(1)] public byte[] obj;
+            [ProtoMember(2)] public List<byte[]> taskContents;
             [ProtoMember(4)] public int errorCode;
             [ProtoMember(5)] public byte[] playerInfo;
         }
@@ -149,13 +151,15 @@ namespace GameServerStandIn
             object obj;
             int errorCode;
             object player;
-            Respond(url, body, out obj, out errorCode, out player);
+            List<byte[]> tasks;
+            Respond(url, body, out obj, out errorCode, out player, out tasks);
 
             byte[] reply = obj == null ? new byte[0] : Proto(obj);
             if (headers["includeOther"] == "1")
             {
                 Envelope env = new Envelope { obj = reply, errorCode = errorCode };
                 if (player != null) env.playerInfo = Proto(player);
+                env.taskContents = tasks;
                 reply = Proto(env);
             }
             else if (errorCode != 0)
@@ -184,9 +188,9 @@ namespace GameServerStandIn
             return Proto(resp);
         }
 
-        void Respond(string url, byte[] body, out object obj, out int errorCode, out object player)
+        void Respond(string url, byte[] body, out object obj, out int errorCode, out object player, out List<byte[]> tasks)
         {
-            Load(url, out obj, out errorCode, out player);
+            Load(url, out obj, out errorCode, out player, out tasks);
             switch (url)
             {
                 case "update/checkDownload":
@@ -221,11 +225,12 @@ namespace GameServerStandIn
             return orderId != null && orders.TryGetValue(orderId, out paid) && paid;
         }
 
-        void Load(string url, out object obj, out int errorCode, out object player)
+        void Load(string url, out object obj, out int errorCode, out object player, out List<byte[]> tasks)
         {
             obj = null;
             errorCode = 0;
             player = null;
+            tasks = null;
             string file = Path.Combine(dataDir, url + ".json");
             if (!File.Exists(file)) return;
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
@@ -235,6 +240,11 @@ namespace GameServerStandIn
                 obj = root.TryGetProperty("obj", out e) ? e.Deserialize(type, Json) : Activator.CreateInstance(type);
                 if (root.TryGetProperty("errorCode", out e)) errorCode = e.GetInt32();
                 if (root.TryGetProperty("playerInfo", out e)) player = e.Deserialize<PlayerInfo>(Json);
+                if (root.TryGetProperty("taskContents", out e))
+                {
+                    tasks = new List<byte[]>();
+                    foreach (JsonElement t in e.EnumerateArray()) tasks.Add(Proto(t.Deserialize(Find("TaskContent"), Json)));
+                }
             }
         }
 
