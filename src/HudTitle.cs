@@ -54,7 +54,8 @@ public class HudTitle : MonoBehaviour
         gameCamera = targetCamera;
         uiCamera = hudCamera;
         RecycleChildren();
-        GameObject obj = (GameObject)SingletonBehaviour<ObjectCache>.instance.CreateObject(title);
+        // Created active: this object's own active state shows and hides the title.
+        GameObject obj = (GameObject)SingletonBehaviour<ObjectCache>.instance.CreateObject(title, true);
         LocalUtils.Utils.MakeRelation(obj, gameObject);
         obj.transform.localPosition = Vector3.zero;
         Component component = obj.GetComponent(itemType);

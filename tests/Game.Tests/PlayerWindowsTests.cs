@@ -1,0 +1,225 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The player's windows from the main window on the shipped data: info and settings, buying power and silver, free
+/// power, sign-in, daily tasks with the level-up that a reward brings, and the top bar on another window.
+/// </summary>
+public class PlayerWindowsTests : GameTest
+{
+    /// <summary>Changes one shipped answer: the player's data stands in both syncs.</summary>
+    void Edit(string url, string from, string to)
+    {
+        string file = Path.Combine(Data, url + ".json");
+        string json = File.ReadAllText(file);
+        Assert.Contains(from, json);
+        File.WriteAllText(file, json.Replace(from, to));
+    }
+
+    static string Sprite(string path)
+    {
+        return GameObject.Find(path).GetComponent<UISprite>().spriteName;
+    }
+
+    bool WasServed(string url)
+    {
+        lock (Served) return Served.Exists(l => l.StartsWith("200 " + url + " "));
+    }
+
+    [Fact]
+    public void PlayerInfoKeepsTheSoundSettingsAndRenamesOnTheMainWindow()
+    {
+        EnterMain();
+        Assert.True(Click("Player/nickname"));
+        Engine.Run(1f);
+        Assert.Equal("Lv.12", Label("ui_win_mainplayerinfo/Level"));
+        Assert.Equal("300/1000", Label("ui_win_mainplayerinfo/Exp"));
+        Assert.Equal("10", Label("ui_win_mainplayerinfo/NextVip/NeedPay"));
+
+        Assert.True(Click("settingBtn"));
+        Assert.True(Click("MusicBtn"));
+        Assert.True(Click("SoundBtn"));
+        Assert.Equal("关", Label("Setting/MusicStatus"));
+        Assert.Equal("关", Label("Setting/SoundStatus"));
+        Assert.True(MusicSetting.Music_OFF && MusicSetting.Sound_OFF);
+        Assert.False(AudioManager.instance.MusicEnabled || AudioManager.instance.SoundEnabled);
+        Assert.True(Click("settingCloseBtn"));
+
+        Assert.True(Click("changeNameBtn"));
+        Assert.True(Click("RandomNickName"));
+        string name = Label("NickNamePanel/NickName");
+        Assert.NotEqual("赵云", name);
+        Assert.True(Click("confirmBtn"));
+        Engine.Run(1f);
+        Assert.True(WasServed("changeNickName"));
+        Assert.Equal(name, Label("ui_win_main/Player/NickName"));
+        Assert.Equal(name, Label("ui_win_mainplayerinfo/PlayerName"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void BuyingPowerChangesPowerAndGoldByTheServersAnswer()
+    {
+        EnterMain();
+        Assert.True(Click("Power/addtili"));
+        Engine.Run(1f);
+        Assert.Equal("50", Label("ui_win_buypower/Price"));
+        Assert.Equal("今日还可购买4/5次", Label("ui_win_buypower/Tips"));
+        Assert.True(Click("BuyBtn"));
+        Engine.Run(1.5f);
+        Assert.Equal("今日还可购买3/5次", Label("ui_win_buypower/Tips"));
+        Assert.Equal("140", Label("ui_win_main/Power/Label"));
+        Assert.Equal("470", Label("ui_win_main/Gold/Label"));
+        Assert.Equal("购买成功", Label("floatView/Center/Content"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Theory]
+    [InlineData("\"gold\": 520", "\"gold\": 10", "alertview/Window/Content", "元宝不足，是否前往充值？")]
+    [InlineData("\"buyCount\": 1}", "\"buyCount\": 5}", "floatView/Center/Content", "今日购买体力次数已用完")]
+    public void BuyingPowerWithTooLittleGoldOrNoCountLeftChangesNothing(string from, string to, string path, string answer)
+    {
+        EnterMain(() => {
+            Edit("syncMainInfo", from, to);
+            if (from.Contains("gold")) Edit("syncSysInfo", from, to);
+        });
+        string gold = Label("ui_win_main/Gold/Label");
+        Assert.True(Click("Power/addtili"));
+        Engine.Run(1f);
+        Assert.True(Click("BuyBtn"));
+        Engine.Run(1f);
+        Assert.Equal(answer, Label(path));
+        Assert.False(WasServed("BuyPower"));
+        Assert.Equal(gold, Label("ui_win_main/Gold/Label"));
+        Assert.Equal("80", Label("ui_win_main/Power/Label"));
+    }
+
+    [Fact]
+    public void BuyingSilverShowsTheCritAndTheNewSilver()
+    {
+        EnterMain();
+        Assert.True(Click("Silver/addsilver"));
+        Engine.Run(1f);
+        Assert.Equal("今日还可兑换8/10次", Label("ui_win_buysilver/Tips"));
+        Assert.True(Click("BuyBtn"));
+        Engine.Run(1.5f);
+        Assert.Equal("24000", Label("Success/AddSilver"));
+        Assert.Equal("ui_com_2bei", Sprite("Success/Multiple/Sprite"));
+        Assert.Equal("60000", Label("ui_win_main/Silver/Label"));
+        Assert.Equal("今日还可兑换7/10次", Label("ui_win_buysilver/Tips"));
+    }
+
+    [Fact]
+    public void FreePowerInsideAMealTimeGivesTheHerosPower()
+    {
+        EnterMain();
+        Assert.True(Click("TopLeftList/FreePower"));
+        Engine.Run(2f);
+        // The hero with the most free power comes first: 关羽 30 + 5 a star.
+        Assert.Equal("35", Label("ui_win_freepower/Power/Label"));
+        Assert.Equal("关羽", Label("ui_item_freepowerdialog/Name"));
+        Assert.True(Click("ui_item_freepowerdialog/Btn"));
+        Engine.Run(5f);
+        Assert.True(WasServed("GetFreePower"));
+        Assert.Equal("体力+35", Label("Success/Power/AddPower"));
+        Assert.Equal("115", Label("topwindow/Power/Label"));
+        Assert.False(HttpWrapper.instance.ShowFreePower());
+        Assert.Null(GameObject.Find("ui_item_freepowerdialog"));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void OutsideTheMealTimesNoHeroOffersPower()
+    {
+        EnterMain(() => {
+            Edit("syncMainInfo", "\"timesup\": true", "\"timesup\": false");
+            Edit("syncSysInfo", "{\"id\": 2, \"startTime\": 0,", "{\"id\": 2, \"startTime\": 3600000,");
+        });
+        Assert.True(Click("TopLeftList/FreePower"));
+        Engine.Run(2f);
+        Assert.Equal("35", Label("ui_win_freepower/Power/Label"));
+        Assert.Null(GameObject.Find("ui_item_freepowerdialog"));
+    }
+
+    [Fact]
+    public void AnUnsignedDayShowsTheSignInOnEnteringAndClaimsIt()
+    {
+        mainUIManager.ShowContinueRewardFlag = true;
+        EnterMain(() => Edit("syncMainInfo", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 0", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 1"));
+        Engine.Run(1f);
+        Assert.IsType<signUIManager>(Window);
+        Assert.True(WasServed("SignToday"));
+        Assert.Equal("4", Label("ui_win_sign/Total"));
+        Assert.Equal("银币", Label("Reward/Name"));
+        Assert.Equal("x8000", Label("Reward/Count"));
+        SignRewardProp[] days = GameObject.Find("ui_win_sign/List/Grid").GetComponentsInChildren<SignRewardProp>();
+        Assert.Equal(4, System.Array.FindAll(days, p => p.signed.activeSelf).Length);
+        Assert.False(HttpWrapper.instance.HasLoginReward());
+        Assert.True(Click("ui_win_sign/close"));
+        Engine.Run(1f);
+        Assert.Equal("44000", Label("ui_win_main/Silver/Label"));
+    }
+
+    [Fact]
+    public void ClaimingATaskShowsItsRewardsAndTheLevelUpWithItsUnlock()
+    {
+        EnterMain();
+        Assert.True(Click("TopLeftList/DailyTask"));
+        Engine.Run(1f);
+        Transform rows = GameObject.Find("ui_win_dailyTask/List/Grid").transform;
+        Assert.Equal(2, rows.childCount);
+        Assert.True(UICamera.Click(rows.GetChild(1).Find("Lingjiang").gameObject));
+        Engine.Run(0.5f);
+        Assert.Equal("5000", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Count"));
+        Assert.Equal("13", Label("ui_win_main/Player/Level"));
+        // The claimed task leaves the list.
+        Assert.Single(GameObject.Find("ui_win_dailyTask/List/Grid").GetComponentsInChildren<DailyTaskContentProp>());
+        Assert.IsType<playerlevelupUIManager>(Window);
+        Assert.Equal("12", Label("Now/Level"));
+        Assert.Equal("13", Label("Next/Level"));
+        Assert.Equal("x2000", Label("Reward/Silver"));
+        Engine.Run(2.5f);
+        Assert.IsType<playerlevelupunlockUIManager>(Window);
+        Assert.Equal("13级开启精英关卡", Label("ui_win_playerlevelupunlock/Desc"));
+        Engine.Run(2.5f);
+        Assert.IsType<dailyTaskUIManager>(Window);
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void AnUnfinishedTasksGoLinkOpensItsWindow()
+    {
+        EnterMain();
+        Assert.True(Click("TopLeftList/DailyTask"));
+        Engine.Run(1f);
+        Assert.Equal("[00ff00]1[-][f6e5ad]/2[-]", Label("ui_win_dailyTask_content/Time"));
+        Assert.True(Click("ui_win_dailyTask_content/Goto"));
+        Engine.Run(1f);
+        Assert.IsType<buypowerUIManager>(Window);
+        Assert.True(Click("ui_win_buypower/CloseBtn"));
+        Engine.Run(1f);
+        Assert.IsType<dailyTaskUIManager>(Window);
+    }
+
+    [Fact]
+    public void TheTopBarOnAnotherWindowOpensBuyingPowerAndSilver()
+    {
+        EnterMain();
+        Assert.True(Click("TopLeftList/FreePower"));
+        Engine.Run(2f);
+        Assert.Equal("80", Label("topwindow/Power/Label"));
+        Assert.True(Click("topwindow/Power/Add"));
+        Engine.Run(1f);
+        Assert.IsType<buypowerUIManager>(Window);
+        Assert.True(Click("ui_win_buypower/BuyBtn"));
+        Engine.Run(1.5f);
+        Assert.Equal("140", Label("topwindow/Power/Label"));
+        Assert.True(Click("ui_win_buypower/CloseBtn"));
+        Engine.Run(1f);
+        Assert.IsType<freepowerUIManager>(Window);
+        Assert.True(Click("topwindow/Silver/Add"));
+        Engine.Run(1f);
+        Assert.IsType<buysilverUIManager>(Window);
+    }
+}
