@@ -2,6 +2,7 @@
 // session, key, AES, protobuf, the ObjPackage envelope) and answers each url from a data file of its folder.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,9 +18,9 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// A url's answer is the file &lt;folder&gt;/&lt;url&gt;.json: {"type": response class, "obj": its fields,
-    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer; the shop's urls may have a
-    /// file a shop or a good (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game rules; only the
-    /// handshake, the update check, the SDK login and the billing urls are its own.
+    /// "errorCode": 0, "playerInfo": {...}, "taskContents": [...]}; a url with no file gets an empty success answer; the
+    /// shop's urls may have a file a shop or a good (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game
+    /// rules; only the handshake, the update check, the SDK login and the billing urls are its own.
     /// </summary>
     public sealed class GameServer : IDisposable
     {
@@ -34,11 +35,12 @@ namespace GameServerStandIn
 
         class Session { public byte[] Key, IV; }
 
-        /// <summary>Wire form of the client's ObjPackage&lt;T&gt;: 1 obj, 4 errorCode, 5 playerInfo.</summary>
+        /// <summary>Wire form of the client's ObjPackage&lt;T&gt;: 1 obj, 2 taskContents, 4 errorCode, 5 playerInfo.</summary>
         [ProtoContract]
         class Envelope
         {
             [ProtoMember(1)] public byte[] obj;
+            [ProtoMember(2)] public List<byte[]> taskContents;
             [ProtoMember(4)] public int errorCode;
             [ProtoMember(5)] public byte[] playerInfo;
         }
@@ -150,13 +152,15 @@ namespace GameServerStandIn
             object obj;
             int errorCode;
             object player;
-            Respond(url, body, out obj, out errorCode, out player);
+            List<byte[]> tasks;
+            Respond(url, body, out obj, out errorCode, out player, out tasks);
 
             byte[] reply = obj == null ? new byte[0] : Proto(obj);
             if (headers["includeOther"] == "1")
             {
                 Envelope env = new Envelope { obj = reply, errorCode = errorCode };
                 if (player != null) env.playerInfo = Proto(player);
+                env.taskContents = tasks;
                 reply = Proto(env);
             }
             else if (errorCode != 0)
@@ -185,9 +189,9 @@ namespace GameServerStandIn
             return Proto(resp);
         }
 
-        void Respond(string url, byte[] body, out object obj, out int errorCode, out object player)
+        void Respond(string url, byte[] body, out object obj, out int errorCode, out object player, out List<byte[]> tasks)
         {
-            Load(url, out obj, out errorCode, out player);
+            Load(url, out obj, out errorCode, out player, out tasks);
             switch (url)
             {
                 case "update/checkDownload":
@@ -201,11 +205,11 @@ namespace GameServerStandIn
                 case "InitStore":
                 case "RefreshStore":
                     // one shop a file: <url>_<typeId>.json when the folder has it
-                    LoadFor(url, Get(Parse("StoreReq", body), "typeId"), ref obj, ref errorCode, ref player);
+                    LoadFor(url, Get(Parse("StoreReq", body), "typeId"), ref obj, ref errorCode, ref player, ref tasks);
                     break;
                 case "buyStoreItem":
                     // one good a file: buyStoreItem_<id>.json when the folder has it
-                    LoadFor(url, Get(Parse("StoreBuyItemReq", body), "id"), ref obj, ref errorCode, ref player);
+                    LoadFor(url, Get(Parse("StoreBuyItemReq", body), "id"), ref obj, ref errorCode, ref player, ref tasks);
                     break;
                 case "createOrder":
                     string orderId = Guid.NewGuid().ToString("N");
@@ -232,17 +236,18 @@ namespace GameServerStandIn
         }
 
         /// <summary>The answer of &lt;url&gt;_&lt;key&gt;.json instead of &lt;url&gt;.json when the folder has that file.</summary>
-        void LoadFor(string url, object key, ref object obj, ref int errorCode, ref object player)
+        void LoadFor(string url, object key, ref object obj, ref int errorCode, ref object player, ref List<byte[]> tasks)
         {
             if (File.Exists(Path.Combine(dataDir, url + "_" + key + ".json")))
-                Load(url + "_" + key, out obj, out errorCode, out player);
+                Load(url + "_" + key, out obj, out errorCode, out player, out tasks);
         }
 
-        void Load(string url, out object obj, out int errorCode, out object player)
+        void Load(string url, out object obj, out int errorCode, out object player, out List<byte[]> tasks)
         {
             obj = null;
             errorCode = 0;
             player = null;
+            tasks = null;
             string file = Path.Combine(dataDir, url + ".json");
             if (!File.Exists(file)) return;
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
@@ -252,6 +257,11 @@ namespace GameServerStandIn
                 obj = root.TryGetProperty("obj", out e) ? e.Deserialize(type, Json) : Activator.CreateInstance(type);
                 if (root.TryGetProperty("errorCode", out e)) errorCode = e.GetInt32();
                 if (root.TryGetProperty("playerInfo", out e)) player = e.Deserialize<PlayerInfo>(Json);
+                if (root.TryGetProperty("taskContents", out e))
+                {
+                    tasks = new List<byte[]>();
+                    foreach (JsonElement t in e.EnumerateArray()) tasks.Add(Proto(t.Deserialize(Find("TaskContent"), Json)));
+                }
             }
         }
 
