@@ -92,14 +92,14 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	/// <param name="onFinished"></param>
 	/// <param name="onError"></param>
 	public void GetPVESaoDangInfo(int daguanID, int xiaoguanID, Action<XiaoGuan> onFinished, Action onError = null) {
-		// The cache is checked first. On a miss the whole big-stage detail is requested, and the
-		// small stage is read from the cache again once the reply arrives. This relies on the
-		// reply handling filling pveCache before this callback runs.
+		// The cache is checked first. On a miss the whole big-stage detail is requested, put into
+		// pveCache, and the small stage is read from the cache again.
 		XiaoGuan item = pveCache.GetXiaoGuan(daguanID, xiaoguanID);
 		if (item == null) {
 			DaGuanDetailReq req = new DaGuanDetailReq();
 			req.daguanID = daguanID;
 			HttpRequest<DaGuanDetailReq, DaGuanDetail>("LoadPVEDaGuanDetail", req, resp => {
+				pveCache.UpdateDaGuanDetail(resp);
 				// The cache is read again rather than read from resp, so the item is still null if
 				// the reply did not contain this small stage.
 				item = pveCache.GetXiaoGuan(daguanID, xiaoguanID);

@@ -798,6 +798,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
         HttpRequest<HuntSoulReq, HuntSoulResp>("DoHuntSoul", req, delegate(HuntSoulResp resp)
         {
             this.playerInfo.CopyFrom(resp.playerInfo);
+            fightSoulCache.UpdateFightSouls(resp.addFightSouls);
 
             if (onFinished != null)
             {
