@@ -35,12 +35,16 @@ public class HeroesTests : GameTest
         Assert.Equal("Lv.11", Label("Detail/Level"));
         Assert.Equal("前排", Label("Detail/Pos"));
         Assert.Equal("300/1000", Label("Detail/Exp/Label"));
+        Assert.NotNull(GameObject.Find("mod_job1_zhangfei/Bip01/PropR/mod_equip2_10_1"));
+        Assert.Null(GameObject.Find("mod_job2_guanyu"));
         // The list is sorted by fight: Guan Yu (1650) stands before Zhang Fei, so a swipe to the right reaches him.
         Swipe(-100);
         Assert.Equal("张飞", Label("Detail/Name"));
         Swipe(100);
         Assert.Equal("关羽", Label("Detail/Name"));
         Assert.Equal("1650", Label("Detail/Fight"));
+        Assert.NotNull(GameObject.Find("mod_job2_guanyu/Bip01/PropR/mod_equip1_10_1"));
+        Assert.Null(GameObject.Find("mod_job1_zhangfei"));
         Assert.Equal("ui_com_biaozhi2", GameObject.Find("Detail/Talent").GetComponent<UISprite>().spriteName);
     }
 
