@@ -167,7 +167,7 @@ public class HeroesTests : GameTest
         Assert.True(Click("Continue/background"));
         // Ten with gold costs 500 of the 420 left: the buy alert shows, nothing is sent; ten with silver goes out.
         Assert.True(Click("Hunt/huntsoulten"));
-        Assert.Equal("元宝不足，是否充值？", Label("alertview/Window/Content"));
+        Assert.Equal("元宝不足，是否前往充值？", Label("alertview/Window/Content"));
         Assert.True(Click("alertview/Window/Cancel"));
         Engine.Run(1f);
         Assert.True(Click("Hunt/silverhuntsoulten"));
