@@ -57,15 +57,17 @@ public class BagAndShopTests : GameTest
     {
         EnterMain();
         Open<packageUIManager>("BottomRightList/Package");
-        // Guanyu's 12 of 30 souls come first, then by kind, colour and count; the soul is shown.
-        Assert.Equal(new[] { "12", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
+        // By kind, colour and count, Guanyu's 4 of 30 souls among them; the first is shown.
+        Assert.Equal(new[] { "5", "3", "2", "1", "4", "1", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
+        Assert.Equal("扫荡令", Label("Left/Name"));
+        Assert.True(UICamera.Click(Slot("Content/Grid", 4)));
         Assert.Equal("关羽将魂", Label("Left/Name"));
 
         // The gift pack is used up: the list is built again with what it gave.
-        Assert.True(UICamera.Click(Slot("Content/Grid", 1)));
+        Assert.True(UICamera.Click(Slot("Content/Grid", 6)));
         Assert.True(Click("Left/UseBtn"));
         Engine.Run(1f);
-        Assert.Equal(new[] { "12", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
+        Assert.Equal(new[] { "5", "3", "2", "1", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
 
         Assert.True(Click("Tabs/CaiLiao"));
         Assert.Equal(new[] { "20" }, Counts("Content/Grid"));
@@ -138,7 +140,7 @@ public class BagAndShopTests : GameTest
         Open<wzstoreUIManager>("Tabs/wz");
         Assert.Equal("300", Label("Money/Left"));
         Buy(0);
-        Assert.Equal("攻击武魂", Label("Success/Name"));
+        Assert.Equal("暴击魂", Label("Success/Name"));
         Assert.Equal("180", Label("Money/Left"));
         Assert.True(SoldOut(0));
 

@@ -128,8 +128,8 @@ public class MailChatTests : GameTest
         Assert.True(Click("ui_win_chat/ChangeLogo"));
         Engine.Run(1f);
         List<Transform> heads = Rows("ui_win_chat/Heads/Grid");
-        Assert.Equal(new[] { "wujiang_zhangfei", "wujiang_guanyu" }, heads.Select(h => h.GetComponent<ChatHeadProp>().wujiangId));
-        Assert.Equal(new[] { "head_zhangfei", "head_guanyu" }, heads.Select(h => h.Find("Head").GetComponent<UISprite>().spriteName));
+        Assert.Equal(new[] { "wujiang_guanyu", "wujiang_zhangfei" }, heads.Select(h => h.GetComponent<ChatHeadProp>().wujiangId));
+        Assert.Equal(new[] { "head_guanyu", "head_zhangfei" }, heads.Select(h => h.Find("Head").GetComponent<UISprite>().spriteName));
         Assert.True(UICamera.Click(heads[1].gameObject));
         Engine.Run(1f);
         Assert.Contains(Served, l => l.StartsWith("200 chooseChatHead"));
