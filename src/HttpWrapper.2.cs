@@ -963,6 +963,8 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		ServerAccept req = new ServerAccept();
 		req.accStr = id;
 		HttpRequest<ServerAccept, RewardMonthCardResp>("GetMonthCard", req, resp => {
+			// The window reloads the claimed state from the cache.
+			payCache.UpdateMonthCard(resp.monthCard);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}
@@ -978,6 +980,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 	public void RewardVIPGift(Action<RewardVIPGiftResp> onFinished, Action onError = null) {
 		ServerAccept req = new ServerAccept();
 		HttpRequest<ServerAccept, RewardVIPGiftResp>("RewardVIPGift", req, resp => {
+			payCache.UpdateVIPGiftResp(resp.vipGiftResp);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}
@@ -994,6 +997,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		RewardFirstPayGiftReq req = new RewardFirstPayGiftReq();
 		req.val = 0;
 		HttpRequest<RewardFirstPayGiftReq, RewardFirstPayGiftResp>("GetFirstPayGift", req, resp => {
+			payCache.UpdateFirstPayGift(resp.firstPayGift);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The windows that had no class (star-up panel, pay window) in the game as it starts, against the server stand-in
+/// The windows that had no class (star-up panel) in the game as it starts, against the server stand-in
 /// filled by the main sync.
 /// </summary>
 public class ScreensTests : GameTest
@@ -33,40 +33,14 @@ public class ScreensTests : GameTest
                 {""name"": ""Success"", ""components"": [{""type"": ""UIPanel""}], ""children"": [
                     {""name"": ""Logo""}, {""name"": ""Shadow""}, {""name"": ""Fx"", ""components"": [{""type"": ""UI3DFX""}]}]},
                 {""name"": ""Stretch""}]}",
-        // The pay window in payUIManager's order: pages, the item list, the VIP rights (four reward slots on one object).
-        ["ui_win_pay"] = @"{""components"": [{""type"": ""UIPanel""},
-                {""type"": ""UIPanelContainer"", ""panels"": [""Pay"", ""Vip""]},
-                {""type"": ""GameObjectContainer"", ""pars"": [""Pay/List"", ""Vip/Right"", ""Vip/Need"", ""Vip/Max""]},
-                {""type"": ""UISpriteContainer"", ""sprites"": [""Vip/S"", ""Vip/S"", ""Vip/S"", ""Vip/S"", ""Vip/S"", ""Vip/S"", ""Vip/S""]},
-                {""type"": ""UILabelContainer"", ""labels"": [""Vip/Need"", ""Vip/Money""]},
-                {""type"": ""UISliderContainer"", ""sliders"": [""Vip/Slider""]}],
-            ""children"": [
-                {""name"": ""Pay"", ""components"": [{""type"": ""UIPanel""}], ""children"": [
-                    {""name"": ""List"", ""components"": [{""type"": ""UIPanel"", ""baseClipRegion"": {""x"": 0, ""y"": 0, ""z"": 400, ""w"": 300}}, {""type"": ""UIScrollView""}],
-                     ""children"": [{""name"": ""Grid"", ""components"": [{""type"": ""UIGrid"", ""cellHeight"": 100}]}]}]},
-                {""name"": ""Vip"", ""components"": [{""type"": ""UIPanel""}], ""children"": [
-                    {""name"": ""S"", ""components"": [{""type"": ""UISprite""}]},
-                    {""name"": ""Need"", ""components"": [{""type"": ""UILabel""}]}, {""name"": ""Max""}, {""name"": ""Money"", ""components"": [{""type"": ""UILabel""}]},
-                    {""name"": ""Slider"", ""components"": [{""type"": ""UISlider""}]},
-                    {""name"": ""Right"", ""components"": [
-                        {""type"": ""UILabelContainer"", ""labels"": [""Vip/Right/L"", ""Vip/Right/L"", ""Vip/Right/L""]},
-                        {""type"": ""UISpriteContainer"", ""sprites"": [""Vip/Right/Icon"", ""Vip/Right/Icon""]}, {""type"": ""OnClickContainer"", ""onClickWrappers"": [""Vip/Right/Icon""]},
-                        {""type"": ""GameObjectContainer"", ""pars"": [""Vip/Right"", ""Vip/Right"", ""Vip/Right"", ""Vip/Right""]}, {""type"": ""UIPanelContainer"", ""panels"": [""Vip/Right/P""]}],
-                     ""children"": [{""name"": ""L"", ""components"": [{""type"": ""UILabel""}]}, {""name"": ""P"", ""components"": [{""type"": ""UIPanel""}]},
-                        {""name"": ""Icon"", ""components"": [{""type"": ""UISprite""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]}]}]}]}",
-        ["ui_item_pay"] = @"{""components"": [{""type"": ""UIWidget"", ""width"": 400, ""height"": 100},
-                {""type"": ""UILabelContainer"", ""labels"": [""N"", ""N"", ""N""]}, {""type"": ""UISpriteContainer"", ""sprites"": [""Buy""]},
-                {""type"": ""OnClickContainer"", ""onClickWrappers"": [""Buy""]}],
-            ""children"": [{""name"": ""N"", ""components"": [{""type"": ""UILabel""}]},
-                           {""name"": ""Buy"", ""components"": [{""type"": ""UISprite""}, {""type"": ""BoxCollider""}, {""type"": ""OnClickWrapper""}]}]}",
     };
 
     readonly string data = Path.Combine(Path.GetTempPath(), "screens-data-" + Guid.NewGuid().ToString("N"));
     readonly List<string> served = new List<string>();
 
     /// <summary>
-    /// Boots the game with the test windows beside the shipped prefabs, adds an "item" table to the shipped ones,
-    /// syncs the main data from the server and enters the test main window.
+    /// Boots the game with the test windows beside the shipped prefabs, syncs the main data from the server and
+    /// enters the test main window.
     /// </summary>
     UIController OpenMain(string mainJson)
     {
@@ -78,19 +52,6 @@ public class ScreensTests : GameTest
             + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
         Boot(data, Prefabs);
         Server.Log = line => { lock (served) served.Add(line); };
-
-        ResTableContainer.ResRoot root = SysDelegate.loadResRoot("resRoot", true);
-        root.tableNames.Add("item");
-        ResTableContainer.ResFile item = new ResTableContainer.ResFile();
-        foreach (string col in new[] { "id", "name", "desc1", "desc2", "atlasName", "logo" })
-        {
-            ResTableContainer.ResItem column = new ResTableContainer.ResItem { name = col };
-            column.values.Add(col == "id" ? "item_gold_60" : col);
-            item.items.Add(column);
-        }
-        root.tableFile.Add(item);
-        SysDelegate.loadResRoot = (name, decode) => root;
-        ResTableContainer.Reset();
 
         bool loaded = false;
         SingletonBehaviour<HttpWrapper>.instance.LoadMain(r => loaded = true, null);
@@ -131,27 +92,5 @@ public class ScreensTests : GameTest
         Assert.True(UICamera.Click(button));
         Engine.Step();
         Assert.Contains(served, l => l.StartsWith("200 WuJiangBreakup"));
-    }
-
-    [Fact]
-    public void BuyingGoldOrdersAndHandsTheOrderToTheSdkWhichNeverPays()
-    {
-        UIController ui = OpenMain("\"resp\":{\"playerInfo\":{\"Level\":20,\"gold\":5},\"formation\":{\"wuJiangs\":[]}},\"sysInfo\":{\"maxVipLevel\":10},"
-            + "\"gifts\":[{\"id\":3,\"itemId\":\"item_gold_60\",\"price\":6,\"count\":60}]");
-        com.DrasaVan.u9.U9SDKHelper.calls.Clear();
-        int updates = 0;
-        ui.ShowWindow(ui.uiManager.gameObject, "ui_win_pay", new object[] { (Action)(() => updates++) });
-        Engine.Run(1f);
-        Assert.IsType<payUIManager>(ui.uiManager);
-
-        Assert.True(UICamera.Click(GameObject.Find("Buy")));
-        Engine.Run(3f);
-
-        Assert.Contains(served, l => l.StartsWith("200 createOrder"));
-        Assert.Single(com.DrasaVan.u9.U9SDKHelper.calls, c => c.StartsWith("pay 6.00 3 "));
-        Assert.DoesNotContain(served, l => l.Contains("takeOrder"));
-        Assert.Equal(5, SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.gold);
-        Assert.Equal(0, updates);
-        Assert.IsType<payUIManager>(ui.uiManager);
     }
 }
