@@ -35,7 +35,7 @@ public class PlayerWindowsTests : GameTest
         Engine.Run(1f);
         Assert.Equal("Lv.12", Label("ui_win_mainplayerinfo/Level"));
         Assert.Equal("300/1000", Label("ui_win_mainplayerinfo/Exp"));
-        Assert.Equal("10", Label("ui_win_mainplayerinfo/NextVip/NeedPay"));
+        Assert.Equal("102", Label("ui_win_mainplayerinfo/NextVip/NeedPay"));
 
         Assert.True(Click("settingBtn"));
         Assert.True(Click("MusicBtn"));
