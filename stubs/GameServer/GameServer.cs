@@ -17,8 +17,9 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// A url's answer is the file &lt;folder&gt;/&lt;url&gt;.json: {"type": response class, "obj": its fields,
-    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer. The server keeps no
-    /// game rules; only the handshake, the update check, the SDK login and the billing urls are its own.
+    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer; a draw may have a file
+    /// of its own (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game rules; only the handshake, the
+    /// update check, the SDK login and the billing urls are its own.
     /// </summary>
     public sealed class GameServer : IDisposable
     {
@@ -197,6 +198,11 @@ namespace GameServerStandIn
                     if (U9Token.Check((string)Get(Parse("U9LoginRequest", body), "token")) == null)
                         throw new ServerError(Error, "bad token");
                     break;
+                case "DoLookFor":
+                    // one draw a file: DoLookFor_gold1.json, DoLookFor_silver10.json … when the folder has it
+                    object draw = Parse("LookForReq", body);
+                    LoadFor(url, ((bool)Get(draw, "isSilverLookFor") ? "silver" : "gold") + Get(draw, "count"), ref obj, ref errorCode, ref player);
+                    break;
                 case "createOrder":
                     string orderId = Guid.NewGuid().ToString("N");
                     orders[orderId] = false;
@@ -219,6 +225,13 @@ namespace GameServerStandIn
         {
             bool paid;
             return orderId != null && orders.TryGetValue(orderId, out paid) && paid;
+        }
+
+        /// <summary>The answer of &lt;url&gt;_&lt;key&gt;.json instead of &lt;url&gt;.json when the folder has that file.</summary>
+        void LoadFor(string url, object key, ref object obj, ref int errorCode, ref object player)
+        {
+            if (File.Exists(Path.Combine(dataDir, url + "_" + key + ".json")))
+                Load(url + "_" + key, out obj, out errorCode, out player);
         }
 
         void Load(string url, out object obj, out int errorCode, out object player)
