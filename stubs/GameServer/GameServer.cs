@@ -17,9 +17,9 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// A url's answer is the file &lt;folder&gt;/&lt;url&gt;.json: {"type": response class, "obj": its fields,
-    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer; a draw may have a file
-    /// of its own (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game rules; only the handshake, the
-    /// update check, the SDK login and the billing urls are its own.
+    /// "errorCode": 0, "playerInfo": {...}}; a url with no file gets an empty success answer; the shop's urls and the
+    /// draws may have a file a shop, a good or a draw (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no
+    /// game rules; only the handshake, the update check, the SDK login and the billing urls are its own.
     /// </summary>
     public sealed class GameServer : IDisposable
     {
@@ -197,6 +197,15 @@ namespace GameServerStandIn
                 case "u9Login":
                     if (U9Token.Check((string)Get(Parse("U9LoginRequest", body), "token")) == null)
                         throw new ServerError(Error, "bad token");
+                    break;
+                case "InitStore":
+                case "RefreshStore":
+                    // one shop a file: <url>_<typeId>.json when the folder has it
+                    LoadFor(url, Get(Parse("StoreReq", body), "typeId"), ref obj, ref errorCode, ref player);
+                    break;
+                case "buyStoreItem":
+                    // one good a file: buyStoreItem_<id>.json when the folder has it
+                    LoadFor(url, Get(Parse("StoreBuyItemReq", body), "id"), ref obj, ref errorCode, ref player);
                     break;
                 case "DoLookFor":
                     // one draw a file: DoLookFor_gold1.json, DoLookFor_silver10.json … when the folder has it

@@ -142,7 +142,7 @@ public class MailChatTests : GameTest
     [InlineData(0, "大家好")]
     public void SpeakingWithoutTextOrLoudspeakerSendsNothing(int loudspeakers, string text)
     {
-        EnterMain(() => EditMain(o => o["packageItems"][0]["count"] = loudspeakers));
+        EnterMain(() => EditMain(o => o["packageItems"].AsArray().First(i => (string)i["itemId"] == "item_xiaohao_xiaolaba")["count"] = loudspeakers));
         Click("Liaotian");
         Engine.Run(2f);
         GameObject.Find("ui_win_chat/Input").GetComponent<UIInput>().value = text;
