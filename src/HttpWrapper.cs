@@ -417,9 +417,10 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
     //招将界面获取必要信息
     public List<WuJiangBase> GetSummonWuJiangs()
     {
+        // Every hero not yet recruited that has souls is listed; whether they suffice is the window's check.
         List<WuJiangBase> wujiangs = wuJCache.FindWuJiangs((wuJiang) =>
         {
-            return wuJiang.isSummon;
+            return IsUnrecruitedWithSoul(wuJiang);
         });
 
         // Sorted by level descending, then star descending for equal levels.

@@ -57,15 +57,16 @@ public class BagAndShopTests : GameTest
     {
         EnterMain();
         Open<packageUIManager>("BottomRightList/Package");
-        // Guanyu's 12 of 30 souls come first, then by kind, colour and count; the soul is shown.
-        Assert.Equal(new[] { "12", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
-        Assert.Equal("关羽将魂", Label("Left/Name"));
+        // The souls short of their count come first (Weiyan's 12 of 50, Guanyu's 12 of 30), then by kind, colour and
+        // count; the first is shown.
+        Assert.Equal(new[] { "12", "12", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
+        Assert.Equal("魏延将魂", Label("Left/Name"));
 
         // The gift pack is used up: the list is built again with what it gave.
-        Assert.True(UICamera.Click(Slot("Content/Grid", 1)));
+        Assert.True(UICamera.Click(Slot("Content/Grid", 2)));
         Assert.True(Click("Left/UseBtn"));
         Engine.Run(1f);
-        Assert.Equal(new[] { "12", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
+        Assert.Equal(new[] { "12", "12", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
 
         Assert.True(Click("Tabs/CaiLiao"));
         Assert.Equal(new[] { "20" }, Counts("Content/Grid"));
