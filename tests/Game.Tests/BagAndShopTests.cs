@@ -57,17 +57,18 @@ public class BagAndShopTests : GameTest
     {
         EnterMain();
         Open<packageUIManager>("BottomRightList/Package");
-        // By kind, colour and count, Guanyu's 4 of 30 souls among them; the first is shown.
-        Assert.Equal(new[] { "5", "3", "2", "1", "4", "1", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
+        // By kind, colour and count, the souls of heroes short of their count among them (Weiyan's 12 of 50,
+        // Guanyu's 4 of 30); the first is shown.
+        Assert.Equal(new[] { "5", "3", "2", "1", "12", "4", "1", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
         Assert.Equal("扫荡令", Label("Left/Name"));
-        Assert.True(UICamera.Click(Slot("Content/Grid", 4)));
+        Assert.True(UICamera.Click(Slot("Content/Grid", 5)));
         Assert.Equal("关羽将魂", Label("Left/Name"));
 
         // The gift pack is used up: the list is built again with what it gave.
-        Assert.True(UICamera.Click(Slot("Content/Grid", 6)));
+        Assert.True(UICamera.Click(Slot("Content/Grid", 7)));
         Assert.True(Click("Left/UseBtn"));
         Engine.Run(1f);
-        Assert.Equal(new[] { "5", "3", "2", "1", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
+        Assert.Equal(new[] { "5", "3", "2", "1", "12", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
 
         Assert.True(Click("Tabs/CaiLiao"));
         Assert.Equal(new[] { "20" }, Counts("Content/Grid"));
