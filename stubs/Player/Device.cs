@@ -45,11 +45,17 @@ public static class Device
         return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
     }
 
-    /// <summary>An active object by its full path, the end of its path, or its name when that is unique.</summary>
+    /// <summary>
+    /// An active object by its full path, the end of its path, or its name when that is unique; "path#n" is the n-th
+    /// of several such objects, in the order `screen` lists them (the rows of a list).
+    /// </summary>
     public static GameObject Find(string path)
     {
+        int n, hash = path.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash); else n = 0;
         List<GameObject> found = new List<GameObject>();
         foreach (GameObject root in Engine.Roots()) Collect(root, path, found);
+        if (n > 0) return n <= found.Count ? found[n - 1] : null;
         return found.Count == 1 ? found[0] : null;
     }
 

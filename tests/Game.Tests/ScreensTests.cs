@@ -65,7 +65,7 @@ public class ScreensTests : GameTest
     readonly List<string> served = new List<string>();
 
     /// <summary>
-    /// Boots the game with the test windows beside the shipped prefabs, adds an "item" table to the shipped ones,
+    /// Boots the game with the test windows beside the shipped prefabs (the gold item is a row of the shipped "item" table),
     /// syncs the main data from the server and enters the test main window.
     /// </summary>
     UIController OpenMain(string mainJson)
@@ -78,19 +78,6 @@ public class ScreensTests : GameTest
             + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
         Boot(data, Prefabs);
         Server.Log = line => { lock (served) served.Add(line); };
-
-        ResTableContainer.ResRoot root = SysDelegate.loadResRoot("resRoot", true);
-        root.tableNames.Add("item");
-        ResTableContainer.ResFile item = new ResTableContainer.ResFile();
-        foreach (string col in new[] { "id", "name", "desc1", "desc2", "atlasName", "logo" })
-        {
-            ResTableContainer.ResItem column = new ResTableContainer.ResItem { name = col };
-            column.values.Add(col == "id" ? "item_gold_60" : col);
-            item.items.Add(column);
-        }
-        root.tableFile.Add(item);
-        SysDelegate.loadResRoot = (name, decode) => root;
-        ResTableContainer.Reset();
 
         bool loaded = false;
         SingletonBehaviour<HttpWrapper>.instance.LoadMain(r => loaded = true, null);

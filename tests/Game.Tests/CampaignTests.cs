@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The campaign from the main window on the shipped files: the chapter map (ui_win_pve), a stage's detail and team,
+/// the battle, its result and the sweep. The README's player stands at chapter 2, stage 3.
+/// </summary>
+public class CampaignTests : GameTest
+{
+    /// <summary>Changes one piece of a shipped server answer before the game boots.</summary>
+    void Change(string url, string from, string to)
+    {
+        string file = Path.Combine(Data, url + ".json");
+        string json = File.ReadAllText(file);
+        Assert.Contains(from, json);
+        File.WriteAllText(file, json.Replace(from, to));
+    }
+
+    void OpenMap(Action setup = null)
+    {
+        EnterMain(setup);
+        Assert.True(Click("BottomList/Chuzheng"));
+        Engine.Run(2f);
+        Assert.IsType<pveUIManager>(Window);
+    }
+
+    static string Float(bool center = false)
+    {
+        return Label(center ? "floatView/Center/Content" : "floatView/Top/Content");
+    }
+
+    [Fact]
+    public void TheMapShowsTheCurrentChapterSwipesToThePassedOneAndClaimsItsStarReward()
+    {
+        OpenMap();
+        Assert.Equal("讨伐董卓", Label("ui_win_pve/Title"));
+        Assert.Equal("5", Label("ui_win_pve/CurrentStar"));
+        // Passed and current stages show their names; the locked ones the disabled icon, the boss stage its own.
+        Assert.Equal("斩华雄", Label("XiaoGuans/Stage3/Name"));
+        Assert.Equal(3, GameObject.Find("XiaoGuans/Stage1/Stars").transform.childCount);
+        Assert.Null(GameObject.Find("XiaoGuans/Stage4/Name"));
+        Assert.Equal("ui_com_guanqia2", GameObject.Find("XiaoGuans/Stage4/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal("ui_gongcheng_icon2_1", GameObject.Find("XiaoGuans/Stage10/Icon").GetComponent<UISprite>().spriteName);
+
+        // Swiping right shows the chapter before; the third chapter is locked, so swiping left from it goes nowhere.
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_pve/FingerMove"), new Vector2(100, 0)));
+        Engine.Run(0.5f);
+        Assert.Equal("黄巾之乱", Label("ui_win_pve/Title"));
+        Assert.Equal("可领取", Label("ui_win_pve/RewardStatus"));
+
+        Assert.True(Click("ui_win_pve/Box"));
+        Engine.Run(0.5f);
+        Assert.Contains(Served, l => l.Contains("GetDaguanReward"));
+        Assert.Equal("已领取", Label("ui_win_pve/RewardStatus"));
+        Assert.Equal("ui_com_baoxiang1_3", GameObject.Find("ui_win_pve/Box").GetComponent<UISprite>().spriteName);
+        Assert.Equal("经验丹", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Name"));
+
+        Assert.True(Click("ui_win_pve/RightBtn"));
+        Engine.Run(0.5f);
+        Assert.True(Click("ui_win_pve/RightBtn"));
+        Engine.Run(0.5f);
+        Assert.Equal("讨伐董卓", Label("ui_win_pve/Title"));
+    }
+
+    [Fact]
+    public void ALockedStageOrOneAboveThePlayersLevelOpensNoDetail()
+    {
+        // At level 10 the current stage (level 11) is shown disabled and refused with its level.
+        OpenMap(() => { Change("syncMainInfo", "\"Level\": 12,", "\"Level\": 10,"); Change("syncSysInfo", "\"Level\": 12,", "\"Level\": 10,"); });
+        Assert.Null(GameObject.Find("XiaoGuans/Stage3/Name"));
+        Assert.True(Click("XiaoGuans/Stage3"));
+        Assert.Equal("主公11级开启此关", Float());
+        Assert.True(Click("XiaoGuans/Stage4"));
+        Assert.Equal("请先通过前面的关卡", Float());
+        Engine.Run(0.5f);
+        Assert.IsType<pveUIManager>(Window);
+    }
+
+    [Fact]
+    public void TheStageDetailShowsTheStageAndTeamAndTheFormationAddsTheFreeHeroToTheNextSlot()
+    {
+        OpenMap();
+        Assert.True(Click("XiaoGuans/Stage3"));
+        Engine.Run(1f);
+        Assert.Equal("【讨伐董卓】斩华雄", Label("ui_win_pvexiaoguandetail/DaGuanName"));
+        Assert.Equal("1750", Label("ui_win_pvexiaoguandetail/MyFight"));
+        Assert.Equal("5/5", Label("ui_win_pvexiaoguandetail/LeaveCount"));
+        Assert.Equal("icon_saodangling", GameObject.Find("Drops/Drop3/Logo").GetComponent<UISprite>().spriteName);
+        Assert.Equal("关羽", Label("Team/WuJiang2/Name"));
+        // Not passed with three stars: the sweep button is shown but takes no touch.
+        Assert.False(Click("ui_win_pvexiaoguandetail/SaoDang"));
+
+        Assert.True(Click("ui_win_pvexiaoguandetail/ZhenRong"));
+        Engine.Run(1f);
+        Assert.Equal("待上阵", Label("Slots/Slot3/Title"));
+        Transform list = GameObject.Find("ui_win_pveformation/WuJiangList/Grid").transform;
+        Assert.Equal("黄忠", list.GetChild(0).Find("Title").GetComponent<UILabel>().text);
+        Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+        Assert.Equal("黄忠", Label("Slots/Slot3/Title"));
+        Assert.Equal("2450", Label("ui_win_pveformation/Fight"));
+    }
+
+    [Fact]
+    public void AUsedUpStageShowsOnlyResetWhichBuysTheCountBack()
+    {
+        OpenMap();
+        Assert.True(Click("XiaoGuans/Stage2"));
+        Engine.Run(1f);
+        Assert.Equal("0/5", Label("ui_win_pvexiaoguandetail/LeaveCount"));
+        Assert.Null(GameObject.Find("ui_win_pvexiaoguandetail/TiaoZhan"));
+        Assert.True(Click("ui_win_pvexiaoguandetail/Reset"));
+        Assert.Equal("今日还可重置3/3次，是否花费元宝重置挑战次数？", Label("alertview/Window/Content"));
+        Assert.True(Click("alertview/Window/Sure"));
+        Engine.Run(0.5f);
+        Assert.Contains(Served, l => l.Contains("BuyPVECount"));
+        Assert.Equal("5/5", Label("ui_win_pvexiaoguandetail/LeaveCount"));
+        Assert.NotNull(GameObject.Find("ui_win_pvexiaoguandetail/TiaoZhan"));
+        Assert.Equal("500", Label("topwindow/Gold/Label"));
+    }
+}
