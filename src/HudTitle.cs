@@ -54,7 +54,7 @@ public class HudTitle : MonoBehaviour
         gameCamera = targetCamera;
         uiCamera = hudCamera;
         RecycleChildren();
-        GameObject obj = (GameObject)SingletonBehaviour<ObjectCache>.instance.CreateObject(title);
+        GameObject obj = (GameObject)SingletonBehaviour<ObjectCache>.instance.CreateObject(title, true);
         LocalUtils.Utils.MakeRelation(obj, gameObject);
         obj.transform.localPosition = Vector3.zero;
         Component component = obj.GetComponent(itemType);

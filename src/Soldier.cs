@@ -302,6 +302,11 @@ public sealed partial class Soldier : AnimationBehaviour
         BindRoutine(RoutineId_Soldier.E, DetourRoutine, true);
 
         buffs = new Buffs(this);
+
+        // 模型的网格部件，与 ModelWrapper.CreateModel3D 的选法相同
+        adk = Utils.Find(transform, (n) => n.Contains("_all"));
+        adl = Utils.Find(transform, (n) => n.Contains("_head"));
+        adm = Utils.Find(transform, (n) => n.Contains("_body"));
     }
     public void SetPosition(float posX, float posZ, Vector2 forward)
     {

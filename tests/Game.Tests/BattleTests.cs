@@ -5,70 +5,23 @@ using Xunit;
 
 /// <summary>
 /// Battles of the placeholder fighters (Assets/Resources/art: mod_jobbt_dao, @jobbt_*, mod_equipbt_dao, fx_bt_arrow,
-/// scene_btcastle), built the way LevelBehaviour builds them; the tables are made here.
+/// scene_btcastle), built the way LevelBehaviour builds them, on the shipped tables (Assets/Tables).
 /// </summary>
 public class BattleTests : GameTest
 {
-    const string States = "s0,s1,s2,s3,s4,s5,s6,s7,s8,s9,s10,s11,s12,s13,s14,s15,s16";
-
-    static readonly Dictionary<string, string> tables = new Dictionary<string, string>
-    {
-        { "actor", "actorName,job,modName\nbt_dao,jobbt,dao\nbt_gong,jobbt,dao\n" },
-        { "actor_mod", "modFullName,allMatFullName,headMatFullName,bodyMatFullName\nmod_jobbt_dao,mat_bt_dao,,\n" },
-        { "actor_res", "actorName,fx0,fx1,fx2,fx16\nbt_gong,fx_bt_arrow,,,\n" },
-        { "job", "jobName,range1StartF,range3StartF,melee1StartF,melee1EndF\njobbt,0,0,6,18\n" },
-        { "jobbt_state", "state," + States + "\n" +
-            "actionFullName,jobbt_atk,jobbt_atk,jobbt_atk,jobbt_hit,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_die,jobbt_stand,jobbt_stand,jobbt_stand,jobbt_win,jobbt_run,jobbt_stand,jobbt_die,jobbt_atk\n" +
-            "fxFullName,,,,,,,,,,,,,,,,,\nsoundFullName,,,,,,,,,,,,,,,,,\nsoundDelaySec,,,,,,,,,,,,,,,,,\n" },
-        { "sound_state", "actorFullName,c0,d0,c1,d1,c2,d2,c16,d16,a0,t0,a1,t1,a2,t2,a3,t3\n" },
-        { "dub_res", "actorFullName,c1,d1\n" },
-        { "wujiangfx", "wujiang,head,chest,shoulderL,shoulderR,waist,forearmL,forearmR\n" },
-        { "equip_mod", "equipFullName,modFullName,matFullName,fxName\nequipbt_dao,mod_equipbt_dao,,\n" },
-        { "skill_res", "skillFullName,c0,c1,c2,c3,c4,c5,c6,c7,c8,c9,c10,c11,c12,c13,c14,c15,c16,c17,c18,c19,c20,c21,c22,c23,c24,c25,c26,c27,c28,c29,c30,c31,c32,c33,c34,c35,c36,c37,c38,c39,c40,c41,c42,c43,c44\nskill_jobbt_poison,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,\nskill_jobbt_rally,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,,\n" },
-        { "skill_buff_res", "buffId,fxFullName,posId,tip\n0,,,atk\n" },
-        { "spec_fx_res", "id,fxFullName\n0,\n1,\n2,\n3,\n4,\n5,\n6,\n7,\n8,\n9,\n10,\n" },
-        { "scene_fx", "fxName,fx1,fx2\n" },
-        { "gameover", "name,beginSlowF\n" },
-        { "cam_rotation", "levelMode,minX,minY,maxX,maxY,tweenType\n" },
-    };
-
     readonly List<object[]> hpChanges = new List<object[]>();
     readonly List<KeyValuePair<GameObject, FightHUDInfoType>> huds = new List<KeyValuePair<GameObject, FightHUDInfoType>>();
     readonly List<Soldier> dead = new List<Soldier>();
     BattleEndInfo end;
 
-    /// <summary>A CSV table as ResTableContainer holds it: one ResItem per column, first column the row key.</summary>
-    static ResTableContainer.ResFile Table(string csv)
-    {
-        List<string[]> rows = new List<string[]>();
-        foreach (string line in csv.Split('\n'))
-            if (line.Length > 0) rows.Add(line.Split(','));
-        ResTableContainer.ResFile file = new ResTableContainer.ResFile();
-        for (int c = 0; c < rows[0].Length; c++)
-        {
-            ResTableContainer.ResItem column = new ResTableContainer.ResItem { name = rows[0][c] };
-            for (int r = 1; r < rows.Count; r++) column.values.Add(c < rows[r].Length ? rows[r][c] : "");
-            file.items.Add(column);
-        }
-        return file;
-    }
-
     /// <summary>The objects InitScene makes for a battle, and the listeners the battle screen would be.</summary>
     void StartGame()
     {
-        ResTableContainer.ResRoot root = new ResTableContainer.ResRoot();
-        foreach (KeyValuePair<string, string> t in tables)
-        {
-            root.tableNames.Add(t.Key);
-            root.tableFile.Add(Table(t.Value));
-        }
-        SysDelegate.loadResRoot = (name, decode) => root;
-        ResTableContainer.Reset();
-        ResTableContainer.Init();
         GlobalDelegate.showFightHUDText = (target, camp, fromLeft, type, val) => huds.Add(new KeyValuePair<GameObject, FightHUDInfoType>(target, type));
 
         GameObject init = new GameObject("InitManager");
         init.AddComponent<ResourceManager>();
+        SysDelegate.loadResRoot = SingletonBehaviour<ResourceManager>.instance.LoadResTable<ResTableContainer.ResRoot>;
         init.AddComponent<ObjectCache>();
         init.AddComponent<MsgCenter>();
         init.AddComponent<AudioManager>();

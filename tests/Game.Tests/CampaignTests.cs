@@ -119,4 +119,111 @@ public class CampaignTests : GameTest
         Assert.NotNull(GameObject.Find("ui_win_pvexiaoguandetail/TiaoZhan"));
         Assert.Equal("500", Label("topwindow/Gold/Label"));
     }
+
+    /// <summary>Opens stage 3's detail and challenges it.</summary>
+    void Challenge(Action setup = null)
+    {
+        OpenMap(setup);
+        Assert.True(Click("XiaoGuans/Stage3"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_pvexiaoguandetail/TiaoZhan"));
+    }
+
+    /// <summary>
+    /// Runs the battle frame by frame until the result window is up, tapping each hero card whose skill is ready
+    /// when tap is set; returns the battle's end as LevelBehaviour reported it.
+    /// </summary>
+    BattleEndInfo Fight(bool tap, Action<Soldier, int> onHit = null)
+    {
+        BattleEndInfo end = null;
+        MsgCenterT<int>.instance.Subscribe(111, o => end = (BattleEndInfo)o);
+        if (onHit != null) MsgCenterT<int>.instance.Subscribe(115, o => onHit((Soldier)((object[])o)[0], (int)((object[])o)[2]));
+        for (int frame = 0; frame < 30 * 90 && !(Window is battleendUIManager); frame++)
+        {
+            Engine.Step();
+            GameObject cards = GameObject.Find("ui_win_battle/WuJiangs");
+            if (!tap || cards == null) continue;
+            foreach (FightWuJiang card in cards.GetComponentsInChildren<FightWuJiang>())
+                if (card.BindSoldier != null && card.isSkillReady()) UICamera.Click(card.gameObject);
+        }
+        Engine.Run(2f);
+        Assert.NotNull(end);
+        return end;
+    }
+
+    [Fact]
+    public void TheChallengedStageIsFoughtToAWinWithTheHudAndTappedSkillsAndTheMapOpensTheNextStage()
+    {
+        Challenge();
+        Engine.Run(3f);
+        Assert.IsType<battleUIManager>(Window);
+        Assert.Contains(Served, l => l.StartsWith("200 PVEBattle "));
+        Transform cards = GameObject.Find("ui_win_battle/WuJiangs").transform;
+        Assert.Equal("head_guanyu", cards.GetChild(1).Find("Icon").GetComponent<UISprite>().spriteName);
+        // Not yet passed with three stars: auto release only tells why not.
+        Assert.True(Click("ui_win_battle/autoRelease"));
+        Assert.Equal("三星通关后开启自动释放", Float(true));
+
+        int skillHits = 0;
+        bool bossBar = false, bloodText = false;
+        BattleEndInfo end = Fight(true, (s, damage) =>
+        {
+            // A tapped skill strikes with four times the attack; a plain hit is about 160.
+            if (s.MyCampType == Soldier.CampType.B && damage > 400) skillHits++;
+            bossBar |= GameObject.Find("HudTitleRoot/ui_item_hudtitle/ui_item_hudblood") != null;
+            bloodText |= GameObject.Find("ui_item_decreasebloodtext/Text") != null;
+        });
+        Assert.True(end.isWin);
+        Assert.Equal(2, end.playerInfo.Count);
+        Assert.True(skillHits >= 2, "skill hits " + skillHits);
+        Assert.True(bossBar && bloodText);
+
+        Assert.Contains(Served, l => l.StartsWith("200 PVEBattleEnd"));
+        Assert.True(GameObject.Find("WinWindow/Stars/Star3").activeSelf);
+        Assert.Equal("x360", Label("WinWindow/GoldAdd"));
+        Assert.Equal(2, GameObject.Find("WinWindow/ItemList/Grid").transform.childCount);
+        Assert.Equal("13", GameObject.Find("WinWindow/WuJiangList/Grid").transform.GetChild(0).Find("Level").GetComponent<UILabel>().text);
+
+        Assert.True(Click("WinWindow/Sure"));
+        Engine.Run(3f);
+        Assert.IsType<pveUIManager>(Window);
+        Assert.Equal(3, GameObject.Find("XiaoGuans/Stage3/Stars").transform.childCount);
+        Assert.Equal("荥阳", Label("XiaoGuans/Stage4/Name"));
+    }
+
+    [Fact]
+    public void ALostBattleShowsTheStrongestEnemiesAndTheUnlockedUpgradeLinks()
+    {
+        string lost = Path.Combine(RepoRoot, "stubs", "GameServer", "data-lost");
+        Challenge(() =>
+        {
+            Answer("PVEBattle", File.ReadAllText(Path.Combine(lost, "PVEBattle.json")));
+            Answer("PVEBattleEnd", File.ReadAllText(Path.Combine(lost, "PVEBattleEnd.json")));
+        });
+        BattleEndInfo end = Fight(false);
+        Assert.False(end.isWin);
+        Assert.NotNull(GameObject.Find("ui_win_battleend/LoseWindow"));
+        Assert.Null(GameObject.Find("ui_win_battleend/WinWindow"));
+        // The heroes (wujiang_) come first, the soldiers fill up to four.
+        Transform enemies = GameObject.Find("LoseWindow/Enemies/Grid").transform;
+        Assert.Equal("华雄", enemies.GetChild(0).GetComponentInChildren<UILabel>().text);
+        Assert.Equal("head_xiaobing_dao", enemies.GetChild(1).GetComponentInChildren<UISprite>().spriteName);
+        // Level 12: skill upgrades open at 15.
+        Assert.NotNull(GameObject.Find("LoseWindow/Ups/Starup"));
+        Assert.Null(GameObject.Find("LoseWindow/Ups/Skillup"));
+        // The link changes to the hero screen (ui_win_wujiangdetail, another screen's prefab).
+        Assert.True(Click("LoseWindow/Ups/Levelup"));
+        Engine.Run(1f);
+        Assert.Contains(Logs, l => l.Contains("name:ui_win_wujiangdetail."));
+    }
+
+    [Fact]
+    public void ChallengingWithTooLittlePowerAsksToBuyPowerAndStartsNoBattle()
+    {
+        Challenge(() => Change("syncMainInfo", "\"power\": 80,", "\"power\": 3,"));
+        Assert.Equal("体力不足，是否购买体力？", Label("alertview/Window/Content"));
+        Engine.Run(2f);
+        Assert.IsType<pvexiaoguandetailUIManager>(Window);
+        Assert.DoesNotContain(Served, l => l.Contains("PVEBattle"));
+    }
 }
