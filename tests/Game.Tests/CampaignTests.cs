@@ -226,4 +226,63 @@ public class CampaignTests : GameTest
         Assert.IsType<pvexiaoguandetailUIManager>(Window);
         Assert.DoesNotContain(Served, l => l.Contains("PVEBattle"));
     }
+
+    [Fact]
+    public void SweepingAThreeStarStageSpendsATicketAndShowsTheRewards()
+    {
+        OpenMap();
+        Assert.True(Click("XiaoGuans/Stage1"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_pvexiaoguandetail/SaoDang"));
+        Engine.Run(1f);
+        // One ticket, three counts left: one sweep for 6 power.
+        Assert.Equal("1", Label("ui_win_saodang/Saodangling/Count"));
+        Assert.Equal("扫荡1次", Label("ui_win_saodang/SaoDang10/Label"));
+        Assert.Equal("6", Label("ui_win_saodang/SaoDang10/Count"));
+
+        Assert.True(Click("ui_win_saodang/SaoDang"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 PVESaoDang"));
+        Assert.Equal("300", Label("ui_win_saodang/Add/MoneyAdd"));
+        Assert.Equal("+60", GameObject.Find("ui_win_saodang/WuJiangList/Grid").transform.GetChild(0).Find("ExpAdd").GetComponent<UILabel>().text);
+        Assert.Equal("0", Label("ui_win_saodang/Saodangling/Count"));
+        Assert.Equal("扫荡0次", Label("ui_win_saodang/SaoDang/Label"));
+        Assert.Equal("2/5", Label("ui_win_pvexiaoguandetail/LeaveCount"));
+        Assert.Equal("74", Label("topwindow/Power/Label"));
+    }
+
+    [Fact]
+    public void WithoutTicketsTheSweepOffersToBuyThemAndTheBoughtTicketsCountInTheSweep()
+    {
+        OpenMap(() => Change("syncMainInfo", "\"item_xiaohao_saodangling\", \"count\": 1", "\"item_xiaohao_saodangling\", \"count\": 0"));
+        Assert.True(Click("XiaoGuans/Stage1"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_pvexiaoguandetail/SaoDang"));
+        Assert.Equal("扫荡令不足，是否购买？", Label("alertview/Window/Content"));
+        Assert.True(Click("alertview/Window/Sure"));
+        Engine.Run(1f);
+        Assert.Equal("1/10", Label("ui_win_buysaodangling/Count"));
+        Assert.True(Click("ui_win_buysaodangling/Add"));
+        Assert.True(Click("ui_win_buysaodangling/Add"));
+        Assert.True(Click("ui_win_buysaodangling/Reduce"));
+        Assert.Equal("2/10", Label("ui_win_buysaodangling/Count"));
+        Assert.Equal("20", Label("ui_win_buysaodangling/TotalPrice"));
+
+        Assert.True(Click("ui_win_buysaodangling/BuyBtn"));
+        Assert.Equal("确定购买2个扫荡令吗？", Label("alertview/Window/Content"));
+        Assert.True(Click("alertview/Window/Sure"));
+        Engine.Run(0.5f);
+        Assert.Contains(Served, l => l.StartsWith("200 BuySaodangling"));
+        Assert.Equal("扫荡令", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Name"));
+        Assert.Equal("500", Label("topwindow/Gold/Label"));
+        Assert.Equal(2, CheckStatusHelper.saodangling.count);
+
+        // The bought tickets open the sweep: two sweeps (two tickets, three counts left) for 12 power.
+        Assert.True(Click("ui_win_buysaodangling/CloseBtn"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_pvexiaoguandetail/SaoDang"));
+        Engine.Run(1f);
+        Assert.Equal("扫荡2次", Label("ui_win_saodang/SaoDang10/Label"));
+        Assert.Equal("12", Label("ui_win_saodang/SaoDang10/Count"));
+    }
 }
