@@ -44,7 +44,7 @@ public class CampaignTests : GameTest
         Assert.Equal("ui_com_guanqia2", GameObject.Find("XiaoGuans/Stage4/Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal("ui_gongcheng_icon2_1", GameObject.Find("XiaoGuans/Stage10/Icon").GetComponent<UISprite>().spriteName);
 
-        // Swiping right shows the chapter before; the third chapter is locked, so swiping left from it goes nowhere.
+        // Swiping right shows the chapter before.
         Assert.True(UICamera.Drag(GameObject.Find("ui_win_pve/FingerMove"), new Vector2(100, 0)));
         Engine.Run(0.5f);
         Assert.Equal("黄巾之乱", Label("ui_win_pve/Title"));
@@ -57,6 +57,7 @@ public class CampaignTests : GameTest
         Assert.Equal("ui_com_baoxiang1_3", GameObject.Find("ui_win_pve/Box").GetComponent<UISprite>().spriteName);
         Assert.Equal("经验丹", Label("ui_win_receiveditemview/List/Grid/ui_item_receiveditem/Name"));
 
+        // The right arrow goes back to chapter 2 and no further: chapter 3 is locked.
         Assert.True(Click("ui_win_pve/RightBtn"));
         Engine.Run(0.5f);
         Assert.True(Click("ui_win_pve/RightBtn"));
