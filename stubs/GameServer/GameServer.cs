@@ -19,7 +19,7 @@ namespace GameServerStandIn
     /// <summary>
     /// A url's answer is the file &lt;folder&gt;/&lt;url&gt;.json: {"type": response class, "obj": its fields,
     /// "errorCode": 0, "playerInfo": {...}, "taskContents": [...]}; a url with no file gets an empty success answer; the
-    /// shop's urls and the draws may have a file a shop, a good or a draw (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game
+    /// shop's urls, the draws and the campaign's battles may have a file a shop, a good, a draw or a stage (&lt;url&gt;_&lt;key&gt;.json, see Respond). The server keeps no game
     /// rules; only the handshake, the update check, the SDK login and the billing urls are its own.
     /// </summary>
     public sealed class GameServer : IDisposable
@@ -215,6 +215,12 @@ namespace GameServerStandIn
                     // one draw a file: DoLookFor_gold1.json, DoLookFor_silver10.json … when the folder has it
                     object draw = Parse("LookForReq", body);
                     LoadFor(url, ((bool)Get(draw, "isSilverLookFor") ? "silver" : "gold") + Get(draw, "count"), ref obj, ref errorCode, ref player, ref tasks);
+                    break;
+                case "PVEBattle":
+                case "PVEBattleEnd":
+                    // one stage a file: PVEBattle_<daguanID>_<xiaoguanID>.json when the folder has it
+                    object stage = Parse(url == "PVEBattle" ? "StartPVEPB" : "PVEBattleEndReq", body);
+                    LoadFor(url, Get(stage, "daguanID") + "_" + Get(stage, "xiaoguanID"), ref obj, ref errorCode, ref player, ref tasks);
                     break;
                 case "createOrder":
                     string orderId = Guid.NewGuid().ToString("N");

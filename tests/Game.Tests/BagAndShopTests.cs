@@ -59,7 +59,7 @@ public class BagAndShopTests : GameTest
         Open<packageUIManager>("BottomRightList/Package");
         // By kind, colour and count, the souls of heroes short of their count among them (Weiyan's 12 of 50,
         // Guanyu's 4 of 30); the first is shown.
-        Assert.Equal(new[] { "5", "3", "2", "1", "12", "4", "1", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
+        Assert.Equal(new[] { "1", "3", "2", "1", "12", "4", "1", "1", "3", "5", "20", "6", "5" }, Counts("Content/Grid"));
         Assert.Equal("扫荡令", Label("Left/Name"));
         Assert.True(UICamera.Click(Slot("Content/Grid", 5)));
         Assert.Equal("关羽将魂", Label("Left/Name"));
@@ -68,7 +68,7 @@ public class BagAndShopTests : GameTest
         Assert.True(UICamera.Click(Slot("Content/Grid", 7)));
         Assert.True(Click("Left/UseBtn"));
         Engine.Run(1f);
-        Assert.Equal(new[] { "5", "3", "2", "1", "12", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
+        Assert.Equal(new[] { "1", "3", "2", "1", "12", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
 
         Assert.True(Click("Tabs/CaiLiao"));
         Assert.Equal(new[] { "20" }, Counts("Content/Grid"));

@@ -37,9 +37,10 @@ public class HeroesTests : GameTest
         Assert.Equal("300/1000", Label("Detail/Exp/Label"));
         Assert.NotNull(GameObject.Find("mod_job1_zhangfei/Bip01/PropR/mod_equip2_10_1"));
         Assert.Null(GameObject.Find("mod_job2_guanyu"));
-        // The list is sorted by fight: Guan Yu (1650) stands before Zhang Fei, so a swipe to the right reaches him.
+        // The list is sorted by fight: Guan Yu (1650) stands before Zhang Fei (1500), Huang Zhong (700) after him.
         Swipe(-100);
-        Assert.Equal("张飞", Label("Detail/Name"));
+        Assert.Equal("黄忠", Label("Detail/Name"));
+        Swipe(100);
         Swipe(100);
         Assert.Equal("关羽", Label("Detail/Name"));
         Assert.Equal("1650", Label("Detail/Fight"));
@@ -209,19 +210,19 @@ public class HeroesTests : GameTest
         Assert.IsType<dropguideUIManager>(Window);
         Assert.Equal("经验丹", Label("Main/Title"));
         // The first reachable source opens by itself; the locked arena is listed in grey.
-        Assert.Equal("黄巾之乱", Label("ui_win_dropguide/Detail/XiaoGuanTitle"));
+        Assert.Equal("涿郡起兵", Label("ui_win_dropguide/Detail/XiaoGuanTitle"));
         Assert.Equal("[bbbcc0]【擂台】[-]", GameObject.Find("Main/List/Grid").transform.GetChild(1).Find("Title").GetComponent<UILabel>().text);
 
         Assert.True(Click("ui_win_dropguide/Detail/SaoDang"));
         Engine.Run(2f);
         Assert.IsType<dropguidesaodangUIManager>(Window);
-        // Five sweeps left, five sweep tokens, 80 power at 6 a sweep: five.
-        Assert.Equal("扫荡5次", Label("SaoDang10/Title"));
+        // Five sweeps left, one sweep token, 80 power at 6 a sweep: one.
+        Assert.Equal("扫荡1次", Label("SaoDang10/Title"));
         Assert.True(Click("ui_win_dropguidesaodang/SaoDang"));
         Engine.Run(2f);
         Assert.Equal("60", Label("Add/Exp"));
         Assert.Equal("1", Label("ui_win_battleend_itemContent/Count"));
-        Assert.Equal("扫荡4次", Label("SaoDang10/Title"));
+        Assert.Equal("扫荡0次", Label("SaoDang10/Title"));
         Assert.Equal(1, Sent("PVESaoDang"));
     }
 }
