@@ -1014,6 +1014,10 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		AlwaysAttackSaoDangReq req = new AlwaysAttackSaoDangReq();
 		req.val = 0;
 		HttpRequest<AlwaysAttackSaoDangReq, AlwaysAttackSaoDangResp>("AlwaysAttackSaoDang", req, resp => {
+			playerInfo.CopyFrom(resp.playerInfo);
+			var alwaysAttackInfo = alwaysAttackCache.UpdateAlwaysAttackInfo(resp.info);
+			var wujiangs = wuJCache.UpdateWuJiangs(resp.infos);
+			var items = wuJCache.UpdatePackageItems(resp.packageItems);
 			if (onFinished != null) {
 				onFinished.Invoke(resp);
 			}
