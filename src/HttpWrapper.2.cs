@@ -241,6 +241,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper> {
 		req.wuJiang3 = wuJiang3;
 		req.wuJiang4 = wuJiang4;
 		HttpRequest<ChangeFormationReq, Formation>("ChangeFormation", req, resp => {
+			wuJCache.UpdateFormation(resp);
 			if (onFinished != null) {
 				onFinished.Invoke();
 			}

@@ -199,4 +199,30 @@ public class RecruitSummonTests : GameTest
         Assert.Equal("通关第二章第三关后可领取", Label("floatView/Center/Content"));
         Assert.IsType<mainUIManager>(Window);
     }
+
+    [Fact]
+    public void TheFormationPlacesAndReplacesHeroesAndTheMainWindowShowsTheSavedTeam()
+    {
+        // Ma Chao a hero already (as after his summoning): a second front-row hero.
+        EnterMain(() => EditMain("\"isWuJiang\": false, \"posType\": 0", "\"isWuJiang\": true, \"posType\": 0"));
+        Open("BottomRightList/Formation");
+        Assert.IsType<pveformationUIManager>(Window);
+        Transform list = GameObject.Find("ui_win_pveformation/WuJiangList/Grid").transform;
+        Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+        Assert.Equal("黄忠", Label("Slots/Slot3/Title"));
+        // Slot 1 checked, Ma Chao takes Zhang Fei's place and Zhang Fei goes back to the list.
+        Assert.True(Click("Slots/Slot1"));
+        Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+        Assert.Equal("马超", Label("Slots/Slot1/Title"));
+        Assert.Equal("张飞", list.GetChild(0).Find("Title").GetComponent<UILabel>().text);
+        Assert.Equal("2350", Label("ui_win_pveformation/Fight"));
+
+        Assert.True(Click("ui_win_pveformation/FightBtn"));
+        Engine.Run(3f);
+        Assert.Contains(Served, l => l.StartsWith("200 ChangeFormation"));
+        Assert.IsType<mainUIManager>(Window);
+        Assert.NotNull(GameObject.Find("wujiang_machao"));
+        Assert.NotNull(GameObject.Find("wujiang_huangzhong"));
+        Assert.Null(GameObject.Find("wujiang_zhangfei"));
+    }
 }
