@@ -222,6 +222,10 @@ namespace GameServerStandIn
                     object stage = Parse(url == "PVEBattle" ? "StartPVEPB" : "PVEBattleEndReq", body);
                     LoadFor(url, Get(stage, "daguanID") + "_" + Get(stage, "xiaoguanID"), ref obj, ref errorCode, ref player, ref tasks);
                     break;
+                case "DropGuide":
+                    // one item a file: DropGuide_<itemName>.json when the folder has it
+                    LoadFor(url, Get(Parse("DropGuideReq", body), "itemName"), ref obj, ref errorCode, ref player, ref tasks);
+                    break;
                 case "createOrder":
                     string orderId = Guid.NewGuid().ToString("N");
                     orders[orderId] = false;

@@ -225,4 +225,29 @@ public class RecruitSummonTests : GameTest
         Assert.NotNull(GameObject.Find("wujiang_huangzhong"));
         Assert.Null(GameObject.Find("wujiang_zhangfei"));
     }
+
+    [Fact]
+    public void TheDropGuideOfAHeroShortOfSoulsLeadsToHisSoulsStageAndBack()
+    {
+        EnterMain();
+        Open("BottomList/ZhaoXiang");
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_summon/FingerMove"), new Vector2(-100, 0)));
+        Engine.Run(1f);
+        Assert.True(Click("Detail/Add"));
+        Engine.Run(2f);
+        Assert.Equal("魏延将魂", Label("ui_win_dropguide/Main/Title"));
+        Assert.Equal("[ff0000]12[-][ffcd00]/50[-]", Label("ui_win_dropguide/Main/Count"));
+        Assert.Equal("斩华雄", Label("ui_win_dropguide/Detail/XiaoGuanTitle"));
+
+        // The source's stage opens on the map; going back leads to the summon window.
+        Assert.True(Click("ui_win_dropguide/Detail/TiaoZhan"));
+        Engine.Run(3f);
+        Assert.Equal("【讨伐董卓】斩华雄", Label("ui_win_pvexiaoguandetail/DaGuanName"));
+        Assert.True(Click("ui_win_pvexiaoguandetail/CloseBtn"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_pve/CloseBtn"));
+        Engine.Run(2f);
+        Assert.IsType<summonUIManager>(Window);
+        Assert.Equal("魏延", Label("Detail/Name"));
+    }
 }
