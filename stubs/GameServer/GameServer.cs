@@ -222,6 +222,11 @@ namespace GameServerStandIn
                     object stage = Parse(url == "PVEBattle" ? "StartPVEPB" : "PVEBattleEndReq", body);
                     LoadFor(url, Get(stage, "daguanID") + "_" + Get(stage, "xiaoguanID"), ref obj, ref errorCode, ref player, ref tasks);
                     break;
+                case "ChangeFormation":
+                    // one team a file: ChangeFormation_<wuJiang1>-<wuJiang2>-<wuJiang3>-<wuJiang4>.json when the folder has it
+                    object team = Parse("ChangeFormationReq", body);
+                    LoadFor(url, Get(team, "wuJiang1") + "-" + Get(team, "wuJiang2") + "-" + Get(team, "wuJiang3") + "-" + Get(team, "wuJiang4"), ref obj, ref errorCode, ref player, ref tasks);
+                    break;
                 case "DropGuide":
                     // one item a file: DropGuide_<itemName>.json when the folder has it
                     LoadFor(url, Get(Parse("DropGuideReq", body), "itemName"), ref obj, ref errorCode, ref player, ref tasks);
