@@ -205,6 +205,8 @@ public class BattleModesTests : GameTest
         Assert.True(Click("ui_win_pveformation/FightBtn"));
         Engine.Run(3f);
         Assert.Equal("张角", Label("ui_win_battle/Boss/Name"));
+        // The world boss takes its size from deploy_world_boss (1.5), and a boss is a further 1.2 times that.
+        Assert.Equal(1.8f, GameObject.Find("wujiang_bosszhangjiao").transform.localScale.x, 3);
         BattleEndInfo end = Fight<mowangbattleendUIManager>();
         // The boss outlives the team; its blood loss is the damage sent.
         Assert.False(end.isWin);
