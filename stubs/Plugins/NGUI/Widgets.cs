@@ -137,7 +137,9 @@ public class UISprite : UIWidget
 {
     public string spriteName;
     public UIAtlas atlas;
-    public float fillAmount = 1f;
+    float mFillAmount = 1f;
+    /// <summary>As in NGUI, the fill is kept within 0..1.</summary>
+    public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
 }
 
 public class UITexture : UIWidget

@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Player against player on the shipped files: the arena ladder (ui_win_pvp) with its rivals, team, battle
+/// (ui_win_pvpbattle) and end (ui_win_pvpbattleend); WangZhe; HuBao. The README's player has used his arena
+/// challenges (0/5) and waits out a cooldown.
+/// </summary>
+public class PvpTests : GameTest
+{
+    void OpenLadder(Action setup = null)
+    {
+        EnterMain(setup);
+        Assert.True(Click("BottomList/pvpLadder"));
+        Engine.Run(3f);
+        Assert.IsType<pvpUIManager>(Window);
+    }
+
+    static bool Active(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    /// <summary>The two sides' blood bars of ui_win_pvpbattle as last seen by <see cref="Fight"/>.</summary>
+    float myBlood, enemyBlood;
+
+    /// <summary>Runs the battle frame by frame until the end window T is up; returns the end LevelBehaviour reported.</summary>
+    BattleEndInfo Fight<T>() where T : UIManager
+    {
+        BattleEndInfo end = null;
+        MsgCenterT<int>.instance.Subscribe(111, o => end = (BattleEndInfo)o);
+        for (int frame = 0; frame < 30 * 90 && !(Window is T); frame++)
+        {
+            Engine.Step();
+            if (!(Window is pvpbattleUIManager)) continue;
+            myBlood = GameObject.Find("ui_win_pvpbattle/My/Blood").GetComponent<UISprite>().fillAmount;
+            enemyBlood = GameObject.Find("ui_win_pvpbattle/Enemy/Blood").GetComponent<UISprite>().fillAmount;
+        }
+        Engine.Run(1f);
+        Assert.IsType<T>(Window);
+        return end;
+    }
+
+    [Fact]
+    public void TheLadderBuysAChallengeResetsTheCooldownAndFightsTheChosenRivalToTheEndScreen()
+    {
+        OpenLadder();
+        Assert.Equal("35", Label("ui_win_pvp/Rank"));
+        Assert.Equal("0/5", Label("ui_win_pvp/LeaveCount"));
+        Assert.Equal("3150", Label("ui_win_pvp/Fight"));
+        Assert.Equal("04:57", Label("ui_win_pvp/CD/Time"));
+
+        // No challenge left: the challenge buys five (BuyPvpCount) and opens no rival.
+        Assert.True(Click("ui_win_pvp/TiaoZhan"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 BuyPvpCount"));
+        Assert.DoesNotContain(Served, l => l.Contains("CheckOpponent"));
+        Assert.Equal("5/5", Label("ui_win_pvp/LeaveCount"));
+        Assert.Equal("500", Label("topwindow/Gold/Label"));
+        // The cooldown counts down on the client and is bought off (PVPResetCD).
+        Assert.Equal("04:49", Label("ui_win_pvp/CD/Time"));
+        Assert.True(Click("ui_win_pvp/CD/ResetCD"));
+        Engine.Run(1f);
+        Assert.False(Active("ui_win_pvp/CD"));
+        Assert.Equal("490", Label("topwindow/Gold/Label"));
+
+        // The picker shows three rivals and chooses the third.
+        Assert.True(Click("ui_win_pvp/TiaoZhan"));
+        Engine.Run(2f);
+        Assert.Equal("袁术", Label("Opps/Opp1/Name"));
+        Assert.True(Active("Opps/Opp3/Checked"));
+        Assert.Equal("马超", Label("ui_win_pvpdetail/WuJiangs/WuJiang1/Name"));
+        Assert.True(Click("ui_win_pvpdetail/TiaoZhan"));
+        Engine.Run(4f);
+        Assert.IsType<pvpbattleUIManager>(Window);
+        Assert.Equal("赵云", Label("ui_win_pvpbattle/My/Name"));
+        Assert.Equal("董卓", Label("ui_win_pvpbattle/Enemy/Name"));
+
+        BattleEndInfo end = Fight<pvpbattleendUIManager>();
+        Assert.True(end.isWin);
+        Assert.Equal("20034", ((StartPVPReq)end.info).oppId);
+        Assert.Contains(Served, l => l.StartsWith("200 PVPBattleEnd"));
+        // The enemies' bar ran out, the team's did not.
+        Assert.Equal(0f, enemyBlood);
+        Assert.True(myBlood > 0.5f, "my blood " + myBlood);
+        Transform heroes = GameObject.Find("WinWindow/WuJiangList/Grid").transform;
+        Assert.Equal(2, heroes.childCount);
+        Assert.Equal("head_guanyu", heroes.GetChild(1).Find("Logo").GetComponent<UISprite>().spriteName);
+
+        Assert.True(Click("WinWindow/Sure"));
+        Engine.Run(3f);
+        Assert.IsType<pvpUIManager>(Window);
+    }
+
+    [Fact]
+    public void TheRivalsOpenTheirDetailsTheTeamIsSavedAndTheRankRewardsAreListed()
+    {
+        OpenLadder();
+        // Ranks 1 to 3 show their sprite, the others their number.
+        Transform ranks = GameObject.Find("RankList/Grid").transform;
+        Assert.Equal("ui_com_paiming2", ranks.GetChild(1).Find("Background").GetComponent<UISprite>().spriteName);
+        Assert.Equal("4", ranks.GetChild(3).Find("Rank").GetComponent<UILabel>().text);
+        Assert.True(UICamera.Click(ranks.GetChild(1).gameObject));
+        Engine.Run(2f);
+        Assert.Equal("9100", Label("ui_win_pvprankdetail/Fight"));
+        Assert.Equal("魏延", Label("ui_win_pvprankdetail/WuJiangs/WuJiang1/Name"));
+        Assert.Equal("Lv.28", Label("ui_win_pvprankdetail/WuJiangs/WuJiang2/Level"));
+        Assert.False(Active("ui_win_pvprankdetail/WuJiangs/WuJiang3"));
+        Assert.True(Click("ui_win_pvprankdetail/CloseBtn"));
+        Engine.Run(1f);
+
+        // A recent rival: no challenge left, so neither his team nor his challenge takes a touch.
+        Transform rivals = GameObject.Find("HostilityList/Grid").transform;
+        Assert.Equal("董卓", rivals.GetChild(0).Find("Name").GetComponent<UILabel>().text);
+        Assert.Equal("1小时前", rivals.GetChild(1).Find("Time").GetComponent<UILabel>().text);
+        Assert.True(UICamera.Click(rivals.GetChild(0).gameObject));
+        Engine.Run(2f);
+        Assert.Equal("3300", Label("ui_win_pvphostilitydetail/Fight"));
+        Assert.False(Click("ui_win_pvphostilitydetail/TiaoZhan"));
+        Assert.False(Click("ui_win_pvphostilitydetail/Formation"));
+        Assert.True(Click("ui_win_pvphostilitydetail/CloseBtn"));
+        Engine.Run(1f);
+
+        // The arena team (not the campaign's) is saved with 黄忠 and the ladder shows its fight.
+        Assert.True(Click("ui_win_pvp/Formation"));
+        Engine.Run(1f);
+        Assert.Equal("确定", Label("ui_win_pveformation/FightBtn/Label"));
+        Assert.True(UICamera.Click(GameObject.Find("ui_win_pveformation/WuJiangList/Grid").transform.GetChild(0).gameObject));
+        Assert.True(Click("ui_win_pveformation/FightBtn"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 PVPChangeFormation"));
+        Assert.IsType<pvpUIManager>(Window);
+        Assert.Equal("3850", Label("ui_win_pvp/Fight"));
+        Assert.Equal(2, SingletonBehaviour<HttpWrapper>.instance.BattleFormation.wuJiangs.Count);
+
+        Assert.True(Click("ui_win_pvp/Reward"));
+        Engine.Run(1f);
+        Assert.Equal("35", Label("ui_win_rankreward/MyRank"));
+        Transform rewards = GameObject.Find("ui_win_rankreward/RewardList/Grid").transform;
+        Assert.Equal("50", rewards.GetChild(0).Find("Rank").GetComponent<UILabel>().text);
+        Assert.Equal("icon_silver", rewards.GetChild(0).Find("Items/Item2/Logo").GetComponent<UISprite>().spriteName);
+        Assert.False(rewards.GetChild(1).Find("Items/Item2").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WithNoChallengeAndNoPurchaseLeftTheChallengeOnlySaysSoAndStartsNoFight()
+    {
+        OpenLadder(() => Answer("GetPVPInfo", File.ReadAllText(Path.Combine(Data, "GetPVPInfo.json")).Replace("\"canBuy\": true", "\"canBuy\": false")));
+        Assert.True(Click("ui_win_pvp/TiaoZhan"));
+        Assert.Equal("今日挑战次数已用完，不能再购买", Label("floatView/Center/Content"));
+        Engine.Run(1f);
+        Assert.IsType<pvpUIManager>(Window);
+        Assert.DoesNotContain(Served, l => l.Contains("BuyPvpCount") || l.Contains("CheckOpponent") || l.Contains("PVPBattle"));
+        Assert.Equal("0/5", Label("ui_win_pvp/LeaveCount"));
+    }
+}
