@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -27,11 +29,13 @@ public class PvpTests : GameTest
     /// <summary>The two sides' blood bars of ui_win_pvpbattle as last seen by <see cref="Fight"/>.</summary>
     float myBlood, enemyBlood;
 
-    /// <summary>Runs the battle frame by frame until the end window T is up; returns the end LevelBehaviour reported.</summary>
+    /// <summary>Each battle's end as LevelBehaviour reported it, in order.</summary>
+    readonly List<BattleEndInfo> ends = new List<BattleEndInfo>();
+
+    /// <summary>Runs the battles frame by frame until the end window T is up; returns the last end LevelBehaviour reported.</summary>
     BattleEndInfo Fight<T>() where T : UIManager
     {
-        BattleEndInfo end = null;
-        MsgCenterT<int>.instance.Subscribe(111, o => end = (BattleEndInfo)o);
+        MsgCenterT<int>.instance.Subscribe(111, o => ends.Add((BattleEndInfo)o));
         for (int frame = 0; frame < 30 * 90 && !(Window is T); frame++)
         {
             Engine.Step();
@@ -41,7 +45,7 @@ public class PvpTests : GameTest
         }
         Engine.Run(1f);
         Assert.IsType<T>(Window);
-        return end;
+        return ends[ends.Count - 1];
     }
 
     [Fact]
@@ -139,10 +143,10 @@ public class PvpTests : GameTest
         Assert.True(Click("ui_win_pvp/Reward"));
         Engine.Run(1f);
         Assert.Equal("35", Label("ui_win_rankreward/MyRank"));
-        Transform rewards = GameObject.Find("ui_win_rankreward/RewardList/Grid").transform;
+        Transform rewards = GameObject.Find("ui_win_rankreward/List/Grid").transform;
         Assert.Equal("50", rewards.GetChild(0).Find("Rank").GetComponent<UILabel>().text);
-        Assert.Equal("icon_silver", rewards.GetChild(0).Find("Items/Item2/Logo").GetComponent<UISprite>().spriteName);
-        Assert.False(rewards.GetChild(1).Find("Items/Item2").gameObject.activeSelf);
+        Assert.Equal("icon_silver", rewards.GetChild(0).Find("Reward2/Logo").GetComponent<UISprite>().spriteName);
+        Assert.False(rewards.GetChild(1).Find("Reward2").gameObject.activeSelf);
     }
 
     [Fact]
@@ -155,5 +159,136 @@ public class PvpTests : GameTest
         Assert.IsType<pvpUIManager>(Window);
         Assert.DoesNotContain(Served, l => l.Contains("BuyPvpCount") || l.Contains("CheckOpponent") || l.Contains("PVPBattle"));
         Assert.Equal("0/5", Label("ui_win_pvp/LeaveCount"));
+    }
+
+    /// <summary>Changes one piece of a shipped server answer before the game boots.</summary>
+    void Change(string url, string from, string to)
+    {
+        string file = Path.Combine(Data, url + ".json");
+        string json = File.ReadAllText(file);
+        Assert.Contains(from, json);
+        File.WriteAllText(file, json.Replace(from, to));
+    }
+
+    /// <summary>From the main window through the MoWang window's activity bar.</summary>
+    void OpenActivity(string button, Action setup = null)
+    {
+        EnterMain(setup);
+        Assert.True(Click("ui_win_main/mowang"));
+        Engine.Run(2f);
+        Assert.True(Click("huodongbottom/List/" + button));
+        Engine.Run(3f);
+    }
+
+    static string Text(Transform t, string path)
+    {
+        return t.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void WangZheFightsTheChosenRivalsThreeTeamsBestOfThreeAndThenOffersToBuyACount()
+    {
+        OpenActivity("WangZhe");
+        Assert.IsType<wangzheUIManager>(Window);
+        Assert.Equal("12", Label("ui_win_wangzhe/Rank"));
+        Assert.Equal("[00ff00]1[-]/5", Label("ui_win_wangzhe/LeaveCount/Count"));
+        Assert.Equal("选择对手", Label("ui_win_wangzhe/OppBtn/Label"));
+        Assert.Equal("1650", Label("ui_win_wangzhe/Teams/Team2/Fight"));
+
+        Assert.True(Click("ui_win_wangzhe/OppBtn"));
+        Engine.Run(2f);
+        Assert.Equal("周瑜", Label("ui_win_wangzheopp/Opp2/Name"));
+        Assert.Equal("head_weiyan", GameObject.Find("ui_win_wangzheopp/Opp2/Head").GetComponent<UISprite>().spriteName);
+        Assert.True(Click("ui_win_wangzheopp/Opp2"));
+        Engine.Run(2f);
+        Assert.Equal("周瑜", Label("ui_win_wangzhevs/OppName"));
+        Assert.Equal("马超", Label("ui_win_wangzhevs/Opp/Team2/WuJiang1/Name"));
+        Assert.Equal("1600", Label("ui_win_wangzhevs/Opp/Team2/Fight"));
+        Assert.Equal("黄忠", Label("ui_win_wangzhevs/Mine/Team3/WuJiang1/Name"));
+
+        // The server's three levels are fought in turn: won, lost, won.
+        Assert.True(Click("ui_win_wangzhevs/FightBtn"));
+        Engine.Run(4f);
+        Assert.IsType<pvpbattleUIManager>(Window);
+        Assert.Equal("周瑜", Label("ui_win_pvpbattle/Enemy/Name"));
+        Fight<pvpbattleendUIManager>();
+        Assert.Equal(new[] { true, false, true }, ends.Select(e => e.isWin).ToArray());
+        Assert.Equal(1, Served.Count(l => l.StartsWith("200 WangZheBattle ")));
+        Assert.Contains(Served, l => l.StartsWith("200 WangZheBattleEnd"));
+        // The three teams' heroes, in team order.
+        Transform heroes = GameObject.Find("WinWindow/WuJiangList/Grid").transform;
+        Assert.Equal(3, heroes.childCount);
+        Assert.Equal("head_huangzhong", heroes.GetChild(2).Find("Logo").GetComponent<UISprite>().spriteName);
+
+        // Back on WangZhe with no count left, the button offers to buy one; a touch buys it and picks no rival.
+        Assert.True(Click("WinWindow/Sure"));
+        Engine.Run(3f);
+        Assert.IsType<wangzheUIManager>(Window);
+        Assert.Equal("重置", Label("ui_win_wangzhe/OppBtn/Label"));
+        Assert.Equal("30", Label("ui_win_wangzhe/Money/Count"));
+        Assert.False(Active("ui_win_wangzhe/LeaveCount"));
+        Assert.True(Click("ui_win_wangzhe/OppBtn"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 BuyWangZheCount"));
+        Assert.Equal(1, Served.Count(l => l.StartsWith("200 SelectWangZheOpp")));
+        Assert.IsType<wangzheUIManager>(Window);
+        Assert.Equal("[00ff00]5[-]/5", Label("ui_win_wangzhe/LeaveCount/Count"));
+        Assert.Equal(490, SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.gold);
+    }
+
+    [Fact]
+    public void WangZheSwapsAndSavesTheTeamsAndShowsTheRankingTheLeadersTeamsTheRewardsAndTheRule()
+    {
+        // No count left and none to buy: the button saves the teams.
+        OpenActivity("WangZhe", () => Change("syncMainInfo", "\"leaveCount\": 1, \"totalCount\": 5, \"rank\": 12, \"buyCount\": 0, \"buyMoney\": 30, \"canBuy\": true",
+            "\"leaveCount\": 0, \"totalCount\": 5, \"rank\": 12, \"buyCount\": 1, \"buyMoney\": 30, \"canBuy\": false"));
+        Assert.Equal("保存阵容", Label("ui_win_wangzhe/OppBtn/Label"));
+        Assert.False(Active("ui_win_wangzhe/Money"));
+
+        // Swapping teams 1 and 3 exchanges their places.
+        Assert.True(Click("ui_win_wangzhe/Teams/Swap"));
+        Assert.Equal("取消切换", Label("ui_win_wangzhe/Teams/Swap/Label"));
+        Assert.True(Active("ui_win_wangzhe/Teams/Team2/Arrow"));
+        Assert.True(Click("ui_win_wangzhe/Teams/Team1"));
+        Assert.True(Active("ui_win_wangzhe/Teams/Team1/Shadow"));
+        Assert.True(Click("ui_win_wangzhe/Teams/Team3"));
+        Assert.Equal("黄忠", Label("ui_win_wangzhe/Teams/Team1/WuJiang1/Name"));
+        Assert.Equal("1500", Label("ui_win_wangzhe/Teams/Team3/Fight"));
+        Assert.Equal("切换队伍", Label("ui_win_wangzhe/Teams/Swap/Label"));
+        Assert.True(Click("ui_win_wangzhe/OppBtn"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 WangZheChangeFormation"));
+        Assert.DoesNotContain(Served, l => l.Contains("SelectWangZheOpp") || l.Contains("BuyWangZheCount"));
+        Assert.Equal("wujiang_huangzhong", SingletonBehaviour<HttpWrapper>.instance.GetWangZheInfo().formations[0].checkWuJiangName(1));
+
+        // The ranking; a leader's row shows his three teams.
+        Assert.True(Click("ui_win_wangzhe/RankBtn"));
+        Engine.Run(2f);
+        Transform ranks = GameObject.Find("ui_win_rank/RankList/Grid").transform;
+        Assert.Equal(4, ranks.childCount);
+        Assert.Equal("[e864fa]曹操[-]", Text(ranks.GetChild(1), "Name"));
+        Assert.True(UICamera.Click(ranks.GetChild(0).gameObject));
+        Engine.Run(2f);
+        Assert.Equal("吕布的阵容", Label("ui_win_wangzheoppformation/Title"));
+        Assert.Equal("张飞", Label("ui_win_wangzheoppformation/Teams/Team3/WuJiang1/Name"));
+        Assert.Equal("2600", Label("ui_win_wangzheoppformation/Teams/Team1/Fight"));
+        Assert.True(Click("ui_win_wangzheoppformation/CloseBtn"));
+        Engine.Run(1f);
+        Assert.True(Click("ui_win_rank/CloseBtn"));
+        Engine.Run(1f);
+
+        Assert.True(Click("ui_win_wangzhe/EnemyBtn"));
+        Engine.Run(1f);
+        Assert.Equal("12", Label("ui_win_rankreward/MyRank"));
+        Transform rewards = GameObject.Find("ui_win_rankreward/List/Grid").transform;
+        Assert.Equal("icon_saodangling", rewards.GetChild(0).Find("Reward2/Logo").GetComponent<UISprite>().spriteName);
+        Assert.True(Click("ui_win_rankreward/CloseBtn"));
+        Engine.Run(1f);
+
+        Assert.True(Click("ui_win_wangzhe/RuleBtn"));
+        Engine.Run(1f);
+        Assert.Equal("王者争霸", Label("ui_win_rule/Title1"));
+        Assert.True(Click("ui_win_rule/CloseBtn"));
+        Assert.False(Active("ui_win_rule"));
     }
 }
