@@ -291,4 +291,100 @@ public class PvpTests : GameTest
         Assert.True(Click("ui_win_rule/CloseBtn"));
         Assert.False(Active("ui_win_rule"));
     }
+
+    [Fact]
+    public void HuBaoClaimsADoneEscortShowsARunningOneAndSendsANewOneWithAFreeHero()
+    {
+        OpenActivity("HuBao");
+        Assert.IsType<hubaoUIManager>(Window);
+        Assert.Equal("3/5", Label("ui_win_hubao/RobPower/Count"));
+        Assert.Equal("00:19:53", Label("ui_win_hubao/Time/Label"));
+        Assert.Equal("护送完成", Label("ui_win_hubao/Items/Item1/Time"));
+        Assert.Equal("00:59:53", Label("ui_win_hubao/Items/Item2/Time"));
+        Assert.Equal("VIP3开启", Label("ui_win_hubao/Items/Item4/VipLevel"));
+
+        // The done escort's reward (GetHuBaoReward): gold and silver, the slot is free again.
+        Assert.True(Click("ui_win_hubao/Items/Item1"));
+        Engine.Run(1f);
+        Assert.Contains(Served, l => l.StartsWith("200 GetHuBaoReward"));
+        Transform got = GameObject.Find("ui_win_receiveditemview/List/Grid").transform;
+        Assert.Equal("6000", Text(got.GetChild(1), "Count"));
+        Assert.Equal("42000", Label("topwindow/Silver/Label"));
+        Assert.Equal("ui_com_hubao_jiahao01", GameObject.Find("ui_win_hubao/Items/Item1/Icon").GetComponent<UISprite>().spriteName);
+
+        // The running escort: its income an hour (800 in 4 hours) and its guard.
+        Assert.True(Click("ui_win_hubao/Items/Item2"));
+        Engine.Run(1f);
+        Assert.Equal("护送经验", Label("ui_win_hubaoitemdetail/Title"));
+        Assert.Equal("200", Label("ui_win_hubaoitemdetail/PerHour/Val"));
+        Assert.Equal("关羽", Label("ui_win_hubaoitemdetail/WuJiangs/WuJiang1/Name"));
+        Assert.True(Click("ui_win_hubaoitemdetail/CloseBtn"));
+        Engine.Run(1f);
+
+        // An empty slot: the escort types, then the guard team of heroes escorting nothing (StartHuSong).
+        Assert.True(Click("ui_win_hubao/Items/Item3"));
+        Engine.Run(1f);
+        Assert.Equal("金车", Label("ui_win_hubaodetail/Item2/Name"));
+        Assert.Equal("护送4小时", Label("ui_win_hubaodetail/Item2/Desp"));
+        Assert.False(Active("ui_win_hubaodetail/Item5"));
+        Assert.True(Click("ui_win_hubaodetail/Item2"));
+        Engine.Run(1f);
+        Assert.Equal("守卫", Label("ui_win_pveformation/FightBtn/Label"));
+        Transform list = GameObject.Find("ui_win_pveformation/WuJiangList/Grid").transform;
+        Assert.Equal("张飞", Text(list.GetChild(0), "Title"));
+        Assert.Equal("黄忠", Text(list.GetChild(1), "Title"));
+        Assert.True(UICamera.Click(list.GetChild(0).gameObject));
+        Assert.True(Click("ui_win_pveformation/FightBtn"));
+        Engine.Run(2f);
+        Assert.Contains(Served, l => l.StartsWith("200 StartHuSong"));
+        Assert.IsType<hubaoUIManager>(Window);
+        Assert.Equal("ui_com_hubao_yinche2", GameObject.Find("ui_win_hubao/Items/Item3/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal("03:59:58", Label("ui_win_hubao/Items/Item3/Time"));
+
+        // The locked slot shows the VIP offer.
+        Assert.True(Click("ui_win_hubao/Items/Item4"));
+        Assert.True(Active("ui_win_hubao/Vip"));
+        Assert.True(Click("ui_win_hubao/Vip/VipClose"));
+        Assert.False(Active("ui_win_hubao/Vip"));
+    }
+
+    [Fact]
+    public void HuBaoSearchesAPlayerRobsHimInAPvpBattleAndListsTheRobRecord()
+    {
+        OpenActivity("HuBao");
+        Assert.True(Click("ui_win_hubao/Search"));
+        Engine.Run(1f);
+        Assert.Equal("张角", Label("ui_win_hubaosearch/Opp/Name"));
+        Assert.Equal("900", Label("ui_win_hubaosearch/Item/Val"));
+        Assert.Equal("ui_com_hubao_bingshu2", GameObject.Find("ui_win_hubaosearch/Item/Icon").GetComponent<UISprite>().spriteName);
+        // The next search costs what the server answered.
+        Assert.Equal("1200", Label("ui_win_hubaosearch/Search/Money"));
+        Assert.Equal("35000", Label("topwindow/Silver/Label"));
+
+        Assert.True(Click("ui_win_hubaosearch/Rob"));
+        Engine.Run(4f);
+        Assert.IsType<pvpbattleUIManager>(Window);
+        Assert.Equal("张角", Label("ui_win_pvpbattle/Enemy/Name"));
+        Assert.Equal("head_machao", GameObject.Find("ui_win_pvpbattle/Enemy/Head").GetComponent<UISprite>().spriteName);
+        BattleEndInfo end = Fight<hubaobattleendUIManager>();
+        Assert.True(end.isWin);
+        Assert.Equal("20050", ((HuBaoBattleReq)end.info).playerId);
+        Assert.Contains(Served, l => l.StartsWith("200 HuBaoBattleEnd"));
+        Assert.Equal("x180", Label("ui_win_hubaobattleend/WinWindow/Val"));
+        Assert.Equal("ui_com_jingyanyaoshui1", GameObject.Find("ui_win_hubaobattleend/WinWindow/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal(2, GameObject.Find("WinWindow/WuJiangList/Grid").transform.childCount);
+
+        Assert.True(Click("WinWindow/Sure"));
+        Engine.Run(3f);
+        Assert.IsType<hubaoUIManager>(Window);
+        Assert.Equal("2/5", Label("ui_win_hubao/RobPower/Count"));
+
+        Assert.True(Click("ui_win_hubao/RobRecord"));
+        Engine.Run(1f);
+        Transform records = GameObject.Find("ui_win_hubaorobrecord/RecordList/Grid").transform;
+        Assert.Equal("昨天 20:15，护送的银车遭到抢夺", Text(records.GetChild(0), "Desp"));
+        Assert.Equal("1200", Text(records.GetChild(0), "Lose/Val"));
+        Assert.Equal("ui_com_hubao_icon_sheng01", records.GetChild(1).Find("Result").GetComponent<UISprite>().spriteName);
+        Assert.False(records.GetChild(1).Find("Lose").gameObject.activeSelf);
+    }
 }
