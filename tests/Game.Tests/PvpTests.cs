@@ -387,4 +387,25 @@ public class PvpTests : GameTest
         Assert.Equal("ui_com_hubao_icon_sheng01", records.GetChild(1).Find("Result").GetComponent<UISprite>().spriteName);
         Assert.False(records.GetChild(1).Find("Lose").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void TwoWonBattlesEndTheBestOfThreeWithoutTheThirdLevel()
+    {
+        OpenActivity("WangZhe", () =>
+        {
+            // The second level answered as the first, which the team wins.
+            var levels = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "WangZheBattle.json")));
+            levels["obj"]["levelInfos"][1] = levels["obj"]["levelInfos"][0].DeepClone();
+            Answer("WangZheBattle", levels.ToJsonString());
+        });
+        Assert.True(Click("ui_win_wangzhe/OppBtn"));
+        Engine.Run(2f);
+        Assert.True(Click("ui_win_wangzheopp/Opp1"));
+        Engine.Run(2f);
+        Assert.True(Click("ui_win_wangzhevs/FightBtn"));
+        Engine.Run(4f);
+        Fight<pvpbattleendUIManager>();
+        Assert.Equal(new[] { true, true }, ends.Select(e => e.isWin).ToArray());
+        Assert.Contains(Served, l => l.StartsWith("200 WangZheBattleEnd"));
+    }
 }
