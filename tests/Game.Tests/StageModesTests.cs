@@ -26,16 +26,21 @@ public class StageModesTests : GameTest
         return GameObject.Find(path).transform.GetChild(index);
     }
 
-    /// <summary>Fights the battle the team window starts frame by frame to its result; true when it was won.</summary>
-    bool FightFromTeam()
+    /// <summary>
+    /// Fights the battle the team window starts frame by frame to its result, which must be a win asked of the server
+    /// by the mode's start and end urls, showing the silver won.
+    /// </summary>
+    void FightAndWin(string start, string end, string silver)
     {
         bool? won = null;
         MsgCenterT<int>.instance.Subscribe(111, o => won = ((BattleEndInfo)o).isWin);
         Assert.True(Click("ui_win_pveformation/FightBtn"));
         for (int frame = 0; frame < 30 * 90 && !(Window is battleendUIManager); frame++) Engine.Step();
         Engine.Run(2f);
-        Assert.NotNull(won);
-        return won.Value;
+        Assert.True(won);
+        Assert.Contains(Served, l => l.StartsWith("200 " + start + " "));
+        Assert.Contains(Served, l => l.StartsWith("200 " + end));
+        Assert.Equal(silver, Label("WinWindow/GoldAdd"));
     }
 
     void OpenLieZhuan()
@@ -66,10 +71,7 @@ public class StageModesTests : GameTest
         Assert.Equal("【张飞列传】虎牢关", Label("ui_win_liezhuanxiaoguandetail/DaGuanName"));
         Assert.Equal("3/3", Label("ui_win_liezhuanxiaoguandetail/LeaveCount"));
         Go("ui_win_liezhuanxiaoguandetail/ZhenRong");
-        Assert.True(FightFromTeam());
-        Assert.Contains(Served, l => l.StartsWith("200 LieZhuanBattle "));
-        Assert.Contains(Served, l => l.StartsWith("200 LieZhuanBattleEnd"));
-        Assert.Equal("x500", Label("WinWindow/GoldAdd"));
+        FightAndWin("LieZhuanBattle", "LieZhuanBattleEnd", "x500");
 
         // Back on the biography: the stage kept its count from the answer, the next one opened.
         Go("WinWindow/Sure", 3f);
@@ -154,9 +156,7 @@ public class StageModesTests : GameTest
         Go("XiaoGuans/XiaoGuan2");
         Assert.Equal("长坂桥", Label("ui_win_hengsaoxiaoguandetail/DaGuanName"));
         Go("ui_win_hengsaoxiaoguandetail/ZhenRong");
-        Assert.True(FightFromTeam());
-        Assert.Contains(Served, l => l.StartsWith("200 startHengSao"));
-        Assert.Equal("x420", Label("WinWindow/GoldAdd"));
+        FightAndWin("startHengSao", "HengSaoBattleEnd", "x420");
         Go("WinWindow/Sure", 3f);
         Assert.IsType<hengsaoUIManager>(Window);
 
@@ -191,10 +191,7 @@ public class StageModesTests : GameTest
         Assert.Equal("", list.GetChild(2).Find("Title").GetComponent<UILabel>().text);
         Assert.True(UICamera.Click(list.GetChild(0).gameObject));
         Assert.Equal("3150", Label("ui_win_pveformation/Fight"));
-        Assert.True(FightFromTeam());
-        Assert.Contains(Served, l => l.StartsWith("200 startQunXiong"));
-        Assert.Contains(Served, l => l.StartsWith("200 QunXiongBattleEnd"));
-        Assert.Equal("x380", Label("WinWindow/GoldAdd"));
+        FightAndWin("startQunXiong", "QunXiongBattleEnd", "x380");
 
         Go("WinWindow/Sure", 3f);
         Assert.IsType<qunxiongUIManager>(Window);
