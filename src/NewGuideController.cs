@@ -22,6 +22,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 	private GameObject clickObj;
 
 	private GuideStepItem currentHint = null;
+	private Coroutine co = null;
 	private float timeScale = 0;
 	private bool isHint = false;
 
@@ -550,7 +551,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 	/// <summary>
 	/// Polls once per frame while no hint is showing. Each step index is hinted at most once per
 	/// coroutine run, so a condition that stays true does not raise the hint again. The loop never
-	/// exits by itself.
+	/// exits by itself; checkHintable stops it when it starts the next one.
 	/// </summary>
 	private IEnumerator checkCondHint ()
 	{
@@ -601,8 +602,12 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 				Hint (currentGuideSteps [index]);
 		} else {
 			// Steps with a condition are hinted by polling. Steps without one are hinted right
-			// away, starting with the first unfinished target.
-			Coroutine co = StartCoroutine (checkCondHint ());
+			// away, starting with the first unfinished target. The polling of the step before
+			// ends here, so an earlier poll cannot take a condition that changes state (the
+			// prologue's stage) without hinting it.
+			if (co != null)
+				StopCoroutine (co);
+			co = StartCoroutine (checkCondHint ());
 		}
 	}
 

@@ -184,7 +184,9 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private void ReturnToIdleState()
 	{
-		StartIdle();
+		// Starts the idle routine (4): a clone has no routine running yet, so StartIdle's message 4
+		// would reach none.
+		base.B(4, new object[0]);
 	}
 
 	/// <summary>

@@ -98,7 +98,14 @@ public sealed partial class Soldier : AnimationBehaviour
 	private bool B(Soldier target) { return ValidBody(target); }
 	private void B(bool restoreSkill) { RestartAtkTimeDelta(restoreSkill); }
 	private static bool C(Soldier soldier) { return ValueValid(soldier); }
-	private void C() { ClearData(); }
+	// DieSelf, routine D, calls C() first: the soldier's routines and skills stop as in ClearData, but not D itself,
+	// whose death goes on to Disappear (113).
+	private void C()
+	{
+		for (int i = 4; i <= 8; i++)
+			if (i != RoutineId_Soldier.D) base.D(i, -1);
+		for (int j = 0; j < adt.Count; j++) base.D(adt.ebu(j).UseCount, -1);
+	}
 	private void C(bool restoreSkill) { RestartAtkTimeDelta(restoreSkill); }
 	private void E() { CalcStepUnitForward(); }
 	private void F() { CalcNextUnitForward(); }
@@ -251,7 +258,8 @@ public sealed partial class Soldier : AnimationBehaviour
 			TurnLeft = SkillData.BuffIds.flee,
 			TurnForward = SkillData.BuffIds.pull,
 			Freeze = SkillData.BuffIds.freeze,
-			Petrify = SkillData.BuffIds.freeze,
+			// the prologue's boss is given it for 10000 s and is the one unit whose Invincible begin is skipped
+			Petrify = SkillData.BuffIds.invincible,
 			Stun = SkillData.BuffIds.stun,
 			Knockdown = SkillData.BuffIds.stun,
 		}

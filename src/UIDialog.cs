@@ -283,8 +283,8 @@ public partial class UIDialog : SingletonBehaviour<UIDialog>
         while (true)
         {
             // lastIndex guards against re-showing the same line every frame; it changes only when
-            // a click advances index.
-            if (lastIndex != index)
+            // a click advances index (past the last line the dialog is finished).
+            if (lastIndex != index && !isFinished)
             {
                 TalkItem item = talkItems[index];
                 lastIndex = index;

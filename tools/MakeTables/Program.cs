@@ -1,9 +1,11 @@
 // Makes the resource table file the game reads (ResTableContainer.ResRoot, written by MyPBFileHelper.WritePbFile
 // with encoding on, as ResourceManager.LoadResTable reads it) from readable CSV tables: one file per table, the
-// first line names the columns, the first column is the row key.
+// first line names the columns, the first column is the row key. A JSON file {"type": class, "obj": fields} beside
+// them is written as the table file of its own name (firstBattle.json → firstBattle.res, LoadResTable<FirstBattleInfo>).
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.Json;
 
 public static class MakeTables
 {
@@ -22,7 +24,24 @@ public static class MakeTables
         }
         MyPBFileHelper.WritePbFile(root, to, true);
         System.Console.WriteLine(to + ": " + root.tableNames.Count + " tables");
+        foreach (string file in Directory.GetFiles(from, "*.json"))
+        {
+            string res = Path.Combine(Path.GetDirectoryName(to), Path.GetFileNameWithoutExtension(file) + ".res");
+            object obj = Object(File.ReadAllText(file, Encoding.UTF8));
+            typeof(MyPBFileHelper).GetMethod("WritePbFile").MakeGenericMethod(obj.GetType()).Invoke(null, new object[] { obj, res, true });
+            System.Console.WriteLine(res);
+        }
         return 0;
+    }
+
+    /// <summary>The object of a JSON file: its class by name in the game's assembly, its public fields.</summary>
+    static object Object(string json)
+    {
+        using (JsonDocument doc = JsonDocument.Parse(json))
+        {
+            System.Type type = typeof(ResTableContainer).Assembly.GetType(doc.RootElement.GetProperty("type").GetString());
+            return doc.RootElement.GetProperty("obj").Deserialize(type, new JsonSerializerOptions { IncludeFields = true });
+        }
     }
 
     /// <summary>One CSV table, column by column.</summary>
