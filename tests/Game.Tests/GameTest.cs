@@ -72,12 +72,12 @@ public abstract class GameTest : IDisposable
     /// <summary>
     /// The README's start on the shipped files: boots against a copy of stubs/GameServer/data (a test changes it
     /// first through <see cref="Answer"/>, in the setup it passes), closes the notice (the SDK login), enters the zone
-    /// and runs until the main window is up.
+    /// and runs until the main window is up. folder names another shipped data folder (newplayer: the nickname window).
     /// </summary>
-    protected void EnterMain(Action setup = null)
+    protected void EnterMain(Action setup = null, string folder = "data")
     {
         Data = Path.Combine(Persistent, "data");
-        Copy(Path.Combine(RepoRoot, "stubs", "GameServer", "data"), Data);
+        Copy(Path.Combine(RepoRoot, "stubs", "GameServer", folder), Data);
         if (setup != null) setup();
         Boot(Data);
         Server.Log = line => { lock (Served) Served.Add(line); };

@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The new player of stubs/GameServer/newplayer: the nickname, the prologue battle (Assets/Tables/firstBattle.json) with
+/// its dialogs and the hints of guide 1, then the guides 2 and 7 (Assets/Tables/guide*.csv) over the campaign and the
+/// heroes window; the README's player (CheckGuide answers every guide finished) is never hinted.
+/// </summary>
+public class PrologueGuideTests : GameTest
+{
+    public PrologueGuideTests()
+    {
+        ForgetMap();
+    }
+
+    public override void Dispose()
+    {
+        ForgetMap();
+        base.Dispose();
+    }
+
+    /// <summary>The map keeps the chapter it showed last in statics, for the game's run; each test is a new run.</summary>
+    static void ForgetMap()
+    {
+        foreach (string field in new[] { "currentDaGuan", "currentXiaoGuan" })
+            typeof(pveUIManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+    }
+
+    static NewGuideController Guide { get { return SingletonBehaviour<NewGuideController>.instance; } }
+
+    /// <summary>The hint showing now, or null.</summary>
+    static string Hint()
+    {
+        return Guide.IsHinting ? Label("guide/Window/Hint/Label") : null;
+    }
+
+    /// <summary>Touches the hinted object's copy in the guide's window.</summary>
+    static void Tap()
+    {
+        Assert.True(UICamera.Click(GameObject.Find("guide/Window/Parent").transform.GetChild(0).gameObject));
+    }
+
+    /// <summary>The line the dialog shows now, or null.</summary>
+    static string Line()
+    {
+        foreach (string box in new[] { "Dialog/Self/Text", "Dialog/Enemy/Text", "Dialog/Me/Text" })
+        {
+            GameObject text = GameObject.Find(box);
+            if (text != null && text.activeInHierarchy) return text.GetComponent<UILabel>().text;
+        }
+        return null;
+    }
+
+    /// <summary>Runs until a hint shows, reading every dialog line on the way (a touch on the screen moves on).</summary>
+    static string RunToHint(List<string> lines, float seconds = 30f)
+    {
+        for (int frame = 0; frame < seconds * 30 && Hint() == null; frame++)
+        {
+            Engine.Step();
+            if (Line() != null && GameObject.Find("Dialog/Background").activeInHierarchy)
+            {
+                lines.Add(Line());
+                UICamera.Click(GameObject.Find("Dialog/Background"));
+            }
+        }
+        return Hint();
+    }
+
+    [Fact]
+    public void TheNewPlayerFightsThePrologueThroughItsDialogsAndPausedHintsToTheMainWindow()
+    {
+        EnterMain(null, "newplayer");
+        GameObject.Find("ui_win_nickname/NickName").GetComponent<UIInput>().value = "孙伯符";
+        Assert.True(Click("ConfirmNickName"));
+        Engine.Run(0.5f);
+        Assert.IsType<prologueUIManager>(Window);
+        Assert.Equal("孙伯符", SingletonBehaviour<HttpWrapper>.instance.PlayerInfo.nickName);
+
+        // The four hints of guide 1 in the table's order; each stops the battle until its hero is touched.
+        List<string> lines = new List<string>();
+        List<string> hints = new List<string>();
+        bool boss = false;
+        for (int i = 0; i < 4; i++)
+        {
+            hints.Add(RunToHint(lines, 200f));
+            Assert.Equal(0f, Time.timeScale);
+            GameObject bar = GameObject.Find("ui_win_prologue/Boss");
+            boss |= bar != null && bar.activeInHierarchy && Label("ui_win_prologue/Boss/Name") == "张角";
+            Tap();
+        }
+        Assert.Equal(new[] { "张飞怒气已满，点击头像释放技能", "张角正在施法，点击孙尚香打断他", "张飞又可以释放技能了", "点击太史慈释放技能" }, hints);
+        Assert.Equal(4, SingletonBehaviour<LevelBehaviour>.instance.PrologueStage);
+        Assert.True(boss);
+
+        // 张角 falls and comes back as the boss who beats the heroes; the last dialog ends the prologue.
+        RunToHint(lines, 200f);
+        Assert.Equal(new[] { "黄巾贼张角聚众作乱，弟兄们，随俺杀过去！", "苍天已死，黄天当立！", "黄天……不会就此覆灭……",
+            "妖道还不伏诛！咦，他的身子怎么……", "凡人之躯，也敢与天道相抗？", "忽然天雷骤降，张角化为焦土。主公，乱世才刚刚开始……",
+            "主公，黄巾余党还在作乱，随俺出征吧！" }, lines);
+        Assert.IsType<mainUIManager>(Window);
+        Assert.Equal("孙伯符", Label("ui_win_main/Player/NickName"));
+        Assert.Equal(4, Served.FindAll(l => l.StartsWith("200 GuideStepFinished")).Count);
+        Assert.True(Served.FindIndex(l => l.StartsWith("200 CheckGuide")) < Served.FindIndex(l => l.StartsWith("200 syncMainInfo")));
+        // The campaign's guide takes over on the main window (its dialog was the last line).
+        Assert.Equal("点击出征，讨伐黄巾余党", Hint());
+    }
+
+    /// <summary>The new player enters the zone with the prologue behind it (its server data: guide 1 finished).</summary>
+    void EnterGuided()
+    {
+        EnterMain(() => Answer("doChooseZone", "{\"type\": \"LoginZoneResponse\", \"obj\": {\"needNickName\": false}}"), "newplayer");
+    }
+
+    [Fact]
+    public void TheGuideTakesTheNewPlayerToTheFirstBattleAndAfterTheWinToTheHeroesLevelUp()
+    {
+        EnterGuided();
+        List<string> lines = new List<string>();
+        Assert.Equal("点击出征，讨伐黄巾余党", RunToHint(lines));
+        Assert.Equal(new[] { "主公，黄巾余党还在作乱，随俺出征吧！" }, lines);
+        Tap();
+        Assert.Equal("选择第一关", RunToHint(lines));
+        Assert.IsType<pveUIManager>(Window);
+        Tap();
+        Assert.Equal("点击挑战", RunToHint(lines));
+        Tap();
+        Assert.Equal("怒气已满，点击头像释放技能", RunToHint(lines));
+        Assert.IsType<battleUIManager>(Window);
+        Assert.Equal(0f, Time.timeScale);
+        Tap();
+        Assert.Null(RunToHint(lines, 30f));
+        Assert.True(Click("WinWindow/Sure"));
+        Engine.Run(3f);
+        // Guide 2 is finished and not shown again; guide 7 opens on the main window now that a stage is won
+        // (CurrentLevelId 1 is above its unlockLevelId 0), and its hint opens 张飞's detail (BaseUIManager).
+        Assert.Null(Hint());
+        Assert.True(Click("ui_win_pve/Home"));
+        Assert.Equal("张飞得胜归来，点击武将", RunToHint(lines));
+        Tap();
+        Assert.Equal("点击升级", RunToHint(lines));
+        Assert.Equal("张飞", Label("ui_win_wujiangdetail/Detail/Name"));
+        Tap();
+        Assert.Equal("使用经验丹", RunToHint(lines));
+        Tap();
+        Engine.Run(2f);
+        Assert.Equal("Lv.2", Label("ui_win_wujiangdetail/Detail/Level"));
+        Assert.True(Click("ui_win_wujiangdetail/CloseBtn"));
+        Assert.Null(RunToHint(lines, 3f));
+        Assert.IsType<mainUIManager>(Window);
+        Assert.Equal(7, Served.FindAll(l => l.StartsWith("200 GuideStepFinished")).Count);
+    }
+
+    [Fact]
+    public void ClosingTheStageInsteadOfTheHintedChallengeGoesBackToTheStageStep()
+    {
+        EnterGuided();
+        List<string> lines = new List<string>();
+        RunToHint(lines);
+        Tap();
+        RunToHint(lines);
+        Tap();
+        Assert.Equal("点击挑战", RunToHint(lines));
+        // The real close button, not the hint: the map is shown again and the guide returns to its step 2
+        // (returnStep), nothing is sent.
+        Assert.True(Click("ui_win_pvexiaoguandetail/CloseBtn"));
+        Engine.Run(1f);
+        Assert.Equal("选择第一关", RunToHint(lines));
+        Assert.IsType<pveUIManager>(Window);
+        Assert.DoesNotContain(Served, l => l.StartsWith("200 PVEBattle"));
+        Assert.Equal(2, Served.FindAll(l => l.StartsWith("200 GuideStepFinished")).Count);
+    }
+
+    [Fact]
+    public void APlayerWhoseGuidesAreFinishedIsNeverHinted()
+    {
+        EnterMain();
+        List<string> lines = new List<string>();
+        Assert.Null(RunToHint(lines, 3f));
+        Assert.True(Click("BottomList/Chuzheng"));
+        Assert.Null(RunToHint(lines, 3f));
+        Assert.Empty(lines);
+        Assert.Equal(0, Guide.CurrentGuideID);
+    }
+}
