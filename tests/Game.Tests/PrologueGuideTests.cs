@@ -89,6 +89,10 @@ public class PrologueGuideTests : GameTest
             GameObject bar = GameObject.Find("ui_win_prologue/Boss");
             boss |= bar != null && bar.activeInHierarchy && Label("ui_win_prologue/Boss/Name") == "张角";
             Tap();
+            if (i != 1) continue;
+            // 孙尚香's skill stuns 张角: his wind-up, slowed to a fortieth, is cut and time runs again.
+            Engine.Run(3f);
+            Assert.Equal(1f, Time.timeScale);
         }
         Assert.Equal(new[] { "张飞怒气已满，点击头像释放技能", "张角正在施法，点击孙尚香打断他", "张飞又可以释放技能了", "点击太史慈释放技能" }, hints);
         Assert.Equal(4, SingletonBehaviour<LevelBehaviour>.instance.PrologueStage);
