@@ -140,7 +140,7 @@ public class PrologueGuideTests : GameTest
         // Guide 2 is finished and not shown again; guide 7 opens on the main window now that a stage is won
         // (CurrentLevelId 1 is above its unlockLevelId 0), and its hint opens 张飞's detail (BaseUIManager).
         Assert.Null(Hint());
-        Assert.True(Click("ui_win_pve/Home"));
+        Assert.True(Click("ui_win_pve/CloseBtn"));
         Assert.Equal("张飞得胜归来，点击武将", RunToHint(lines));
         Tap();
         Assert.Equal("点击升级", RunToHint(lines));
