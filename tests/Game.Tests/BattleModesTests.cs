@@ -9,15 +9,6 @@ using Xunit;
 /// </summary>
 public class BattleModesTests : GameTest
 {
-    /// <summary>Changes one piece of a shipped server answer before the game boots.</summary>
-    void Change(string url, string from, string to)
-    {
-        string file = Path.Combine(Data, url + ".json");
-        string json = File.ReadAllText(file);
-        Assert.Contains(from, json);
-        File.WriteAllText(file, json.Replace(from, to));
-    }
-
     /// <summary>The main window's boss button, then the activity bar's button to the mode (none: stay on MoWang).</summary>
     void Open(string mode, Action setup = null)
     {

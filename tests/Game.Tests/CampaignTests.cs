@@ -9,15 +9,6 @@ using Xunit;
 /// </summary>
 public class CampaignTests : GameTest
 {
-    /// <summary>Changes one piece of a shipped server answer before the game boots.</summary>
-    void Change(string url, string from, string to)
-    {
-        string file = Path.Combine(Data, url + ".json");
-        string json = File.ReadAllText(file);
-        Assert.Contains(from, json);
-        File.WriteAllText(file, json.Replace(from, to));
-    }
-
     void OpenMap(Action setup = null)
     {
         EnterMain(setup);

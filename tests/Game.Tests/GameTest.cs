@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json.Nodes;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,28 @@ public abstract class GameTest : IDisposable
     protected void Answer(string url, string json)
     {
         File.WriteAllText(Path.Combine(Data, url + ".json"), json);
+    }
+
+    /// <summary>Replaces from by to in the server's answer to url, for the test's own case.</summary>
+    protected void Change(string url, string from, string to)
+    {
+        string file = Path.Combine(Data, url + ".json");
+        string json = File.ReadAllText(file);
+        Assert.Contains(from, json);
+        File.WriteAllText(file, json.Replace(from, to));
+    }
+
+    /// <summary>Changes the "obj" of the server's answer to url, for the test's own case.</summary>
+    protected void Change(string url, Action<JsonNode> change)
+    {
+        JsonNode node = JsonNode.Parse(File.ReadAllText(Path.Combine(Data, url + ".json")));
+        change(node["obj"]);
+        Answer(url, node.ToJsonString());
+    }
+
+    protected static string Sprite(string path)
+    {
+        return GameObject.Find(path).GetComponent<UISprite>().spriteName;
     }
 
     protected static string Label(string path)

@@ -22,14 +22,6 @@ public class MailChatTests : GameTest
         return Rows(grid).Select(r => r.Find(label).GetComponent<UILabel>().text).ToArray();
     }
 
-    /// <summary>Changes the shipped main sync before the boot.</summary>
-    void EditMain(System.Action<JsonNode> edit)
-    {
-        JsonNode main = JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "syncMainInfo.json")));
-        edit(main["obj"]);
-        Answer("syncMainInfo", main.ToJsonString());
-    }
-
     const string MailGrid = "ui_win_mailmain/List/Grid", ChatGrid = "ui_win_chat/ChatArea/Grid";
 
     [Fact]
@@ -78,7 +70,7 @@ public class MailChatTests : GameTest
         // Only the reward mail: the list opens on its tab, and once it is rewarded no mail is left to hint at.
         EnterMain(() =>
         {
-            EditMain(o => { o["mails"]["mails"].AsArray().RemoveAt(0); o["mails"]["mails"].AsArray().RemoveAt(0); });
+            Change("syncMainInfo", o => { o["mails"]["mails"].AsArray().RemoveAt(0); o["mails"]["mails"].AsArray().RemoveAt(0); });
             Answer("readMail", "{\"type\":\"PlayerMailDetail\",\"obj\":{\"id\":3,\"mailType\":2,\"isPersonal\":true,\"status\":1,"
                 + "\"deadline\":4102444800000,\"attachements\":[{\"ItemId\":\"money_gold\",\"ItemNum\":100},{\"ItemId\":\"item_xiaohao_xiaolaba\",\"ItemNum\":3}]}}");
         });
@@ -142,7 +134,7 @@ public class MailChatTests : GameTest
     [InlineData(0, "大家好")]
     public void SpeakingWithoutTextOrLoudspeakerSendsNothing(int loudspeakers, string text)
     {
-        EnterMain(() => EditMain(o => o["packageItems"].AsArray().First(i => (string)i["itemId"] == "item_xiaohao_xiaolaba")["count"] = loudspeakers));
+        EnterMain(() => Change("syncMainInfo", o => o["packageItems"].AsArray().First(i => (string)i["itemId"] == "item_xiaohao_xiaolaba")["count"] = loudspeakers));
         Click("Liaotian");
         Engine.Run(2f);
         GameObject.Find("ui_win_chat/Input").GetComponent<UIInput>().value = text;

@@ -11,11 +11,6 @@ using Xunit;
 /// </summary>
 public class PaymentsTests : GameTest
 {
-    static string Sprite(string path)
-    {
-        return GameObject.Find(path).GetComponent<UISprite>().spriteName;
-    }
-
     /// <summary>The i-th row (from 0) of the list under listPath, or its child at sub.</summary>
     static GameObject Row(string listPath, int i, string sub = null)
     {
@@ -57,15 +52,6 @@ public class PaymentsTests : GameTest
     static string Float()
     {
         return Label("floatView/Center/Content");
-    }
-
-    /// <summary>Changes the "obj" of the shipped answer to url.</summary>
-    void Change(string url, System.Action<JsonNode> change)
-    {
-        string file = Path.Combine(Data, url + ".json");
-        JsonNode node = JsonNode.Parse(File.ReadAllText(file));
-        change(node["obj"]);
-        Answer(url, node.ToJsonString());
     }
 
     /// <summary>The shipped player's info, as the main sync has it now.</summary>

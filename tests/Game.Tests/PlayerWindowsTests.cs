@@ -8,20 +8,6 @@ using Xunit;
 /// </summary>
 public class PlayerWindowsTests : GameTest
 {
-    /// <summary>Changes one shipped answer: the player's data stands in both syncs.</summary>
-    void Edit(string url, string from, string to)
-    {
-        string file = Path.Combine(Data, url + ".json");
-        string json = File.ReadAllText(file);
-        Assert.Contains(from, json);
-        File.WriteAllText(file, json.Replace(from, to));
-    }
-
-    static string Sprite(string path)
-    {
-        return GameObject.Find(path).GetComponent<UISprite>().spriteName;
-    }
-
     bool WasServed(string url)
     {
         lock (Served) return Served.Exists(l => l.StartsWith("200 " + url + " "));
@@ -81,8 +67,8 @@ public class PlayerWindowsTests : GameTest
     public void BuyingPowerWithTooLittleGoldOrNoCountLeftChangesNothing(string from, string to, string path, string answer)
     {
         EnterMain(() => {
-            Edit("syncMainInfo", from, to);
-            if (from.Contains("gold")) Edit("syncSysInfo", from, to);
+            Change("syncMainInfo", from, to);
+            if (from.Contains("gold")) Change("syncSysInfo", from, to);
         });
         string gold = Label("ui_win_main/Gold/Label");
         Assert.True(Click("Power/addtili"));
@@ -133,8 +119,8 @@ public class PlayerWindowsTests : GameTest
     public void OutsideTheMealTimesNoHeroOffersPower()
     {
         EnterMain(() => {
-            Edit("syncMainInfo", "\"timesup\": true", "\"timesup\": false");
-            Edit("syncSysInfo", "{\"id\": 2, \"startTime\": 0,", "{\"id\": 2, \"startTime\": 3600000,");
+            Change("syncMainInfo", "\"timesup\": true", "\"timesup\": false");
+            Change("syncSysInfo", "{\"id\": 2, \"startTime\": 0,", "{\"id\": 2, \"startTime\": 3600000,");
         });
         Assert.True(Click("TopLeftList/FreePower"));
         Engine.Run(2f);
@@ -146,7 +132,7 @@ public class PlayerWindowsTests : GameTest
     public void AnUnsignedDayShowsTheSignInOnEnteringAndClaimsIt()
     {
         mainUIManager.ShowContinueRewardFlag = true;
-        EnterMain(() => Edit("syncMainInfo", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 0", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 1"));
+        EnterMain(() => Change("syncMainInfo", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 0", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 1"));
         Engine.Run(1f);
         Assert.IsType<signUIManager>(Window);
         Assert.True(WasServed("SignToday"));

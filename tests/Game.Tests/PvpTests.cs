@@ -161,15 +161,6 @@ public class PvpTests : GameTest
         Assert.Equal("0/5", Label("ui_win_pvp/LeaveCount"));
     }
 
-    /// <summary>Changes one piece of a shipped server answer before the game boots.</summary>
-    void Change(string url, string from, string to)
-    {
-        string file = Path.Combine(Data, url + ".json");
-        string json = File.ReadAllText(file);
-        Assert.Contains(from, json);
-        File.WriteAllText(file, json.Replace(from, to));
-    }
-
     /// <summary>From the main window through the MoWang window's activity bar.</summary>
     void OpenActivity(string button, Action setup = null)
     {

@@ -14,20 +14,9 @@ public class RecruitSummonTests : GameTest
         get { return SingletonBehaviour<HttpWrapper>.instance; }
     }
 
-    static string Sprite(string path)
-    {
-        return GameObject.Find(path).GetComponent<UISprite>().spriteName;
-    }
-
     static bool Shown(string path)
     {
         return GameObject.Find(path) != null;
-    }
-
-    /// <summary>Changes one piece of the shipped main sync before the boot.</summary>
-    void EditMain(string from, string to)
-    {
-        Answer("syncMainInfo", File.ReadAllText(Path.Combine(Data, "syncMainInfo.json")).Replace(from, to));
     }
 
     void Open(string button)
@@ -115,7 +104,7 @@ public class RecruitSummonTests : GameTest
     [Fact]
     public void RecruitingWithTooLittleGoldAsksToBuyGoldAndSendsNothing()
     {
-        EnterMain(() => EditMain("\"gold\": 520", "\"gold\": 300"));
+        EnterMain(() => Change("syncMainInfo", "\"gold\": 520", "\"gold\": 300"));
         Open("BottomList/DianJiang");
         Assert.True(Click("Right/lookforten"));
         Engine.Run(1f);
@@ -193,7 +182,7 @@ public class RecruitSummonTests : GameTest
     [Fact]
     public void TheRewardHeroWaitsForChapterTwoStageThree()
     {
-        EnterMain(() => EditMain("\"currentXiaoGuanID\": 3", "\"currentXiaoGuanID\": 2"));
+        EnterMain(() => Change("syncMainInfo", "\"currentXiaoGuanID\": 3", "\"currentXiaoGuanID\": 2"));
         Assert.True(Click("BottomRightList/Rewardwujiang"));
         Engine.Run(1f);
         Assert.Equal("通关第二章第三关后可领取", Label("floatView/Center/Content"));
@@ -204,7 +193,7 @@ public class RecruitSummonTests : GameTest
     public void TheFormationPlacesAndReplacesHeroesAndTheMainWindowShowsTheSavedTeam()
     {
         // Ma Chao a hero already (as after his summoning): a second front-row hero.
-        EnterMain(() => EditMain("\"isWuJiang\": false, \"posType\": 0", "\"isWuJiang\": true, \"posType\": 0"));
+        EnterMain(() => Change("syncMainInfo", "\"isWuJiang\": false, \"posType\": 0", "\"isWuJiang\": true, \"posType\": 0"));
         Open("BottomRightList/Formation");
         Assert.IsType<pveformationUIManager>(Window);
         Transform list = GameObject.Find("ui_win_pveformation/WuJiangList/Grid").transform;
