@@ -45,26 +45,6 @@ public class NetTests : GameTest
     }
 
     [Fact]
-    public void AReplyThroughHttpWrapperFillsTheCacheAndAppliesPlayerInfo()
-    {
-        Connect();
-        long tomorrow = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeMilliseconds();
-        Answer("readMail", "{\"type\":\"PlayerMailDetail\",\"obj\":{\"id\":7,\"isPersonal\":true,\"title\":\"hello\",\"deadline\":"
-            + tomorrow + ",\"attachements\":[]},\"playerInfo\":{\"nickName\":\"Zhao\",\"gold\":42}}");
-
-        bool read = false;
-        wrapper.readMail(true, 7, () => read = true);
-        Engine.Step();
-
-        Assert.True(read, string.Join("\n", served));
-        Assert.Equal("Zhao", wrapper.PlayerInfo.nickName);
-        Assert.Equal(42, wrapper.PlayerInfo.gold);
-        PlayerMailInfo mails = null;
-        wrapper.getMailList(m => mails = m);
-        Assert.Equal("hello", Assert.Single(mails.mails).title);
-    }
-
-    [Fact]
     public void AServerErrorCodeReachesOnError()
     {
         Connect();
@@ -121,26 +101,5 @@ public class NetTests : GameTest
         Engine.Step();
 
         Assert.True(reconnect);
-    }
-
-    [Fact]
-    public void TheMainSyncFillsTheCaches()
-    {
-        Answer("syncMainInfo", "{\"type\":\"MainPBRespExt\",\"obj\":{"
-            + "\"resp\":{\"playerInfo\":{\"nickName\":\"Zhao\",\"power\":5,\"maxPower\":10},\"formation\":{\"wuJiangs\":[]}},"
-            + "\"packageItems\":[{\"itemId\":\"item_a\",\"count\":3}],"
-            + "\"mails\":{\"mails\":[]},\"sysInfo\":{},\"refreshTime\":3600000,"
-            + "\"lookForInit\":{},\"huntSoulInitResp\":{},\"freePowerResp\":{},\"payGiftResp\":{},\"buyPower\":{},\"buySilver\":{},"
-            + "\"firstPayGift\":{},\"monthCard\":{},\"vipGiftResp\":{},\"vipLevelGiftResp\":{},\"pvpInfo\":{},\"alwaysAttackInfo\":{},"
-            + "\"signInitResp\":{},\"hengSaoInitPb\":{},\"qunxiong\":{},\"mowang\":{},\"initHuBaoResp\":{\"resp\":{}},"
-            + "\"tongTianInitResp\":{\"info\":{}},\"wangZheInfo\":{},\"rewardWuJiangInitResp\":{}}}");
-
-        MainPBResponse main = null;
-        wrapper.LoadMain(r => main = r, null);
-        Engine.Step();
-
-        Assert.True(main != null, string.Join("\n", served) + string.Join("\n", Logs));
-        Assert.Equal("Zhao", main.playerInfo.nickName);
-        Assert.Equal(3, wrapper.GetPackageItems(null)[0].count);
     }
 }

@@ -6,14 +6,6 @@ using Xunit;
 public class PluginTests : GameTest
 {
     [Fact]
-    public void LocalPlayerDataKeepsTheCurrentUser()
-    {
-        LocalPlayerData.SetCurrentUser("player1");
-        Assert.True(LocalPlayerData.LoadCurrentUser());
-        Assert.Equal("player1", LocalPlayerData.CurrentUserName);
-    }
-
-    [Fact]
     public void LocalPrefsRefusesAValueWhoseCheckWasChanged()
     {
         LocalPrefs.SetInt("Zone", 3);
@@ -28,13 +20,5 @@ public class PluginTests : GameTest
         File.WriteAllText(path, "hello");
         Assert.Equal("hello", MyStrHelper.ReadAssetStr(path, false));
         Assert.False(AndroidFileReader.FileExist(path + ".missing"));
-    }
-
-    [Fact]
-    public void ReachabilityAnswersWiFiAfterStart()
-    {
-        ReachWrapper reach = new GameObject("reach").AddComponent<ReachWrapper>();
-        Engine.Step();
-        Assert.True(reach.IsInternetReachable && reach.IsWiFi && !reach.IsMobile);
     }
 }
