@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
@@ -11,29 +9,17 @@ using Xunit;
 /// </summary>
 public class NetTests : GameTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "net-tests-" + Guid.NewGuid().ToString("N"));
-    readonly List<string> served = new List<string>();
     readonly HttpBehaviour http;
     readonly HttpWrapper wrapper;
 
     public NetTests()
     {
-        Directory.CreateDirectory(data);
-        Boot(data);
-        Server.Log = line => { lock (served) served.Add(line); };
+        Data = Path.Combine(Persistent, "data");
+        Directory.CreateDirectory(Data);
+        Boot(Data);
+        Server.Log = line => { lock (Served) Served.Add(line); };
         http = SingletonBehaviour<HttpBehaviour>.instance;
         wrapper = SingletonBehaviour<HttpWrapper>.instance;
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Directory.Delete(data, true);
-    }
-
-    void Answer(string url, string json)
-    {
-        File.WriteAllText(Path.Combine(data, url + ".json"), json);
     }
 
     void Connect()
@@ -72,7 +58,7 @@ public class NetTests : GameTest
         Engine.Step();
 
         Assert.Equal("p1", login.playerId);
-        Assert.Contains("200 u9Login er dr", served);
+        Assert.Contains("200 u9Login er dr", Served);
     }
 
     [Fact]
@@ -92,7 +78,7 @@ public class NetTests : GameTest
         bool reconnect = false;
         MsgCenterT<int>.instance.Subscribe((int)MessageType.ReConnect, o => reconnect = true);
         // A restarted server knows no session.
-        using (GameServerStandIn.GameServer restarted = new GameServerStandIn.GameServer(data, 0).Start())
+        using (GameServerStandIn.GameServer restarted = new GameServerStandIn.GameServer(Data, 0).Start())
         {
             http.urls = new[] { restarted.BaseUrl };
             wrapper.readMail(true, 7, () => { });

@@ -8,12 +8,6 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
-    static string Label(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
     [Fact]
     public void BootShowsTheNoticeOverTheStartWindowAndClosingItLogsIn()
     {
