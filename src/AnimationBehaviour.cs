@@ -42,6 +42,7 @@ public class AnimationBehaviour : CoroutineBehaviour
   #region UP/DOWN
   private bool _isDown = false;
   private int _playIndex = 0;
+  private float _aniSpeed = 1f;
   #endregion
 
   protected override void Awake()
@@ -213,7 +214,8 @@ public class AnimationBehaviour : CoroutineBehaviour
 
     // While paused the speed stays 0. Otherwise it is half the requested speed, so an aniSpeed of
     // 2 gives 1.
-    curAni.state.speed = _isDown ? 0 : (0.5f) * aniSpeed;
+    _aniSpeed = (0.5f) * aniSpeed;
+    curAni.state.speed = _isDown ? 0 : _aniSpeed;
 
     if (randomStart)
     {
@@ -261,8 +263,8 @@ public class AnimationBehaviour : CoroutineBehaviour
 
     if (curAni != null)
     {
-      // This resumes at speed 1, not at the 0.5 × aniSpeed set when the clip started.
-      curAni.state.speed = 1;
+      // This resumes at the speed set when the clip started.
+      curAni.state.speed = _aniSpeed;
     }
   }
 
