@@ -127,9 +127,9 @@ public class BattleBaseUIManager : UIManager
             }
 
 
-            // Items are 120 apart around the centre; e.g. with 3 items the x positions are -240,
-            // -120, 0.
-            var startItermixX = -(this.fightWuJiangs.Count - 1) * 120f;
+            // Items are 120 apart around the centre; e.g. with 3 items the x positions are -120,
+            // 0, 120.
+            var startItermixX = -(this.fightWuJiangs.Count - 1) * 120f / 2f;
 
             var position = Vector3.zero;
             for (var i = 0; i < fightWuJiangs.Count; i++)
