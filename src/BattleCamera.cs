@@ -401,7 +401,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
             // Yaw limits apply only when the allowed range is under a full turn. xRot is the
             // heading of m_theta in the XZ plane, measured 0..360 from +X, with the cross product
             // telling which side of +X it lies on.
-            if (info.minXAngle + info.maxXAngle < 360)
+            if (info.maxXAngle - info.minXAngle < 360)
             {
                 Vector3 temp = new Vector3(m_theta.x, 0, m_theta.z);
 
@@ -659,7 +659,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 
         // speed is in units per second. E.g. from 0 to 4 at speed 1 takes 4 s. Real time is used,
         // so slow motion does not stretch it.
-        float seconds = dis / speed;
+        float seconds = Mathf.Abs(dis) / speed;
         float it = 0;
         var curTime = Time.realtimeSinceStartup;
 
@@ -694,8 +694,9 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
             yield break;
         }
 
-        // A negative m_closeDeltaZ gives a negative duration, so the clamp ends the move at once.
-        float seconds = from / speed;
+        // The duration is taken from the distance, so a negative m_closeDeltaZ (a move away) also
+        // returns to 0.
+        float seconds = Mathf.Abs(from) / speed;
         float it = 0;
         var curTime = Time.realtimeSinceStartup;
 
@@ -977,11 +978,12 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
     private void ResetInitParams()
     {
         // Stopping all coroutines also ends any slow motion, so time scale and flags are reset
-        // here. m_trans2 is not cleared here.
+        // here. m_trans2 is cleared as well.
         StopAllCoroutines();
 
         m_trackCoord = null;
         m_trans = null;
+        m_trans2 = null;
         m_closeupTarget2 = Utils.Infinity;
         m_winnerDelapse = false;
         m_timeSlow = false;
