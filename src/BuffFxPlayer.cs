@@ -55,7 +55,8 @@ public class BuffFxPlayer
         {
             activeCnt = 0;
             playing = null;
-            // routineId -1 makes every running head callback see a mismatch and end; items keep
+            for (int i = 0; i < items.Count; ++i) items[i].isActive = false;
+            // routineId -1 makes every running head callback see a mismatch and end; items lose
             // isActive.
             routineId = -1;
         }
