@@ -439,6 +439,11 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
         public abstract void FinishWaiting(int groupId = -1);
         public abstract bool IsWaiting(int groupId = -1);
 
+        public virtual bool IsCurrent(CoroutineHelper helper)
+        {
+            return true;
+        }
+
         public bool isPublic = true;
     }
 
@@ -639,6 +644,12 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
         Queue<CoroutineMessage> msgQueue;
         List<int> filter;
         StateCoroutine state;
+        CoroutineHelper current;
+
+        public override bool IsCurrent(CoroutineHelper helper)
+        {
+            return helper == current;
+        }
 
         public StateRec(CoroutineBehaviour parent, int routineId, StateCoroutine state, bool isPublic)
         {
@@ -725,7 +736,9 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
             // must see the routine as running.
             isRunning = true;
             isWaiting = false;
-            return parent.StartCoroutine(new CoroutineHelper(this, -1, state(routineId, param), frameDelay));
+            CoroutineHelper helper = new CoroutineHelper(this, -1, state(routineId, param), frameDelay);
+            current = helper;
+            return parent.StartCoroutine(helper);
         }
 
         public override Coroutine ClonedCoroutine(RoutineRec from, int groupId, uint frameDelay, params object[] param)
@@ -733,7 +746,9 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
             if (isRunning == true) { Debug.LogError("state routine " + routineId + " has already been running."); return null; }
             isRunning = true;
             isWaiting = false;
-            return parent.StartCoroutine(new CoroutineHelper(this, -1, state(routineId, param), frameDelay, from));
+            CoroutineHelper helper = new CoroutineHelper(this, -1, state(routineId, param), frameDelay, from);
+            current = helper;
+            return parent.StartCoroutine(helper);
         }
 
         public override void StopRoutine(int groupId = -1)
@@ -808,7 +823,7 @@ public abstract class CoroutineBehaviour : DecorateBehaviour
             }
             // Stopped from outside, so end without advancing the routine and still release the
             // paused source.
-            if (parent.CheckRoutine(localRoutineId) == false)
+            if (parent.CheckRoutine(localRoutineId) == false || parent.IsCurrent(this) == false)
             {
                 if (clone != null)
                 {
