@@ -197,6 +197,11 @@ public class DownloadManager : SingletonBehaviour<DownloadManager>
                     continue;
                 }
 
+                if (!entry.IsFile)
+                {
+                    continue;
+                }
+
                 gzipStream = zip.GetInputStream(entry);
 
                 if (fileName.EndsWith(".lua"))
@@ -358,6 +363,14 @@ public class DownloadManager : SingletonBehaviour<DownloadManager>
                         responded = true;
                     });
                 }
+                else
+                {
+                    responded = true;
+                }
+            }
+            else
+            {
+                responded = true;
             }
 
             while (!responded)
@@ -413,6 +426,7 @@ public class DownloadManager : SingletonBehaviour<DownloadManager>
         }
 
         
+        System.IO.Directory.CreateDirectory(dpathDir);
         string[] files = System.IO.Directory.GetFiles(dbPathDir);
         foreach (var file in files)
         {
