@@ -116,9 +116,9 @@ public class EquipUpgradeUIManager : WuJiangDetailUIBase<EquipUpgradeUIManager>
         afterObj = pars[11];
         beforeDesp = pars[12];
         beforeVal = pars[13];
-        // beforeVal and afterProp both take pars[13], so CalcPosition's SetActive on afterProp
-        // also hides or shows the object that beforeVal moves.
-        afterProp = pars[13];
+        // afterProp is hidden or shown by CalcPosition independently of the object that
+        // beforeVal moves.
+        afterProp = pars[14];
         hint = pars[15];
         silverObj = pars[16];
         stretch = pars[17];
