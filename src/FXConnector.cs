@@ -35,7 +35,7 @@ public class FXConnector : MonoBehaviour
                     pos2 = otherpos;
                     Vector3 dist = pos1 - pos2;
                     var distmag = dist.magnitude;
-                    transform.localRotation = Quaternion.LookRotation(dist);
+                    transform.rotation = Quaternion.LookRotation(dist);
                     // Divided by the parent's x scale so the beam length in world units matches
                     // the distance when the parent is uniformly scaled.
                     transform.localScale = new Vector3(3, 1, distmag) / transform.parent.localScale.x;
