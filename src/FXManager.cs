@@ -160,6 +160,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
                     break;
                 }
             }
+            _fxs.Remove(fx);
             if (fx != null)
             {
                 if (onEnd != null)
@@ -220,6 +221,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
 
                 yield return null;
             }
+            _fxs.Remove(fx);
             if (fx != null)
             {
                 LocalUtils.Utils.SetActive(fx, false);
