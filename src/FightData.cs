@@ -251,8 +251,8 @@ public class FightData
         // Works on a copy, so the base data is left unchanged.
         FightData ret = DeepClone(data);
         // 作用于怪物、英雄
-        ret._phyDefPercent = ret.normalDefense >= 0 ? DEF_FACTOR / (DEF_FACTOR + ret.normalDefense) : 0;
-        ret._magDefPercent = ret.magicDefense >= 0 ? DEF_FACTOR / (DEF_FACTOR + ret.magicDefense) : 0;
+        ret._phyDefPercent = ret.normalDefense >= 0 ? DEF_FACTOR / (DEF_FACTOR + ret.normalDefense) : 2f - DEF_FACTOR / (DEF_FACTOR - ret.normalDefense);
+        ret._magDefPercent = ret.magicDefense >= 0 ? DEF_FACTOR / (DEF_FACTOR + ret.magicDefense) : 2f - DEF_FACTOR / (DEF_FACTOR - ret.magicDefense);
         // For example, a dodgeRate of 400 gives 0.5.
         ret._dodgePercent = DODGE_FACTOR / (DODGE_FACTOR + ret.dodgeRate);
         // For example, a hitRate of 90 gives 0.9.
