@@ -72,6 +72,7 @@ public class HuBaoItemProp : MonoBehaviour{
 		// effect.
 		uiFx.Stop ();
 		addFx.Stop ();
+		StopCoroutine ("ShowTime");
 
 		if (item.IsLocked) {
 
@@ -112,8 +113,7 @@ public class HuBaoItemProp : MonoBehaviour{
 				icon.spriteName = ResTableFullNameWrapper.GetItem("hubao", key, "icon");
 				icon.MakePixelPerfect();
 				
-				// Started by name; binding a running slot again starts another countdown alongside
-				// any earlier one.
+				// Started by name; any earlier countdown was stopped above when the slot was rebound.
 				Coroutine coroutin = StartCoroutine("ShowTime");
 
 
