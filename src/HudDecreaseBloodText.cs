@@ -178,7 +178,7 @@ public class HudDecreaseBloodText : HudTextItemBase
 
                     // For red (right pivot), the critical sprite sits 17 units per character left
                     // of the number; with "1234" that is -68.
-                    spriteText.transform.localPosition = new Vector3(-17*text.text.Length,0,0);
+                    spriteText.transform.localPosition = new Vector3(-17*pars[4].ToString().Length,0,0);
                 }
                 else
                 {
