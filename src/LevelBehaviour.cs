@@ -873,6 +873,9 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             // Only the last wave in the list is updated. The list is reversed at load, so the last
             // one is the earliest enemy flock, and the next wave starts only after this one has
             // spawned everything.
+            if (firstWave != null) {
+                firstWave.Update(true);
+            }
             if (waveList.Count > 0) {
                 var i = waveList.Count - 1;
                 var working = waveList[i].Update(true);
@@ -1837,7 +1840,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     /// </summary>
     private Soldier TryFindNearest(List<Soldier> listSoldier, Func<Soldier, Soldier, bool> compareFunc, Soldier nearest) {        
         if (listSoldier.Count == 0) {
-            return null;
+            return nearest;
         }
         for (int i = 0; i < listSoldier.Count; ++i) {
             if (listSoldier[i].isPlaying) {
