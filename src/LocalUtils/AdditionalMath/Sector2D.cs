@@ -116,15 +116,30 @@ namespace LocalUtils.AdditionalMath
             }
 
             //与from方向直线相交
+            if (IsChordInRing(i1, i2, this.from))
+            {
+                return true;
+            }
 
+            // Missing the from edge, the circle can still reach the sector across the to edge (for
+            // 180 degrees the to edge is the other half of the same line).
+            return Circle2D.CircleLineTest(center, radius, this.center, this.to, out i1, out i2) == Circle2D.CLStatus.Intersect
+                && IsChordInRing(i1, i2, this.to);
+        }
+
+        /// <summary>
+        /// Whether the chord i1-i2 on the line along dir overlaps the edge between r1 and r2. Only
+        /// the ray ahead of the centre is the edge, so an end behind it counts as distance 0.
+        /// </summary>
+        private bool IsChordInRing(Vector2 i1, Vector2 i2, Vector2 dir)
+        {
             Vector2 diff01 = i1 - this.center;
-            float length01 = diff01.sqrMagnitude;
+            float length01 = Vector2.Dot(diff01, dir) < 0f ? 0f : diff01.sqrMagnitude;
 
             Vector2 diff02 = i2 - this.center;
-            float length02 = diff02.sqrMagnitude;
+            float length02 = Vector2.Dot(diff02, dir) < 0f ? 0f : diff02.sqrMagnitude;
 
             if (length01 > length02) { Utils.Swap<float>(ref length01, ref length02); }
-
 
             return Mathf.Max(length01, this.sqrR1) < Mathf.Min(length02, this.sqrR2);
         }
