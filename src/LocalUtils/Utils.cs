@@ -657,6 +657,7 @@ namespace LocalUtils
       string output;
       using (var process = Process.Start(psi))
       {
+        process.BeginErrorReadLine();
         using (var reader = process.StandardOutput)
         {
           output = reader.ReadToEnd();
@@ -675,22 +676,27 @@ namespace LocalUtils
       psi.RedirectStandardOutput = true;
       psi.RedirectStandardError = true;
 
-      string error;
+      string error = null;
       string output;
       using (var process = Process.Start(psi))
       {
+        var errorReader = new System.Threading.Thread(() =>
+        {
+          using (var reader = process.StandardError)
+          {
+            error = reader.ReadToEnd();
+          }
+        });
+        errorReader.Start();
         using (var reader = process.StandardOutput)
         {
           output = reader.ReadToEnd();
         }
-        using (var reader = process.StandardError)
-        {
-          error = reader.ReadToEnd();
-        }
+        errorReader.Join();
         process.WaitForExit();
       }
 
-      // Stdout is read to the end before stderr is read.
+      // Stderr is read on a separate thread while stdout is read.
       return string.Format("stdout: {0}\n stderr: {1}", output, error);
     }
     #endregion
