@@ -76,9 +76,8 @@ public class MainDialogManager : SingletonScriptable<MainDialogManager>
         {
             int num = UnityEngine.Random.Range(0, wuJiangs.Length);
             text = wuJiangs[num];
-            // Duplicate names in the array still let the loop end, because any different name
-            // breaks it.
-            if (!Utils.IsStrEqual(text, this.lastWuJiang) || wuJiangs.Length <= 1)
+            // Any different name breaks the loop; if every name equals the last one, it is repeated.
+            if (!Utils.IsStrEqual(text, this.lastWuJiang) || wuJiangs.Length <= 1 || !Array.Exists(wuJiangs, w => !Utils.IsStrEqual(w, this.lastWuJiang)))
             {
                 break;
             }
@@ -106,13 +105,12 @@ public class MainDialogManager : SingletonScriptable<MainDialogManager>
             return text;
         }
         // Avoids repeating the previous line unless only one line is available. The loop keeps
-        // drawing while every pick matches the last line, so a list whose entries all equal that
-        // line never ends.
+        // drawing while every pick matches the last line, unless every entry equals that line.
         while (true)
         {
             int num = UnityEngine.Random.Range(0, list.Count);
             text = list[num];
-            if (!Utils.IsStrEqual(text, this.lastContent) || list.Count <= 1)
+            if (!Utils.IsStrEqual(text, this.lastContent) || list.Count <= 1 || !list.Exists(c => !Utils.IsStrEqual(c, this.lastContent)))
             {
                 break;
             }
