@@ -65,12 +65,19 @@ public sealed class ObjectCache : SingletonBehaviour<ObjectCache> {
 						}
 					}
 
-					ObjectCacheRec cache = new ObjectCacheRec();
-					cache.CachedObject = res;
-					cache.isPermanent = isPermanent;
-					cache.addGroupName(groupName);
-					cache.LastTime = Time.realtimeSinceStartup;
-					assets.Add(assetName, cache);
+					ObjectCacheRec cache;
+					if (assets.TryGetValue(assetName, out cache)) {
+						cache.addGroupName(groupName);
+						cache.isPermanent = cache.isPermanent || isPermanent;
+						cache.LastTime = Time.realtimeSinceStartup;
+					} else {
+						cache = new ObjectCacheRec();
+						cache.CachedObject = res;
+						cache.isPermanent = isPermanent;
+						cache.addGroupName(groupName);
+						cache.LastTime = Time.realtimeSinceStartup;
+						assets.Add(assetName, cache);
+					}
 				} else {
 					Debug.LogError("asset " + assetName + " is not found in disk. nothing to load.");
 				}
