@@ -119,8 +119,7 @@ public class XiaoGuan
     }
 
     /// <summary>
-    /// Copies into the existing instance so held references see the new values; fight is not
-    /// copied.
+    /// Copies into the existing instance so held references see the new values.
     /// </summary>
     public void CopyFrom(XiaoGuan sou)
     {
@@ -143,6 +142,7 @@ public class XiaoGuan
             dropItems.Add(sou.dropItems[i]);
         }
         star = sou.star;
+        fight = sou.fight;
     }
 }
 
