@@ -123,12 +123,8 @@ public class ValidationItem
 	{
 		set 
 		{ 
-            // Clamped to 0..255 so it fits one byte later; e.g. 300 becomes 255, -2 becomes 0.
-            if (value > byte.MaxValue)
-            {
-                fromLastTime = byte.MaxValue;
-            }
-            else if (value <= 0)
+            // Negative values become 0, e.g. -2 becomes 0; the one-byte limit of 255 is applied in ToBytes.
+            if (value <= 0)
             {
                 fromLastTime = 0;
             }
@@ -184,7 +180,7 @@ public class ValidationItem
 	        {
                 // Skill gaps are stored in whole seconds, normal gaps in tenths; e.g. 2.34 s gives
                 // 2 for a skill and 23 for a normal attack.
-                bytes.Add((byte)Mathf.RoundToInt(fromLastTime));
+                bytes.Add((byte)Mathf.Min(Mathf.RoundToInt(fromLastTime), byte.MaxValue));
 	        }
 	        else
 	        {
