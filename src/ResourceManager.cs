@@ -239,7 +239,7 @@ public class ResourceManager : SingletonBehaviour<ResourceManager>
                 return;
             }
             string bundleFullPath = path.DownloadPath + path.SubDir(ResourceType.Resource_Bundle) + bundleFileName;
-            StartCoroutine(DoLoadBundle(bundleFullPath, bundleName, bundleLoaded));
+            StartCoroutine(DoLoadBundle("file://" + bundleFullPath, bundleName, bundleLoaded));
         }
     }
 
