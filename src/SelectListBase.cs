@@ -253,8 +253,10 @@ public class SelectListBase<T> : ScrollList<T> {
 
 		if(IsCheckedValue(val)){
 			sc.Checked = true;
+			sc.EnableChecked = true;
 		}else{
 			sc.Checked = false;
+			sc.EnableChecked = enableChecked;
 		}
 
 	}
