@@ -64,7 +64,8 @@ public class SkillColliderNew : ISkillCollider
 			}
 			yield return null;
 		}
-		Halt ();
+		if (runningId == startId)
+			Halt ();
 	}
 
 	public override void StartTest ()
