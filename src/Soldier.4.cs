@@ -496,9 +496,9 @@ public sealed partial class Soldier : AnimationBehaviour
 
             if (hasAbilityTrigger)
             {
-                // The debuff list is read as triples of id, context and duration. LoadTable steps
-                // by 4 for multi-stage skills, but this loop always steps by 3.
-                for (int i = 0, icnt = mSkillData.debuffs.Count; i < icnt; i += 3/*buff.id, buff.context, buff.duration */)
+                // The debuff list is read as entries of id, context and duration. Like LoadTable,
+                // this loop steps by 4 for multi-stage skills and by 3 otherwise.
+                for (int i = 0, icnt = mSkillData.debuffs.Count; i < icnt; i += mSkillData.IsMultiStage ? 4 : 3/*buff.id, buff.context, buff.duration */)
                 {
                     int d = mSkillData.debuffs[i];
                     if (SkillData.BuffIds.IsAbilityDebuff(d))
@@ -1004,8 +1004,8 @@ public sealed partial class Soldier : AnimationBehaviour
 
                 case 7:
                     // Type 7 picks a random enemy. Range with an int upper bound excludes that
-                    // bound, and an empty list throws here.
-                    targetOrFalse = enemy[UnityEngine.Random.Range(0, enemy.Count)];
+                    // bound, and an empty list gives null.
+                    targetOrFalse = enemy.Count > 0 ? enemy[UnityEngine.Random.Range(0, enemy.Count)] : null;
                     break;
             }
 
@@ -1046,9 +1046,9 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             while (time > 0)
             {
+                yield return new WaitForFixedUpdate();
                 if (!LocalUtils.Utils.IsNan(mSoldier.animSpeed))
                 {
-                    yield return new WaitForFixedUpdate();
                     time -= bScaleFlight ? mSoldier.animSpeed : 1;
                 }
             }
