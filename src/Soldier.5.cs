@@ -122,6 +122,8 @@ public sealed partial class Soldier : AnimationBehaviour
 			skills.Clear();
 			pound = 0;
 			round = 0;
+			pound_count = 0;
+			round_count = 0;
 			round_next = -1;
 			pound_next = -1;
 		}
