@@ -227,6 +227,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		rigidbody.AddForce (-direction, ForceMode.Impulse);
 		rigidbody.isKinematic = true;
 		// The rigidbody travel is handed to the controller while the rigidbody is kinematic again.
+		transform.position = startPos;
 		acm.Move (moved);
 		E ();
 		aen = false;
