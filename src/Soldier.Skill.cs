@@ -35,7 +35,7 @@ public sealed partial class Soldier
 					{
 						// Only a duration of -1 applies buff 16. Any other duration is skipped,
 						// but the loop goes on.
-						if (afx.enbuffs[li + 2] == -1) // 持续时间为无限
+						if (afx.enbuffs[li + 3] == -1) // 持续时间为无限
 						{
 							this.afy.adx.A(16, this.afy, this,
 							               afx.enbuffs[li + 2],
