@@ -860,13 +860,13 @@ public sealed partial class Soldier : AnimationBehaviour
         RaycastHit hit;
         // detect the front of obstacles.
         bool detected = Physics.Raycast(start, direction, out hit, detectDistance, layerMask);
-        // The path counts as clear unless the ray hits this unit's own transform.
-        if (!detected || hit.transform != transform) return true;
+        // The path counts as clear when nothing is hit or the ray hits this unit's own transform.
+        if (!detected || hit.transform == transform) return true;
 
         // detect the back of obstacles.
         detected = Physics.Raycast(start, -direction, out hit, detectDistance, layerMask);
         // Blocked ahead, so try the reverse direction and flag the avoiding side for the caller.
-        if (!detected || hit.transform != transform)
+        if (!detected || hit.transform == transform)
         {
             toward = -toward;
             isAvoidDir = true;
