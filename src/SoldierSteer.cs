@@ -186,6 +186,10 @@ public class SoldierSteer
             if (other != _owner)
             {
 				Vector2 p = _owner.position - other.position;
+				if (p.sqrMagnitude == 0.0f)
+				{
+					return;
+				}
 				p /= p.sqrMagnitude;
 				if (p.y < 0.0f)
 				{
