@@ -28,6 +28,8 @@ public class TopWindowContent : SingletonBehaviour<TopWindowContent>
 	
 	private Action onUpdateOther;
 	
+	private IEnumerator silverCount, goldCount, powerCount, maxPowerCount;
+	
 	protected override void Awake()
 	{
 		base.Awake();
@@ -110,28 +112,29 @@ public class TopWindowContent : SingletonBehaviour<TopWindowContent>
 	public void UpdateValue()
 	{
 		var player = HttpWrapper.instance.PlayerInfo;
-		if (player.silver > long.Parse(silver.text)) {
-			StartCoroutine(AddCount(silver, player.silver));
-		} else {
-			silver.text = player.silver.ToString();
-		}
-		if (player.gold > int.Parse(gold.text)) {
-			StartCoroutine(AddCount(gold, player.gold));
-		} else {
-			gold.text = player.gold.ToString();
-		}
-		if (player.power > int.Parse(power.text)) {
-			StartCoroutine(AddCount(power, player.power));
-		} else {
-			power.text = player.power.ToString();
-		}
-		if (player.maxPower > int.Parse(maxPower.text)) {
-			StartCoroutine(AddCount(maxPower, player.maxPower));
-		} else {
-			maxPower.text = player.maxPower.ToString();
-		}
+		SetCount(silver, player.silver, ref silverCount);
+		SetCount(gold, player.gold, ref goldCount);
+		SetCount(power, player.power, ref powerCount);
+		SetCount(maxPower, player.maxPower, ref maxPowerCount);
 		if (onUpdateOther != null) {
 			onUpdateOther();
+		}
+	}
+	
+	/// <summary>
+	/// A count still running for the label is stopped first, so it cannot overwrite the new value.
+	/// </summary>
+	private void SetCount(UILabel lb, long value, ref IEnumerator count)
+	{
+		if (count != null) {
+			StopCoroutine(count);
+			count = null;
+		}
+		if (value > long.Parse(lb.text)) {
+			count = AddCount(lb, value);
+			StartCoroutine(count);
+		} else {
+			lb.text = value.ToString();
 		}
 	}
 	
