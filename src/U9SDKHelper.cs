@@ -150,7 +150,7 @@ public class U9SDKHelper : SingletonBehaviour<U9SDKHelper>
   public void pay(float amount, string productId, string productName, string desp, string serverId, string extra, float realQuantity)
   {
     // The amount is sent with two decimals, so 6 becomes "6.00".
-    u9Helper.CallStatic("pay", amount.ToString("f2"), productId, productName, desp, serverId, extra, "rmb", realQuantity.ToString(), "10", url);
+    u9Helper.CallStatic("pay", amount.ToString("f2", System.Globalization.CultureInfo.InvariantCulture), productId, productName, desp, serverId, extra, "rmb", realQuantity.ToString(System.Globalization.CultureInfo.InvariantCulture), "10", url);
   }
 
   public void levelUp(string serverId, string serverName, string roleId, string roleName, int level)
