@@ -218,6 +218,7 @@ public partial class UIController : SingletonBehaviour<UIController> {
             {
                 Debug.LogError("no ui manager");
                 LocalUtils.Utils.Free(window);
+                isShowingWindow = false;
             }
         }, MainWindow);
     }
@@ -475,6 +476,7 @@ public partial class UIController : SingletonBehaviour<UIController> {
                         {
                             Debug.LogError("no ui manager");
                             LocalUtils.Utils.Free(window);
+                            isShowingWindow = false;
                         }
                     }, name);
                 }
@@ -730,6 +732,7 @@ public partial class UIController : SingletonBehaviour<UIController> {
             {
                 Debug.LogError("no ui manager");
                 LocalUtils.Utils.Free(window);
+                isShowingWindow = false;
             }
         }, name);
 	}
@@ -870,6 +873,7 @@ public partial class UIController : SingletonBehaviour<UIController> {
         {
             Debug.LogError("no ui manager");
             LocalUtils.Utils.Free(window);
+            isShowingWindow = false;
         }
     }
 
