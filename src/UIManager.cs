@@ -379,8 +379,8 @@ public class UIManager : MonoBehaviour
 	}
 
 	public void OnSelect(GameObject sender, string eventName, bool selected){
-		// The selected flag is not forwarded, so the handler gets only the sender.
-		Invoke(sender, eventName);
+		// The selected flag is forwarded, so the handler gets the sender and the flag.
+		Invoke(sender, eventName, selected);
 	}
 	
 	public void OnClick(GameObject sender, string eventName){
