@@ -32,6 +32,8 @@ public class alwaysattackUIManager : UIManager
 
     private readonly List<AlwaysAttackDaGuanPropItem> items = new List<AlwaysAttackDaGuanPropItem>();
 
+    private Coroutine hintCor;
+
     /// <summary>
     /// Indexes into the containers follow the prefab's order, so reordering a container reassigns
     /// these fields. The scroll view is added at runtime to objs[0].
@@ -126,8 +128,13 @@ public class alwaysattackUIManager : UIManager
 
         ButtonHelper.SetButtonActive(restartBtn, info.CanRestart, false);
 
-        // The hint loop runs until this behaviour is disabled.
+        // The hint loop runs until the next load or until this behaviour is disabled.
+        if (hintCor != null)
+        {
+            StopCoroutine(hintCor);
+        }
         Coroutine cor = StartCoroutine(ShowCurrentHint(info.currentDaGuan));
+        hintCor = cor;
     }
 
     /// <summary>
