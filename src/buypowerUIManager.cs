@@ -141,6 +141,8 @@ public class buypowerUIManager : UIManager {
 		nextTime.text = next.ToString();
 		fullTime.text = all.ToString ();
 		fullHint.SetActive (false);
+		nextObj.SetActive (true);
+		fullObj.SetActive (true);
 	}
 
 	void ShowFull()
