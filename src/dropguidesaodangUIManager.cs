@@ -313,7 +313,7 @@ public class dropguidesaodangUIManager : UIManager
             {
                 TDGAItem.OnUse("Power", this.pveXiaoguan.power);
                 TDGAItem.OnUse("SaoDangLing", 1);
-                SingletonBehaviour<HttpWrapper>.instance.PVESaoDang(this.pveXiaoguan.daguanID, this.pveXiaoguan.id, 1, resp => this.LoadBatttleEnd(resp), null);
+                SingletonBehaviour<HttpWrapper>.instance.PVESaoDang(this.pveXiaoguan.daguanID, this.pveXiaoguan.id, 1, resp => { this.pveXiaoguan.leaveCount = resp.leaveCount; this.LoadBatttleEnd(resp); }, null);
             }
         }
         else if (this.saodangType == ESaodangType.hengsao)
@@ -360,7 +360,7 @@ public class dropguidesaodangUIManager : UIManager
             {
                 TDGAItem.OnUse("Power", this.liezhuanXiaoguan.power);
                 TDGAItem.OnUse("SaoDangLing", 1);
-                SingletonBehaviour<HttpWrapper>.instance.LieZhuanSaoDang(this.liezhuanWujiang, this.liezhuanXiaoguan.xiaoguanId, 1, resp => this.LoadBatttleEnd(resp), null);
+                SingletonBehaviour<HttpWrapper>.instance.LieZhuanSaoDang(this.liezhuanWujiang, this.liezhuanXiaoguan.xiaoguanId, 1, resp => { this.liezhuanXiaoguan.leaveCount = resp.leaveCount; this.LoadBatttleEnd(resp); }, null);
             }
         }
     }
