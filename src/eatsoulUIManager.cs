@@ -318,7 +318,7 @@ public class eatsoulUIManager : UIManager {
 			bool isSameType = true;
 			for(int j = 0; j < wuJiang.fightSouls.Count; j ++){
 				FightSoul soul = wuJiang.fightSouls[j];
-				if(soul.soulItem.type == item.soulItem.type){
+				if(soul.soulItem != null && soul.soulItem.type == item.soulItem.type){
 					this.tip.text = Localization.instance.Get("fightsoul_existtypeequip");
 					isSameType = false;
 					
@@ -350,7 +350,7 @@ public class eatsoulUIManager : UIManager {
 						FightSoul soul = wuJiang.fightSouls[i];
 						// The soul being replaced is skipped, so a soul of its own type can still
 						// take its place.
-						if(!object.ReferenceEquals(soul,fightSoul) && soul.soulItem.type == item.soulItem.type){
+						if(!object.ReferenceEquals(soul,fightSoul) && soul.soulItem != null && soul.soulItem.type == item.soulItem.type){
 							this.tip.text = Localization.instance.Get("fightsoul_existtype");
 							isSameType = false;
 							break;
