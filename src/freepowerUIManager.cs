@@ -168,18 +168,29 @@ public class freepowerUIManager : UIManager {
     private IEnumerator LoadWuJiang(Vector3 pos, Vector3 rotate, Vector3 scale)
     {
         var fromPos = new Vector3(-100, pos.y, pos.z);
-        var gameObj = (GameObject)ModelWrapper.CreateModel3D(currentWuJiang.name,Soldier.CampType.A);
-        gameObj.name = currentWuJiang.name;
+        var wuJiang = currentWuJiang;
+        var gameObj = (GameObject)ModelWrapper.CreateModel3D(wuJiang.name,Soldier.CampType.A);
+        gameObj.name = wuJiang.name;
         PlaneShadow.Decorate(gameObj);
         InitObj(gameObj, fromPos, rotate, scale);
-        var aniName = LoadAni(currentWuJiang.name);
+        var aniName = LoadAni(wuJiang.name);
         // Indices follow LoadAni's column order: 0 is the playing action and 2 the visit action.
         var standby = ModelWrapper.BindAni(gameObj, 1, aniName[0]);
         var visit = ModelWrapper.BindAni(gameObj, 2, aniName[2]);
         standby.Play(1, true);
         yield return null;
+        if (wuJiang != currentWuJiang)
+        {
+            gameObj.Free();
+            yield break;
+        }
         gameObj.transform.localPosition = pos;
-        SingletonBehaviour<UI3DHelper>.instance.LoadWuJiangFx(gameObj, currentWuJiang.name, currentWuJiang.star, groupName);
+        SingletonBehaviour<UI3DHelper>.instance.LoadWuJiangFx(gameObj, wuJiang.name, wuJiang.star, groupName);
+        if (currentObj && currentObj != gameObj)
+        {
+            HudTitleManager.instance.DestroyHudTitle(currentObj);
+            currentObj.Free();
+        }
         currentObj = gameObj;
         Action<GameObject> callback = OnSleepBtnClick;
         // The dialog needs the claim callback, the server response, the hero name and the time of
