@@ -51,6 +51,11 @@ public class MainSceneLoader : SingletonBehaviour<MainSceneLoader>
                     scene.SetLayer(LayerManager.MainScene);
                     // The scene stays hidden until ShowScene(true) is called.
                     scene.SetActive(false);
+                    if(isShow)
+                    {
+                        isShow=false;
+                        ShowScene(true);
+                    }
                 }                     
             },assetPaths.ToArray());
     }
@@ -88,8 +93,11 @@ public class MainSceneLoader : SingletonBehaviour<MainSceneLoader>
             isShow=show;
             if(isShow)
             {
-                // Calling this with true before the load callback has run leaves scene null.
+                // Calling this with true before the load callback has run leaves scene null; the
+                // callback then shows the scene once it is loaded.
                 cfwCam.SetActive(true);
+                if(scene==null)
+                    return;
                 // Existing lightmaps are cleared before the day lightmap is bound to the scene.
                 LightmapWrapper.Clear();
                 LightmapWrapper.Bind(scene,LightmapTime.Day);
@@ -99,7 +107,8 @@ public class MainSceneLoader : SingletonBehaviour<MainSceneLoader>
             else
             {
                 cfwCam.SetActive(false);
-                scene.SetActive(false);
+                if(scene!=null)
+                    scene.SetActive(false);
             }
         }
     }   
