@@ -269,7 +269,7 @@ public class packageUIManager : BaseUIManager
                 break;
         }
         InitList();
-        // Reselects the first item; an empty filtered list makes currentItems[0] throw.
+        // Reselects the first item; an empty filtered list hides the detail panel.
         initLeftInfo();
     }
     void OnSellBtnClick(GameObject sender)
@@ -387,10 +387,16 @@ public class packageUIManager : BaseUIManager
     }
 
     /// <summary>
-    /// Precondition: currentItems is non-empty.
+    /// Selects the first item, or hides the detail panel when currentItems is empty.
     /// </summary>
     public void initLeftInfo() 
     {
+        if (currentItems.Count == 0)
+        {
+            leftProp.gameObject.SetActive(false);
+            return;
+        }
+        leftProp.gameObject.SetActive(true);
         OnItemClick(currentItems[0]);
     }
 
