@@ -71,6 +71,7 @@ public class playerlevelupUIManager : UIManager
     { 
 		// Reset per show so a reused window can run OncloseClick again.
 		closed = false;
+		myUnlock = null;
 		resTable = ResTableContainer.ecj ("PlayerLevelUpInfo");
 
 		ServerAccept quest = new ServerAccept ();
