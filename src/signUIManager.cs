@@ -118,7 +118,7 @@ public class signUIManager:UIManager
 						signRewardScrollList.UpdateValue (reward);
 						BindValue();
 
-						ShowReward(reward.rewardItem);
+						ShowReward(getRewardItems(reward)[0]);
 
 						if(onUpdate != null){
 							onUpdate();
