@@ -544,7 +544,7 @@ public class startUIManager : UIManager
 
     void initZoneInfo()
     {
-        int leftCnt = zoneInfo.Count / 10 + 1;
+        int leftCnt = (zoneInfo.Count + 9) / 10;
         SingletonBehaviour<ObjectCache>.instance.CacheAssets(null, delegate()
         {
             initLeftZone(leftCnt);
@@ -699,7 +699,8 @@ public class startUIManager : UIManager
             }
         }
         curZonePartIndex = prop.zonePartIndex;
-        curZoneIndex = curZonePartIndex * 10;
+        int partZoneIndex = zoneInfo.FindIndex((ZoneStatus zs) => { return ((zs.zoneId - 1) / 10) == curZonePartIndex; });
+        if (partZoneIndex >= 0) curZoneIndex = partZoneIndex;
         initRightZone();
         zones.rightZoneGrid.Reposition();
     }
