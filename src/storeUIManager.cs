@@ -387,10 +387,13 @@ public class storeUIManager : BaseUIManager
             {
                 TDGAItem.OnUse(this.curType, this.currentItem.count);
             }
-            // The callback ignores success, so it always closes the detail view and shows the
-            // received items.
+            // On success the callback closes the detail view and shows the received items.
             SingletonBehaviour<HttpWrapper>.instance.buyStoreItem(this.currentItem.id, this.currentItem.count, delegate(bool success)
             {
+                if (!success)
+                {
+                    return;
+                }
                 this.detailProp.gameObject.SetActive(false);
                 this.storeItemList.UpdateValue(this.currentItem);
                 // The previous view object is passed in so it can be reused, and ClickOnItem hides
