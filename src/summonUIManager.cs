@@ -161,7 +161,8 @@ public class summonUIManager : UIManager {
 		// The scene is shown again before the detail reloads, because doHide recycled everything
 		// in the 3D helper.
 		DoShow3D();		
-		LoadWuJiangDetail(currentWuJiang);
+		if (currentWuJiang != null)
+			LoadWuJiangDetail(currentWuJiang);
 	}
 	#endregion
 	
@@ -228,6 +229,7 @@ public class summonUIManager : UIManager {
 		if(currentObj)
 		{
 			LocalUtils.Utils.Free(currentObj);
+			currentObj = null;
 		}
 		List<string> asset = new List<string>();
 		// Reads currentWuJiang rather than the argument, so callers must set currentWuJiang first,
@@ -260,6 +262,8 @@ public class summonUIManager : UIManager {
 
         obj.transform.localPosition = pos;
         SingletonBehaviour<UI3DHelper>.instance.LoadWuJiangFx(obj, currentWuJiang.name, currentWuJiang.star, groupName);
+        if (currentObj && currentObj != obj)
+            LocalUtils.Utils.Free(currentObj);
         currentObj = obj;
     }
 	
