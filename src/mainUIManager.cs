@@ -551,40 +551,33 @@ public class mainUIManager : BaseUIManager
 		BindVip(info);
 		// Only increases are animated; decreases and equal values are written at once. Each label
 		// must already hold a parsable integer, which InitPlayerInfo ensures.
-		if (info.silver > long.Parse(silver.text))
-		{
-			Coroutine item = StartCoroutine(AddCount(silver, info.silver));
-		}
-		else
-		{
-			silver.text = info.silver.ToString();
-		}
-		if (info.gold > int.Parse(gold.text))
-		{
-			Coroutine item2 = StartCoroutine(AddCount(gold, info.gold));
-		}
-		else
-		{
-			gold.text = info.gold.ToString();
-		}
-		if (info.power > int.Parse(power.text))
-		{
-			Coroutine item3 = StartCoroutine(AddCount(power, info.power));
-		}
-		else
-		{
-			power.text = info.power.ToString();
-		}
-		if (info.maxPower > int.Parse(maxPower.text))
-		{
-			Coroutine item4 = StartCoroutine(AddCount(maxPower, info.maxPower));
-		}
-		else
-		{
-			maxPower.text = info.maxPower.ToString();
-		}
+		SetCount(silver, info.silver, ref silverCount);
+		SetCount(gold, info.gold, ref goldCount);
+		SetCount(power, info.power, ref powerCount);
+		SetCount(maxPower, info.maxPower, ref maxPowerCount);
 		AtlasHelper.BindDropSprite(head, (!string.IsNullOrEmpty(info.headTexture)) ? info.headTexture : "wujiang_qxjg2");
 		BindUnlock(info);
+	}
+
+	private IEnumerator silverCount, goldCount, powerCount, maxPowerCount;
+
+	// A count still running for the label is stopped first, so it cannot overwrite the new value.
+	private void SetCount(UILabel lb, long value, ref IEnumerator count)
+	{
+		if (count != null)
+		{
+			StopCoroutine(count);
+			count = null;
+		}
+		if (value > long.Parse(lb.text))
+		{
+			count = AddCount(lb, value);
+			StartCoroutine(count);
+		}
+		else
+		{
+			lb.text = value.ToString();
+		}
 	}
 
 	private void BindVip(PlayerInfo info)
