@@ -55,8 +55,7 @@ public class LieZhuanXiaoGuan{
 	}
 
 	/// <summary>
-	/// Copies every field except fight. dropItems is cleared and refilled, so this object keeps its
-	/// own list.
+	/// Copies every field. dropItems is cleared and refilled, so this object keeps its own list.
 	/// </summary>
 	public void CopyFrom(LieZhuanXiaoGuan sou)
 	{
@@ -74,6 +73,7 @@ public class LieZhuanXiaoGuan{
 		buyMoney = sou.buyMoney;
 		buyCount = sou.buyCount;
 		star = sou.star;
+		fight = sou.fight;
 	}
 
 	/// <summary>
