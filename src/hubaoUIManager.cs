@@ -187,8 +187,8 @@ public class hubaoUIManager : UIManager
             prop.BindValue(myResp.items[i], OnItemClick);
         }
 
-        // Each call starts another ShowPowerTime coroutine without stopping earlier ones, so
-        // several can tick at once after repeated reloads.
+        // A reload stops the earlier ShowPowerTime first, so only one ticks.
+        StopCoroutine("ShowPowerTime");
         Coroutine apply = StartCoroutine("ShowPowerTime");
     }
 
