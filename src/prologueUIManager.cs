@@ -300,8 +300,8 @@ public class prologueUIManager : UIManager
                 fightWuJiang.Init(infos[i]);
             }
 
-            // Centres the cards 120 units apart: three cards sit at -240, -120 and 0.
-            float begin = - (fightWuJiangs.Count - 1) * 120;
+            // Centres the cards 120 units apart: three cards sit at -120, 0 and 120.
+            float begin = - (fightWuJiangs.Count - 1) * 120 / 2f;
 
             Vector3 pos = Vector3.zero;
             for (int i = 0; i < fightWuJiangs.Count; i++)
