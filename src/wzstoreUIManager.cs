@@ -232,9 +232,10 @@ public class wzstoreUIManager : BaseUIManager
 		if (CheckMoney(currentItem.price * currentItem.count))
 		{
 			TDGAItem.OnUse(curType, currentItem.count);
-			// The callback does not read success, so the success panel and value updates run for
-			// every reply.
+			// On success the callback shows the success panel and updates the values.
 			SingletonBehaviour<HttpWrapper>.instance.buyStoreItem(currentItem.id,currentItem.count, delegate(bool success) {    
+			                                                      	if (!success)
+			                                                      		return;
 			                                                      	ShowSuccess();
 			                                                      	
 			                                                      	storeItemList.UpdateValue(currentItem);
