@@ -69,6 +69,10 @@ public class BagAndShopTests : GameTest
         Assert.True(Click("Left/UseBtn"));
         Engine.Run(1f);
         Assert.Equal(new[] { "1", "3", "2", "1", "12", "4", "1", "3", "5", "20", "8", "5" }, Counts("Content/Grid"));
+        // The gift pack was the only good: its tab is empty and shows no detail.
+        Assert.True(Click("Tabs/WuPin"));
+        Assert.Empty(Counts("Content/Grid"));
+        Assert.Null(GameObject.Find("ui_win_package/Left"));
 
         Assert.True(Click("Tabs/CaiLiao"));
         Assert.Equal(new[] { "20" }, Counts("Content/Grid"));
@@ -135,6 +139,19 @@ public class BagAndShopTests : GameTest
     }
 
     [Fact]
+    public void APurchaseTheServerRefusesKeepsTheGoodOnSaleAndGivesNothing()
+    {
+        OpenStore();
+        Answer("buyStoreItem", "{\"type\": \"StoreBuyItemResp\", \"obj\": {\"success\": false, \"playerInfo\": {\"gold\": 520},"
+            + "\"storeItem\": {\"id\": 1, \"typeId\": \"yuanbao\", \"itemId\": \"item_tili1\", \"count\": 5, \"price\": 20, \"isBought\": false}}}");
+        Buy(0);
+        Assert.Contains(Served, l => l.Contains("buyStoreItem"));
+        Assert.NotNull(GameObject.Find("ui_win_store/Detail"));
+        Assert.Null(GameObject.Find("ui_win_receiveditemview"));
+        Assert.False(SoldOut(0));
+    }
+
+    [Fact]
     public void ArenaShopSellsFightSoulsForItsOwnCurrency()
     {
         OpenStore();
@@ -149,5 +166,16 @@ public class BagAndShopTests : GameTest
         Assert.True(Click("Success/Sure"));
         Buy(1);
         Assert.Equal("王者商店的货币不够", Label("alertview/Window/Content"));
+    }
+
+    [Fact]
+    public void AnArenaPurchaseTheServerRefusesShowsNoSuccess()
+    {
+        OpenStore();
+        Open<wzstoreUIManager>("Tabs/wz");
+        Change("buyStoreItem_101", o => { o["success"] = false; o["storeItem"]["isBought"] = false; });
+        Buy(0);
+        Assert.Null(GameObject.Find("ui_win_wzstore/Success"));
+        Assert.False(SoldOut(0));
     }
 }

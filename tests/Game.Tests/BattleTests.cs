@@ -161,6 +161,17 @@ public class BattleTests : GameTest
         Assert.Equal(300 - 3 * 49, self.Life);
     }
 
+    [Fact]
+    public void HealFromASkillTicksOnTheCasterOnceItIsHurt()
+    {
+        WarriorData caster = SwordFighter();
+        caster.skill.Add(BeginBuff("heal", 1, SkillData.BuffIds.heal, 500, 20000));
+        Fight(Duel(caster, SwordFighter()), 6f);
+
+        // A replacing buff holds one record: the heal ticks each second once the caster is hurt.
+        Assert.Contains(huds, h => h.Value == FightHUDInfoType.HealHp);
+    }
+
     [Theory]
     [InlineData(SkillData.ENBUFF_TARGET_LOWEST_HP_RATE, 0)]
     [InlineData(SkillData.ENBUFF_TARGET_LOWEST_HP, 1)]

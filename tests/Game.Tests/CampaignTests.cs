@@ -152,6 +152,8 @@ public class CampaignTests : GameTest
         Assert.Contains(Served, l => l.StartsWith("200 PVEBattle "));
         Transform cards = GameObject.Find("ui_win_battle/WuJiangs").transform;
         Assert.Equal("head_guanyu", cards.GetChild(1).Find("Icon").GetComponent<UISprite>().spriteName);
+        // The two cards stand 120 apart around the centre.
+        Assert.Equal(new[] { -60f, 60f }, new[] { cards.GetChild(0).localPosition.x, cards.GetChild(1).localPosition.x });
         // Not yet passed with three stars: auto release only tells why not.
         Assert.True(Click("ui_win_battle/autoRelease"));
         Assert.Equal("三星通关后开启自动释放", Float(true));
@@ -224,7 +226,8 @@ public class CampaignTests : GameTest
     [Fact]
     public void SweepingAThreeStarStageSpendsATicketAndShowsTheRewards()
     {
-        OpenMap();
+        // The server's answer brings a new recommended fight for the swept stage.
+        OpenMap(() => Change("PVESaoDang", "\"fight\": 2100", "\"fight\": 2150"));
         Assert.True(Click("XiaoGuans/Stage1"));
         Engine.Run(1f);
         Assert.True(Click("ui_win_pvexiaoguandetail/SaoDang"));
@@ -243,6 +246,7 @@ public class CampaignTests : GameTest
         Assert.Equal("扫荡0次", Label("ui_win_saodang/SaoDang/Label"));
         Assert.Equal("2/5", Label("ui_win_pvexiaoguandetail/LeaveCount"));
         Assert.Equal("74", Label("topwindow/Power/Label"));
+        Assert.Equal("2150", Label("ui_win_pvexiaoguandetail/RecFight"));
     }
 
     [Fact]

@@ -28,6 +28,18 @@ public class HeroesTests : GameTest
     }
 
     [Fact]
+    public void AtTheEquipmentCapTheCurrentValuesStayAndOnlyTheNextLevelsHide()
+    {
+        EnterMain(() => Change("syncMainInfo", "\"maxEquipLevel\": 80", "\"maxEquipLevel\": 5"));
+        Assert.True(Click("BottomList/WuJiang"));
+        Engine.Run(2f);
+        Assert.True(Click("BtnWindow/Equipup"));
+        Assert.NotNull(GameObject.Find("ui_win_equipupgrade/Main/Window/BeforeVal"));
+        Assert.Null(GameObject.Find("ui_win_equipupgrade/Main/Window/AfterProp"));
+        Assert.NotNull(GameObject.Find("ui_win_equipupgrade/Main/Window/MaxHint"));
+    }
+
+    [Fact]
     public void TheDetailOpensOnTheFirstHeroOfTheFormationAndSwipesToTheOther()
     {
         OpenHeroes();
@@ -224,5 +236,24 @@ public class HeroesTests : GameTest
         Assert.Equal("1", Label("ui_win_battleend_itemContent/Count"));
         Assert.Equal("扫荡0次", Label("SaoDang10/Title"));
         Assert.Equal(1, Sent("PVESaoDang"));
+    }
+
+    [Fact]
+    public void TheDropGuidesLastSweepOfAStageShowsTheResetEvenAfterTheTopBarRefreshes()
+    {
+        EnterMain(() => Change("PVESaoDang", "\"needPower\": 6, \"leaveCount\": 2", "\"needPower\": 6, \"leaveCount\": 0"));
+        Assert.True(Click("BottomList/WuJiang"));
+        Engine.Run(2f);
+        Assert.True(Click("BtnWindow/Levelup"));
+        Assert.True(Click("ui_item_exp/Icon"));
+        Engine.Run(2f);
+        Assert.True(Click("ui_item_exp/Add"));
+        Engine.Run(2f);
+        Assert.True(Click("ui_win_dropguide/Detail/SaoDang"));
+        Engine.Run(2f);
+        Assert.True(Click("ui_win_dropguidesaodang/SaoDang"));
+        Engine.Run(2f);
+        Assert.NotNull(GameObject.Find("ui_win_dropguidesaodang/Reset"));
+        Assert.Null(GameObject.Find("ui_win_dropguidesaodang/SaoDang"));
     }
 }

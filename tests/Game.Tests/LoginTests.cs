@@ -78,6 +78,18 @@ public class LoginTests : GameTest
     }
 
     [Fact]
+    public void TenZonesFillOnePageOfTheZoneList()
+    {
+        Answer("u9Login", "{\"type\": \"UserLoginResponse\", \"obj\": {\"playerId\": \"7\", \"zones\": ["
+            + string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 10), i => "{\"name\": \"z" + i + "\", \"chName\": \"" + i + "区\", \"status\": 1, \"zoneId\": " + i + "}")) + "]}}");
+        LogIn();
+        Assert.True(Click("Zone/zoneName"));
+        Engine.Step();
+        Assert.Equal(1, GameObject.Find("Zones/AllZone").transform.childCount);
+        Assert.Equal(10, GameObject.Find("Zones/RightZone").transform.childCount);
+    }
+
+    [Fact]
     public void ASwipeOnTheStartWindowShowsTheOtherHero()
     {
         LogIn();

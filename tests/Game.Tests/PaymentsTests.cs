@@ -83,6 +83,22 @@ public class PaymentsTests : GameTest
     }
 
     [Fact]
+    public void OnACommaLocaleTheSdkStillGetsTheAmountWithADot()
+    {
+        OpenPay();
+        com.DrasaVan.u9.U9SDKHelper.calls.Clear();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.True(UICamera.Click(Row("Pay/List", 0, "Buy")));
+            Engine.Run(2f);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Single(com.DrasaVan.u9.U9SDKHelper.calls, c => c.StartsWith("pay 6.00 1 "));
+    }
+
+    [Fact]
     public void BuyingGoldOrdersAndHandsTheOrderToTheSdkWhichNeverPays()
     {
         OpenPay();

@@ -116,6 +116,23 @@ public class PlayerWindowsTests : GameTest
     }
 
     [Fact]
+    public void FreePowerSwipedTwiceInOneFrameKeepsOneHeroModel()
+    {
+        EnterMain();
+        Assert.True(Click("TopLeftList/FreePower"));
+        Engine.Run(2f);
+        // Two swipes before the first model's frame has passed: only the last hero stays.
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_freepower/Finger"), new Vector2(-120, 0)));
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_freepower/Finger"), new Vector2(120, 0)));
+        Engine.Run(2f);
+        Transform root = UI3DHelper.instance.Root.transform;
+        int models = 0;
+        for (int i = 0; i < root.childCount; i++) if (root.GetChild(i).name.StartsWith("wujiang_")) models++;
+        Assert.Equal(1, models);
+        Assert.Equal("关羽", Label("ui_item_freepowerdialog/Name"));
+    }
+
+    [Fact]
     public void OutsideTheMealTimesNoHeroOffersPower()
     {
         EnterMain(() => {
@@ -145,6 +162,24 @@ public class PlayerWindowsTests : GameTest
         Assert.True(Click("ui_win_sign/close"));
         Engine.Run(1f);
         Assert.Equal("44000", Label("ui_win_main/Silver/Label"));
+    }
+
+    [Fact]
+    public void AVipPlayerSigningAVipDayIsShownTheDoubledReward()
+    {
+        mainUIManager.ShowContinueRewardFlag = true;
+        EnterMain(() =>
+        {
+            Change("syncMainInfo", "\"signTotal\": 3", "\"signTotal\": 4");
+            Change("syncMainInfo", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 0", "{\"day\": 4, \"vipLevel\": 0, \"signStatus\": 2");
+            Change("syncMainInfo", "{\"day\": 5, \"vipLevel\": 1, \"signStatus\": 0", "{\"day\": 5, \"vipLevel\": 1, \"signStatus\": 1");
+            foreach (string url in new[] { "syncMainInfo", "syncSysInfo", "SignToday" })
+                Change(url, "\"currentMoney\": 198", "\"VipLevel\": 1, \"currentMoney\": 198");
+        });
+        Engine.Run(1f);
+        Assert.IsType<signUIManager>(Window);
+        Assert.Equal("元宝", Label("Reward/Name"));
+        Assert.Equal("x40", Label("Reward/Count"));
     }
 
     [Fact]
@@ -207,5 +242,24 @@ public class PlayerWindowsTests : GameTest
         Assert.True(Click("topwindow/Silver/Add"));
         Engine.Run(1f);
         Assert.IsType<buysilverUIManager>(Window);
+    }
+
+    [Fact]
+    public void AValueThatDropsWhileItsCountUpRunsStaysDropped()
+    {
+        EnterMain();
+        PlayerInfo player = HttpWrapper.instance.PlayerInfo;
+        int gold = player.gold;
+        long silver = player.silver;
+        player.gold += 100; player.silver += 1000;
+        MsgCenterT<int>.instance.Broadcast(134, null);
+        Engine.Run(0.3f);
+        player.gold = gold - 10; player.silver = silver - 100;
+        MsgCenterT<int>.instance.Broadcast(134, null);
+        Engine.Run(1.5f);
+        Assert.Equal((gold - 10).ToString(), Label("ui_win_main/Gold/Label"));
+        Assert.Equal((silver - 100).ToString(), Label("ui_win_main/Silver/Label"));
+        Assert.Equal((gold - 10).ToString(), Label("topwindow/Gold/Label"));
+        Assert.Equal((silver - 100).ToString(), Label("topwindow/Silver/Label"));
     }
 }

@@ -142,6 +142,19 @@ public class RecruitSummonTests : GameTest
     }
 
     [Fact]
+    public void TwoSwipesInOneFrameLeaveOneHeroModel()
+    {
+        EnterMain();
+        Open("BottomList/ZhaoXiang");
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_summon/FingerMove"), new Vector2(-100, 0)));
+        Assert.True(UICamera.Drag(GameObject.Find("ui_win_summon/FingerMove"), new Vector2(100, 0)));
+        Engine.Run(1f);
+        Assert.Equal("马超", Label("Detail/Name"));
+        Assert.Single(SingletonBehaviour<UI3DHelper>.instance.Root.GetComponentsInChildren<Transform>(),
+            t => t.name.StartsWith("wujiang_") && t.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
     public void AHeroShortOfSoulsIsNotSummoned()
     {
         EnterMain();

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using com.DrasaVan.Reachability;
 using UnityEngine;
 using Xunit;
 
@@ -27,5 +29,28 @@ public class StartTests : GameTest
         Assert.Equal("流畅", Label("ui_win_start/Zone/ZoneStatus"));
         Assert.Null(GameObject.Find("ui_win_start/U9Login"));
         Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void WithoutWiFiTheBackgroundDownloadWaitsAndAsksWhenWiFiComes()
+    {
+        ReachHelper.WiFi = false;
+        ReachHelper.Mobile = true;
+        try
+        {
+            Boot(Path.Combine(RepoRoot, "stubs", "GameServer", "data"));
+            List<string> served = new List<string>();
+            Server.Log = line => { lock (served) served.Add(line); };
+            Engine.Run(1f);
+            Assert.DoesNotContain(served, l => l.Contains("update/checkDownloadBack"));
+            ReachHelper.WiFi = true;
+            Engine.Run(1f);
+            Assert.Contains(served, l => l.Contains("update/checkDownloadBack"));
+        }
+        finally
+        {
+            ReachHelper.WiFi = true;
+            ReachHelper.Mobile = false;
+        }
     }
 }
