@@ -914,7 +914,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 			m_closeupTarget2 = m_focus;
 		}
 
-        var targetV = Utils.ToVec3(target.worldCoord);
+        var targetV = Utils.ToVec3(target.pos);
 
         DoTransByPos(targetV, sec, TweenType.EaseOutCubic, true, null);
 

@@ -85,9 +85,9 @@ public class FightWuJiang : MonoBehaviour {
 	public void Init(Soldier soldier) {
 		this.soldier = soldier;
 		AtlasHelper.BindDropSprite(icon, soldier.name);
-		spHeadFrame.spriteName = StarHelper.StarFrame(soldier.star);
-		totalBlood = soldier.hp;
-		currentBlood = soldier.realHp;
+		spHeadFrame.spriteName = StarHelper.StarFrame(soldier.Star);
+		totalBlood = soldier.MaxLife;
+		currentBlood = soldier.Life;
 		
 		// Health fraction; with hp 0 this divides by zero, so hp must be positive.
 		blood.value = currentBlood / (float)totalBlood;
@@ -121,7 +121,7 @@ public class FightWuJiang : MonoBehaviour {
 	}
 
 	public bool isSkillReady() {
-		return soldier.SkillRoundReady;
+		return soldier.IsWaitingForAtk;
 	}
 	
 	/// <summary>
@@ -130,7 +130,7 @@ public class FightWuJiang : MonoBehaviour {
 	/// </summary>
 	IEnumerator CanUseShowing() {
 		while (true) {
-			if (soldier.SkillRoundReady) {
+			if (soldier.IsWaitingForAtk) {
 				if (autoRelease) {
 					// With auto release on, a ready skill is cast without waiting for a tap.
 					ReleaseSkill();
@@ -154,17 +154,17 @@ public class FightWuJiang : MonoBehaviour {
 				StopClickFX ();
 				StopInterruptFX();
 
-				if (soldier.PerSkillCD == 1) {
+				if (soldier.CurSkillReqPower == 1) {
 					if (!Utils.Equals(nuqi.value, 1)) {
 						nuqi.value = 1;
 					}
-				} else if ( ! Utils.Equals(nuqi.value, soldier.PerSkillCD, 0.02f)) {
-					nuqi.value = soldier.PerSkillCD;
+				} else if ( ! Utils.Equals(nuqi.value, soldier.CurSkillReqPower, 0.02f)) {
+					nuqi.value = soldier.CurSkillReqPower;
 				}
 			}
 			yield return null;
 
-			if (!soldier.Alive) {
+			if (!soldier.IsBossDead) {
 				stopped = true;
 			}
 			if (stopped) {
@@ -182,7 +182,7 @@ public class FightWuJiang : MonoBehaviour {
 	void DoOnClick(GameObject obj) {
 		// With auto release on, taps never cast; the prologue step still advances.
 		if (!autoRelease) {
-			if (! stopped && soldier.SkillRoundReady && soldier.Alive) {
+			if (! stopped && soldier.IsWaitingForAtk && soldier.IsBossDead) {
 				PlayClickFX();
 				ReleaseSkill();
 			}

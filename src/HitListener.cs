@@ -120,7 +120,7 @@ public class HitListener : DecorateBehaviour
                         owner.ExecuteSkillBuff(wb.skill);
                         // When the skill has destroyWeaponOnTouch set, only the skill buff applies
                         // and no normal hit.
-                        if (!wb.skill.destroyWeaponOnTouch)
+                        if (!wb.skill.IsNoDupTargetScope)
                         {
                             owner.NormalHit(wb.Owner);
                         }
@@ -167,7 +167,7 @@ public class HitListener : DecorateBehaviour
                             else
                             {
                                 owner.ExecuteSkillBuff(fb.skill);
-                                if (!fb.skill.destroyWeaponOnTouch)
+                                if (!fb.skill.IsNoDupTargetScope)
                                 {
                                     owner.NormalHit(fb.Owner);
                                 }

@@ -207,7 +207,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             }
             // Set after start. It is true for every camp B soldier, and for camp A soldiers only
             // in PVP.
-            soldier.RawPlantStatus = soldier.MyCampType == Soldier.CampType.B || (soldier.MyCampType == Soldier.CampType.A && SingletonBehaviour<LevelBehaviour>.instance.mode == Mode.PVP);
+            soldier.RawPlantStatus = soldier.Camp == Soldier.CampType.B || (soldier.Camp == Soldier.CampType.A && SingletonBehaviour<LevelBehaviour>.instance.mode == Mode.PVP);
             return soldier;
         }
 
@@ -964,7 +964,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     /// </summary>
     private void FreeSoldier(Soldier s) {
         s.ResetSoldier();
-        var key = s.MyCampType + s.name;
+        var key = s.Camp + s.name;
         var root = s.gameObject;
         List<GameObject> cache;
         if (!allSkillMultiCache.TryGetValue(key, out cache)) {
@@ -1443,7 +1443,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     /// </summary>
     private void _SO_SoldierDead(object msg) {
         Soldier s = msg as Soldier;
-        if (s.MyCampType == Soldier.CampType.A) {
+        if (s.Camp == Soldier.CampType.A) {
             soldierA.Remove(s);
         }
         else {
@@ -1569,7 +1569,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             soldierA.ForEach(s => {
                 var pieOfInfo = new PlayerInfoOnBattleEnd();
                 pieOfInfo.name = s.name;
-                pieOfInfo.bloodLoss = s.TotalLife - s.Life;
+                pieOfInfo.bloodLoss = s.MaxLife - s.Life;
                 playerInfo.Add(pieOfInfo);
             });
         }
@@ -1584,7 +1584,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             soldierB.ForEach(s => {
                 var pieOfInfo = new EnemyInfoOnBattleEnd();
                 pieOfInfo.name = s.name;
-                pieOfInfo.bloodLoss = s.TotalLife - s.Life;
+                pieOfInfo.bloodLoss = s.MaxLife - s.Life;
                 pieOfInfo.flockId = s.FlockId;
                 pieOfInfo.rowId = s.RowId;
                 pieOfInfo.colId = s.ColId;
@@ -1778,7 +1778,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
 	/// A set per camp, with duplicates ignored.
 	/// </summary>
 	public void RecondingSoldier(Soldier s) {
-        var pickUpX = RecondingList(s.MyCampType);
+        var pickUpX = RecondingList(s.Camp);
         if(!pickUpX.Contains(s)) {
             pickUpX.Add(s);
         }
@@ -1786,7 +1786,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
 
 	public void ClearRecondingSoldier(Soldier s) {
 		List<Soldier> pickUpX = null;
-        pickUpX = RecondingList(s.MyCampType);
+        pickUpX = RecondingList(s.Camp);
 		
 		var ok = pickUpX.Remove(s);
 		
@@ -1925,7 +1925,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         for (int i = 0; i < list.Count; ++i) {
             if (list[i].isPlaying) {
                 ++count;
-                sum = sum + list[i].Position;
+                sum = sum + list[i].pos;
             }
         }
     }
@@ -1960,14 +1960,14 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         for (int i = soldierA.Count - 1; i >= 0; --i) {
             if (Soldier.IsValid(soldierA[i])) {
                 ++count;
-                center = center + soldierA[i].Position;
+                center = center + soldierA[i].pos;
             }
         }
 
         for (int i = soldierB.Count - 1; i >= 0; --i) {
             if (Soldier.IsValid(soldierB[i])) {
                 ++count;
-                center = center + soldierB[i].Position;
+                center = center + soldierB[i].pos;
             }
         }
 
@@ -1987,7 +1987,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         for (int i = 0; i < soldierA.Count; ++i) {
             if (soldierA[i].isPlaying) {
                 ++count;
-                center = center + soldierA[i].Position.y;
+                center = center + soldierA[i].pos.y;
             }
         }
 
@@ -2157,7 +2157,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     public List<Soldier> GetEnemyFormat(Soldier.CampType ty) { return GetOppositeSoldier(ty); }
     public List<Soldier> GetSelfFormat(Soldier.CampType ty) { return GetAliveSoldier(ty); }
     public List<Soldier> GetToShowSoldiers(Soldier.CampType ty) { return GetAliveSoldier(ty); }
-    public List<Soldier> GetLoseToShowSoldiers(Soldier.CampType ty) { return extraSoldier.FindAll(s => s.MyCampType == ty); }
+    public List<Soldier> GetLoseToShowSoldiers(Soldier.CampType ty) { return extraSoldier.FindAll(s => s.Camp == ty); }
     public WarriorData[] GetWarriors(Soldier.CampType ty) { return TryGetWD(ty); }
     public void B(Soldier s) { RecondingSoldier(s); }
     public void C(Soldier s) { ClearRecondingSoldier(s); }

@@ -66,15 +66,15 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         void On_Perform_Healing(BuffRec record) {
-            var heal = Mathf.RoundToInt(record.m_Value);
-            var oldScore = m_Soldier.m_NowDisplayAttr.life;
-            m_Soldier.m_NowDisplayAttr.life = Mathf.Min(m_Soldier.m_Attr.life, m_Soldier.m_NowDisplayAttr.life + heal);
-            var val = m_Soldier.m_NowDisplayAttr.life - oldScore;
+            var heal = Mathf.RoundToInt(record.value);
+            var oldScore = m_Soldier.fightData.life;
+            m_Soldier.fightData.life = Mathf.Min(m_Soldier.initialFightData.life, m_Soldier.fightData.life + heal);
+            var val = m_Soldier.fightData.life - oldScore;
             if (val > 0) {
                 GlobalDelegate.showFightHUDText(
                     m_Soldier.gameObject,
-                    m_Soldier.m_Owner,
-                    SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Soldier.m_Owner),
+                    m_Soldier.myCamp,
+                    SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Soldier.myCamp),
                     FightHUDInfoType.HealHp,
                     val);
                 MsgCenterT<int>.instance.Broadcast(115, new object[] {
@@ -84,16 +84,16 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         void On_Perform_DefSect(BuffRec record) {
-            var val = m_Soldier.GetDam(m_Soldier.m_Attr.IsPhyAtk ? Soldier.DamType.Phy : Soldier.DamType.Mag, record.m_Value);
+            var val = m_Soldier.GetDam(m_Soldier.initialFightData.IsPhyAtk ? Soldier.DamType.Phy : Soldier.DamType.Mag, record.value);
             m_Soldier.OnHitDamage(val, Soldier.HitDamType.Buff);
         }
 
         void On_Perform_Exorcism(BuffRec record) {
-            m_Soldier.m_CdDriver.ModifyCd(record.m_Value);
+            m_Soldier.skillManager.ModifyCd(record.value);
         }
 
         void On_Perform_AttSect(BuffRec record) {
-            m_Soldier.m_CdDriver.ModifyCd(-record.m_Value);
+            m_Soldier.skillManager.ModifyCd(-record.value);
         }
     }
 
@@ -104,24 +104,24 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// Remove may already have taken it.
         /// </summary>
         private IEnumerator CountCo(BuffRec record) {
-            m_Records.Add(record);
-            if (record.m_Duration < 0) {
-                while (Soldier.IsAlive(m_Owner) && Soldier.IsAlive(record.m_Src)) {
+            records.Add(record);
+            if (record.duration < 0) {
+                while (Soldier.IsAlive(owner) && Soldier.IsAlive(record.caster)) {
                     yield return null;
                 }
             }
             else {
-                object co = record.m_Duration <= 0 ? null : new WaitForSeconds(record.m_Duration);
+                object co = record.duration <= 0 ? null : new WaitForSeconds(record.duration);
                 yield return co;
             }
 
             // 如果過程中殺掉後直接跳出
-            if (!Soldier.IsAlive(m_Owner)) yield break;
+            if (!Soldier.IsAlive(owner)) yield break;
 
             // Searched from the end, and only this exact record is removed; other records stay
             // even if they have equal values.
-            for (int i = m_Records.Count -1; i >= 0; --i) {
-                if (m_Records[i] == record) {
+            for (int i = records.Count -1; i >= 0; --i) {
+                if (records[i] == record) {
                     Remove(i);
                     break;
                 }
@@ -134,7 +134,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         private IEnumerator RepeatCo(Action action, float interval) {
             var wait = interval > 0 ? new WaitForSeconds(interval) : null;
-            while (Soldier.IsAlive(m_Owner)) {
+            while (Soldier.IsAlive(owner)) {
                 action();
                 yield return wait;
             }
@@ -148,13 +148,13 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         public float Value {
             get {
-                if (m_Records.Count == 0)
+                if (records.Count == 0)
                     return 0;
-                return m_Records[0].m_Value;
+                return records[0].value;
             }
             set {
-                if (m_Records.Count == 0) {
-                    m_Soldier.LogError("running is null, can't set it's val.");
+                if (records.Count == 0) {
+                    c_.LogError("running is null, can't set it's val.");
                     return;
                 }
 
@@ -163,7 +163,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 if (value <= 0)
                     Remove();
                 else
-                    m_Records[0].m_Value = value;
+                    records[0].value = value;
             }
         }
 
@@ -172,8 +172,8 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         private void OnPerform() {
-            if (m_Records.Count == 1)
-                m_OnPerform(m_Records[0]);
+            if (records.Count == 1)
+                m_OnPerform(records[0]);
         }
 
         /// <summary>
@@ -181,8 +181,8 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// overrides the old one rather than stacking.
         /// </summary>
         internal override void Apply(BuffRec record) {
-            if (m_Records.Count == 1) {
-                End(m_Records[0]);
+            if (records.Count == 1) {
+                End(records[0]);
             }
             base.Apply(record);
             if (m_OnPerform != null) Repeat(OnPerform, 1);
@@ -195,13 +195,13 @@ public sealed partial class Soldier : AnimationBehaviour {
         public BreakBuff(Soldier soldier, Action<BuffRec> onAdd, Action<BuffRec> onRemove) : base(soldier, onAdd, onRemove, null) { }
 
         internal override void Apply(BuffRec record) {
-            if (!m_Soldier.IsLive) return;
+            if (!c_.IsBossDead) return;
             // The record value is the chance to apply, compared with a combat random value. For
             // example, 0.3 lands when the random value is 0.3 or less.
-            if (SingletonBehaviour<LevelBehaviour>.instance.RandomCombat.Randf() > record.m_Value) return;
+            if (SingletonBehaviour<LevelBehaviour>.instance.RandomCombat.Randf() > record.value) return;
             // Checked after the chance roll, so a shield charge is spent only on applications that
             // would have landed.
-            var shield = (CtrlShield)m_Soldier.m_Buffs.GetBuff(10);
+            var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {
                 return;
             }
@@ -215,8 +215,8 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         private void OnPerform() {
-            for (int i = 0; i < m_Records.Count; ++i) {
-                m_OnPerform(m_Records[i]);
+            for (int i = 0; i < records.Count; ++i) {
+                m_OnPerform(records[i]);
             }
         }
 
@@ -225,13 +225,13 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// before the record is counted.
         /// </summary>
         internal override void Apply(BuffRec record) {
-            var wasRunning = IsRunning;
-            if (m_OnAdd != null) m_OnAdd(record);
+            var wasRunning = IsActive;
+            if (onAdd != null) onAdd(record);
             StartRecord(record);
             // Only finite durations take this path, and only when this record starts the buff.
             // Later stacks go through Add alone.
-            if (record.m_Duration >= 0 && !wasRunning) {
-                if (IsRunning)
+            if (record.duration >= 0 && !wasRunning) {
+                if (IsActive)
                     Update();
             }
 
@@ -252,21 +252,21 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         protected override void EndToRecord(BuffRec record) {
             if (record == m_Running) {
-                m_OnRemove(m_Running);
+                onRemove(m_Running);
 
                 // Picks the strongest remaining record. If none is left, the buff finishes.
                 var best = float.MinValue;
                 BuffRec select = null;
-                for(int i = 0; i < m_Records.Count; i++) {
-                    if (m_Records[i].m_Value > best) {
-                        best = m_Records[i].m_Value;
-                        select = m_Records[i];
+                for(int i = 0; i < records.Count; i++) {
+                    if (records[i].value > best) {
+                        best = records[i].value;
+                        select = records[i];
                     }
                 }
 
                 if (select != null) {
                     m_Running = select;
-                    if (m_OnAdd != null) m_OnAdd(m_Running);
+                    if (onAdd != null) onAdd(m_Running);
                 }
                 else
                     Finish();
@@ -277,13 +277,13 @@ public sealed partial class Soldier : AnimationBehaviour {
             StartRecord(record);
             if (m_Running == null) {
                 m_Running = record;
-                m_OnAdd(m_Running);
+                onAdd(m_Running);
                 Update();
             }
-            else if (record.m_Value > m_Running.m_Value) {
+            else if (record.value > m_Running.value) {
                 End(m_Running);
                 m_Running = record;
-                m_OnAdd(m_Running);
+                onAdd(m_Running);
             }
         }
 
@@ -300,8 +300,8 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class Invincible : ReplaceBuff {
         public Invincible(Soldier soldier) : base(soldier, null, null, null) {
-            m_OnBegin = On_Invincible_Begin;
-            m_OnEnd = OnEnd;
+            onStart = On_Invincible_Begin;
+            onEnd = OnEnd;
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         private void On_Invincible_Begin(int index) {
             if (SingletonBehaviour<LevelBehaviour>.instance.m_Mode != LevelBehaviour.Mode.PVE_PROLOGUE
-                || m_Soldier.name != "wujiang_bosszhangjiao") {
+                || c_.name != "wujiang_bosszhangjiao") {
                     base.OnBegin(index);
             }
         }
@@ -337,8 +337,8 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// 2, which covers ids 23 and 26.
         /// </summary>
         public bool IsImmune(int debuff) {
-            if (m_Records.Count == 0) return false;
-            var value = (int)m_Records[0].m_Value;
+            if (records.Count == 0) return false;
+            var value = (int)records[0].value;
             int debuffIndex;
             // The bit positions follow this table, not the ids. Ids that are not listed are never
             // immune.
@@ -403,8 +403,8 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class PhyBite : ReplaceBuff {
         public PhyBite(Soldier soldier) : base(soldier, null, null, null) {
-            m_OnBegin = OnBegin;
-            m_OnEnd = OnEnd;
+            onStart = OnBegin;
+            onEnd = OnEnd;
         }
 
         /// <summary>
@@ -412,22 +412,22 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// 150 damage gives 30 hp.
         /// </summary>
         public void Bite(int damage) {
-            if (IsRunning) {
+            if (IsActive) {
                 var hp = Mathf.RoundToInt(Value * damage);
-                var oldScore = m_Soldier.m_NowDisplayAttr.life;
-                m_Soldier.m_NowDisplayAttr.life = Mathf.Min(m_Soldier.m_NowDisplayAttr.life + hp, m_Soldier.m_Attr.life);
+                var oldScore = c_.fightData.life;
+                c_.fightData.life = Mathf.Min(c_.fightData.life + hp, c_.initialFightData.life);
                 // The shown and broadcast amount is the hp actually gained after the cap, so a
                 // unit already at full life shows nothing.
-                hp = m_Soldier.m_NowDisplayAttr.life - oldScore;
+                hp = c_.fightData.life - oldScore;
                 if (hp > 0) {
                     GlobalDelegate.showFightHUDText(
-                        m_Soldier.gameObject,
-                        m_Soldier.m_Owner,
-                        SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Soldier.m_Owner),
+                        c_.gameObject,
+                        c_.myCamp,
+                        SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(c_.myCamp),
                         FightHUDInfoType.BiteHp, hp);
                     // The healing is broadcast as negative damage on the same message as hits.
                     MsgCenterT<int>.instance.Broadcast(115, new object[] {
-                        m_Soldier,
+                        c_,
                         Soldier.HitDamType.Buff, -hp });
                 }
             }
@@ -443,27 +443,27 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// example, 0.05 of 800 hp moves 40 hp to the source, capped at the source's max.
         /// </summary>
         private void Perform() {
-            if (!Soldier.IsAlive(m_Soldier) || !SingletonBehaviour<LevelBehaviour>.instance.m_OnBattle) {
+            if (!Soldier.IsAlive(c_) || !SingletonBehaviour<LevelBehaviour>.instance.m_OnBattle) {
                 return;
             }
 
             // Runs backwards so that Remove(i) for a dead source does not skip the next record.
-            for (int i = m_Records.Count -1; i >= 0; --i) {
-                if (Soldier.IsAlive(m_Records[i].m_Src)) {
-                    var hp = Mathf.RoundToInt(m_Records[i].m_Value*m_Soldier.m_NowDisplayAttr.life);
+            for (int i = records.Count -1; i >= 0; --i) {
+                if (Soldier.IsAlive(records[i].caster)) {
+                    var hp = Mathf.RoundToInt(records[i].value*c_.fightData.life);
                     if (hp > 0) {
-                        m_Records[i].m_Src.m_NowDisplayAttr.life = Mathf.Min(m_Records[i].m_Src.m_NowDisplayAttr.life + hp, m_Records[i].m_Src.m_Attr.life);
-                        m_Soldier.m_NowDisplayAttr.life -= hp;
+                        records[i].caster.fightData.life = Mathf.Min(records[i].caster.fightData.life + hp, records[i].caster.initialFightData.life);
+                        c_.fightData.life -= hp;
                         GlobalDelegate.showFightHUDText(
-                            m_Records[i].m_Src.gameObject,
-                            m_Records[i].m_Src.m_Owner,
-                            SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(m_Records[i].m_Src.m_Owner),
+                            records[i].caster.gameObject,
+                            records[i].caster.myCamp,
+                            SingletonBehaviour<LevelBehaviour>.instance.GetTeamSpawn(records[i].caster.myCamp),
                             FightHUDInfoType.BiteHp, hp);
                         MsgCenterT<int>.instance.Broadcast(115, new object[] {
-                        m_Records[i].m_Src,
+                        records[i].caster,
                         Soldier.HitDamType.Buff, -hp });
                         MsgCenterT<int>.instance.Broadcast(115, new object[] {
-                            m_Soldier,
+                            c_,
                             Soldier.HitDamType.Buff, hp });
                     }
                 }
@@ -472,7 +472,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         internal override void Apply(BuffRec record) {
-            if (!Soldier.IsAlive(record.m_Src)) return;
+            if (!Soldier.IsAlive(record.caster)) return;
 
             base.Apply(record);
 
@@ -481,9 +481,9 @@ public sealed partial class Soldier : AnimationBehaviour {
             record.m_Active = 1;
             GameObject ob;
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[2])) {
-                ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[2], m_Soldier.transform,
-                    () => record.m_Active <= 0 || !Soldier.IsAlive(m_Soldier) || !Soldier.IsAlive(record.m_Src), null);
-                var fxConnector = FXConnector.Connect(ob.transform, record.m_Src.transform, m_Soldier.m_CenterRadius);
+                ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[2], c_.transform,
+                    () => record.m_Active <= 0 || !Soldier.IsAlive(c_) || !Soldier.IsAlive(record.caster), null);
+                var fxConnector = FXConnector.Connect(ob.transform, record.caster.transform, c_.height);
             }
 
             Repeat(Perform, 1);
@@ -497,8 +497,8 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class Taunted : ReplaceBuff {
         public Taunted(Soldier soldier) : base(soldier, null, null, null) {
-            m_OnBegin = OnBegin;
-            m_OnEnd = On_Taunted_End;
+            onStart = OnBegin;
+            onEnd = On_Taunted_End;
         }
 
         /// <summary>
@@ -506,10 +506,10 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// starts attacking, and anything else goes back to warning.
         /// </summary>
         private void On_Taunted_End(int index) {
-            if (m_Soldier.m_FightMode == Soldier.FightMode.Warnning)
-                m_Soldier.StartAttack();
+            if (c_.myFightMode == Soldier.FightMode.Warnning)
+                c_.StartAttack();
             else
-                m_Soldier.StartWarn();
+                c_.StartWarn();
         }
 
         /// <summary>
@@ -517,13 +517,13 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// unchanged.
         /// </summary>
         internal override void Apply(BuffRec record) {
-            var shield = (CtrlShield)m_Soldier.m_Buffs.GetBuff(10);
+            var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {
                 return;
             }
 
             base.Apply(record);
-            m_Soldier.UpdateHateTarget(record.m_Src);
+            c_.UpdateHateTarget(record.caster);
         }
     }
 
@@ -541,40 +541,40 @@ public sealed partial class Soldier : AnimationBehaviour {
             var newVal = m_Begin + m_Push * t;
             // Moves by the difference from the current RVO position, so the controller's collision
             // still applies each frame.
-            var v2 = newVal - m_Soldier.m_RvoPos;
-            var collisionFlags = m_Soldier.m_Controller.Move(new Vector3(v2.x, 0, v2.y));
-            var pos = m_Soldier.transform.position;
-            m_Soldier.m_TargetMovePos = new Vector2(pos.x, pos.z);
+            var v2 = newVal - c_.myPosition;
+            var collisionFlags = c_.character.Move(new Vector3(v2.x, 0, v2.y));
+            var pos = c_.transform.position;
+            c_.myPosition = new Vector2(pos.x, pos.z);
         }
 
         internal override void Apply(BuffRec record) {
-            if (!m_Soldier.IsLive) return;
-            var shield = (CtrlShield)m_Soldier.m_Buffs.GetBuff(10);
+            if (!c_.IsBossDead) return;
+            var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {
                 return;
             }
 
-            if (m_Records.Count == 1) {
-                End(m_Records[0]);
+            if (records.Count == 1) {
+                End(records[0]);
             }
 
             base.Apply(record);
 
-            m_Duration = record.m_Duration;
+            m_Duration = record.duration;
             m_StartTime = Time.time;
 
             // begin
-            m_Begin = m_Soldier.m_TargetMovePos;
+            m_Begin = c_.myPosition;
             
             // A skill target x of float.MaxValue means no target point, so the pull goes toward
             // the source's position instead.
-            var target = record.m_Skill.m_TargetPos.x != float.MaxValue ? record.m_Skill.m_TargetPos : record.m_Src.m_TargetMovePos;
+            var target = record.skill.m_TargetPos.x != float.MaxValue ? record.skill.m_TargetPos : record.caster.myPosition;
 
             m_Push = target - m_Begin;
             var mag = m_Push.magnitude;
             // The push length is capped at the record value. For example, a target 10 away with a
             // value of 4 gives a push of length 4 in the same direction.
-            m_Push *= Mathf.Min(mag, record.m_Value) / mag;
+            m_Push *= Mathf.Min(mag, record.value) / mag;
 
             // Zero interval, so the position is updated every frame.
             Repeat(Perform, 0);
@@ -586,39 +586,39 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         private void Perform() {
             // A flee step is skipped in any hit state. Bounce and push are also logged as errors.
-            if (m_Soldier.HitState == Soldier.HitBySkillState.Bounce || m_Soldier.HitState == Soldier.HitBySkillState.Push) {
+            if (c_.hitSkillState == Soldier.HitBySkillState.Bounce || c_.hitSkillState == Soldier.HitBySkillState.Push) {
                 Debug.LogError("can't be bounced or pushed, with Flee");
                 return;
             }
 
-            if (m_Soldier.HitState != Soldier.HitBySkillState.None) {
+            if (c_.hitSkillState != Soldier.HitBySkillState.None) {
                 return;
             }
-            m_Soldier.PlayAnimate(Ani_Soldier.N, false, true);
-            m_Soldier.m_NavPath.MoveToOppPos();
-            m_Soldier.m_NavPath.Update();
+            c_.PlayAnimate(Ani_Soldier.N, false, true);
+            c_.steer.MoveToOppPos();
+            c_.steer.Update();
 
-            var resultPos = m_Soldier.transform.position;
-            m_Soldier.m_TargetMovePos = new Vector2(resultPos.x, resultPos.z);
+            var resultPos = c_.transform.position;
+            c_.myPosition = new Vector2(resultPos.x, resultPos.z);
             // The nav step may leave the playable area. The corrected position is written back to
             // the transform.
-            if (SingletonBehaviour<LevelBehaviour>.instance.CorrectPos(ref m_Soldier.m_TargetMovePos)) {
-                m_Soldier.transform.position = m_Soldier.m_TargetMovePos.ToVec3();
+            if (SingletonBehaviour<LevelBehaviour>.instance.CorrectPos(ref c_.myPosition)) {
+                c_.transform.position = c_.myPosition.ToVec3();
             }
 
-            m_Soldier.transform.rotation = Quaternion.LookRotation(new Vector3(m_Soldier.m_NavPath.m_Dir.x, 0, m_Soldier.m_NavPath.m_Dir.y));
+            c_.transform.rotation = Quaternion.LookRotation(new Vector3(c_.steer.m_Dir.x, 0, c_.steer.m_Dir.y));
         }
 
         internal override void Apply(BuffRec record) {
-            if (!m_Soldier.IsLive) return;
+            if (!c_.IsBossDead) return;
 
-            var shield = (CtrlShield)m_Soldier.m_Buffs.GetBuff(10);
+            var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {
                 return;
             }
 
-            if (m_Records.Count == 1) {
-                End(m_Records[0]);
+            if (records.Count == 1) {
+                End(records[0]);
             }
 
             base.Apply(record);
@@ -632,10 +632,10 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         internal override void Apply(BuffRec record) {
             // Applied at once and never kept. The duration field carries the damage type.
-            var type = (DamType)(int)record.m_Duration;
-            var val = m_Soldier.GetDam(type, record.m_Value);
+            var type = (DamType)(int)record.duration;
+            var val = c_.GetDam(type, record.value);
             if (val > 0) {
-                m_Soldier.OnHitDamage(val, Soldier.HitDamType.Buff);
+                c_.OnHitDamage(val, Soldier.HitDamType.Buff);
             }
         }
     }
@@ -647,16 +647,16 @@ public sealed partial class Soldier : AnimationBehaviour {
             // The value packs an id and an amount as id*10000 + rest. A positive rest gives
             // rest*0.001. For example, 230500 forwards id 23 with a value of 0.5.
             const int percent = 10000;
-            var val = (int)record.m_Value;
+            var val = (int)record.value;
             
-            m_Soldier.m_Buffs.On_BuffStatus(val/percent, record.m_Src, record.m_Skill, (val%percent > 0) ? 0.001f * (val%percent) : -(val%percent), record.m_Duration);
+            c_.buffs.On_BuffStatus(val/percent, record.caster, record.skill, (val%percent > 0) ? 0.001f * (val%percent) : -(val%percent), record.duration);
         }
     }
 
     private sealed class ReflectBuff : ReplaceBuff {
         public ReflectBuff(Soldier soldier) : base(soldier, null, null, null) {
-            m_OnBegin = OnBegin;
-            m_OnEnd = OnEnd;
+            onStart = OnBegin;
+            onEnd = OnEnd;
         }
 
         /// <summary>
@@ -664,9 +664,9 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// through the source's own damage reduction.
         /// </summary>
         public void Reflect(Soldier src, DamType type, float damage) {
-            if (!IsRunning) return;
+            if (!IsActive) return;
             if (type == DamType.Real) return;
-            var fx = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[9], m_Soldier.transform, null, null);
+            var fx = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[9], c_.transform, null, null);
             var val = src.GetDam(type, damage*Value);
             src.OnHitDamage(val, Soldier.HitDamType.Buff);
         }
@@ -680,24 +680,24 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         internal override void Apply(BuffRec record) {
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[3]))
-                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[3], m_Soldier.pos, null, null);
-            m_Soldier.m_Buffs.Purify();
+                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[3], c_.pos, null, null);
+            c_.buffs.Purify();
         }
     }
 
     private sealed class ScaleBuff : Buff {
         public ScaleBuff(Soldier soldier) : base(soldier, null, null) {
-            m_OnBegin = OnBegin;
-            m_OnEnd = OnEnd;
+            onStart = OnBegin;
+            onEnd = OnEnd;
         }
 
         private void SetSize(float F, float collider_r, float attackDist) {
-            m_Soldier.m_CenterRadius = F * 0.5f;
-            m_Soldier.m_Controller.height = F;
-            m_Soldier.m_Controller.radius = collider_r;
-            m_Soldier.m_ColliderRadius = collider_r;
-            m_Soldier.m_RvoAgent.SetRadiusHeight(F, collider_r);
-            m_Soldier.m_AttackDist = attackDist;
+            c_.height = F * 0.5f;
+            c_.character.height = F;
+            c_.character.radius = collider_r;
+            c_.bodyRadius = collider_r;
+            c_.hitListener.SetRadiusHeight(F, collider_r);
+            c_.myAttackRange = attackDist;
         }
 
         private float m_OrgF, m_OrgColR, m_OrgAttackDist;
@@ -706,52 +706,52 @@ public sealed partial class Soldier : AnimationBehaviour {
         internal override void Apply(BuffRec record) {
             // Does not stack or refresh while already running, so the saved sizes stay the
             // unscaled ones.
-            if (IsRunning) return;
+            if (IsActive) return;
             base.Apply(record);
             // A value of zero or below uses the default scale of 1.3.
-            var scale = record.m_Value <= 0 ? maxImpact : record.m_Value;
+            var scale = record.value <= 0 ? maxImpact : record.value;
             // The original sizes are saved here so that EndToRecord can restore them exactly.
-            m_OrgF = m_Soldier.m_Height;
-            m_OrgColR = m_Soldier.m_ColliderRadius;
-            m_OrgAttackDist = m_Soldier.m_AttackDist;
+            m_OrgF = c_.m_Height;
+            m_OrgColR = c_.bodyRadius;
+            m_OrgAttackDist = c_.myAttackRange;
 
-            m_Soldier.transform.localScale = m_Soldier.m_Scale * scale;
+            c_.transform.localScale = c_.initialScale * scale;
             SetSize(
                 m_OrgF * scale, 
                 m_OrgColR * scale, 
                 m_OrgAttackDist * scale);
 
-            m_Soldier.ChangeRenderShaderTo(ShaderType.Highlight);
+            c_.ChangeRenderShaderTo(ShaderType.Highlight);
         }
 
         protected override void EndToRecord(BuffRec record) {
-            m_Soldier.transform.localScale = m_Soldier.m_Scale;
+            c_.transform.localScale = c_.initialScale;
             SetSize(
                 m_OrgF, 
                 m_OrgColR, 
                 m_OrgAttackDist);
             
-            m_Soldier.ChangeRenderShaderTo(ShaderType.Default);
+            c_.ChangeRenderShaderTo(ShaderType.Default);
             base.EndToRecord(record);
         }
     }
 
     private sealed class HideBuff : Buff {
         public HideBuff(Soldier soldier) : base(soldier, null, null) {
-            m_OnBegin = OnBegin;
-            m_OnEnd = OnEnd;
+            onStart = OnBegin;
+            onEnd = OnEnd;
         }
 
         private void OnBegin(int index) {
-            m_Soldier.ChangeRenderShaderTo(ShaderType.Invisible);
-            m_Soldier.PlayAnimate(Ani_Soldier.M, false, true);
+            c_.ChangeRenderShaderTo(ShaderType.Invisible);
+            c_.PlayAnimate(Ani_Soldier.M, false, true);
             // The controller is disabled while hidden and re-enabled at the end.
-            m_Soldier.m_Controller.enabled = false;
+            c_.character.enabled = false;
         }
 
         private void OnEnd(int index) {
-            m_Soldier.ChangeRenderShaderTo(ShaderType.Default);
-            m_Soldier.m_Controller.enabled = true;
+            c_.ChangeRenderShaderTo(ShaderType.Default);
+            c_.character.enabled = true;
         }
     }
 
@@ -770,24 +770,24 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[0]))
-                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[0], m_Soldier.transform.position, null, null);
+                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[0], c_.transform.position, null, null);
 
             Vector2 pos;
             if (m_Target == null) {
                 pos = m_TargetPos;
             }
             else {
-                var dir = SingletonBehaviour<LevelBehaviour>.instance.GetTeamDir(m_Target.m_Owner);
+                var dir = SingletonBehaviour<LevelBehaviour>.instance.GetTeamDir(m_Target.myCamp);
                 // Lands just in front of the target along its team direction, clear of both
                 // colliders with a 0.1 gap.
-                pos = m_Target.m_TargetMovePos + dir * (m_Target.m_ColliderRadius + m_Soldier.m_ColliderRadius + 0.1f);
+                pos = m_Target.myPosition + dir * (m_Target.bodyRadius + c_.bodyRadius + 0.1f);
             }
 
-            m_Soldier.transform.position = new Vector3(pos.x, 0, pos.y);
-            m_Soldier.m_TargetMovePos = pos;
+            c_.transform.position = new Vector3(pos.x, 0, pos.y);
+            c_.myPosition = pos;
             if (m_Target != null) {
-                var look = m_Target.m_TargetMovePos - pos;
-                m_Soldier.transform.rotation = Quaternion.LookRotation(new Vector3(look.x, 0, look.y));
+                var look = m_Target.myPosition - pos;
+                c_.transform.rotation = Quaternion.LookRotation(new Vector3(look.x, 0, look.y));
             }
         }
 
@@ -801,10 +801,10 @@ public sealed partial class Soldier : AnimationBehaviour {
         Dictionary<BuffRec, float> m_Frosts;
         public FrostBuff(Soldier soldier) : base(soldier, null, null) {
             m_Frosts = new Dictionary<BuffRec, float>();
-            m_OnBegin = OnBegin;
-            m_OnEnd = OnEnd;
-            m_OnAdd = On_Frost;
-            m_OnRemove = On_Defrost;
+            onStart = OnBegin;
+            onEnd = OnEnd;
+            onAdd = On_Frost;
+            onRemove = On_Defrost;
         }
 
         /// <summary>
@@ -813,21 +813,21 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// below 1.
         /// </summary>
         private void On_Frost(BuffRec record) {
-            m_Soldier.m_Speed *= (1 - record.m_Value);
-            m_Soldier.m_RunSpeed *= (1 - record.m_Value);
+            c_.m_Speed *= (1 - record.value);
+            c_.ack *= (1 - record.value);
         }
 
         private void On_Defrost(BuffRec record) {
-            m_Soldier.m_Speed /= (1 - record.m_Value);
-            m_Soldier.m_RunSpeed /= (1 - record.m_Value);
+            c_.m_Speed /= (1 - record.value);
+            c_.ack /= (1 - record.value);
         }
 
         private void OnBegin(int index) {
-            m_Soldier.StopAiControl();
+            c_.StopAiControl();
         }
 
         private void OnEnd(int index) {
-            m_Soldier.RecoverAi();
+            c_.RecoverAi();
         }
 
         public override void EndAll() {
@@ -841,8 +841,8 @@ public sealed partial class Soldier : AnimationBehaviour {
     {
         public CtrlShield(Soldier soldier) : base(soldier, null, null, null)
         {
-            m_OnBegin = null;
-            m_OnEnd = null;
+            onStart = null;
+            onEnd = null;
         }
 
         /// <summary>
@@ -851,9 +851,9 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         public bool TryBlock()
         {
-            if (!IsRunning)    return false;
+            if (!IsActive)    return false;
             Value--;
-			GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[8], m_Soldier.transform, null, null);
+			GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[8], c_.transform, null, null);
             return true;
         }
     }
@@ -862,8 +862,8 @@ public sealed partial class Soldier : AnimationBehaviour {
     {
         public MagShield(Soldier soldier) : base(soldier, null, null, null)
         {
-            m_OnBegin = null;
-            m_OnEnd = null;
+            onStart = null;
+            onEnd = null;
         }
 
         /// <summary>
@@ -872,7 +872,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         public float Hitted(float val, Soldier.DamType type)
         {
-            if(IsRunning)
+            if(IsActive)
             {	if(type == Soldier.DamType.Mag)
             	{    
                     val = Value-val;
@@ -881,7 +881,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                     val = 0;
                     else
                     val = -val;
-                    GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[7], m_Soldier.transform, null, null);
+                    GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[7], c_.transform, null, null);
             	}
 			}
 			return val;
@@ -892,8 +892,8 @@ public sealed partial class Soldier : AnimationBehaviour {
     {
         public HpShield(Soldier soldier) : base(soldier, null, null, null)
         {
-            m_OnBegin = null;
-            m_OnEnd = null;
+            onStart = null;
+            onEnd = null;
         }
 
         /// <summary>
@@ -902,7 +902,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         public float Hitted(float val)
         {
-            if(IsRunning)
+            if(IsActive)
             {
                 val = Value-val;
                 Value = val;
@@ -910,7 +910,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 val = 0;
                 else
                 val = -val;
-                GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[6], m_Soldier.transform, null, null);
+                GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[6], c_.transform, null, null);
             }
             return val;
         }
@@ -918,18 +918,18 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class Freeze : BreakBuff {
         public Freeze(Soldier soldier) : base(soldier, null, null) {
-            m_OnBegin = On_Freeze_Begin;
-            m_OnEnd = On_Freeze_End;
+            onStart = On_Freeze_Begin;
+            onEnd = On_Freeze_End;
         }
 
         private void On_Freeze_Begin(int index) {
-            m_Soldier.StopAiControl();
-            m_Soldier.StopAttackEffect();
+            c_.StopAiControl();
+            c_.StopAttackEffect();
         }
 
         private void On_Freeze_End(int index) {
-            m_Soldier.RecoverAi();
-            m_Soldier.RecoverAttackEffect();
+            c_.RecoverAi();
+            c_.RecoverAttackEffect();
         }
 
         /// <summary>
@@ -937,24 +937,24 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// callback.
         /// </summary>
         public override void EndAll() {
-            m_Soldier.RecoverAttackEffect();
+            c_.RecoverAttackEffect();
             base.EndAll();
         }
     }
 
     private sealed class Enchant : BreakBuff {
         public Enchant(Soldier soldier) : base(soldier, null, null) {
-            m_OnBegin = On_Enchant_Begin;
-            m_OnEnd = On_Enchant_End;
+            onStart = On_Enchant_Begin;
+            onEnd = On_Enchant_End;
         }
 
         private void On_Enchant_Begin(int index) {
-            m_Soldier.StopAttackEffect();
+            c_.StopAttackEffect();
             base.OnBegin(index);
         }
 
         private void On_Enchant_End(int index) {
-            m_Soldier.RecoverAttackEffect();
+            c_.RecoverAttackEffect();
             base.OnEnd(index);
         }
 
@@ -962,7 +962,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// Same as Freeze: clearing all buffs must still restore attack effects.
         /// </summary>
         public override void EndAll() {
-            m_Soldier.RecoverAttackEffect();
+            c_.RecoverAttackEffect();
             base.EndAll();
         }
     }

@@ -133,14 +133,14 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			if (!string.IsNullOrEmpty(SkillData.BuffIds.tip[buffId]))
 			{
-				GlobalDelegate.showFightHUDText(c_.gameObject, c_.acp, SingletonBehaviour<LevelBehaviour>.instance.eai(c_.acp), (!IsDebuff) ? FightHUDInfoType.BUFF : FightHUDInfoType.DEBUFF, buffId);
+				GlobalDelegate.showFightHUDText(c_.gameObject, c_.myCamp, SingletonBehaviour<LevelBehaviour>.instance.eai(c_.myCamp), (!IsDebuff) ? FightHUDInfoType.BUFF : FightHUDInfoType.DEBUFF, buffId);
 			}
-			owner.adx.ebd(buffId);
+			owner.buffs.ebd(buffId);
 		}
 
 		protected void HideBuffTip(int buffId)
 		{
-			owner.adx.B(buffId);
+			owner.buffs.B(buffId);
 		}
 
 		protected void RemoveAt(int index)
@@ -330,27 +330,27 @@ public sealed partial class Soldier : AnimationBehaviour
 		// Front is the lowest y and back the highest among units not in battle phase; boost is the
 		// highest-y unit that is in battle phase. Any of the three stays null if no unit
 		// qualifies.
-		List<Soldier> list = SingletonBehaviour<LevelBehaviour>.instance.C(acp);
+		List<Soldier> list = SingletonBehaviour<LevelBehaviour>.instance.C(myCamp);
 		for (int i = list.Count - 1; i >= 0; i--)
 		{
-			if (list[i].abx)
+			if (list[i].isRange)
 			{
-				if (list[i].acd.y > boostMaxY)
+				if (list[i].myPosition.y > boostMaxY)
 				{
 					boostSoldier = list[i];
-					boostMaxY = list[i].acd.y;
+					boostMaxY = list[i].myPosition.y;
 				}
 				continue;
 			}
-			if (list[i].acd.y < minY)
+			if (list[i].myPosition.y < minY)
 			{
 				frontSoldier = list[i];
-				minY = list[i].acd.y;
+				minY = list[i].myPosition.y;
 			}
-			if (list[i].acd.y > maxY)
+			if (list[i].myPosition.y > maxY)
 			{
 				behindSoldier = list[i];
-				maxY = list[i].acd.y;
+				maxY = list[i].myPosition.y;
 			}
 		}
 	}
@@ -359,12 +359,12 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		// Post-increment: current is the step to play now, aep the next. aep wraps to 0 on
 		// reaching acb, which marks the sequence finished.
-		int current = aep++;
+		int current = astepCount++;
 		bool finished;
-		if (aep == acb)
+		if (astepCount == meleeStartFArrayLength)
 		{
 			finished = true;
-			aep = 0;
+			astepCount = 0;
 		}
 		else
 		{
@@ -404,17 +404,17 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void RestartAtkTimeDelta(bool restoreSkill)
 	{
-		aej++;
+		deathSeq++;
 		if (restoreSkill)
 		{
-			adt.A();
+			skillManager.A();
 		}
 	}
 
 	private void PlayLoopAnimation(int animId, Action onEnd)
 	{
 		base.A(animId, null, ShouldPlay, onEnd, true, 1f);
-		aeg.D();
+		dub.D();
 	}
 
 	public void GiveDamage(Soldier attacker)
@@ -429,43 +429,43 @@ public sealed partial class Soldier : AnimationBehaviour
 			string text = dzo(3);
 			if (!string.IsNullOrEmpty(text))
 			{
-				GameObject hitFx = SingletonBehaviour<FXManager>.instance.A(text, ada, null, null);
+				GameObject hitFx = SingletonBehaviour<FXManager>.instance.A(text, bodyBone, null, null);
 			}
 			if (!Controlled)
 			{
-				aeu = true;
+				hasRandomMove = true;
 				PlayLoopAnimation(3, EndAtk);
 			}
 			int step;
-			if (!attacker.abx)
+			if (!attacker.isRange)
 			{
 				// aep was already advanced by PrepareMultiAttack, so the step just played is
 				// aep-1; when aep wrapped to 0 it was the last step, acb-1.
-				step = (attacker.aep != 0) ? (attacker.aep - 1) : (attacker.acb - 1);
+				step = (attacker.astepCount != 0) ? (attacker.astepCount - 1) : (attacker.meleeStartFArrayLength - 1);
 			}
 			else
 			{
 				step = 0;
 			}
-			AudioClip hitClip = attacker.aee[step];
+			AudioClip hitClip = attacker.audioClips[step];
 			if (hitClip != null)
 			{
-				float delay = attacker.aef[step];
-				aea.clip = hitClip;
-				aea.PlayDelayed(delay);
+				float delay = attacker.audioTimes[step];
+				speakS.clip = hitClip;
+				speakS.PlayDelayed(delay);
 			}
 		}
 	}
 
 	private void EndAtk()
 	{
-		aeu = false;
+		hasRandomMove = false;
 	}
 
 	private void BeEffectedBySkillBSDone()
 	{
-		aev = HitBySkillState.None;
-		if (adx.A(34).IsActive)
+		hitSkillState = HitBySkillState.None;
+		if (buffs.A(34).IsActive)
 		{
 			base.A(14, false, true);
 		}
@@ -482,7 +482,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void RestoreFightState()
 	{
-		if (act == FightMode.Moving)
+		if (myFightMode == FightMode.Moving)
 		{
 			base.B(8, new object[1] { MoveType.Forward });
 		}
@@ -490,13 +490,13 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			base.B(4, new object[0]);
 		}
-		adt.C();
+		skillManager.C();
 	}
 
 	public CollisionFlags MoveTo()
 	{
-		Vector3 motion = new Vector3(ace.x, 0f, ace.y) * Time.deltaTime;
-		CollisionFlags result = acm.Move(motion);
+		Vector3 motion = new Vector3(nextForward.x, 0f, nextForward.y) * Time.deltaTime;
+		CollisionFlags result = character.Move(motion);
 		return result;
 	}
 
@@ -504,13 +504,13 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return adq.IsShown;
+			return bossInfo.IsShown;
 		}
 	}
 
 	public void BossEnter()
 	{
-		adq.Show();
+		bossInfo.Show();
 		Vector3 vector = Vector3.one;
 		// World boss scale and camera focus come from a table row keyed by the object's name:
 		// columns 0..2 are the scale, 3 the focus length. float.Parse throws on malformed cells.
@@ -525,24 +525,24 @@ public sealed partial class Soldier : AnimationBehaviour
 			}
 		}
 		// Boss-type units get a further 1.2x, so a table scale of 2 becomes 2.4.
-		if (acu)
+		if (myIsMainBossRole)
 		{
 			vector *= 1.2f;
 		}
 		base.transform.localScale = vector;
-		acf = vector;
-		aew = false;
+		initialScale = vector;
+		isNeedTP = false;
 	}
 
 	public void BossQuit()
 	{
-		adq.Hide();
+		bossInfo.Hide();
 	}
 
 	private void eat(bool eat)
 	{
 		base.A(12, false, true);
-		if (acp == CampType.Player || isInBossMode)
+		if (myCamp == CampType.Player || isInBossMode)
 		{
 			string text = dzo(12);
 			if (!string.IsNullOrEmpty(text))
@@ -552,7 +552,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 		if (eat)
 		{
-			aeg.C();
+			dub.C();
 		}
 	}
 
@@ -577,9 +577,9 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			base.D(i, -1);
 		}
-		for (int j = 0; j < adt.Count; j++)
+		for (int j = 0; j < skillManager.Count; j++)
 		{
-			base.D(adt.ebu(j).UseCount, -1);
+			base.D(skillManager.ebu(j).UseCount, -1);
 		}
 	}
 
@@ -587,12 +587,12 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		// A unit with no data or with life at or below zero counts as invalid, and hits on it are
 		// ignored.
-		return soldier != null && soldier.acn != null && soldier.acn.life > 0;
+		return soldier != null && soldier.fightData != null && soldier.fightData.life > 0;
 	}
 
 	public void ResetCurSkillDelValue()
 	{
-		Skill currentSkill = adt.Active;
+		Skill currentSkill = skillManager.Active;
 		if (currentSkill != null)
 		{
 			currentSkill.L();
@@ -614,11 +614,11 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private void CallNearby(float radius)
 	{
-		List<Soldier> list = SingletonBehaviour<LevelBehaviour>.instance.B(acp);
+		List<Soldier> list = SingletonBehaviour<LevelBehaviour>.instance.B(myCamp);
 		float sqrRadius = radius * radius;
 		for (int i = list.Count - 1; i >= 0; i--)
 		{
-			float sqrMagnitude = (list[i].acd - acd).sqrMagnitude;
+			float sqrMagnitude = (list[i].myPosition - myPosition).sqrMagnitude;
 			if (sqrMagnitude < sqrRadius)
 			{
 				list[i].MoveToTarget(this);
@@ -632,20 +632,20 @@ public sealed partial class Soldier : AnimationBehaviour
 	/// </summary>
 	private void BeginTint()
 	{
-		if (aet == 0)
+		if (stepIdentification == 0)
 		{
 			SetShader(ShaderType.TintedColor);
 		}
-		aet++;
+		stepIdentification++;
 	}
 
 	private void EndTint()
 	{
 		// Guard keeps an extra EndTint from pushing the count below zero.
-		if (aet > 0)
+		if (stepIdentification > 0)
 		{
-			aet--;
-			if (aet == 0)
+			stepIdentification--;
+			if (stepIdentification == 0)
 			{
 				SetShader(ShaderType.Normal);
 				if (!string.IsNullOrEmpty(SpecialFX.sf_name[1]))
@@ -658,7 +658,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private bool CheckCampDiff(Soldier other)
 	{
-		return other.acp != acp;
+		return other.myCamp != myCamp;
 	}
 
 	private void ChangeShader(string shaderName)
@@ -676,24 +676,24 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private void ChangeWeaponShader(string shaderName)
 	{
-		if (acw != null)
+		if (leftWpnBinder != null)
 		{
-			acw.transform.renderer.material.shader = Shader.Find(shaderName);
+			leftWpnBinder.transform.renderer.material.shader = Shader.Find(shaderName);
 		}
-		if (acx != null)
+		if (rightWpnBinder != null)
 		{
-			acx.transform.renderer.material.shader = Shader.Find(shaderName);
+			rightWpnBinder.transform.renderer.material.shader = Shader.Find(shaderName);
 		}
 	}
 
 	private void SetShader(ShaderType type)
 	{
 		// Skips redundant Shader.Find and material writes when the type is unchanged.
-		if (aes == type)
+		if (shaderType == type)
 		{
 			return;
 		}
-		aes = type;
+		shaderType = type;
 		switch (type)
 		{
 		case ShaderType.Normal:
@@ -704,68 +704,68 @@ public sealed partial class Soldier : AnimationBehaviour
 			if (adk != null)
 			{
 				adk.renderer.material.shader = Shader.Find("My/Mobile/PersonTinted");
-				adk.renderer.material.SetVector("_TintColor", abr);
+				adk.renderer.material.SetVector("_TintColor", uiColorWWA);
 			}
 			else
 			{
 				adl.renderer.material.shader = Shader.Find("My/Mobile/PersonTinted");
 				adm.renderer.material.shader = Shader.Find("My/Mobile/PersonTinted");
-				adl.renderer.material.SetVector("_TintColor", abr);
-				adm.renderer.material.SetVector("_TintColor", abr);
+				adl.renderer.material.SetVector("_TintColor", uiColorWWA);
+				adm.renderer.material.SetVector("_TintColor", uiColorWWA);
 			}
-			if (acw != null)
+			if (leftWpnBinder != null)
 			{
-				acw.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponTinted");
-				acw.transform.renderer.material.SetVector("_TintColor", abr);
+				leftWpnBinder.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponTinted");
+				leftWpnBinder.transform.renderer.material.SetVector("_TintColor", uiColorWWA);
 			}
-			if (acx != null)
+			if (rightWpnBinder != null)
 			{
-				acx.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponTinted");
-				acx.transform.renderer.material.SetVector("_TintColor", abr);
+				rightWpnBinder.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponTinted");
+				rightWpnBinder.transform.renderer.material.SetVector("_TintColor", uiColorWWA);
 			}
 			break;
 		case ShaderType.Alpha:
 			if (adk != null)
 			{
 				adk.renderer.material.shader = Shader.Find("My/Mobile/PersonAlpha");
-				adk.renderer.material.SetVector("_Color", abu);
-				adk.renderer.material.SetVector("_Emission", abv);
+				adk.renderer.material.SetVector("_Color", uiColorWWAx04);
+				adk.renderer.material.SetVector("_Emission", uiColorWWW);
 			}
 			else
 			{
 				adl.renderer.material.shader = Shader.Find("My/Mobile/PersonAlpha");
 				adm.renderer.material.shader = Shader.Find("My/Mobile/PersonAlpha");
-				adl.renderer.material.SetVector("_Color", abu);
-				adl.renderer.material.SetVector("_Emission", abv);
-				adm.renderer.material.SetVector("_Color", abu);
-				adm.renderer.material.SetVector("_Emission", abv);
+				adl.renderer.material.SetVector("_Color", uiColorWWAx04);
+				adl.renderer.material.SetVector("_Emission", uiColorWWW);
+				adm.renderer.material.SetVector("_Color", uiColorWWAx04);
+				adm.renderer.material.SetVector("_Emission", uiColorWWW);
 			}
-			if (acw != null)
+			if (leftWpnBinder != null)
 			{
-				acw.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponAlpha");
+				leftWpnBinder.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponAlpha");
 				// Weapon alpha shaders take "_COLOR" in capitals, unlike "_Color" on the body.
-				acw.transform.renderer.material.SetVector("_COLOR", abu);
-				acw.transform.renderer.material.SetVector("_Emission", abw);
+				leftWpnBinder.transform.renderer.material.SetVector("_COLOR", uiColorWWAx04);
+				leftWpnBinder.transform.renderer.material.SetVector("_Emission", uiColorNNN);
 			}
-			if (acx != null)
+			if (rightWpnBinder != null)
 			{
-				acx.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponAlpha");
-				acx.transform.renderer.material.SetVector("_COLOR", abu);
-				acx.transform.renderer.material.SetVector("_Emission", abw);
+				rightWpnBinder.transform.renderer.material.shader = Shader.Find("My/Mobile/WeaponAlpha");
+				rightWpnBinder.transform.renderer.material.SetVector("_COLOR", uiColorWWAx04);
+				rightWpnBinder.transform.renderer.material.SetVector("_Emission", uiColorNNN);
 			}
 			break;
 		case ShaderType.Silhouette:
 			if (adk != null)
 			{
 				adk.renderer.material.shader = Shader.Find("My/Mobile/PersonSilhouette");
-				adk.renderer.material.SetVector("_TintColor", abt);
+				adk.renderer.material.SetVector("_TintColor", knockRandomRatioVector);
 			}
 			else
 			{
 				adl.renderer.material.shader = Shader.Find("My/Mobile/PersonSilhouette");
 				adm.renderer.material.shader = Shader.Find("My/Mobile/PersonSilhouette");
-				adl.renderer.material.SetVector("_TintColor", abt);
-				adm.renderer.material.SetVector("_TintColor", abt);
+				adl.renderer.material.SetVector("_TintColor", knockRandomRatioVector);
+				adm.renderer.material.SetVector("_TintColor", knockRandomRatioVector);
 			}
 			break;
 		}
@@ -773,7 +773,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void ChangeTintColorLightState(bool isStart)
 	{
-		adw = isStart;
+		isPause = isStart;
 		if (isStart)
 		{
 			GameObject lightFx = SingletonBehaviour<FXManager>.instance.A(SpecialFX.sf_name[10], base.transform, IsTintLightOff, null);
@@ -784,11 +784,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.Active == null)
+			if (skillManager.Active == null)
 			{
 				return null;
 			}
-			return adt.Active.Name;
+			return skillManager.Active.Name;
 		}
 	}
 
@@ -796,11 +796,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.Active == null)
+			if (skillManager.Active == null)
 			{
 				return false;
 			}
-			return adt.Active.ebg();
+			return skillManager.Active.ebg();
 		}
 	}
 
@@ -808,7 +808,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			Skill currentSkill = adt.Active;
+			Skill currentSkill = skillManager.Active;
 			if (currentSkill != null && currentSkill.ebg())
 			{
 				return currentSkill.HasDamage;
@@ -821,19 +821,19 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.Active == null)
+			if (skillManager.Active == null)
 			{
 				return false;
 			}
-			return adt.Active.C();
+			return skillManager.Active.C();
 		}
 	}
 
 	public void Revive()
 	{
-		if (adt.Active != null)
+		if (skillManager.Active != null)
 		{
-			adt.Active.F();
+			skillManager.Active.F();
 		}
 	}
 
@@ -846,11 +846,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (adt.Active == null)
+			if (skillManager.Active == null)
 			{
 				return 0f;
 			}
-			return adt.Active.ebf();
+			return skillManager.Active.ebf();
 		}
 	}
 
@@ -858,7 +858,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acl.F;
+			return steer.F;
 		}
 	}
 
@@ -866,7 +866,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acd;
+			return myPosition;
 		}
 	}
 
@@ -874,11 +874,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return ace;
+			return nextForward;
 		}
 		set
 		{
-			ace = value;
+			nextForward = value;
 		}
 	}
 
@@ -886,7 +886,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return ach;
+			return speed;
 		}
 	}
 
@@ -906,7 +906,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acm.height;
+			return character.height;
 		}
 	}
 
@@ -914,12 +914,12 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acp;
+			return myCamp;
 		}
 		set
 		{
-			acp = value;
-			base.gameObject.layer = LayerManager.GetBodyLayer(acp);
+			myCamp = value;
+			base.gameObject.layer = LayerManager.GetBodyLayer(myCamp);
 		}
 	}
 
@@ -927,11 +927,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return act;
+			return myFightMode;
 		}
 		set
 		{
-			act = value;
+			myFightMode = value;
 		}
 	}
 
@@ -947,7 +947,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return aej;
+			return deathSeq;
 		}
 	}
 
@@ -955,7 +955,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acu;
+			return myIsMainBossRole;
 		}
 	}
 
@@ -963,7 +963,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return acn != null && acn.life > 0;
+			return fightData != null && fightData.life > 0;
 		}
 	}
 
@@ -971,17 +971,17 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (acn == null)
+			if (fightData == null)
 			{
 				return 0;
 			}
-			return acn.star;
+			return fightData.star;
 		}
 		set
 		{
-			if (acn != null)
+			if (fightData != null)
 			{
-				acn.star = value;
+				fightData.star = value;
 			}
 		}
 	}
@@ -990,11 +990,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			if (acn == null)
+			if (fightData == null)
 			{
 				return 0;
 			}
-			return acn.life;
+			return fightData.life;
 		}
 	}
 
@@ -1003,11 +1003,11 @@ public sealed partial class Soldier : AnimationBehaviour
 		get
 		{
 			// A totalLife of 0 means no separate maximum is set, so current life stands in.
-			if (acn.totalLife == 0)
+			if (fightData.totalLife == 0)
 			{
-				return acn.life;
+				return fightData.life;
 			}
-			return acn.totalLife;
+			return fightData.totalLife;
 		}
 	}
 
@@ -1015,7 +1015,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return aek;
+			return warriorSerialNumber;
 		}
 	}
 
@@ -1023,11 +1023,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return adv;
+			return isModel;
 		}
 		set
 		{
-			adv = value;
+			isModel = value;
 		}
 	}
 
@@ -1035,7 +1035,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return (acp != CampType.Player) ? (-Vector2.up) : Vector2.up;
+			return (myCamp != CampType.Player) ? (-Vector2.up) : Vector2.up;
 		}
 	}
 
@@ -1043,7 +1043,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return abx;
+			return isRange;
 		}
 	}
 
@@ -1051,7 +1051,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return adb;
+			return footL;
 		}
 	}
 
@@ -1059,7 +1059,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return ada;
+			return bodyBone;
 		}
 	}
 
@@ -1075,7 +1075,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return adc;
+			return swordBone;
 		}
 	}
 
@@ -1083,7 +1083,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return ade;
+			return headBone;
 		}
 	}
 
@@ -1091,11 +1091,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return aex;
+			return quitedCount;
 		}
 		set
 		{
-			aex = value;
+			quitedCount = value;
 		}
 	}
 
@@ -1103,11 +1103,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return aey;
+			return entranceType;
 		}
 		set
 		{
-			aey = value;
+			entranceType = value;
 		}
 	}
 
@@ -1115,11 +1115,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		get
 		{
-			return aez;
+			return deathAnimaCnt;
 		}
 		set
 		{
-			aez = value;
+			deathAnimaCnt = value;
 		}
 	}
 
@@ -1128,13 +1128,13 @@ public sealed partial class Soldier : AnimationBehaviour
 		get
 		{
 			// Divides by aco.life; zero gives infinity or NaN.
-			return (float)Life / (float)aco.life;
+			return (float)Life / (float)initialFightData.life;
 		}
 	}
 
 	private bool IsTintLightOff()
 	{
-		return !adw;
+		return !isPause;
 	}
 
 	private bool ShouldPlay(AnimationState state)
@@ -1144,15 +1144,15 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcSkillHit(Soldier attacker, Skill skill, out int damage)
 	{
-		if (adx.A(SkillData.BuffIds.invincible).IsActive)
+		if (buffs.A(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
 		}
 		// Hit chance is the attacker's hit percent scaled by the target's dodge percent, clamped
 		// to 0..1; one roll in 0..1 then picks dodge, normal or crit by band.
-		float hitChance = Mathf.Clamp01(attacker.acn.hitPercent * acn.dodgePercent);
-		float critPercent = attacker.acn.critPercent;
+		float hitChance = Mathf.Clamp01(attacker.fightData.hitPercent * fightData.dodgePercent);
+		float critPercent = attacker.fightData.critPercent;
 		// Bands: roll <= dodgeLimit dodges, the next hitChance*(1-crit) is a normal hit, the rest
 		// crits. Example: hitChance 0.8, crit 0.25 gives dodge up to 0.2, normal to 0.8, crit
 		// above.
@@ -1165,7 +1165,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			return HitDamType.Dodge;
 		}
 		// Skill damage type is read from aco, the plain attack's from acn; the two can differ.
-		DamType damType = ((!attacker.aco.IsPhyAtk) ? DamType.Mag : DamType.Phi);
+		DamType damType = ((!attacker.initialFightData.IsPhyAtk) ? DamType.Mag : DamType.Phi);
 		float value;
 		HitDamType result;
 		// Strict '>' here, while the plain attack uses '>=', so a roll landing exactly on the
@@ -1192,7 +1192,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		// Physical and magic damage scale by the matching defence percent; any other type keeps
 		// full value.
-		float defense = (damType != DamType.Phi) ? ((damType == DamType.Mag) ? acn.magDefPercent : 1f) : acn.phyDefPercent;
+		float defense = (damType != DamType.Phi) ? ((damType == DamType.Mag) ? fightData.magDefPercent : 1f) : fightData.phyDefPercent;
 		float result = this.A(value, damType) * defense;
 		// Negative results clamp to 0; others round to the nearest int, so 12.5 rounds to 12
 		// (banker's rounding).
@@ -1201,13 +1201,13 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcHit(Soldier attacker, out int damage)
 	{
-		if (adx.A(SkillData.BuffIds.invincible).IsActive)
+		if (buffs.A(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
 		}
-		float hitChance = Mathf.Clamp01(attacker.acn.hitPercent * acn.dodgePercent);
-		float critPercent = attacker.acn.critPercent;
+		float hitChance = Mathf.Clamp01(attacker.fightData.hitPercent * fightData.dodgePercent);
+		float critPercent = attacker.fightData.critPercent;
 		float dodgeLimit = 1f - hitChance;
 		float normalRange = hitChance * (1f - critPercent);
 		float roll = SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf();
@@ -1216,23 +1216,23 @@ public sealed partial class Soldier : AnimationBehaviour
 			damage = 0;
 			return HitDamType.Dodge;
 		}
-		DamType damType = ((!attacker.acn.IsPhyAtk) ? DamType.Mag : DamType.Phi);
+		DamType damType = ((!attacker.fightData.IsPhyAtk) ? DamType.Mag : DamType.Phi);
 		float value;
 		HitDamType result;
 		if (roll >= dodgeLimit + normalRange)
 		{
-			value = 2f * attacker.acn.atk;
+			value = 2f * attacker.fightData.atk;
 			result = HitDamType.Crit;
 		}
 		else
 		{
-			value = attacker.acn.atk;
+			value = attacker.fightData.atk;
 			result = HitDamType.Normal;
 		}
 		value *= UnityEngine.Random.Range(0.95f, 1.05f);
 		// Reflect runs on the pre-defence value, so the reflected amount ignores this unit's
 		// defence.
-		ReflectBuff reflectBuff = (ReflectBuff)adx.A(17);
+		ReflectBuff reflectBuff = (ReflectBuff)buffs.A(17);
 		reflectBuff.Reflect(attacker, damType, value);
 		damage = ApplyDefense(damType, value);
 		return result;
@@ -1267,8 +1267,8 @@ public sealed partial class Soldier : AnimationBehaviour
 		// still runs both.
 		if (hitType != HitDamType.Dodge)
 		{
-			adt.A(damage);
-			PhyBite phyBite = (PhyBite)attacker.adx.A(12);
+			skillManager.A(damage);
+			PhyBite phyBite = (PhyBite)attacker.buffs.A(12);
 			// Lifesteal is driven by post-defence damage on the attacker's buff, not the target's.
 			phyBite.Bite(damage);
 		}

@@ -14,11 +14,11 @@ public sealed partial class Soldier : AnimationBehaviour
 	/// </summary>
 	private void A(Soldier target, int step)
 	{
-		FrameTest frames = aca[GetFrameTestIndex(step)];
+		FrameTest frames = meleeTestFrameArray[GetFrameTestIndex(step)];
 		frames.Clear();
-		Vector2 dir = target.acd - acd;
+		Vector2 dir = target.myPosition - myPosition;
 		transform.rotation = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.y));
-		aeg.A(step);
+		dub.A(step);
 		base.A(step, null, delegate (AnimationState state)
 		{
 			switch (frames.Test(state.time, true))
@@ -35,9 +35,9 @@ public sealed partial class Soldier : AnimationBehaviour
 		}, delegate
 		{
 			A(false);
-			if (aeh == AttackState.A)
+			if (attackState == AttackState.A)
 			{
-				aeh = AttackState.B;
+				attackState = AttackState.B;
 			}
 		}, false, AtkSpeed);
 	}
@@ -49,9 +49,9 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		bool launched = false;
 		Vector3 aim = target.transform.position + Vector3.up * target.height;
-		Vector2 dir = target.acd - acd;
+		Vector2 dir = target.myPosition - myPosition;
 		transform.rotation = Quaternion.LookRotation(new Vector3(dir.x, 0f, dir.y));
-		aeg.A(step);
+		dub.A(step);
 		base.A(step, null, delegate (AnimationState state)
 		{
 			if (!launched && state.time >= startF)
@@ -63,9 +63,9 @@ public sealed partial class Soldier : AnimationBehaviour
 			return true;
 		}, delegate
 		{
-			if (aeh == AttackState.A)
+			if (attackState == AttackState.A)
 			{
-				aeh = AttackState.B;
+				attackState = AttackState.B;
 			}
 		}, false, AtkSpeed);
 	}
@@ -90,31 +90,13 @@ public sealed partial class Soldier : AnimationBehaviour
 		BeginTint();
 	}
 
-	private bool a_ { get { return isEnemyAlive; } }
-	private bool b_ { get { return isStepping; } }
 	public void SetDirty(bool restoreSkill) { RestartAtkTimeDelta(restoreSkill); }
-	private ref HitListener m_RvoAgent => ref hitListener;
-	private bool G { get { return CanAstep; } }
-	private bool M { get { return myIsMainBossRole; } }
-	private bool R { get { return IsBossDead; } }
-	private Vector2 forward { get { return Direction; } }
 
 	// Skill 用到的
-	private string equipments { get { return myWarriorName; } }
 	private bool InMyTurn { get { return !SingletonBehaviour<LevelBehaviour>.instance.IsLocalBattle(myCamp); } }
-	private int Level { get { return Star; } }
 	private void onError(string message) { ShowDebugInfo(message); }
-	private CampType campType { get { return Camp; } }
 	private bool AmIOnFront { get { return !isRange; } }
 	private bool isMoving { get { return Check(RoutineId_Soldier.F) == State.A; } }
-	private float FrameCountAfterRunning { get { return stepElapData; } }
-	private float animSpeed { get { return AtkSpeed; } }
-	private Transform mCachedTrans { get { return transform; } }
-	private Transform mRoot { get { return transform; } }
-	private Transform mBodyParent { get { return bodyBone; } }
-	private Transform mFootLParent { get { return footL; } }
-	private Transform mFootRParent { get { return footR; } }
-	private AudioSource mEventDispatcher { get { return sound; } }
 	private Skill mSkillDbg_triggerBreakSkill1 { get { return skillManager.Active; } }
 	private Vector2 offset { get { return Vector2.zero; } }
 	private List<Soldier> mTargeted = new List<Soldier>();
@@ -162,12 +144,12 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private void PlayFlyBuffSkillFyi(Soldier target)
 	{
-		SingletonBehaviour<FXManager>.instance.A(dzo(Ani_Soldier.D), ada, null, null);
+		SingletonBehaviour<FXManager>.instance.A(dzo(Ani_Soldier.D), bodyBone, null, null);
 	}
 
 	private void PlayDebuffSkillFyi(Soldier target)
 	{
-		SingletonBehaviour<FXManager>.instance.A(target.dzo(Ani_Soldier.D), target.ada, null, null);
+		SingletonBehaviour<FXManager>.instance.A(target.dzo(Ani_Soldier.D), target.bodyBone, null, null);
 	}
 
 	// LevelBehaviour 用到的
@@ -257,9 +239,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		public void Create(List<SkillData> skillDatas, int mainSkillIndex) { Setup(skillDatas, mainSkillIndex); }
 		public void Reset() { Clear(); }
-		public int AStep { get { return Count; } }
 		public bool mainSoldier { get { return Active != null; } }
-		public Skill DefaultSkill { get { return Active; } }
 		public Skill ebu(int index) { return GetSkill(index); }
 		public int ebv() { return TriggerRound(); }
 		public int ebs() { return TriggerPound(); }
@@ -275,7 +255,6 @@ public sealed partial class Soldier : AnimationBehaviour
 		public bool IsReady { get { return !Playable(); } }
 		internal void A(float value) { AddTrigger(value); }
 		private bool A(Soldier v) { return InScreen(v); }
-		public bool destroyWeaponOnTouch { get { return IsNoDupTargetScope; } }
 		public void Trigger() { ForbidePlayAgain(); }
 		public void onDestroy() { Release(); }
 		public void ChangeHighlightIntensity(float scale) { AddTrigger(scale); }

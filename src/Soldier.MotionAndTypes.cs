@@ -16,7 +16,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	private IEnumerator DieSelf (params object[] args)
 	{
 		C ();
-		aeb.Stop ();
+		speakM.Stop ();
 		MsgCenterT<int>.instance.Broadcast (112, this);
 		DieType dieType = DieType.A;
 		Vector2 direction = Vector2.zero;
@@ -92,7 +92,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			// In the prologue the body is never sunk or its shadow hidden, and this branch
 			// broadcasts no 113.
-			if ((int)acp == 0)
+			if ((int)myCamp == 0)
 			{
 				flag = true;
 				while (isSki)
@@ -142,7 +142,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	private IEnumerator FlyAway (Vector2 direction, float height, float riseDistance, float fallDistance, float riseTime, float fallTime, MyTween.TweenType riseHeightTween, MyTween.TweenType fallHeightTween, MyTween.TweenType riseDistanceTween, MyTween.TweenType fallDistanceTween)
 	{
 		float delTime = 0f;
-		Vector2 startPos = acd;
+		Vector2 startPos = myPosition;
 		float totalTime = riseTime + fallTime + 0.1f;
 		float proTime = 0f;
 		float posY = 0f;
@@ -154,17 +154,17 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				proTime = Mathf.Clamp01 (delTime / riseTime);
 				float distance = MyTween.Tween (riseDistanceTween, 0f, riseDistance, proTime);
-				acd = startPos + direction * distance;
+				myPosition = startPos + direction * distance;
 				posY = MyTween.Tween (riseHeightTween, 0f, height, proTime);
 			}
 			else if (fallTime > 0f)
 			{
 				proTime = Mathf.Clamp01 ((delTime - riseTime) / fallTime);
 				float distance = MyTween.Tween (fallDistanceTween, riseDistance, riseDistance + fallDistance, proTime);
-				acd = startPos + direction * distance;
+				myPosition = startPos + direction * distance;
 				posY = MyTween.Tween (fallHeightTween, height, 0f, proTime);
 			}
-			transform.position = new Vector3 (acd.x, posY, acd.y);
+			transform.position = new Vector3 (myPosition.x, posY, myPosition.y);
 			yield return null;
 			delTime += Time.deltaTime;
 		}
@@ -172,9 +172,9 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private IEnumerator GotoMoveSpeed (Vector2 direction, float distance, float duration, bool useController)
 	{
-		Vector2 apA = acd;
+		Vector2 apA = myPosition;
 		// aen stays set for the whole slide and is cleared only if the coroutine runs to its end.
-		aen = true;
+		isInMeleeFrame = true;
 		float delTime = 0f;
 		while (delTime < duration)
 		{
@@ -188,8 +188,8 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				// Move takes a delta, so the step is measured from the current position, not the
 				// start.
-				Vector2 vCBP = vA - acd;
-				acm.Move (new Vector3 (vCBP.x, 0f, vCBP.y));
+				Vector2 vCBP = vA - myPosition;
+				character.Move (new Vector3 (vCBP.x, 0f, vCBP.y));
 			}
 			else
 			{
@@ -199,7 +199,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			yield return null;
 			delTime += Time.deltaTime;
 		}
-		aen = false;
+		isInMeleeFrame = false;
 	}
 
 	private IEnumerator PushByForce (Vector3 direction, float force, float duration, Func<bool> condition)
@@ -211,7 +211,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		rigidbody.isKinematic = false;
 		rigidbody.AddForce (direction, ForceMode.Impulse);
 		rigidbody.freezeRotation = true;
-		aen = true;
+		isInMeleeFrame = true;
 		float startTime = Time.time;
 		do
 		{
@@ -228,9 +228,9 @@ public sealed partial class Soldier : AnimationBehaviour
 		rigidbody.isKinematic = true;
 		// The rigidbody travel is handed to the controller while the rigidbody is kinematic again.
 		transform.position = startPos;
-		acm.Move (moved);
+		character.Move (moved);
 		E ();
-		aen = false;
+		isInMeleeFrame = false;
 	}
 
 	private IEnumerator WaitToAttack (bool state)
@@ -240,7 +240,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			yield break;
 		}
 		// Waits until adu is clear and the attack state has left A.
-		while (adu || aeh == AttackState.A)
+		while (isOutMeleeFrame || attackState == AttackState.A)
 		{
 			yield return null;
 		}

@@ -9,74 +9,13 @@ using LocalUtils;
 /// </summary>
 public sealed partial class Soldier : AnimationBehaviour
 {
-	// Soldier.cs 里的字段，按声明次序对应的短名
-	private static Vector4 abr { get { return uiColorWWA; } }
-	private static Vector4 abt { get { return knockRandomRatioVector; } }
-	private static Vector4 abu { get { return uiColorWWAx04; } }
-	private static Vector4 abv { get { return uiColorWWW; } }
-	private static Vector4 abw { get { return uiColorNNN; } }
-	private ref bool abx => ref isRange;
-	private ref float aby => ref rangeStartF;
-	private ref float abz => ref rangeRadius;
-	private ref FrameTest[] aca => ref meleeTestFrameArray;
-	private ref int acb => ref meleeStartFArrayLength;
-	private ref Vector2 acd => ref myPosition;
-	private ref Vector2 ace => ref nextForward;
-	private ref Vector3 acf => ref initialScale;
-	private ref float ach => ref speed;
 	// 攻速系数（buff 6/24 改它）
 	private float aci = 1f;
 	private float ack;
-	private ref SoldierSteer acl => ref steer;
-	private ref CharacterController acm => ref character;
-	private ref FightData acn => ref fightData;
-	private ref FightData aco => ref initialFightData;
-	private ref CampType acp => ref myCamp;
-	private ref float acs => ref myVisionRange;
-	private ref FightMode act => ref myFightMode;
-	private ref bool acu => ref myIsMainBossRole;
-	private ref WeaponBinder acw => ref leftWpnBinder;
-	private ref WeaponBinder acx => ref rightWpnBinder;
-	private ref Transform acz => ref swordBone;
-	private ref Transform ada => ref bodyBone;
-	private ref Transform adb => ref footL;
-	private ref Transform adc => ref swordBone;
-	private ref Transform ade => ref headBone;
 	// 模型的网格部件："_all" 或 "_head" + "_body"
 	private Transform adk;
 	private Transform adl;
 	private Transform adm;
-	private ref float adn => ref posX;
-	private ref float ado => ref attackInterval;
-	private ref BossInfo adq => ref bossInfo;
-	private ref Soldier ads => ref prevKiller;
-	private ref SkillManager adt => ref skillManager;
-	private ref bool adu => ref isOutMeleeFrame;
-	private ref bool adv => ref isModel;
-	private ref bool adw => ref isPause;
-	private ref Buffs adx => ref buffs;
-	private ref int ady => ref prevRoadL;
-	private ref AudioSource aea => ref speakS;
-	private ref AudioSource aeb => ref speakM;
-	private ref AudioClip[] aee => ref audioClips;
-	private ref float[] aef => ref audioTimes;
-	private ref DubManager aeg => ref dub;
-	private ref AttackState aeh => ref attackState;
-	private ref float aei => ref floatingTimer;
-	private ref int aej => ref deathSeq;
-	private ref int aek => ref warriorSerialNumber;
-	private ref bool aen => ref isInMeleeFrame;
-	private ref bool aeo => ref nIsArrive;
-	private ref int aep => ref astepCount;
-	private ref float aer => ref stepElapData;
-	private ref ShaderType aes => ref shaderType;
-	private ref int aet => ref stepIdentification;
-	private ref bool aeu => ref hasRandomMove;
-	private ref HitBySkillState aev => ref hitSkillState;
-	private ref bool aew => ref isNeedTP;
-	private ref int aex => ref quitedCount;
-	private ref int aey => ref entranceType;
-	private ref int aez => ref deathAnimaCnt;
 
 	// 方法的短名
 	private float A(float atkValue, DamType type) { return DamageInfo(atkValue, type); }
@@ -104,7 +43,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		for (int i = 4; i <= 8; i++)
 			if (i != RoutineId_Soldier.D) base.D(i, -1);
-		for (int j = 0; j < adt.Count; j++) base.D(adt.ebu(j).UseCount, -1);
+		for (int j = 0; j < skillManager.Count; j++) base.D(skillManager.ebu(j).UseCount, -1);
 	}
 	private void C(bool restoreSkill) { RestartAtkTimeDelta(restoreSkill); }
 	private void E() { CalcStepUnitForward(); }
@@ -119,33 +58,9 @@ public sealed partial class Soldier : AnimationBehaviour
 	private AniInfo dzp(int id) { return GetAnimationInfo(id); }
 
 	// 其它写法里的名字
-	private ref CampType m_Owner => ref myCamp;
-	private ref FightData m_NowDisplayAttr => ref fightData;
-	private ref FightData m_Attr => ref initialFightData;
-	private ref FightData mAble => ref fightData;
-	private ref FightData mStaticProp => ref initialFightData;
-	private ref Buffs m_Buffs => ref buffs;
-	private ref Buffs mBuffs => ref buffs;
-	private ref Vector2 m_RvoPos => ref myPosition;
-	private ref Vector2 m_TargetMovePos => ref myPosition;
-	private ref CharacterController m_Controller => ref character;
-	private ref CharacterController mColider => ref character;
-	private ref float m_CenterRadius => ref height;
-	private ref float m_ColliderRadius => ref bodyRadius;
-	private ref float m_AttackDist => ref myAttackRange;
 	private float m_Height { get { return character.height; } }
-	private ref Vector3 m_Scale => ref initialScale;
 	private float m_Speed { get { return WALK_SPEED; } set { WALK_SPEED = value; } }
 	private float mMoveVelocity { get { return WALK_SPEED; } set { WALK_SPEED = value; } }
-	private ref float m_RunSpeed => ref ack;
-	private ref float mDeltaAp => ref aci;
-	private ref FightMode m_FightMode => ref myFightMode;
-	private ref HitBySkillState HitState => ref hitSkillState;
-	private ref SkillManager m_CdDriver => ref skillManager;
-	private ref SkillManager mSkillSet => ref skillManager;
-	private ref SoldierSteer m_NavPath => ref steer;
-	private bool IsLive { get { return IsBossDead; } }
-	private bool isMainBossRole { get { return myIsMainBossRole; } }
 	private static bool IsAlive(Soldier soldier) { return ValueValid(soldier); }
 	private static bool CheckActiveAndDieStatus(Soldier soldier) { return ValueValid(soldier); }
 	public static bool IsValid(Soldier soldier) { return ValueValid(soldier); }
@@ -173,7 +88,6 @@ public sealed partial class Soldier : AnimationBehaviour
 	private bool isRendering { get { return IsBossDead && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
 	// SoldierSteer、FlyBinder、HitListener 用的名字
-	public Vector2 position { get { return pos; } }
 	public CampType camp { get { return Camp; } }
 	public CollisionFlags Move() { return MoveTo(); }
 	public int key { get { return warriorSerialNumber; } }
@@ -183,11 +97,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	// LevelBehaviour 与界面用的名字
 	public bool RawPlantStatus { get; set; }
-	public CampType MyCampType { get { return Camp; } }
 	public FightMode MyFightMode { get { return Mode; } set { Mode = value; } }
-	public int TotalLife { get { return MaxLife; } }
-	public Vector2 Position { get { return pos; } }
-	public Vector2 worldCoord { get { return pos; } }
 	public void SetPosAndDir(float posX, float posZ, Vector2 forward) { SetPosition(posX, posZ, forward); }
 	public void FinalStart() { RestoreFightState(); }
 	public void ForwardStart() { MoveForward(); }
@@ -202,47 +112,8 @@ public sealed partial class Soldier : AnimationBehaviour
 	public bool isPlaying { get { return ValueValid(this) && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
 	// 战斗界面用的名字
-	public float Height { get { return CurrentHeight; } }
-	public int HP { get { return MaxLife; } }
-	public int hp { get { return MaxLife; } }
-	public int totalHp { get { return MaxLife; } }
-	public int MP { get { return Life; } }
-	public int realHp { get { return Life; } }
-	public int currentHp { get { return Life; } }
 	public int Type { get { return (int)Camp; } }
-	public CampType caimp { get { return Camp; } }
 	public bool isBoss { get { return myIsMainBossRole; } }
-	public bool isActive { get { return IsBossDead; } }
-	public bool Alive { get { return IsBossDead; } }
-	public float nuqi { get { return CurSkillReqPower; } }
-	public float PerSkillCD { get { return CurSkillReqPower; } }
-	public string nuqiName { get { return CurSkillName; } }
-	public bool SkillRoundReady { get { return IsWaitingForAtk; } }
-	public int star { get { return Star; } }
-	public int Weak { get { return HP; } }
-	public int Guard { get { return Type; } }
-	public int OriWeak { get { return MP; } }
-
-	private sealed partial class DubManager
-	{
-		private ref AudioClip aiz => ref clip1;
-		private ref float aja => ref clip1Value;
-		private ref AudioClip ajb => ref clip2;
-		private ref float ajc => ref clip2Value;
-		private ref AudioClip ajd => ref clip3;
-		private ref float aje => ref clip3Value;
-		private ref AudioClip ajf => ref clip4;
-		private ref float ajg => ref clip4Value;
-		private ref AudioClip ajh => ref clip5;
-		private ref float aji => ref clip5Value;
-		private ref AudioClip F => ref clip6;
-		private ref float ajj => ref clip6Value;
-		private ref AudioClip G => ref clip7;
-		private ref float ajk => ref clip7Value;
-		private ref AudioClip H => ref clip8;
-		private ref float ajl => ref clip8Value;
-		private ref AudioSource ajm => ref audioSource;
-	}
 
 	private partial class Buffs
 	{
@@ -264,9 +135,6 @@ public sealed partial class Soldier : AnimationBehaviour
 			Knockdown = SkillData.BuffIds.stun,
 		}
 
-		private ref Soldier afu => ref m_Soldier;
-		private ref Buff[] afv => ref m_Buffs;
-		private ref BuffFxPlayer afw => ref m_BuffFx;
 		public Buff A(int id) { return GetBuff(id); }
 		public Buff Get(int id) { return GetBuff(id); }
 		public void A(int id, Soldier who, Skill sk, float context, float time) { AddBuff(id, who, sk, context, time); }
@@ -281,25 +149,10 @@ public sealed partial class Soldier : AnimationBehaviour
 	private partial class BuffRec
 	{
 		public int m_Active;
-		public ref float m_Value => ref value;
-		public ref float context => ref value;
-		public ref float m_Duration => ref duration;
-		public ref Soldier m_Src => ref caster;
-		public ref Skill m_Skill => ref skill;
 	}
 
 	private abstract partial class Buff
 	{
-		protected ref List<BuffRec> m_Records => ref records;
-		protected ref Action<BuffRec> m_OnAdd => ref onAdd;
-		protected ref Action<BuffRec> m_OnRemove => ref onRemove;
-		protected ref Action<int> m_OnBegin => ref onStart;
-		protected ref Action<int> m_OnEnd => ref onEnd;
-		protected Soldier m_Soldier { get { return c_; } }
-		protected Soldier m_Owner { get { return owner; } }
-		public bool IsRunning { get { return IsActive; } }
-		public bool E { get { return IsActive; } }
-		public bool isActive { get { return IsActive; } }
 		protected void Update() { Begin(); }
 		protected void Finish() { End(); }
 		protected void End(BuffRec rec) { Remove(rec); }
@@ -321,51 +174,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public partial class Skill
 	{
-		internal ref SkillData afx => ref mSkillData;
-		internal ref Soldier afy => ref mSoldier;
-		internal ref float afz => ref mCooldownTime;
-		internal ref float aga => ref mTriggerTimePercent;
-		internal ref int agb => ref mDelaySkillFramesCount;
-		internal ref int agc => ref hitActionFramesCount;
-		internal ref int agd => ref hitBodyFramesCount;
-		internal ref int agf => ref delaySkillOperation;
-		internal ref string agv => ref mBodyMeshMatName;
-		internal ref float agx => ref mLauchFxSpeedPercent;
-		private ref HitReactionType agy => ref mHitReactionType;
-		internal ref float agz => ref mHitReactionRadius;
-		private ref DieType aha => ref mDieHitType;
-		internal ref float ahb => ref mDieHitSpeed;
-		internal ref float ahc => ref mDieHitTime;
-		internal ref ISkillCollider ahd => ref mSkillCollider;
-		internal ref FlyBinder ahe => ref mFlyBinder;
-		internal ref bool ahf => ref mIsWorldFlyBinder;
-		internal ref FrameTest ahg => ref mSkillAutoTriggerTest;
-		internal ref List<Soldier> ahi => ref mBoxScopeTargets;
-		internal ref bool ahl => ref mForbidPlayAgain;
-		internal ref bool ahm => ref mVisible;
-		internal ref bool ahn => ref hasBreakBuff;
-		internal ref bool aho => ref mFirstPlay;
-		internal ref bool ahp => ref mReadyDeactive;
 		internal bool ahq;
-		private ref ScopeHint ahs => ref mScopeHint;
-		internal ref Vector2 aht => ref mTargetPos;
-		internal ref float ahu => ref mBootTime;
-		internal ref int ahv => ref mStage;
-		internal ref float ahw => ref mHitReactionPeriod;
-		internal ref float ahx => ref mHitReactionWeakTime;
-		internal ref float ahy => ref mBodyActionBoxX;
-		internal ref float ahz => ref mBodyActionBoxY;
-		internal ref float aia => ref mBodyActionBoxZ;
-		internal ref float aib => ref mBodyActionOffX;
-		internal ref float aic => ref mBodyActionOffY;
-		internal ref string P => ref mAreaBodyFxPrefabName;
-		internal ref string Q => ref mFootFxPrefabName;
-		internal ref string R => ref mHitBodyFxPrefabName;
-		internal ref string S => ref mLauchFxAngleDir;
-		internal ref string T => ref mPassiveCameraShakeRes;
-		internal ref string U => ref mBodyCircleSFXPrefab;
-		internal ref string V => ref mBodyActionFxPrefabName;
-		internal ref string W => ref mHitFxPrefabName;
 		internal ref Vector2 m_TargetPos => ref mTargetPos;
 		public Soldier owner { get { return mSoldier; } }
 		public Soldier adder { get { return mSoldier; } }

@@ -20,68 +20,68 @@ public sealed partial class Soldier : AnimationBehaviour
 				// that line unset, so playing it does nothing.
 				if (!string.IsNullOrEmpty(rows[0]))
 				{
-					aiz = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[0]);
-					aja = LocalUtils.Utils.TryParse(rows[1], 0f);
+					clip1 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[0]);
+					clip1Value = LocalUtils.Utils.TryParse(rows[1], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[2]))
 				{
-					ajb = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[2]);
-					ajc = LocalUtils.Utils.TryParse(rows[3], 0f);
+					clip2 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[2]);
+					clip2Value = LocalUtils.Utils.TryParse(rows[3], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[4]))
 				{
-					ajd = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[4]);
-					aje = LocalUtils.Utils.TryParse(rows[5], 0f);
+					clip3 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[4]);
+					clip3Value = LocalUtils.Utils.TryParse(rows[5], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[6]))
 				{
-					ajf = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[6]);
-					ajg = LocalUtils.Utils.TryParse(rows[7], 0f);
+					clip4 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[6]);
+					clip4Value = LocalUtils.Utils.TryParse(rows[7], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[8]))
 				{
-					ajh = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[8]);
-					aji = LocalUtils.Utils.TryParse(rows[9], 0f);
+					clip5 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[8]);
+					clip5Value = LocalUtils.Utils.TryParse(rows[9], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[10]))
 				{
-					F = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[10]);
-					ajj = LocalUtils.Utils.TryParse(rows[11], 0f);
+					clip6 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[10]);
+					clip6Value = LocalUtils.Utils.TryParse(rows[11], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[12]))
 				{
-					G = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[12]);
-					ajk = LocalUtils.Utils.TryParse(rows[13], 0f);
+					clip7 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[12]);
+					clip7Value = LocalUtils.Utils.TryParse(rows[13], 0f);
 				}
 				if (!string.IsNullOrEmpty(rows[14]))
 				{
-					H = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[14]);
-					ajl = LocalUtils.Utils.TryParse(rows[15], 0f);
+					clip8 = (AudioClip)SingletonBehaviour<ObjectCache>.instance.SharedObject(rows[14]);
+					clip8Value = LocalUtils.Utils.TryParse(rows[15], 0f);
 				}
 			}
-			ajm = B;
+			audioSource = B;
 		}
 
 		public void A()
 		{
-			ajm.Stop();
+			audioSource.Stop();
 		}
 
 		public void B()
 		{
-			if (aiz != null)
+			if (clip1 != null)
 			{
-				ajm.clip = aiz;
-				ajm.PlayDelayed(aja);
+				audioSource.clip = clip1;
+				audioSource.PlayDelayed(clip1Value);
 			}
 		}
 
 		public void C()
 		{
-			if (ajb != null)
+			if (clip2 != null)
 			{
-				ajm.clip = ajb;
-				ajm.PlayDelayed(ajc);
+				audioSource.clip = clip2;
+				audioSource.PlayDelayed(clip2Value);
 			}
 		}
 
@@ -96,56 +96,56 @@ public sealed partial class Soldier : AnimationBehaviour
 			switch (num)
 			{
 			case 0:
-				if (ajd != null)
+				if (clip3 != null)
 				{
-					clip = ajd;
-					delay = aje;
+					clip = clip3;
+					delay = clip3Value;
 				}
 				break;
 			case 1:
-				if (ajf != null)
+				if (clip4 != null)
 				{
-					clip = ajf;
-					delay = ajg;
+					clip = clip4;
+					delay = clip4Value;
 				}
 				break;
 			case 2:
-				if (ajh != null)
+				if (clip5 != null)
 				{
-					clip = ajh;
-					delay = aji;
+					clip = clip5;
+					delay = clip5Value;
 				}
 				break;
 			case 16:
-				if (F != null)
+				if (clip6 != null)
 				{
-					clip = F;
-					delay = ajj;
+					clip = clip6;
+					delay = clip6Value;
 				}
 				break;
 			}
 			if (clip != null)
 			{
-				ajm.clip = clip;
-				ajm.PlayDelayed(delay);
+				audioSource.clip = clip;
+				audioSource.PlayDelayed(delay);
 			}
 		}
 
 		public void D()
 		{
-			if (G != null)
+			if (clip7 != null)
 			{
-				ajm.clip = G;
-				ajm.PlayDelayed(ajk);
+				audioSource.clip = clip7;
+				audioSource.PlayDelayed(clip7Value);
 			}
 		}
 
 		public void E()
 		{
-			if (H != null)
+			if (clip8 != null)
 			{
-				ajm.clip = H;
-				ajm.PlayDelayed(ajl);
+				audioSource.clip = clip8;
+				audioSource.PlayDelayed(clip8Value);
 			}
 		}
 	}
@@ -155,7 +155,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		while (true)
 		{
-			if (!R)
+			if (!IsBossDead)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				yield break;
@@ -178,7 +178,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			}
 			if (!IsKinematic)
 			{
-				if (act != FightMode.A)
+				if (myFightMode != FightMode.A)
 				{
 					Soldier enemy = eaq();
 					if (enemy != null)
@@ -197,15 +197,15 @@ public sealed partial class Soldier : AnimationBehaviour
 			}
 			yield return null;
 			// aer grows with idle time; DetourRoutine and AttackRoutine reset it to zero.
-			aer += Time.deltaTime;
+			stepElapData += Time.deltaTime;
 		}
 	}
 
 	private IEnumerator DetourRoutine(int handle, object[] args)
 	{
-		aer = 0f;
+		stepElapData = 0f;
 		Soldier target = args[0] as Soldier;
-		Vector2 forward = SingletonBehaviour<LevelBehaviour>.instance.eaj(acp);
+		Vector2 forward = SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp);
 		Vector2 direction;
 		if (target == null)
 		{
@@ -213,10 +213,10 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 		else
 		{
-			direction = (target.acd - acd).normalized;
+			direction = (target.myPosition - myPosition).normalized;
 		}
 		bool blocked = false;
-		bool canRetry = b_;
+		bool canRetry = isStepping;
 		bool side;
 		Vector2 moveDirection = A(direction, out side);
 		int turns = 0;
@@ -224,11 +224,11 @@ public sealed partial class Soldier : AnimationBehaviour
 		int waitFrames = 0;
 		int retries = 0;
 		// While detouring, ach is widened to 1.2 times A; it is set back to A when the loop ends.
-		ach = WALK_SPEED * 1.2f;
+		speed = WALK_SPEED * 1.2f;
 		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
-			if (!R)
+			if (!IsBossDead)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				break;
@@ -263,25 +263,25 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					else
 					{
-						direction = (target.acd - acd).normalized;
+						direction = (target.myPosition - myPosition).normalized;
 						moveDirection = K(direction, side);
 					}
 				}
-				else if (A(SingletonBehaviour<LevelBehaviour>.instance.eaj(acp), 2f) == null)
+				else if (A(SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp), 2f) == null)
 				{
 					((CoroutineBehaviour)this).B(8, new object[] { MoveType.A });
 					break;
 				}
-				List<Soldier> allies = SingletonBehaviour<LevelBehaviour>.instance.B(acp);
+				List<Soldier> allies = SingletonBehaviour<LevelBehaviour>.instance.B(myCamp);
 				Soldier blocker = null;
-				float reach = acs;
+				float reach = myVisionRange;
 				for (int i = allies.Count - 1; i >= 0; i -= 1)
 				{
 					if (allies[i] != target)
 					{
 						if (B(allies[i]))
 						{
-							float distance = Vector2.Dot(allies[i].acd - acd, forward);
+							float distance = Vector2.Dot(allies[i].myPosition - myPosition, forward);
 							if (distance <= reach)
 							{
 								if (A(allies[i]) == null)
@@ -307,7 +307,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (!blocked)
 					{
 						bool hit = A(moveDirection, 2f) != null;
-						if (hit || stuckFrames > 4 || acl.A || acl.isCollideRight)
+						if (hit || stuckFrames > 4 || steer.A || steer.isCollideRight)
 						{
 							if (A(-moveDirection, 2f) == null)
 							{
@@ -320,12 +320,12 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				if (!blocked)
 				{
-					acl.ecg(moveDirection);
-					acl.ecc(-acv, acv);
-					acl.Update();
+					steer.ecg(moveDirection);
+					steer.ecc(-acv, acv);
+					steer.Update();
 					F();
 					((AnimationBehaviour)this).A(13, false, true);
-					if (aeo)
+					if (nIsArrive)
 					{
 						stuckFrames += 1;
 					}
@@ -364,21 +364,21 @@ public sealed partial class Soldier : AnimationBehaviour
 			yield return null;
 		}
 		// This reset runs only after a break; the yield break exits earlier skip it.
-		ach = WALK_SPEED;
+		speed = WALK_SPEED;
 	}
 
 	private IEnumerator MoveRoutine(int handle, object[] args)
 	{
 		MoveType moveType = (MoveType)args[0];
 		Soldier target = moveType == MoveType.B ? (Soldier)args[1] : null;
-		aeo = false;
+		nIsArrive = false;
 		int stuckFrames = 0;
 		int waitFrames = 0;
 		bool canMove = true;
 		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
-			if (!R)
+			if (!IsBossDead)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				yield break;
@@ -416,7 +416,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				// Every exit from this routine puts ach back to A, undoing the widening
 				// DetourRoutine applies.
-				ach = WALK_SPEED;
+				speed = WALK_SPEED;
 				yield break;
 			}
 			if (!IsKinematic)
@@ -426,7 +426,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (eax(target))
 					{
 						StartAttack(target);
-						ach = WALK_SPEED;
+						speed = WALK_SPEED;
 						yield break;
 					}
 				}
@@ -438,7 +438,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (attackTarget != null)
 					{
 						StartAttack(attackTarget);
-						ach = WALK_SPEED;
+						speed = WALK_SPEED;
 						yield break;
 					}
 				}
@@ -447,7 +447,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				if (stuckFrames > 5)
 				{
 					((CoroutineBehaviour)this).B(7, new object[] { target });
-					ach = WALK_SPEED;
+					speed = WALK_SPEED;
 					yield break;
 				}
 				if (moveType != MoveType.B)
@@ -463,9 +463,9 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 				case MoveType.A:
 					{
-						if (acp == 0)
+						if (myCamp == 0)
 						{
-							List<Soldier> comrades = SingletonBehaviour<LevelBehaviour>.instance.C(acp);
+							List<Soldier> comrades = SingletonBehaviour<LevelBehaviour>.instance.C(myCamp);
 							Soldier front = null;
 							for (int i = comrades.Count - 1; i >= 0; i -= 1)
 							{
@@ -474,7 +474,7 @@ public sealed partial class Soldier : AnimationBehaviour
 								{
 									continue;
 								}
-								else if (other != this && (other.abx ^ !abx))
+								else if (other != this && (other.isRange ^ !isRange))
 								{
 									front = other;
 									break;
@@ -486,62 +486,62 @@ public sealed partial class Soldier : AnimationBehaviour
 								// Two units swap formation slots when the lower slot stands more
 								// than 0.2 units ahead in x of the other, or the reverse, so slot
 								// order keeps matching position.
-								swap = (front.adn < adn && front.acd.x > acd.x + 0.2f)
-									|| (front.adn > adn && front.acd.x + 0.2f < acd.x);
+								swap = (front.posX < posX && front.myPosition.x > myPosition.x + 0.2f)
+									|| (front.posX > posX && front.myPosition.x + 0.2f < myPosition.x);
 							}
 							if (swap)
 							{
-								LocalUtils.Utils.Swap(ref adn, ref front.adn);
+								LocalUtils.Utils.Swap(ref posX, ref front.posX);
 							}
-							acl.B(adn);
-							acl.ecf();
+							steer.B(posX);
+							steer.ecf();
 						}
 						else
 						{
-							acl.ecf();
+							steer.ecf();
 						}
 					}
 					break;
 				case MoveType.B:
 					if (B(target) == false)
 					{
-						if (act == FightMode.B)
+						if (myFightMode == FightMode.B)
 						{
 							moveType = MoveType.A;
 						}
 						else
 						{
 							((CoroutineBehaviour)this).B(4, new object[0]);
-							ach = WALK_SPEED;
+							speed = WALK_SPEED;
 							yield break;
 						}
 					}
-					acl.ebx(target.acd);
+					steer.ebx(target.myPosition);
 					break;
 				}
 				canMove = true;
 				// Formation holding stops after 90 waiting frames, so a unit can never be held in
 				// place forever.
-				if (acp == 0 && moveType == MoveType.A && waitFrames < 90)
+				if (myCamp == 0 && moveType == MoveType.A && waitFrames < 90)
 				{
 					Soldier first = null;
 					Soldier left = null;
 					Soldier right = null;
 					A(out first, out left, out right);
-					if (abx)
+					if (isRange)
 					{
 						if (first != null)
 						{
 							// Units with abx set wait until the first unit is more than 2 units
 							// ahead along y; the others move only while within 4 units of it.
-							float gap = Vector2.Dot(first.acd - acd, Vector2.up);
+							float gap = Vector2.Dot(first.myPosition - myPosition, Vector2.up);
 							canMove = gap > 2f;
 						}
 						if (right != null)
 						{
 							if (right != this)
 							{
-								acl.C(right.acd.y);
+								steer.C(right.myPosition.y);
 							}
 						}
 					}
@@ -551,7 +551,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							if (first != this)
 							{
-								float gap = Vector2.Dot(acd - first.acd, Vector2.up);
+								float gap = Vector2.Dot(myPosition - first.myPosition, Vector2.up);
 								canMove = gap < 4f;
 							}
 						}
@@ -559,7 +559,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							if (left != this)
 							{
-								acl.C(left.acd.y);
+								steer.C(left.myPosition.y);
 							}
 						}
 					}
@@ -572,11 +572,11 @@ public sealed partial class Soldier : AnimationBehaviour
 				else
 				{
 					A(moveType);
-					acl.ecc(-acv, acv);
-					acl.Update();
+					steer.ecc(-acv, acv);
+					steer.Update();
 					F();
 					((AnimationBehaviour)this).A(13, false, true);
-					if (aeo)
+					if (nIsArrive)
 					{
 						stuckFrames += 1;
 					}
@@ -590,18 +590,18 @@ public sealed partial class Soldier : AnimationBehaviour
 			// The aer timer only runs while advancing in formation and is reset during a chase.
 			if (moveType == MoveType.A)
 			{
-				aer += Time.deltaTime;
+				stepElapData += Time.deltaTime;
 			}
 			else
 			{
-				aer = 0f;
+				stepElapData = 0f;
 			}
 		}
 	}
 
 	private IEnumerator FlyRoutine(Vector3 target, int effectId, float speed)
 	{
-		Vector3 start = acz.position;
+		Vector3 start = swordBone.position;
 		Vector3 direction = (target - start).normalized;
 		FlyBinder binder = null;
 		GameObject effect = ((AnimationBehaviour)this).A(effectId, start, (gameObject, particleSystems) =>
@@ -609,7 +609,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			binder = FlyBinder.Decorate(gameObject);
 			binder.SetOwner(this);
 			binder.IsEnabled = true;
-			binder.round = aej;
+			binder.round = deathSeq;
 			gameObject.transform.rotation = Quaternion.LookRotation(direction);
 		}, () =>
 		{
@@ -635,18 +635,18 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private IEnumerator AttackRoutine(int handle, object[] args)
 	{
-		aer = 0f;
+		stepElapData = 0f;
 		AnimationCullingType cullingType = animation.cullingType;
 		// Culling is switched off so the attack animation keeps playing off-screen; the old mode
 		// is saved and restored after the loop.
 		animation.cullingType = AnimationCullingType.AlwaysAnimate;
 		Soldier target = args[0] as Soldier;
 		// Facing turns toward the target while keeping the length of ace.
-		ace = (target.acd - acd).normalized * ace.magnitude;
-		transform.rotation = Quaternion.LookRotation(new Vector3(ace.x, 0f, ace.y));
+		nextForward = (target.myPosition - myPosition).normalized * nextForward.magnitude;
+		transform.rotation = Quaternion.LookRotation(new Vector3(nextForward.x, 0f, nextForward.y));
 		// ady set to -1 means no queued action is pending.
-		ady = -1;
-		aeh = AttackState.B;
+		prevRoadL = -1;
+		attackState = AttackState.B;
 		bool targetLost = false;
 		while (true)
 		{
@@ -658,7 +658,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				// away.
 				if (A(next))
 				{
-					ady = next;
+					prevRoadL = next;
 					break;
 				}
 				if (next == 4)
@@ -691,38 +691,38 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				break;
 			}
-			if (!R)
+			if (!IsBossDead)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				break;
 			}
 			if (!IsRandMove)
 			{
-				if (ady >= 0)
+				if (prevRoadL >= 0)
 				{
-					aeh = AttackState.A;
-					yield return eaa(handle, ady, new object[] { target });
-					ady = -1;
+					attackState = AttackState.A;
+					yield return eaa(handle, prevRoadL, new object[] { target });
+					prevRoadL = -1;
 					// The action may have picked a new target through ads; if so the attack
 					// follows it.
-					if (Soldier.C(ads))
+					if (Soldier.C(prevKiller))
 					{
-						target = ads;
+						target = prevKiller;
 					}
 					// Once the action is over, the unit attacks again if the target is still
 					// valid; otherwise it goes idle.
-					aeh = Soldier.C(target) ? AttackState.B : AttackState.C;
-					aep = 0;
+					attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+					astepCount = 0;
 				}
 				else
 				{
-					if (aeh != AttackState.A)
+					if (attackState != AttackState.A)
 					{
 						if (!Soldier.C(target))
 						{
-							if (act == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.IsEnemyCleared)
+							if (myFightMode == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.IsEnemyCleared)
 							{
-								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(acp) });
+								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 							}
 							else
 							{
@@ -730,15 +730,15 @@ public sealed partial class Soldier : AnimationBehaviour
 							}
 							break;
 						}
-						targetLost = !target.a_;
+						targetLost = !target.isEnemyAlive;
 						if (targetLost)
 						{
-							if (act == FightMode.B)
+							if (myFightMode == FightMode.B)
 							{
 								Soldier other;
 								if (A(out other))
 								{
-									((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(acp) });
+									((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 									break;
 								}
 								if (other != null)
@@ -746,7 +746,7 @@ public sealed partial class Soldier : AnimationBehaviour
 									((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, other });
 									break;
 								}
-								aeh = AttackState.B;
+								attackState = AttackState.B;
 							}
 							else
 							{
@@ -756,9 +756,9 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 						if (!eax(target))
 						{
-							if (act == FightMode.B)
+							if (myFightMode == FightMode.B)
 							{
-								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(acp) });
+								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 							}
 							else
 							{
@@ -767,33 +767,33 @@ public sealed partial class Soldier : AnimationBehaviour
 							break;
 						}
 					}
-					if (aeh == AttackState.B && !targetLost)
+					if (attackState == AttackState.B && !targetLost)
 					{
 						float now = Time.time;
 						// The interval is divided by B, so a larger B gives faster attacks; with
 						// an interval of 2 and B at 2, the unit attacks once a second.
-						if (now - aei >= acn.attackInterval / AtkSpeed)
+						if (now - floatingTimer >= fightData.attackInterval / AtkSpeed)
 						{
-							aei = now;
-							aeh = AttackState.A;
-							if (abx)
+							floatingTimer = now;
+							attackState = AttackState.A;
+							if (isRange)
 							{
-								ady = adt.ebv();
-								if (ady >= 0)
+								prevRoadL = skillManager.ebv();
+								if (prevRoadL >= 0)
 								{
-									aeh = AttackState.A;
-									yield return eaa(5, ady, new object[] { target, 2 });
-									ady = -1;
-									if (Soldier.C(ads))
+									attackState = AttackState.A;
+									yield return eaa(5, prevRoadL, new object[] { target, 2 });
+									prevRoadL = -1;
+									if (Soldier.C(prevKiller))
 									{
-										target = ads;
+										target = prevKiller;
 									}
-									aeh = Soldier.C(target) ? AttackState.B : AttackState.C;
-									aep = 0;
+									attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+									astepCount = 0;
 								}
 								else
 								{
-									B(target, 0, aby, abz);
+									B(target, 0, rangeStartF, rangeRadius);
 								}
 							}
 							else
@@ -801,25 +801,25 @@ public sealed partial class Soldier : AnimationBehaviour
 								int skill;
 								if (A(out skill))
 								{
-									ady = adt.ebs();
+									prevRoadL = skillManager.ebs();
 								}
 								// If no skill action was given, a normal action is tried next; if
 								// neither exists, a direct hit is used.
-								if (ady < 0)
+								if (prevRoadL < 0)
 								{
-									ady = adt.ebv();
+									prevRoadL = skillManager.ebv();
 								}
-								if (ady >= 0)
+								if (prevRoadL >= 0)
 								{
-									aeh = AttackState.A;
-									yield return eaa(5, ady, new object[] { target, skill, acb - 1 });
-									ady = -1;
-									if (Soldier.C(ads))
+									attackState = AttackState.A;
+									yield return eaa(5, prevRoadL, new object[] { target, skill, meleeStartFArrayLength - 1 });
+									prevRoadL = -1;
+									if (Soldier.C(prevKiller))
 									{
-										target = ads;
+										target = prevKiller;
 									}
-									aeh = Soldier.C(target) ? AttackState.B : AttackState.C;
-									aep = 0;
+									attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+									astepCount = 0;
 								}
 								else
 								{
@@ -829,7 +829,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 					}
 					// The idle animation is played between swings unless aeu is set.
-					if (aeh == AttackState.B && !aeu)
+					if (attackState == AttackState.B && !hasRandomMove)
 					{
 						((AnimationBehaviour)this).A(6, false, true);
 					}
@@ -838,8 +838,8 @@ public sealed partial class Soldier : AnimationBehaviour
 			yield return null;
 		}
 		// Reached on every break; resets the attack state and puts the saved culling mode back.
-		aeh = AttackState.C;
-		aep = 0;
+		attackState = AttackState.C;
+		astepCount = 0;
 		animation.cullingType = cullingType;
 	}
 }

@@ -20,38 +20,38 @@ public sealed partial class Soldier
 		{
 			// ahq records whether this call applied anything; IsTeleportInvincible reads it later.
 			ahq = false;
-			int liteNum = afx.enbuffs.Count;
+			int liteNum = mSkillData.enbuffs.Count;
 			// Clear the teleport target first, so that a skill without a teleport record leaves no
 			// target from an earlier use.
-			this.afy.ads = null;
+			this.mSoldier.prevKiller = null;
 			// 判定是否是带数值的buff
-			int lm = afx.IsMultiStage ? 5 : 4;
+			int lm = mSkillData.IsMultiStage ? 5 : 4;
 			for (int li = 0; li < liteNum; li += lm)
 			{
-				if (afx.enbuffs[li + 1] == 16)
+				if (mSkillData.enbuffs[li + 1] == 16)
 				{
 					// 暂时只支持无敌状态下的瞬移
-					if (afx.enbuffs[li] == 1)
+					if (mSkillData.enbuffs[li] == 1)
 					{
 						// Only a duration of -1 applies buff 16. Any other duration is skipped,
 						// but the loop goes on.
-						if (afx.enbuffs[li + 3] == -1) // 持续时间为无限
+						if (mSkillData.enbuffs[li + 3] == -1) // 持续时间为无限
 						{
-							this.afy.adx.A(16, this.afy, this,
-							               afx.enbuffs[li + 2],
-							               afx.enbuffs[li + 3] * 0.001f);
+							this.mSoldier.buffs.A(16, this.mSoldier, this,
+							               mSkillData.enbuffs[li + 2],
+							               mSkillData.enbuffs[li + 3] * 0.001f);
 							ahq = true;
 						}
 					}
 				}
-				else if (afx.enbuffs[li + 1] == 36)
+				else if (mSkillData.enbuffs[li + 1] == 36)
 				{
 					// Configure the teleport atom with the target and direction before it is
 					// applied, so the apply call uses those values.
-					Teleport td = (Teleport)this.afy.adx.A(36);
-					td.SetData(target, aht);
-					this.afy.ads = target;
-					this.afy.adx.A(36, this.afy, this, 0f, 0f);
+					Teleport td = (Teleport)this.mSoldier.buffs.A(36);
+					td.SetData(target, mTargetPos);
+					this.mSoldier.prevKiller = target;
+					this.mSoldier.buffs.A(36, this.mSoldier, this, 0f, 0f);
 					ahq = true;
 				}
 			}
@@ -69,7 +69,7 @@ public sealed partial class Soldier
 			// currently active.
 			if (ahq)
 			{
-				return this.afy.adx.A(16).E;
+				return this.mSoldier.buffs.A(16).IsActive;
 			}
 			return false;
 		}
@@ -83,11 +83,11 @@ public sealed partial class Soldier
 			{
 				// Only counts while the owner's side is aiming and ahn is set. Otherwise the
 				// answer is always false.
-				if (SingletonBehaviour<LevelBehaviour>.instance.eap(afy.acp))
+				if (SingletonBehaviour<LevelBehaviour>.instance.eap(mSoldier.myCamp))
 				{
-					if (ahn) // 取最新的结果数据(动态数据）
+					if (hasBreakBuff) // 取最新的结果数据(动态数据）
 					{
-						List<Soldier> combatLeagueA = SingletonBehaviour<LevelBehaviour>.instance.eag(SingletonBehaviour<LevelBehaviour>.instance.eah(afy.acp));
+						List<Soldier> combatLeagueA = SingletonBehaviour<LevelBehaviour>.instance.eag(SingletonBehaviour<LevelBehaviour>.instance.eah(mSoldier.myCamp));
 						// Walk backwards so that RemoveAt does not shift entries that have not
 						// been checked yet. Entries failing Soldier.C are dropped from the
 						// returned list.
@@ -109,52 +109,52 @@ public sealed partial class Soldier
 
 		private void ShowImpactFx(Soldier target)
 		{
-			if (!string.IsNullOrEmpty(R))
+			if (!string.IsNullOrEmpty(mHitBodyFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(R, target.transform, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mHitBodyFxPrefabName, target.transform, null, null);
 			}
-			if (!string.IsNullOrEmpty(Q))
+			if (!string.IsNullOrEmpty(mFootFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(Q, target.adl, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mFootFxPrefabName, target.adl, null, null);
 			}
-			if (!string.IsNullOrEmpty(P))
+			if (!string.IsNullOrEmpty(mAreaBodyFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(P, target.ada, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mAreaBodyFxPrefabName, target.bodyBone, null, null);
 			}
-			if (!string.IsNullOrEmpty(W))
+			if (!string.IsNullOrEmpty(mHitFxPrefabName))
 			{
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A (W, target.acd.ToVec3 (), null , null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
 			}
-			Soldier.A(target.aea, S, agx);
+			Soldier.A(target.speakS, mLauchFxAngleDir, mLauchFxSpeedPercent);
 		}
 
 		private void ShowHitFx(Soldier target)
 		{
-			if (!string.IsNullOrEmpty(T))
+			if (!string.IsNullOrEmpty(mPassiveCameraShakeRes))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(T, target.transform, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mPassiveCameraShakeRes, target.transform, null, null);
 			}
-			if (!string.IsNullOrEmpty(V))
+			if (!string.IsNullOrEmpty(mBodyActionFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(V, target.adl, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mBodyActionFxPrefabName, target.adl, null, null);
 			}
-			if (!string.IsNullOrEmpty(U))
+			if (!string.IsNullOrEmpty(mBodyCircleSFXPrefab))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(U, target.ada, null, null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mBodyCircleSFXPrefab, target.bodyBone, null, null);
 			}
 		}
 
 		private void ApplyHitStiff (Soldier target)
 		{
-			switch (target.aev) {
+			switch (target.hitSkillState) {
 				case HitBySkillState.A:
-					if (target.G) {
-						target.aev = HitBySkillState.B;
+					if (target.CanAstep) {
+						target.hitSkillState = HitBySkillState.B;
 						if (target.IsStunned) {
 							target.K ();
 						} else {
 							// 判定是否已经播放
-							bool played = target.adx.A (8).E || (IsSkillDam && target.adx.A (9).E);
+							bool played = target.buffs.A (8).IsActive || (IsSkillDam && target.buffs.A (9).IsActive);
 							if (!played) {
 								target.A (3, new Action (target.K));
 							}
@@ -166,37 +166,37 @@ public sealed partial class Soldier
 
 		public void NextStage ()
 		{
-			ahv++;
+			mStage++;
 			// On each new stage the enbuffs are reapplied with this.A as the callback.
-			if (afx.enbuffs.Count > 0) {
+			if (mSkillData.enbuffs.Count > 0) {
 				this.A(new Action<Soldier, Skill, int, Soldier>(this.A), true);
 			}
 		}
 
 		public void ResetTrigger ()
 		{
-			aga = 0f;
+			mTriggerTimePercent = 0f;
 		}
 
 		public void ApplyHit (Soldier target)
 		{
-			if (afx.debuffs.Count > 0) {
-                int liteNum = afx.debuffs.Count;
-                int lm = afx.IsMultiStage ? 4 : 3;
+			if (mSkillData.debuffs.Count > 0) {
+                int liteNum = mSkillData.debuffs.Count;
+                int lm = mSkillData.IsMultiStage ? 4 : 3;
                 // Each debuff record has 4 fields when the skill is multi-stage and 3 otherwise:
                 // buff id, level, duration in milliseconds and, for multi-stage skills, a stage
                 // index.
                 for (int li = 0; li < liteNum; li += lm)
                 {
                     // 如果是4位（有状态数）
-                    if (afx.IsMultiStage)
+                    if (mSkillData.IsMultiStage)
                     {
                         // ahv is advanced by NextStage, so a record with stage 0 applies after the
                         // first NextStage, stage 1 after the second, and so on.
-                        if (afx.debuffs[li + 3] != ahv - 1) continue;
+                        if (mSkillData.debuffs[li + 3] != mStage - 1) continue;
                     }
                     // The duration is converted from milliseconds to seconds: 2000 gives 2.0.
-                    target.adx.A(afx.debuffs[li], this.afy, this, afx.debuffs[li + 1], 0.001f * afx.debuffs[li + 2]);
+                    target.buffs.A(mSkillData.debuffs[li], this.mSoldier, this, mSkillData.debuffs[li + 1], 0.001f * mSkillData.debuffs[li + 2]);
                 }
             }
             // 技能伤害计算
@@ -204,11 +204,11 @@ public sealed partial class Soldier
             HitDamType hitType;
             if (HasDamage)
             {
-				hitType = target.A (afy, this, out damage);
+				hitType = target.A (mSoldier, this, out damage);
 				// adt only receives the damage when the hit type is not A. The target's own
 				// A(damage, hitType) call always runs.
 				if (hitType != HitDamType.A) {
-					target.adt.A (damage);
+					target.skillManager.A (damage);
 				}
 				target.A (damage, hitType);
 			} else {
@@ -218,77 +218,77 @@ public sealed partial class Soldier
 				hitType = HitDamType.A;
 			}
 			// The camera only shakes when the strength ahb is positive.
-			if (ahb > 0f) {
-				SingletonBehaviour<BattleCamera>.instance.dzw(ahc, ahb);
+			if (mDieHitSpeed > 0f) {
+				SingletonBehaviour<BattleCamera>.instance.dzw(mDieHitTime, mDieHitSpeed);
 			}
 			ShowImpactFx(target);
 			// A dead target takes the death reaction and skips every hit reaction below.
 			if (target.Life <= 0) {
 				Vector2 dir;
-				switch (aha) {
+				switch (mDieHitType) {
 					case DieType.A:
 						((CoroutineBehaviour)target).B (6);
 						break;
 					case DieType.B:
-						((CoroutineBehaviour)target).B (6, aha, afy.Direction, ahy, ahz);
+						((CoroutineBehaviour)target).B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxX, mBodyActionBoxY);
 						break;
 					case DieType.C:
 						// Types C and E push the target along the line from the attacker to the
 						// target. Types B and D use the attacker's own direction, afy.A.
-						dir = (target.acd - afy.acd).normalized;
-						((CoroutineBehaviour)target).B (6, aha, dir, ahy, ahz);
+						dir = (target.myPosition - mSoldier.myPosition).normalized;
+						((CoroutineBehaviour)target).B (6, mDieHitType, dir, mBodyActionBoxX, mBodyActionBoxY);
 						break;
 					case DieType.D:
-						((CoroutineBehaviour)target).B (6, aha, afy.Direction, aia, aib, aic);
+						((CoroutineBehaviour)target).B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
 						break;
 					case DieType.E:
-						dir = (target.acd - afy.acd).normalized;
-						((CoroutineBehaviour)target).B (6, aha, dir, aia, aib, aic);
+						dir = (target.myPosition - mSoldier.myPosition).normalized;
+						((CoroutineBehaviour)target).B (6, mDieHitType, dir, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
 						break;
 				}
-			} else if (target.G) {
+			} else if (target.CanAstep) {
 				if (damage > 0) {
 					bool reacted = false;
-					if (agy != HitReactionType.A) {
-						if (target.G) {
-							if (target.aev == HitBySkillState.A || target.aev == HitBySkillState.B) {
+					if (mHitReactionType != HitReactionType.A) {
+						if (target.CanAstep) {
+							if (target.hitSkillState == HitBySkillState.A || target.hitSkillState == HitBySkillState.B) {
 								// The reaction triggers with probability agz, so 0.3 succeeds for
 								// about 30% of hits. After that, a control shield or an immunity
 								// to this reaction type can still block it.
-								if (SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf() < agz) {
-									CtrlShield shield = (CtrlShield)target.adx.A (10);
+								if (SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf() < mHitReactionRadius) {
+									CtrlShield shield = (CtrlShield)target.buffs.A (10);
 									if (!shield.TryBlock ()) {
-										ImmuneDebuff immune = (ImmuneDebuff)target.adx.A (40);
-										if (!immune.IsImmune (agy)) {
+										ImmuneDebuff immune = (ImmuneDebuff)target.buffs.A (40);
+										if (!immune.IsImmune (mHitReactionType)) {
 											reacted = true;
 											// Animation 3 is the default reaction; only a launch
 											// (case D) switches it to 15.
 											int anim = 3;
-											switch (agy) {
+											switch (mHitReactionType) {
 												// （远距离）击退
 												case HitReactionType.B:
-													target.aev = HitBySkillState.C;
+													target.hitSkillState = HitBySkillState.C;
 													// The knockback coroutine is not started while aen
 													// is set, but the state still changes to C.
-													if (!target.aen) {
-														target.StartCoroutine (target.A (afy.Direction, ahw, ahx, true));
+													if (!target.isInMeleeFrame) {
+														target.StartCoroutine (target.A (mSoldier.Direction, mHitReactionPeriod, mHitReactionWeakTime, true));
 													}
 													break;
 												//（近距离）击退
 												case HitReactionType.C:
-													target.aev = HitBySkillState.C;
-													if (!target.aen) {
-														Vector2 pushDir = (target.acd - afy.acd).normalized;
-														target.StartCoroutine (target.A (pushDir, ahw, ahx, true));
+													target.hitSkillState = HitBySkillState.C;
+													if (!target.isInMeleeFrame) {
+														Vector2 pushDir = (target.myPosition - mSoldier.myPosition).normalized;
+														target.StartCoroutine (target.A (pushDir, mHitReactionPeriod, mHitReactionWeakTime, true));
 													}
 													break;
 												// 被击飞
 												case HitReactionType.D:
-													target.aev = HitBySkillState.D;
+													target.hitSkillState = HitBySkillState.D;
 													anim = 15;
 													break;
 												case HitReactionType.E:
-													target.aev = HitBySkillState.E;
+													target.hitSkillState = HitBySkillState.E;
 													break;
 											}
 											target.A (anim, new Action (target.K));
@@ -300,10 +300,10 @@ public sealed partial class Soldier
 					}
 					// Hit stiffness applies only when no special reaction fired and adu is not
 					// set.
-					if (!reacted && !target.adu) {
+					if (!reacted && !target.isOutMeleeFrame) {
 						ApplyHitStiff (target);
 					}
-				} else if (target.adx.A (34).E) {
+				} else if (target.buffs.A (34).IsActive) {
 					// 竟然还能接受到攻击
 					((AnimationBehaviour)target).A (14, false, true);
 				}
@@ -312,25 +312,25 @@ public sealed partial class Soldier
 
 		public void AddTrigger(float value)
 		{
-			aga += value;
+			mTriggerTimePercent += value;
 		}
 
 		public void UpdateTriggerByTime()
 		{
-			if (afx.triggerType == 1)
+			if (mSkillData.triggerType == 1)
 			{
 				// Time-based charge applies only to trigger type 1, scaled by the level rate zc
 				// and the owner's ado.
-				aga += SingletonBehaviour<LevelBehaviour>.instance.zc * afy.ado;
+				mTriggerTimePercent += SingletonBehaviour<LevelBehaviour>.instance.zc * mSoldier.attackInterval;
 			}
 		}
 		public void AddTriggerByDamage(int damage)
 		{
-			if (afx.triggerType == 1)
+			if (mSkillData.triggerType == 1)
 			{
 				// Damage charge is proportional to the damage relative to max life. For example,
 				// with zd 1, damage 200, triggerVal 10 and life 1000, this adds 2.
-				aga += SingletonBehaviour<LevelBehaviour>.instance.zd * damage * afx.triggerVal / afy.aco.life;
+				mTriggerTimePercent += SingletonBehaviour<LevelBehaviour>.instance.zd * damage * mSkillData.triggerVal / mSoldier.initialFightData.life;
 			}
 		}
 
@@ -349,36 +349,36 @@ public sealed partial class Soldier
 				divisor = 0f;
 			} else {
 				// 确定平均是参考哪个量
-				switch (afx.triggerType) {
+				switch (mSkillData.triggerType) {
 					// 技能CD上限
 					case 1:
 						divisor = 10f;
 						break;
 					// 技能点
 					case 4:
-						divisor = afx.triggerVal;
+						divisor = mSkillData.triggerVal;
 						break;
 					// 基于行动值
 					case 2:
-						divisor = afx.triggerVal * afy.ado;
+						divisor = mSkillData.triggerVal * mSoldier.attackInterval;
 						break;
 					// 基于单位距离的行动值
 					case 3:
-						divisor = afx.triggerVal * afy.acb * afy.ado;
+						divisor = mSkillData.triggerVal * mSoldier.meleeStartFArrayLength * mSoldier.attackInterval;
 						break;
 					default:
 						divisor = 60f;
 						break;
 				}
-				if (afy.aco.IsPhyAtk) {
+				if (mSoldier.initialFightData.IsPhyAtk) {
 					// With atk 100, damFactor 1.5 and trigger type 1 (divisor 10), the average is
 					// 15. Only one of the two outputs is non-zero, chosen by the owner's attack
 					// type.
-					phyDam = afy.aco.atk * afx.damFactor / divisor;
+					phyDam = mSoldier.initialFightData.atk * mSkillData.damFactor / divisor;
 					skillDam = 0f;
 				} else {
 					phyDam = 0f;
-					skillDam = afy.aco.atk * afx.damFactor / divisor;
+					skillDam = mSoldier.initialFightData.atk * mSkillData.damFactor / divisor;
 				}
 			}
 		}
@@ -387,11 +387,11 @@ public sealed partial class Soldier
 		/// 技能标识（跨客户端通用）
 		/// </summary>
 		/// <value>The name.</value>
-		public string Name { get { return afx.name; } }
+		public string Name { get { return mSkillData.name; } }
 
-		public int TriggerType { get { return afx.triggerType; } }
+		public int TriggerType { get { return mSkillData.triggerType; } }
 
-		public float TriggerValue { get { return afx.triggerVal; } }
+		public float TriggerValue { get { return mSkillData.triggerVal; } }
 
 		/// <summary>
 		/// The meaning of the value depends on the trigger type: the charge accumulated here, the
@@ -399,11 +399,11 @@ public sealed partial class Soldier
 		/// </summary>
 		public float CurrentTrigger {
 			get {
-				switch (afx.triggerType) {
+				switch (mSkillData.triggerType) {
 					case 1:
-						return aga;
+						return mTriggerTimePercent;
 					case 2:
-						return afy.aej;
+						return mSoldier.deathSeq;
 					// 按时间
 					case 4:
 						return Time.time;
@@ -414,14 +414,14 @@ public sealed partial class Soldier
 		}
 
 		public int UseCount{
-			get{ return agf;}
+			get{ return delaySkillOperation;}
 		}
 
 		public bool HasDamage {
 			get {
 				// A damage factor of zero or less means the skill deals no damage. IsPhyDam,
 				// IsSkillDam and CalcAvgDamage all depend on this.
-				return afx.damFactor > 0;
+				return mSkillData.damFactor > 0;
 			}
 		}
 
@@ -430,7 +430,7 @@ public sealed partial class Soldier
 		/// </summary>
 		public float Power {
 			get { 
-				return afy.aco.atk * afx.damFactor;
+				return mSoldier.initialFightData.atk * mSkillData.damFactor;
 			}
 		}
 
@@ -439,20 +439,20 @@ public sealed partial class Soldier
 		/// 用在关卡机制的计算中
 		/// </summary>
 		/// <value><c>true</c> if this instance is phy dam; otherwise, <c>false</c>.</value>
-		public bool IsPhyDam { get { return HasDamage &&  (afy.aco.IsPhyAtk); } }
+		public bool IsPhyDam { get { return HasDamage &&  (mSoldier.initialFightData.IsPhyAtk); } }
 
 		/// <summary>
 		/// 技能是否以法术伤害为主
 		/// </summary>
 		/// <value><c>true</c> if this instance is skill dam; otherwise, <c>false</c>.</value>
-		public bool IsSkillDam { get { return HasDamage && (!afy.aco.IsPhyAtk); } }
+		public bool IsSkillDam { get { return HasDamage && (!mSoldier.initialFightData.IsPhyAtk); } }
 
 		/// <summary>
 		/// 瞬移方向
 		/// </summary>
-		public Vector2 TeleportDir { get { return aht; } }
+		public Vector2 TeleportDir { get { return mTargetPos; } }
 
-		public bool UseDClick { get { return aho; } }
+		public bool UseDClick { get { return mFirstPlay; } }
 
 		private abstract class ScopeHint
 		{
@@ -480,7 +480,7 @@ public sealed partial class Soldier
 			{
 				// Scope types 5 and 6 share one class; Show tells them apart. Any other scope type
 				// is only valid for a skill that targets friends.
-				switch (skill.afx.scopeType) {
+				switch (skill.mSkillData.scopeType) {
 					case 1:
 						return new HintOne(skill);
 					case 2:
@@ -495,7 +495,7 @@ public sealed partial class Soldier
 					case 7:
 						return new HintFlyColliderBox(skill);
 					default:
-						if (skill.afx.TargetFriend) {
+						if (skill.mSkillData.TargetFriend) {
 							return new HintEnbuff(skill);
 						} else {
 							skill.ebh("skill setting is wrong. it's neither dam & debuff skill, nor enbuffs.");
@@ -516,13 +516,13 @@ public sealed partial class Soldier
 
 			protected void HighlightInRange(RangeBox2D range)
 			{
-				List<Soldier> audienceEffs = SingletonBehaviour<LevelBehaviour>.instance.B(skill.afy.acp);
+				List<Soldier> audienceEffs = SingletonBehaviour<LevelBehaviour>.instance.B(skill.mSoldier.myCamp);
 				int num = 0;
 				while (num < audienceEffs.Count)
 				{
 					// A unit is highlighted when its collision circle touches the range, not only
 					// when its centre is inside it.
-					if (range.IsCircleInterBox(audienceEffs[num].acd, audienceEffs[num].acm.radius))
+					if (range.IsCircleInterBox(audienceEffs[num].myPosition, audienceEffs[num].character.radius))
 					{
 						SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(audienceEffs[num], LevelBehaviour.Highlight.Type.B);
 					}
@@ -574,7 +574,7 @@ public sealed partial class Soldier
 
 			public override void Show(Soldier target, Vector2 pos)
 			{
-				List<Soldier> audienceEffs = SingletonBehaviour<LevelBehaviour>.instance.B(skill.afy.acp);
+				List<Soldier> audienceEffs = SingletonBehaviour<LevelBehaviour>.instance.B(skill.mSoldier.myCamp);
 				// Markers are recreated on every Show; Hide recycles them, so each Show should be
 				// followed by a Hide.
 				this.aimObjs.Clear();
@@ -611,7 +611,7 @@ public sealed partial class Soldier
 			{
 				// The marker is sized from the collider on ahd. A sphere is scaled by its
 				// diameter, while the range keeps the radius.
-				Collider component = skill.ahd.GetComponent<Collider>();
+				Collider component = skill.mSkillCollider.GetComponent<Collider>();
 				if (component is SphereCollider)
 				{
 					this.hintObj = (SingletonBehaviour<ObjectCache>.instance.CreateObject("sh_yuan", false) as GameObject);
@@ -622,7 +622,7 @@ public sealed partial class Soldier
 				}
 				else if (component is BoxCollider)
 				{
-					if (skill.ahf)
+					if (skill.mIsWorldFlyBinder)
 					{
 						this.hintObj = (SingletonBehaviour<ObjectCache>.instance.CreateObject("sh_juxing", false) as GameObject);
 					}
@@ -644,12 +644,12 @@ public sealed partial class Soldier
 
 			public override void Show(Soldier target, Vector2 pos)
 			{
-				if (base.skill.ahf)
+				if (base.skill.mIsWorldFlyBinder)
 				{
 					base.hintObj.transform.position = new Vector3(pos.x, 0.1f, pos.y);
 					// When the side's facing points towards negative y, the marker is turned 180
 					// degrees so it faces the same way as the range pivot.
-					if (SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.afy.acp).y < 0f)
+					if (SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.mSoldier.myCamp).y < 0f)
 					{
 						base.hintObj.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 					}
@@ -658,18 +658,18 @@ public sealed partial class Soldier
 						base.hintObj.transform.rotation = Quaternion.identity;
 					}
 					Utils.SetActive(base.hintObj, true);
-					this.range.SetPivot(pos, SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.Owner.acp));
+					this.range.SetPivot(pos, SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.Owner.myCamp));
 				}
 				else
 				{
 					// When ahf is not set, the range follows the owner's position and forward
 					// direction instead of the aimed point.
-					Transform transform = base.skill.afy.transform;
+					Transform transform = base.skill.mSoldier.transform;
 					base.hintObj.transform.rotation = transform.rotation;
 					Vector3 position = transform.position;
 					base.hintObj.transform.position = new Vector3(position.x, 0.1f, position.z);
 					Utils.SetActive(base.hintObj, true);
-					this.range.SetPivot(base.skill.afy.acd, (base.skill.Owner.transform.rotation * Vector3.forward).ToVec2());
+					this.range.SetPivot(base.skill.mSoldier.myPosition, (base.skill.Owner.transform.rotation * Vector3.forward).ToVec2());
 				}
 				this.HighlightInRange(this.range);
 			}
@@ -682,11 +682,11 @@ public sealed partial class Soldier
 			public HintFlyColliderBox (Skill skill) : base(skill)
 			{
 				// The length covers 2.5 times the average flying speed, so a speed of 4 gives 10.
-				float num = 2.5f * skill.afx.AvgFlySpeed;
+				float num = 2.5f * skill.mSkillData.AvgFlySpeed;
 				this.hintObj = (SingletonBehaviour<ObjectCache>.instance.CreateObject("sh_zhixian", false) as GameObject);
 				// This temporary instance is only used to read the projectile's collider size and
 				// is recycled at the end.
-				GameObject gameObject = SingletonBehaviour<ObjectCache>.instance.CreateObject(skill.agv, false) as GameObject;
+				GameObject gameObject = SingletonBehaviour<ObjectCache>.instance.CreateObject(skill.mBodyMeshMatName, false) as GameObject;
 				float num2;
 				if (gameObject.collider is SphereCollider)
 				{
@@ -708,12 +708,12 @@ public sealed partial class Soldier
 
 			public override void Show(Soldier target, Vector2 pos)
 			{
-				Transform transform = base.skill.afy.transform;
+				Transform transform = base.skill.mSoldier.transform;
 				base.hintObj.transform.rotation = transform.rotation;
 				Vector3 position = transform.position;
 				base.hintObj.transform.position = new Vector3(position.x, 0.1f, position.z);
 				Utils.SetActive(base.hintObj, true);
-				this.range.SetPivot(base.skill.afy.acd, (base.skill.Owner.transform.rotation * Vector3.forward).ToVec2());
+				this.range.SetPivot(base.skill.mSoldier.myPosition, (base.skill.Owner.transform.rotation * Vector3.forward).ToVec2());
 				this.HighlightInRange(this.range);
 			}
 		}
@@ -727,30 +727,30 @@ public sealed partial class Soldier
 
 			public HintParamBox (Skill skill) : base(skill)
 			{
-				if (!skill.afx.IsParamBox)
+				if (!skill.mSkillData.IsParamBox)
 				{
 					// 数据配置问题
-					skill.ebh("HintParamBox can only support ParamBox type  rather than " + skill.afx.scopeType);
+					skill.ebh("HintParamBox can only support ParamBox type  rather than " + skill.mSkillData.scopeType);
 					return;
 				}
-				switch (skill.afx.paramBoxData.type)
+				switch (skill.mSkillData.paramBoxData.type)
 				{
 					case 1:
-						this.CreateCircle(skill.afx.paramBoxData.param[0]);
+						this.CreateCircle(skill.mSkillData.paramBoxData.param[0]);
 						return;
 					case 2:
 					{
 						// For type 2, param[0] is an angle in degrees and param[2] is the radius.
 						// Only 90 and 180 degrees have markers.
-						float num = skill.afx.paramBoxData.param[0];
+						float num = skill.mSkillData.paramBoxData.param[0];
 						if (num == 90f)
 						{
-							this.CreateSector90(skill.afx.paramBoxData.param[2]);
+							this.CreateSector90(skill.mSkillData.paramBoxData.param[2]);
 							return;
 						}
 						if (num == 180f)
 						{
-							this.CreateHalfCircle(skill.afx.paramBoxData.param[2]);
+							this.CreateHalfCircle(skill.mSkillData.paramBoxData.param[2]);
 							return;
 						}
 						skill.ebh("Unsupported degree " + num + " for hint");
@@ -760,18 +760,18 @@ public sealed partial class Soldier
 					case 4:
 						// Scope type 5 draws the line marker, and any other scope type draws the
 						// rectangle. Both read param[1] as the width and param[0] as the length.
-						if (skill.afx.scopeType == 5)
+						if (skill.mSkillData.scopeType == 5)
 						{
-							this.CreateLine(skill.afx.paramBoxData.param[1], skill.afx.paramBoxData.param[0]);
+							this.CreateLine(skill.mSkillData.paramBoxData.param[1], skill.mSkillData.paramBoxData.param[0]);
 							return;
 						}
-						this.CreateRect(skill.afx.paramBoxData.param[1], skill.afx.paramBoxData.param[0]);
+						this.CreateRect(skill.mSkillData.paramBoxData.param[1], skill.mSkillData.paramBoxData.param[0]);
 						return;
 					case 5:
-						this.CreateHalfCircle(skill.afx.paramBoxData.param[0]);
+						this.CreateHalfCircle(skill.mSkillData.paramBoxData.param[0]);
 						return;
 					case 6:
-						this.CreateSector90(skill.afx.paramBoxData.param[0]);
+						this.CreateSector90(skill.mSkillData.paramBoxData.param[0]);
 						return;
 					default:
 						return;
@@ -820,10 +820,10 @@ public sealed partial class Soldier
 			public override void Show(Soldier target, Vector2 pos)
 			{
 				// Scope type 6 is placed at the aimed point, and type 5 follows the owner.
-				if (base.skill.afx.scopeType == 6)
+				if (base.skill.mSkillData.scopeType == 6)
 				{
 					base.hintObj.transform.position = new Vector3(pos.x, 0.1f, pos.y);
-					if (SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.afy.acp).y < 0f)
+					if (SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.mSoldier.myCamp).y < 0f)
 					{
 						base.hintObj.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 					}
@@ -832,7 +832,7 @@ public sealed partial class Soldier
 						base.hintObj.transform.rotation = Quaternion.identity;
 					}
 					Utils.SetActive(base.hintObj, true);
-					this.range.SetPivot(pos, SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.Owner.acp));
+					this.range.SetPivot(pos, SingletonBehaviour<LevelBehaviour>.instance.eaj(base.skill.Owner.myCamp));
 				}
 				else
 				{
@@ -842,7 +842,7 @@ public sealed partial class Soldier
 					Vector3 position = transform.position;
 					base.hintObj.transform.position = new Vector3(position.x, 0.1f, position.z);
 					Utils.SetActive(base.hintObj, true);
-					this.range.SetPivot(soldier.acd, (transform.rotation * Vector3.forward).ToVec2());
+					this.range.SetPivot(soldier.myPosition, (transform.rotation * Vector3.forward).ToVec2());
 				}
 				this.HighlightInRange(this.range);
 			}

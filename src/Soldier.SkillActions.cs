@@ -11,112 +11,112 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         private void inc_atk(BuffRec r)
         {
-            afu.mAble.IncAtk(r.context);
+            m_Soldier.fightData.IncAtk(r.value);
         }
 
         private void un_inc_atk(BuffRec r)
         {
-            afu.mAble.UnIncAtk(r.context);
+            m_Soldier.fightData.UnIncAtk(r.value);
         }
 
         private void dec_atk(BuffRec r)
         {
-            afu.mAble.DecAtk(r.context);
+            m_Soldier.fightData.DecAtk(r.value);
         }
 
         private void un_dec_atk(BuffRec r)
         {
-            afu.mAble.UnDecAtk(r.context);
+            m_Soldier.fightData.UnDecAtk(r.value);
         }
 
         private void inc_phydef(BuffRec r)
         {
-            afu.mAble.IncPhyDef(r.context);
+            m_Soldier.fightData.IncPhyDef(r.value);
         }
 
         private void un_inc_phydef(BuffRec r)
         {
-            afu.mAble.UnIncPhyDef(r.context);
+            m_Soldier.fightData.UnIncPhyDef(r.value);
         }
 
         private void dec_phydef(BuffRec r)
         {
-            afu.mAble.DecPhyDef(r.context);
+            m_Soldier.fightData.DecPhyDef(r.value);
         }
 
         private void un_dec_phydef(BuffRec r)
         {
-            afu.mAble.UnDecPhyDef(r.context);
+            m_Soldier.fightData.UnDecPhyDef(r.value);
         }
 
         private void inc_magdef(BuffRec r)
         {
-            afu.mAble.IncMagDef(r.context);
+            m_Soldier.fightData.IncMagDef(r.value);
         }
 
         private void un_inc_magdef(BuffRec r)
         {
-            afu.mAble.UnIncMagDef(r.context);
+            m_Soldier.fightData.UnIncMagDef(r.value);
         }
 
         private void dec_magdef(BuffRec r)
         {
-            afu.mAble.DecMagDef(r.context);
+            m_Soldier.fightData.DecMagDef(r.value);
         }
 
         private void un_dec_magdef(BuffRec r)
         {
-            afu.mAble.UnDecMagDef(r.context);
+            m_Soldier.fightData.UnDecMagDef(r.value);
         }
 
         private void inc_hit(BuffRec r)
         {
-            afu.mAble.IncHit(r.context);
+            m_Soldier.fightData.IncHit(r.value);
         }
 
         private void un_inc_hit(BuffRec r)
         {
-            afu.mAble.UnIncHit(r.context);
+            m_Soldier.fightData.UnIncHit(r.value);
         }
 
         private void dec_hit(BuffRec r)
         {
-            afu.mAble.DecHit(r.context);
+            m_Soldier.fightData.DecHit(r.value);
         }
 
         private void un_dec_hit(BuffRec r)
         {
-            afu.mAble.UnDecHit(r.context);
+            m_Soldier.fightData.UnDecHit(r.value);
         }
 
         private void inc_dodge(BuffRec r)
         {
-            afu.mAble.IncDodge(r.context);
+            m_Soldier.fightData.IncDodge(r.value);
         }
 
         private void un_inc_dodge(BuffRec r)
         {
-            afu.mAble.UnIncDodge(r.context);
+            m_Soldier.fightData.UnIncDodge(r.value);
         }
 
         private void inc_crit(BuffRec r)
         {
-            afu.mAble.IncCrit(r.context);
+            m_Soldier.fightData.IncCrit(r.value);
         }
 
         private void un_inc_crit(BuffRec r)
         {
-            afu.mAble.UnIncCrit(r.context);
+            m_Soldier.fightData.UnIncCrit(r.value);
         }
 
         private void dec_crit(BuffRec r)
         {
-            afu.mAble.DecCrit(r.context);
+            m_Soldier.fightData.DecCrit(r.value);
         }
 
         private void un_dec_crit(BuffRec r)
         {
-            afu.mAble.UnDecCrit(r.context);
+            m_Soldier.fightData.UnDecCrit(r.value);
         }
 
         /// <summary>
@@ -125,12 +125,12 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         private void inc_ap_reply(BuffRec r)
         {
-            afu.mDeltaAp *= (1f + r.context);
+            m_Soldier.aci *= (1f + r.value);
         }
 
         private void un_inc_ap_reply(BuffRec r)
         {
-            afu.mDeltaAp /= (1f + r.context);
+            m_Soldier.aci /= (1f + r.value);
         }
 
         /// <summary>
@@ -139,22 +139,22 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         private void dec_ap_reply(BuffRec r)
         {
-            afu.mDeltaAp *= (1f - r.context);
+            m_Soldier.aci *= (1f - r.value);
         }
 
         private void un_dec_ap_reply(BuffRec r)
         {
-            afu.mDeltaAp /= (1f - r.context);
+            m_Soldier.aci /= (1f - r.value);
         }
 
         private void inc_move_velocity(BuffRec r)
         {
-            afu.mMoveVelocity *= (1f + r.context);
+            m_Soldier.mMoveVelocity *= (1f + r.value);
         }
 
         private void un_inc_move_velocity(BuffRec r)
         {
-            afu.mMoveVelocity /= (1f + r.context);
+            m_Soldier.mMoveVelocity /= (1f + r.value);
         }
 
         /// <summary>
@@ -163,12 +163,12 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         private void dec_move_velocity(BuffRec r)
         {
-            afu.mMoveVelocity *= (1f - r.context);
+            m_Soldier.mMoveVelocity *= (1f - r.value);
         }
 
         private void un_dec_move_velocity(BuffRec r)
         {
-            afu.mMoveVelocity /= (1f - r.context);
+            m_Soldier.mMoveVelocity /= (1f - r.value);
         }
 
         /// <summary>
@@ -188,12 +188,12 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             // Ids of 41 and above are dropped here, before afv[id] could index past the buff
             // table.
-            if (!Soldier.CheckActiveAndDieStatus(afu) || id >= 41)
+            if (!Soldier.CheckActiveAndDieStatus(m_Soldier) || id >= 41)
             {
                 return;
             }
 
-            Buff b = afv[id];
+            Buff b = m_Buffs[id];
 
             // The immunity check runs before context is normalized, so an immune debuff is
             // rejected without touching the value.
@@ -201,7 +201,7 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 // Slot 40 of the buff table is cast to ImmuneDebuff, so that slot must always hold
                 // that type.
-                ImmuneDebuff imDebuff = (ImmuneDebuff)afv[40];
+                ImmuneDebuff imDebuff = (ImmuneDebuff)m_Buffs[40];
                 if (imDebuff.IsImmune(id))
                 {
                     return;
@@ -219,7 +219,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 case 28:
                 case 29:
                     {
-                        context *= who.mStaticProp.atk * 0.001f;
+                        context *= who.initialFightData.atk * 0.001f;
                         break;
                     }
                 default:
@@ -242,26 +242,26 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         public void ClearNew()
         {
-            for (int i = afv.Length - 1; i >= 0; --i)
+            for (int i = m_Buffs.Length - 1; i >= 0; --i)
             {
-                afv[i].EndAll();
+                m_Buffs[i].EndAll();
             }
-            afw.StopAll();
+            m_BuffFx.StopAll();
         }
 
         public Buff GetBuff(int id)
         {
-            return afv[id];
+            return m_Buffs[id];
         }
 
         public void play_buff_fx(int bid)
         {
-            afw.Play(bid);
+            m_BuffFx.Play(bid);
         }
 
         public void stop_buff_fx(int bid)
         {
-            afw.Stop(bid);
+            m_BuffFx.Stop(bid);
         }
 
         /// <summary>
@@ -269,11 +269,11 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         public void Release()
         {
-            for (int i = afv.Length - 1; i >= 0; --i)
+            for (int i = m_Buffs.Length - 1; i >= 0; --i)
             {
-                if (afv[i].IsDebuff)
+                if (m_Buffs[i].IsDebuff)
                 {
-                    afv[i].Release();
+                    m_Buffs[i].Release();
                 }
             }
         }
@@ -461,7 +461,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
         public void PlayHitCameraShake()
         {
-            Soldier.DispatchShake(mSoldier.mEventDispatcher, mHitCameraShake, mHitCameraShakePercent);
+            Soldier.DispatchShake(mSoldier.sound, mHitCameraShake, mHitCameraShakePercent);
         }
 
         private ISkillCollider createColider(string resName)
@@ -505,7 +505,7 @@ public sealed partial class Soldier : AnimationBehaviour
                     {
                         if (mSkillData.debuffs[i + 2] < 0)
                         {
-                            v.mBuffs.AddBuff(d, mSoldier, this, mSkillData.debuffs[i + 1], mSkillData.debuffs[i + 2]);
+                            v.buffs.AddBuff(d, mSoldier, this, mSkillData.debuffs[i + 1], mSkillData.debuffs[i + 2]);
                         }
                     }
                 }
@@ -667,7 +667,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
             // Only the owner's default skill subscribes to messages 132 and 133. Release checks
             // the same condition before unsubscribing, so DefaultSkill must not change in between.
-            if (mSoldier.mSkillSet.DefaultSkill == this)
+            if (mSoldier.skillManager.Active == this)
             {
                 MsgCenterT<int>.instance.Subscribe(132, NormalBuffReleased);
                 MsgCenterT<int>.instance.Subscribe(133, HandleSoldierDiePersistBuff);
@@ -686,7 +686,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 MsgCenterT<int>.instance.Unsubscribe(114, AbilitySkill);
             }
 
-            if (mSoldier.mSkillSet.DefaultSkill == this)
+            if (mSoldier.skillManager.Active == this)
             {
                 MsgCenterT<int>.instance.Unsubscribe(132, NormalBuffReleased);
                 MsgCenterT<int>.instance.Unsubscribe(133, HandleSoldierDiePersistBuff);
@@ -736,8 +736,8 @@ public sealed partial class Soldier : AnimationBehaviour
                 return true;
             }
 
-            return mSoldier.position.y - mSkillData.effectDist < v.position.y
-                && v.position.y < mSoldier.position.y + mSkillData.effectDist;
+            return mSoldier.pos.y - mSkillData.effectDist < v.pos.y
+                && v.pos.y < mSoldier.pos.y + mSkillData.effectDist;
         }
 
         /// <summary>
@@ -751,16 +751,16 @@ public sealed partial class Soldier : AnimationBehaviour
                 return true;
             }
 
-            float pos = mSoldier.position.y;
+            float pos = mSoldier.pos.y;
             float bottom = pos - mSkillData.effectDist;
             float up = pos + mSkillData.effectDist;
-            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.campType);
+            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.Camp);
 
             for (int i = enemy.Count - 1; i >= 0; --i)
             {
-                if (bottom < enemy[i].position.y)
+                if (bottom < enemy[i].pos.y)
                 {
-                    if (enemy[i].position.y < up)
+                    if (enemy[i].pos.y < up)
                     {
                         return true;
                     }
@@ -825,7 +825,7 @@ public sealed partial class Soldier : AnimationBehaviour
                             // Type 6 uses max life * triggerVal% / current life. For example, 1000
                             // * 50 * 0.01 / 400 = 1.25, so it fires once life falls to 500 or
                             // below. It fires only once, because bUseActionTrigger latches.
-                            res = mSoldier.mStaticProp.life * mSkillData.triggerVal * 0.01f / mSoldier.mAble.life;
+                            res = mSoldier.initialFightData.life * mSkillData.triggerVal * 0.01f / mSoldier.fightData.life;
                             if (res >= 1f)
                             {
                                 bUseActionTrigger = true;
@@ -837,7 +837,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 case 7:
                     {
                         // Type 7 compares the running frame count against ReadyTimePercent.
-                        if (mSoldier.FrameCountAfterRunning > ReadyTimePercent)
+                        if (mSoldier.stepElapData > ReadyTimePercent)
                         {
                             res = 1f;
                         }
@@ -867,7 +867,7 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         private Vector2 CollectAreas(int scopeType)
         {
-            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.campType);
+            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.Camp);
             Vector2 pos = Vector2.zero;
             switch (scopeType)
             {
@@ -878,11 +878,11 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (Soldier.CheckActiveAndDieStatus(enemy[i]))
                             {
-                                float dy = Mathf.Abs(enemy[i].position.y - mSoldier.position.y);
+                                float dy = Mathf.Abs(enemy[i].pos.y - mSoldier.pos.y);
                                 if (dy <= mSkillData.effectDist)
                                 {
                                     ++cnt;
-                                    pos += enemy[i].position;
+                                    pos += enemy[i].pos;
                                 }
                             }
                         }
@@ -900,15 +900,15 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (InScreen(enemy[i]))
                             {
-                                if (enemy[i].position.y >= mSoldier.position.y)
+                                if (enemy[i].pos.y >= mSoldier.pos.y)
                                 {
                                     ++front_cnt;
-                                    front_pos += enemy[i].position;
+                                    front_pos += enemy[i].pos;
                                 }
                                 else
                                 {
                                     ++back_cnt;
-                                    back_pos += enemy[i].position;
+                                    back_pos += enemy[i].pos;
                                 }
                             }
                         }
@@ -933,7 +933,7 @@ public sealed partial class Soldier : AnimationBehaviour
             for (int i = enemy.Count - 1; i >= 0; --i)
             {
                 // Squared distance is enough for comparing distances.
-                float dist = (enemy[i].position - mSoldier.position).sqrMagnitude;
+                float dist = (enemy[i].pos - mSoldier.pos).sqrMagnitude;
                 if (dist < targetDist)
                 {
                     targetDist = dist;
@@ -946,7 +946,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
         private Soldier SearchLockTarget2(Soldier highestLock)
         {
-            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.campType);
+            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.Camp);
             Soldier targetOrFalse = null;
             switch (mSkillData.lockType)
             {
@@ -957,7 +957,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         for (int i = enemy.Count - 1; i >= 0; --i)
                         {
                             // A zero max life makes this ratio infinite or NaN.
-                            float lifePercent = (float)(enemy[i].mAble.life) / enemy[i].mStaticProp.life;
+                            float lifePercent = (float)(enemy[i].fightData.life) / enemy[i].initialFightData.life;
                             if (lifePercent < minLifePercent)
                             {
                                 minLifePercent = lifePercent;
@@ -976,7 +976,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (enemy[i].AmIOnFront)
                             {
-                                float dist = (enemy[i].position - mSoldier.position).sqrMagnitude;
+                                float dist = (enemy[i].pos - mSoldier.pos).sqrMagnitude;
                                 if (dist < targetDist)
                                 {
                                     targetDist = dist;
@@ -1047,9 +1047,9 @@ public sealed partial class Soldier : AnimationBehaviour
             while (time > 0)
             {
                 yield return new WaitForFixedUpdate();
-                if (!LocalUtils.Utils.IsNan(mSoldier.animSpeed))
+                if (!LocalUtils.Utils.IsNan(mSoldier.AtkSpeed))
                 {
-                    time -= bScaleFlight ? mSoldier.animSpeed : 1;
+                    time -= bScaleFlight ? mSoldier.AtkSpeed : 1;
                 }
             }
 
@@ -1097,7 +1097,7 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             // Each target entry in enbuffs is laid out as target type, buff id, context and
             // duration in milliseconds. The * 0.001 converts the duration to seconds.
-            t.mBuffs.AddBuff(s_skill.mSkillData.enbuffs[id + 1], s_t, s_skill,
+            t.buffs.AddBuff(s_skill.mSkillData.enbuffs[id + 1], s_t, s_skill,
                 s_skill.mSkillData.enbuffs[id + 2], s_skill.mSkillData.enbuffs[id + 3] * 0.001f);
             s_skill.sendBuffFyi(t);
         }
@@ -1122,7 +1122,7 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         private void HandleBuffTarget(Action<Soldier, Skill, int, Soldier> onTarget, bool stateFunc = false)
         {
-            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetSelfFormat(mSoldier.campType);
+            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetSelfFormat(mSoldier.Camp);
 
             int c = mSkillData.enbuffs.Count;
             bool skipNotCurrentStage = stateFunc && mSkillData.IsMultiStage;
@@ -1305,7 +1305,7 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 // Direction 0 is left and 1 is right. Any other value is derived from where the
                 // target lies relative to the owner.
-                direction = targetPos.x < mSoldier.mCachedTrans.localPosition.x_2d().x ? 0 : 1;
+                direction = targetPos.x < mSoldier.transform.localPosition.x_2d().x ? 0 : 1;
             }
             Transform mTransUsed;
             UnityEngine.Vector2 speedDelta;
@@ -1316,7 +1316,7 @@ public sealed partial class Soldier : AnimationBehaviour
             // transform is moved.
             if (target == null)
             {
-                mTransUsed = mSoldier.mCachedTrans;
+                mTransUsed = mSoldier.transform;
                 posDelta = UnityEngine.Vector2.zero;
                 speedDelta = UnityEngine.Vector2.zero;
                 curTriggerFunc = mSoldier.PlayFlyBuffSkillFyi;
@@ -1324,10 +1324,10 @@ public sealed partial class Soldier : AnimationBehaviour
             }
             else
             {
-                mTransUsed = target.mCachedTrans;
+                mTransUsed = target.transform;
                 curTriggerFunc = target.PlayDebuffSkillFyi;
                 tarPosDelta = targetPos + target.offset;
-                speedDelta = tarPosDelta - mSoldier.mCachedTrans.localPosition.x_2d();
+                speedDelta = tarPosDelta - mSoldier.transform.localPosition.x_2d();
                 speedDelta.Normalize();
             }
 
@@ -1442,7 +1442,7 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 // update shader uv time
                 (new LocalUtils.TimeScroll(mList, s => accumTime + s * v_uv_speed,
-                    () => mSoldier.animSpeed == 0f ? activeIntensity : (activeIntensity * mSoldier.animSpeed))).stamp();
+                    () => mSoldier.AtkSpeed == 0f ? activeIntensity : (activeIntensity * mSoldier.AtkSpeed))).stamp();
             }, checker, () =>
             {
             }, true);
@@ -1465,7 +1465,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[0]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[0], mSoldier.mRoot,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[0], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1475,7 +1475,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[1]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[1], mSoldier.mRoot,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[1], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1485,7 +1485,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[2]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[2], mSoldier.mRoot,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[2], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1495,7 +1495,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[3]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[3], mSoldier.mRoot,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[3], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1509,11 +1509,11 @@ public sealed partial class Soldier : AnimationBehaviour
                 // end.
                 if (mSkillData.triggerType == 5)
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.mRoot, null, null);
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.transform, null, null);
                 }
                 else
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.mRoot, QueryToDieIn, null);
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.transform, QueryToDieIn, null);
                 }
             }
 
@@ -1529,23 +1529,23 @@ public sealed partial class Soldier : AnimationBehaviour
 
             if (!string.IsNullOrEmpty(mSkActionBodyFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionBodyFxName, mSoldier.mBodyParent,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionBodyFxName, mSoldier.bodyBone,
                     QueryToDieIn, null);
             }
 
             if (!string.IsNullOrEmpty(mSkActionLFootFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionLFootFxName, mSoldier.mFootLParent,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionLFootFxName, mSoldier.footL,
                     QueryToDieIn, null);
             }
 
             if (!string.IsNullOrEmpty(mSkActionRFootFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionRFootFxName, mSoldier.mFootRParent,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionRFootFxName, mSoldier.footR,
                     QueryToDieIn, null);
             }
 
-            Soldier.DispatchShake(mSoldier.mEventDispatcher, mSkActionCameraShake, mSkActionCameraShakePercent);
+            Soldier.DispatchShake(mSoldier.sound, mSkActionCameraShake, mSkActionCameraShakePercent);
         }
 
         private void playEffectsForLauched(float userPassiveFunc)
@@ -1557,17 +1557,17 @@ public sealed partial class Soldier : AnimationBehaviour
 
             if (!string.IsNullOrEmpty(mFxBodyPrefabName))
             {
-                flat_to_target(mFxBodyPrefabName, mSoldier.mBodyParent, userPassiveFunc, true);
+                flat_to_target(mFxBodyPrefabName, mSoldier.bodyBone, userPassiveFunc, true);
             }
 
             if (!string.IsNullOrEmpty(mFxLFootPrefabName))
             {
-                flat_to_target(mFxLFootPrefabName, mSoldier.mFootLParent, userPassiveFunc, true);
+                flat_to_target(mFxLFootPrefabName, mSoldier.footL, userPassiveFunc, true);
             }
 
             if (!string.IsNullOrEmpty(mFxRFootPrefabName))
             {
-                flat_to_target(mFxRFootPrefabName, mSoldier.mFootRParent, userPassiveFunc, true);
+                flat_to_target(mFxRFootPrefabName, mSoldier.footR, userPassiveFunc, true);
             }
         }
 
@@ -1588,22 +1588,22 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 if (!string.IsNullOrEmpty(mHitBodyFxPrefabName))
                 {
-                    flat_to_target(mHitBodyFxPrefabName, mSoldier.mCachedTrans, userHitReactionCameraShakeFX, false);
+                    flat_to_target(mHitBodyFxPrefabName, mSoldier.transform, userHitReactionCameraShakeFX, false);
                 }
 
                 if (!string.IsNullOrEmpty(mHitBodyFxPrefabName))
                 {
-                    flat_to_target(mHitBodyFxPrefabName, mSoldier.mBodyParent, userHitReactionCameraShakeFX, false);
+                    flat_to_target(mHitBodyFxPrefabName, mSoldier.bodyBone, userHitReactionCameraShakeFX, false);
                 }
 
                 if (!string.IsNullOrEmpty(mFootFxPrefabName))
                 {
-                    flat_to_target(mFootFxPrefabName, mSoldier.mFootLParent, userHitReactionCameraShakeFX, false);
+                    flat_to_target(mFootFxPrefabName, mSoldier.footL, userHitReactionCameraShakeFX, false);
                 }
 
                 if (!string.IsNullOrEmpty(mFootFxPrefabName))
                 {
-                    flat_to_target(mFootFxPrefabName, mSoldier.mFootRParent, userHitReactionCameraShakeFX, false);
+                    flat_to_target(mFootFxPrefabName, mSoldier.footR, userHitReactionCameraShakeFX, false);
                 }
             }
         }
@@ -1622,19 +1622,19 @@ public sealed partial class Soldier : AnimationBehaviour
 
                 if (!string.IsNullOrEmpty(mFxBodyPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxBodyPrefabName, mSoldier.mBodyParent,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxBodyPrefabName, mSoldier.bodyBone,
                         QueryToDieIn, null);
                 }
 
                 if (!string.IsNullOrEmpty(mFxLFootPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxLFootPrefabName, mSoldier.mFootLParent,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxLFootPrefabName, mSoldier.footL,
                         QueryToDieIn, null);
                 }
 
                 if (!string.IsNullOrEmpty(mFxRFootPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxRFootPrefabName, mSoldier.mFootRParent,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxRFootPrefabName, mSoldier.footR,
                         QueryToDieIn, null);
                 }
             }
@@ -1650,11 +1650,11 @@ public sealed partial class Soldier : AnimationBehaviour
             // World fly binders shake the camera without the percent from the table.
             if (mIsWorldFlyBinder)
             {
-                Soldier.DispatchShake(mSoldier.mEventDispatcher, mLaunchCameraShake);
+                Soldier.DispatchShake(mSoldier.sound, mLaunchCameraShake);
             }
             else
             {
-                Soldier.DispatchShake(mSoldier.mEventDispatcher, mLaunchCameraShake, mLaunchCameraShakePercent);
+                Soldier.DispatchShake(mSoldier.sound, mLaunchCameraShake, mLaunchCameraShakePercent);
             }
             mSoldier.mSkillDbg_triggerBreakSkill1.Launch();
         }
@@ -1666,12 +1666,12 @@ public sealed partial class Soldier : AnimationBehaviour
         private void resizeWorldPos(Vector2 left, Vector2 right)
         {
             mBoxScope.SetPivot(left, right);
-            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.campType);
+            List<Soldier> enemy = SingletonBehaviour<LevelBehaviour>.instance.GetEnemyFormat(mSoldier.Camp);
 
             mBoxScopeTargets.Clear();
             for (int i = 0; i < enemy.Count; ++i)
             {
-                if (mBoxScope.IsCircleInterBox(enemy[i].position, enemy[i].mColider.radius))
+                if (mBoxScope.IsCircleInterBox(enemy[i].pos, enemy[i].character.radius))
                 {
                     mBoxScopeTargets.Add(enemy[i]);
                 }

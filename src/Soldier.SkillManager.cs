@@ -70,7 +70,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 						break;
 				}
-				skills.Add(new Soldier.Skill(soldier, soldier.equipments, skillDatas[i], skills.Count));
+				skills.Add(new Soldier.Skill(soldier, soldier.myWarriorName, skillDatas[i], skills.Count));
 			}
 			// SetMainSkill runs after the list is filled, because it checks the type of skills[A];
 			// an index outside the list is stored without any check.
@@ -302,7 +302,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					else if (skills[i].TriggerType == 3)
 					{
 						tmpc++;
-						tmpt += skills[i].TriggerType * soldier.Level;
+						tmpt += skills[i].TriggerType * soldier.Star;
 					}
 				}
 				tmpa += ta;
@@ -408,13 +408,13 @@ public sealed partial class Soldier : AnimationBehaviour
 					// the effect is released once the flight stops.
 					bky = true;
 					B = UnityEngine.Time.time;
-					bkz = this.blp.afy.acz.position;
+					bkz = this.blp.mSoldier.swordBone.position;
 					// A lock-free box flies along the direction given by F; any other flight aims
 					// at blb on the ground plane.
-					if (this.blp.afx.lockType == 1)
+					if (this.blp.mSkillData.lockType == 1)
 					{
-						LocalUtils.Utils.Assert(this.blp.afx.scopeType == 7, "only fly box can be lock-free.");
-						bla = new Vector3(this.blp.afy.acl.F.x, 0f, this.blp.afy.acl.F.y);
+						LocalUtils.Utils.Assert(this.blp.mSkillData.scopeType == 7, "only fly box can be lock-free.");
+						bla = new Vector3(this.blp.mSoldier.steer.F.x, 0f, this.blp.mSoldier.steer.F.y);
 					}
 					else
 					{
@@ -422,15 +422,15 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					// The spawn callback attaches a FlyBinder to box effects and points the effect
 					// along the flight direction.
-					this.bld = SingletonBehaviour<FXManager>.instance.A(this.blp.agv, this.blp.afy.acz.position, delegate (UnityEngine.GameObject A, List<UnityEngine.ParticleSystem> B)
+					this.bld = SingletonBehaviour<FXManager>.instance.A(this.blp.mBodyMeshMatName, this.blp.mSoldier.swordBone.position, delegate (UnityEngine.GameObject A, List<UnityEngine.ParticleSystem> B)
 					{
-						if (this.blp.afx.scopeType == 7)//box
+						if (this.blp.mSkillData.scopeType == 7)//box
 						{
-							this.blp.ahe = FlyBinder.Decorate(A);
-							this.blp.ahe.SetOwner(this.blp.afy);
-							this.blp.ahe.IsEnabled = true;
-							this.blp.ahe.skill = this.blp;
-							this.blp.ahe.round = this.blc;
+							this.blp.mFlyBinder = FlyBinder.Decorate(A);
+							this.blp.mFlyBinder.SetOwner(this.blp.mSoldier);
+							this.blp.mFlyBinder.IsEnabled = true;
+							this.blp.mFlyBinder.skill = this.blp;
+							this.blp.mFlyBinder.round = this.blc;
 						}
 						A.transform.rotation = Quaternion.LookRotation(this.bla);
 					}, delegate
@@ -439,16 +439,16 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							return true;
 						}
-						if (this.blp.afx.scopeType == 7)//box
+						if (this.blp.mSkillData.scopeType == 7)//box
 						{
-							return this.blp.ahe == null || !this.blp.ahe.enabled;
+							return this.blp.mFlyBinder == null || !this.blp.mFlyBinder.enabled;
 						}
 						return false;
 					}, (Action)null, false);
 
 					// Scope 1 flies to one target, scopes 2 and 6 fly to a point, scope 7 (box)
 					// just moves forward, and any other scope ends at once.
-					switch (this.blp.afx.scopeType)
+					switch (this.blp.mSkillData.scopeType)
 					{
 						case 1:
 							state = 3u;
@@ -510,10 +510,10 @@ public sealed partial class Soldier : AnimationBehaviour
 							// step of the arrival point; otherwise it misses.
 							if (Soldier.C(blg))
 							{
-								this.G = (this.blg.acd - this.blf).sqrMagnitude;
+								this.G = (this.blg.myPosition - this.blf).sqrMagnitude;
 								if (this.G < this.E)
 								{
-									this.blp.A(this.blp.afx.scopeType, this.blg, 0f, true);
+									this.blp.A(this.blp.mSkillData.scopeType, this.blg, 0f, true);
 								}
 							}
 							break;
@@ -544,13 +544,13 @@ public sealed partial class Soldier : AnimationBehaviour
 						{//arrive
 							// Scope 6 first sets up its area from the arrival point and the flight
 							// heading, then applies the point effect.
-							if (this.blp.afx.scopeType == 6)
+							if (this.blp.mSkillData.scopeType == 6)
 							{
 								this.blj = this.bld.transform.rotation * UnityEngine.Vector3.forward;
 								this.blp.J(blb, new Vector2(blj.x, blj.z));
 								this.blp.A((Vector3)blb);
 							}
-							this.blp.A(this.blp.afx.scopeType, (Soldier)null, 0f, true);
+							this.blp.A(this.blp.mSkillData.scopeType, (Soldier)null, 0f, true);
 							break;
 						}
 						else
@@ -724,26 +724,26 @@ public sealed partial class Soldier : AnimationBehaviour
 				switch (state)
 				{
 					case 0u:
-						this.bms.afy.aer = 0f;
-						this.blt = bms.afy.animation.cullingType;
-						this.blu = this.bms.afy.adt.Active;
+						this.bms.mSoldier.stepElapData = 0f;
+						this.blt = bms.mSoldier.animation.cullingType;
+						this.blu = this.bms.mSoldier.skillManager.Active;
 
 						// agb counts the outstanding parts of the cast: it starts at 2, each
 						// finished part takes one off, and state 4 waits while it is above 1.
-						bms.agb = 2;
+						bms.mDelaySkillFramesCount = 2;
 						// A soldier for whom D is already set is marked as interrupted and goes
 						// straight to cleanup.
-						if (this.bms.afy.Controlled)
+						if (this.bms.mSoldier.Controlled)
 						{
-							this.bms.ahp = true;
+							this.bms.mReadyDeactive = true;
 							state = 7u;
 						}
 						else
 						{
-							this.bms.ahp = false;
+							this.bms.mReadyDeactive = false;
 							if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode != LevelBehaviour.Mode.PVP)
 							{
-								this.bms.aga = 0f;
+								this.bms.mTriggerTimePercent = 0f;
 							}
 							state = 1u;
 						}
@@ -763,7 +763,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					// Waits frame by frame while another cast holds adu, so casts on one soldier
 					// never overlap.
-					if (this.bms.afy.adu)
+					if (this.bms.mSoldier.isOutMeleeFrame)
 					{
 						this.bmp = null;
 						this.bmo = 1;
@@ -771,24 +771,24 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					// Animation is forced on while casting; the saved culling type is put back at
 					// the end.
-					this.bms.afy.animation.cullingType = UnityEngine.AnimationCullingType.AlwaysAnimate;
-					this.bms.afy.adu = true;
-					this.bms.afy.aei = UnityEngine.Time.time;
-					this.bms.afz = UnityEngine.Time.time;
+					this.bms.mSoldier.animation.cullingType = UnityEngine.AnimationCullingType.AlwaysAnimate;
+					this.bms.mSoldier.isOutMeleeFrame = true;
+					this.bms.mSoldier.floatingTimer = UnityEngine.Time.time;
+					this.bms.mCooldownTime = UnityEngine.Time.time;
 					if (this.blv.Length > 0)
 					{
 						this.blw = (Soldier)this.blv[0];
 						// Extra arguments (animation index and weapon frame) are used only when
 						// agc has not been set yet.
-						if (this.bms.agc < 0)
+						if (this.bms.hitActionFramesCount < 0)
 						{
 							if (this.blv.Length > 1)
 							{
-								this.bms.agc = (int)this.blv[1];
+								this.bms.hitActionFramesCount = (int)this.blv[1];
 							}
 							if (this.blv.Length > 2)
 							{
-								this.bms.ahg = this.bms.afy.aca[(int)this.blv[2]];
+								this.bms.mSkillAutoTriggerTest = this.bms.mSoldier.meleeTestFrameArray[(int)this.blv[2]];
 							}
 						}
 					}
@@ -797,11 +797,11 @@ public sealed partial class Soldier : AnimationBehaviour
 						this.blw = null;
 					}
 
-					if (this.bms.afx.TargetEnemy)
+					if (this.bms.mSkillData.TargetEnemy)
 					{
-						if (this.bms.afx.lockType == 5 || this.bms.afx.lockType == 8)
+						if (this.bms.mSkillData.lockType == 5 || this.bms.mSkillData.lockType == 8)
 						{//没有敌人也要转向
-							this.bms.aht = this.bms.A(this.bms.afx.lockType);
+							this.bms.mTargetPos = this.bms.A(this.bms.mSkillData.lockType);
 							this.blx = null;
 						}
 						else
@@ -809,38 +809,38 @@ public sealed partial class Soldier : AnimationBehaviour
 							this.blx = this.bms.ebk(this.blw);
 							if (this.blx != null)
 							{
-								this.bms.aht = this.blx.acd;
+								this.bms.mTargetPos = this.blx.myPosition;
 							}
 							else
 							{
 								// MaxValue marks "no target point"; later code checks x against it
 								// before turning or placing effects.
-								this.bms.aht = new Vector2(float.MaxValue, float.MaxValue);
+								this.bms.mTargetPos = new Vector2(float.MaxValue, float.MaxValue);
 							}
 						}
-						if (this.bms.aht.x != float.MaxValue)
+						if (this.bms.mTargetPos.x != float.MaxValue)
 						{
-							this.bly = this.bms.aht - this.bms.afy.acd;
-							this.bms.afy.transform.rotation = Quaternion.LookRotation(new Vector3(this.bly.x, 0f, this.bly.y));
+							this.bly = this.bms.mTargetPos - this.bms.mSoldier.myPosition;
+							this.bms.mSoldier.transform.rotation = Quaternion.LookRotation(new Vector3(this.bly.x, 0f, this.bly.y));
 						}
 					}
 					else
 					{
-						this.bms.aht = Vector2.zero;
+						this.bms.mTargetPos = Vector2.zero;
 						this.blx = null;
 					}
 
-					this.blz = this.bms.afx.prepareSec;
+					this.blz = this.bms.mSkillData.prepareSec;
 
 					// Only the main (active) skill gets the wind-up sequence; other skills go
 					// straight to state 5.
 					if ((object)this.blu == this.bms)
 					{
-						SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.afy);
+						SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.mSoldier);
 						this.bma = this.bms.HasDamage;
-						this.bms.ahm = true;
-						this.bms.ahs?.Show(this.blx, this.bms.aht);
-						SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(this.bms.afy, LevelBehaviour.Highlight.Type.A);
+						this.bms.mVisible = true;
+						this.bms.mScopeHint?.Show(this.blx, this.bms.mTargetPos);
+						SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A(this.bms.mSoldier, LevelBehaviour.Highlight.Type.A);
 
 						if (this.bma)
 						{
@@ -848,18 +848,18 @@ public sealed partial class Soldier : AnimationBehaviour
 							this.bmb = UnityEngine.Time.timeScale < 1f;
 							SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.SlowOne();
 							MsgCenterT<int>.instance.Broadcast(132, this.bms);
-							SingletonBehaviour<BattleCamera>.instance.StartCloseup(this.bms.afy, this.blz);
+							SingletonBehaviour<BattleCamera>.instance.StartCloseup(this.bms.mSoldier, this.blz);
 							this.bmc = SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.Scale;
 							this.bms.A(this.bmc, this.bmb);
 
-							((AnimationBehaviour)this.bms.afy).A(this.bms.agd, delegate (UnityEngine.AnimationState A)
+							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, delegate (UnityEngine.AnimationState A)
 							{
 								// The wind-up animation runs at 1/scale so it keeps its real-time
 								// length during slow motion.
 								A.speed = 1f / this.bmc;
 							}, (UnityEngine.AnimationState A) =>
 							{
-								if (this.bms.ahm)
+								if (this.bms.mVisible)
 								{
 									return true;
 								}
@@ -872,7 +872,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						else
 						{
 							this.bms.A(1f, false);
-							((AnimationBehaviour)this.bms.afy).A(this.bms.agd, (Action<UnityEngine.AnimationState>)null, (UnityEngine.AnimationState A) => this.bms.ahm, (Action)null, false, 1f);
+							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, (Action<UnityEngine.AnimationState>)null, (UnityEngine.AnimationState A) => this.bms.mVisible, (Action)null, false, 1f);
 						}
 
 						this.bmd = false;
@@ -898,15 +898,15 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					// If the soldier becomes invalid or is interrupted, or the target cannot be
 					// reached, the wind-up ends and the cast is marked as cut short.
-					if (!Soldier.C(this.bms.afy))
+					if (!Soldier.C(this.bms.mSoldier))
 					{
-						((CoroutineBehaviour)this.bms.afy).B(6, new object[0]);
+						((CoroutineBehaviour)this.bms.mSoldier).B(6, new object[0]);
 						this.bmd = true;
 					}
-					else if (this.bms.afy.Controlled ||
-						(this.blx != null && !this.bms.afy.B(this.blx)))
+					else if (this.bms.mSoldier.Controlled ||
+						(this.blx != null && !this.bms.mSoldier.B(this.blx)))
 					{
-						this.bms.ahp = true;
+						this.bms.mReadyDeactive = true;
 						this.bmd = true;
 					}
 					else
@@ -915,7 +915,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						// motion. For side B it is scaled by timeScale, so side B's wind-up
 						// stretches in slow motion.
 						this.G = D - E;
-						if (this.bms.afy.acp == Soldier.CampType.B)
+						if (this.bms.mSoldier.myCamp == Soldier.CampType.B)
 						{
 							G = G * UnityEngine.Time.timeScale;
 						}
@@ -923,15 +923,15 @@ public sealed partial class Soldier : AnimationBehaviour
 						if (this.bme < this.blz)
 						{
 							E = D;
-							if (bms.afy.acp == Soldier.CampType.B)
+							if (bms.mSoldier.myCamp == Soldier.CampType.B)
 							{//放大 B方
 								if (this.bme < F)
 								{
-									this.bms.afy.transform.localScale = this.bms.afy.acf * LocalUtils.Animations.MyTween.Tween(LocalUtils.Animations.MyTween.TweenType.EaseOutCubic, 1f, 1.2f, this.bme / F);
+									this.bms.mSoldier.transform.localScale = this.bms.mSoldier.initialScale * LocalUtils.Animations.MyTween.Tween(LocalUtils.Animations.MyTween.TweenType.EaseOutCubic, 1f, 1.2f, this.bme / F);
 								}
 								else
 								{
-									this.bms.afy.transform.localScale = this.bms.afy.acf * LocalUtils.Animations.MyTween.Tween(LocalUtils.Animations.MyTween.TweenType.Linear, 1.2f, 1f, (this.bme - F) / (this.blz - F));
+									this.bms.mSoldier.transform.localScale = this.bms.mSoldier.initialScale * LocalUtils.Animations.MyTween.Tween(LocalUtils.Animations.MyTween.TweenType.Linear, 1.2f, 1f, (this.bme - F) / (this.blz - F));
 								}
 							}
 
@@ -942,13 +942,13 @@ public sealed partial class Soldier : AnimationBehaviour
 							{
 								if (!SingletonBehaviour<LevelBehaviour>.instance.InterruptTutored)
 								{
-									if (this.bms.afy.M)
+									if (this.bms.mSoldier.myIsMainBossRole)
 									{
-										if (this.bms.afy.name == "wujiang_zhangjiao" && this.bme > 0.3f)
+										if (this.bms.mSoldier.name == "wujiang_zhangjiao" && this.bme > 0.3f)
 										{
 											SingletonBehaviour<LevelBehaviour>.instance.TutorialInterrupt = true;
 											SingletonBehaviour<LevelBehaviour>.instance.InterruptTutored = true;
-											this.bmg = SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.afy.acp);
+											this.bmg = SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.mSoldier.myCamp);
 											this.bmh = this.bmg.GetEnumerator();
 											try
 											{
@@ -957,7 +957,7 @@ public sealed partial class Soldier : AnimationBehaviour
 													this.bmi = this.bmh.Current;
 													if (this.bmi.name == "wujiang_sunshangxiang")
 													{
-														this.bmi.adt.Active.ChangeHighlightIntensity(300f);
+														this.bmi.skillManager.Active.ChangeHighlightIntensity(300f);
 														break;
 													}
 												}
@@ -978,13 +978,13 @@ public sealed partial class Soldier : AnimationBehaviour
 
 					// The wind-up always ends here: scale is restored, the camera close-up and
 					// slow motion are released if they were started, and the highlight is cleared.
-					this.bms.afy.transform.localScale = this.bms.afy.acf;
-					this.bms.ahm = false;
-					this.bms.ahs?.Hide();
+					this.bms.mSoldier.transform.localScale = this.bms.mSoldier.initialScale;
+					this.bms.mVisible = false;
+					this.bms.mScopeHint?.Hide();
 					if (this.bma)
 					{
 						SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.StopOne();
-						SingletonBehaviour<BattleCamera>.instance.A(this.bms.afy);
+						SingletonBehaviour<BattleCamera>.instance.A(this.bms.mSoldier);
 					}
 					SingletonBehaviour<LevelBehaviour>.instance.MyHighlight.A();
 					state = this.bmd ? 7u : 5u;
@@ -993,7 +993,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				if (state == 5u)
 				{
 					//prepareAnimKey动画结束，prepareSec计时结束
-					this.bms.aho = this.bms.afx.breakableAfterPrepare;
+					this.bms.mFirstPlay = this.bms.mSkillData.breakableAfterPrepare;
 					// B(target) decides whether to wait in state 3 before firing.
 					state = this.bms.B(this.blx) ? 3u : 6u;
 				}
@@ -1013,28 +1013,28 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					// A delayed part gets its own coroutine, which holds an agb count for as long
 					// as it runs.
-					if (this.bms.ahu > 0f)
+					if (this.bms.mBootTime > 0f)
 					{
-						this.bms.afy.StartCoroutine(this.bms.B(this.bms.ahu));
+						this.bms.mSoldier.StartCoroutine(this.bms.B(this.bms.mBootTime));
 					}
-					if (this.bms.afx.scopeType == 4)
+					if (this.bms.mSkillData.scopeType == 4)
 					{
 						// Scope 4 requires weapon frame data; ebh is called when it is missing,
 						// and Clear is still called on ahg right after.
-						if (this.bms.ahg == null)
+						if (this.bms.mSkillAutoTriggerTest == null)
 						{
 							this.bms.ebh("no weaponFrame Data find. check job.xlsx.");
 						}
-						this.bms.ahg.Clear();
-						if (this.bms.afy.acw != null)
+						this.bms.mSkillAutoTriggerTest.Clear();
+						if (this.bms.mSoldier.leftWpnBinder != null)
 						{
-							this.bms.afy.acw.skill = this.bms;
+							this.bms.mSoldier.leftWpnBinder.skill = this.bms;
 						}
-						if (this.bms.afy.acx != null)
+						if (this.bms.mSoldier.rightWpnBinder != null)
 						{
-							this.bms.afy.acx.skill = this.bms;
+							this.bms.mSoldier.rightWpnBinder.skill = this.bms;
 						}
-						((AnimationBehaviour)this.bms.afy).A(this.bms.agc, (Action<UnityEngine.AnimationState>)null, delegate (UnityEngine.AnimationState A)
+						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, delegate (UnityEngine.AnimationState A)
 						{
 							if (!this.bms.C())
 							{
@@ -1042,39 +1042,39 @@ public sealed partial class Soldier : AnimationBehaviour
 							}
 							// Weapon colliders turn on at the first enabled frame window and turn
 							// off at the first disabled one.
-							switch (this.bms.ahg.Test(A.time, true))
+							switch (this.bms.mSkillAutoTriggerTest.Test(A.time, true))
 							{
 								case LocalUtils.FrameTest.Type.FirstEnable:
-									this.bms.afy.A(true);
-									this.bms.afy.B(false);
+									this.bms.mSoldier.A(true);
+									this.bms.mSoldier.B(false);
 									break;
 								case LocalUtils.FrameTest.Type.FirstDisable:
-									this.bms.afy.A(false);
+									this.bms.mSoldier.A(false);
 									break;
 							}
 							return true;
 						}, delegate
 						{
 							//disable all wpn collider
-							this.bms.afy.A(false);
+							this.bms.mSoldier.A(false);
 
-							if (this.bms.afy.acw != null)
+							if (this.bms.mSoldier.leftWpnBinder != null)
 							{
-								this.bms.afy.acw.skill = null;
+								this.bms.mSoldier.leftWpnBinder.skill = null;
 							}
-							if (this.bms.afy.acx != null)
+							if (this.bms.mSoldier.rightWpnBinder != null)
 							{
-								this.bms.afy.acx.skill = null;
+								this.bms.mSoldier.rightWpnBinder.skill = null;
 							}
 							// The melee animation's end callback turns all weapon colliders off,
 							// unlinks the skill from the weapons, and releases this part's agb
 							// count.
-							this.bms.agb--;
-						}, false, this.bms.afy.AtkSpeed);//ATTACK!!!
+							this.bms.mDelaySkillFramesCount--;
+						}, false, this.bms.mSoldier.AtkSpeed);//ATTACK!!!
 					}
-					else if (this.bms.agc >= 0)
+					else if (this.bms.hitActionFramesCount >= 0)
 					{
-						((AnimationBehaviour)this.bms.afy).A(this.bms.agc, (Action<UnityEngine.AnimationState>)null, new Func<UnityEngine.AnimationState, bool>(this.bms.A), delegate
+						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, new Func<UnityEngine.AnimationState, bool>(this.bms.A), delegate
 						{
 							this.bms.G();
 						}, true, 1f);//ATTACK!!!
@@ -1083,69 +1083,69 @@ public sealed partial class Soldier : AnimationBehaviour
 					{
 						// With no attack animation, the animation's share of agb is released right
 						// away.
-						this.bms.agb--;
+						this.bms.mDelaySkillFramesCount--;
 					}
 
 					this.bms.I();
-					if (this.bms.afx.IsFlySkill)
+					if (this.bms.mSkillData.IsFlySkill)
 					{
-						if (this.bms.afx.flyInfo.Count == 0)
+						if (this.bms.mSkillData.flyInfo.Count == 0)
 						{
-							this.bms.afy.B(false);
-							UnityEngine.Coroutine flyToTarget = this.bms.afy.StartCoroutine(this.bms.A(this.blx, this.bms.aht, this.bms.afx.flyStart, this.bms.afx.flySpeed, this.bms.afy.aej));
+							this.bms.mSoldier.B(false);
+							UnityEngine.Coroutine flyToTarget = this.bms.mSoldier.StartCoroutine(this.bms.A(this.blx, this.bms.mTargetPos, this.bms.mSkillData.flyStart, this.bms.mSkillData.flySpeed, this.bms.mSoldier.deathSeq));
 						}
 						else
 						{
-							this.bmj = this.bms.afx.flyInfo.Count;
-							this.bms.ahv = 0;
+							this.bmj = this.bms.mSkillData.flyInfo.Count;
+							this.bms.mStage = 0;
 							this.bmk = 0;
 							// flyInfo holds pairs of (start, speed), so the loop steps by 2; an
 							// odd count would read past the end of the list.
 							while (this.bmk < this.bmj)
 							{
-								this.bms.afy.B(false);
+								this.bms.mSoldier.B(false);
 								this.bms.K();
-								UnityEngine.Coroutine flyToTarget = this.bms.afy.StartCoroutine(this.bms.A(this.blx, this.bms.aht, this.bms.afx.flyInfo[this.bmk], this.bms.afx.flyInfo[this.bmk + 1], this.bms.afy.aej));
+								UnityEngine.Coroutine flyToTarget = this.bms.mSoldier.StartCoroutine(this.bms.A(this.blx, this.bms.mTargetPos, this.bms.mSkillData.flyInfo[this.bmk], this.bms.mSkillData.flyInfo[this.bmk + 1], this.bms.mSoldier.deathSeq));
 								this.bmk += 2;
 							}
 						}
 					}
 					else
 					{
-						if (this.bms.afx.scopeType == 3)
+						if (this.bms.mSkillData.scopeType == 3)
 						{
-							if (this.bms.ahf)
+							if (this.bms.mIsWorldFlyBinder)
 							{
-								this.bms.ahd.transform.position = new Vector3(this.bms.aht.x, 0f, this.bms.aht.y);
-								this.bms.A((Vector3)this.bms.aht);
+								this.bms.mSkillCollider.transform.position = new Vector3(this.bms.mTargetPos.x, 0f, this.bms.mTargetPos.y);
+								this.bms.A((Vector3)this.bms.mTargetPos);
 							}
-							this.bms.ahv = 0;
-							this.bms.ahd.StartTest();
+							this.bms.mStage = 0;
+							this.bms.mSkillCollider.StartTest();
 						}
-						else if (this.bms.afx.WillDirectHitEnemy)
+						else if (this.bms.mSkillData.WillDirectHitEnemy)
 						{
-							if (this.bms.afx.scopeType == 5)
+							if (this.bms.mSkillData.scopeType == 5)
 							{
-								var rotation = this.bms.afy.transform.rotation;
-								this.bms.J(this.bms.afy.acd, LocalUtils.Utils.ToVec2(rotation * UnityEngine.Vector3.forward));
+								var rotation = this.bms.mSoldier.transform.rotation;
+								this.bms.J(this.bms.mSoldier.myPosition, LocalUtils.Utils.ToVec2(rotation * UnityEngine.Vector3.forward));
 							}
-							else if (this.bms.afx.scopeType == 6)
+							else if (this.bms.mSkillData.scopeType == 6)
 							{
-								this.bms.J(this.bms.aht, SingletonBehaviour<LevelBehaviour>.instance.eaj(this.bms.afy.acp));
+								this.bms.J(this.bms.mTargetPos, SingletonBehaviour<LevelBehaviour>.instance.eaj(this.bms.mSoldier.myCamp));
 							}
-							this.bms.afy.B(false);
-							this.bms.A(this.bms.afx.scopeType, this.blx, this.bms.afx.hitTime, false);
+							this.bms.mSoldier.B(false);
+							this.bms.A(this.bms.mSkillData.scopeType, this.blx, this.bms.mSkillData.hitTime, false);
 							// The point effect is placed only when a target point exists.
-							if (this.bms.aht.x < float.MaxValue)
+							if (this.bms.mTargetPos.x < float.MaxValue)
 							{
-								this.bms.A((Vector3)this.bms.aht);
+								this.bms.A((Vector3)this.bms.mTargetPos);
 							}
 						}
-						if (this.bms.afx.TargetFriend)
+						if (this.bms.mSkillData.TargetFriend)
 						{
-							if (!this.bms.afx.IsMultiStage)
+							if (!this.bms.mSkillData.IsMultiStage)
 							{
-								this.bms.ebo(this.bms.afx.hitTime, new System.Action(this.bms.H), false);
+								this.bms.ebo(this.bms.mSkillData.hitTime, new System.Action(this.bms.H), false);
 							}
 						}
 					}
@@ -1154,24 +1154,24 @@ public sealed partial class Soldier : AnimationBehaviour
 
 				if (state == 4u)
 				{
-					if (Soldier.C(this.bms.afy))
+					if (Soldier.C(this.bms.mSoldier))
 					{
-						if (this.bms.afy.Controlled)
+						if (this.bms.mSoldier.Controlled)
 						{
-							this.bms.ahp = true;
+							this.bms.mReadyDeactive = true;
 						}
-						else if (this.bms.agb > 1)
+						else if (this.bms.mDelaySkillFramesCount > 1)
 						{
 							bool interrupted = false;
 							// A sub-skill waits until the active skill's event shows up in the
 							// soldier's queue, and is interrupted when it does.
 							if ((object)this.blu != this.bms)
 							{
-								while (((CoroutineBehaviour)this.bms.afy).A(this.bml, out this.bmm, out this.bmn))
+								while (((CoroutineBehaviour)this.bms.mSoldier).A(this.bml, out this.bmm, out this.bmn))
 								{
-									if (this.bmm == this.blu.agf)
+									if (this.bmm == this.blu.delaySkillOperation)
 									{
-										this.bms.ahp = true;
+										this.bms.mReadyDeactive = true;
 										interrupted = true;
 										break;
 									}
@@ -1191,28 +1191,28 @@ public sealed partial class Soldier : AnimationBehaviour
 				// the level slot and shows the "Interrupted" text.
 				if ((object)blu == this.bms)
 				{
-					SingletonBehaviour<LevelBehaviour>.instance.C(bms.afy);
-					if (this.bms.ahp)
+					SingletonBehaviour<LevelBehaviour>.instance.C(bms.mSoldier);
+					if (this.bms.mReadyDeactive)
 					{
-						GlobalDelegate.showFightHUDText.Invoke(this.bms.Owner.gameObject, this.bms.Owner.acp, SingletonBehaviour<LevelBehaviour>.instance.eai(this.bms.Owner.acp), FightHUDInfoType.Interupted, 0);
-						bms.afy.aeg.A();
+						GlobalDelegate.showFightHUDText.Invoke(this.bms.Owner.gameObject, this.bms.Owner.myCamp, SingletonBehaviour<LevelBehaviour>.instance.eai(this.bms.Owner.myCamp), FightHUDInfoType.Interupted, 0);
+						bms.mSoldier.dub.A();
 					}
 				}
 				// Restores the culling type saved at the start and clears casting flags, so a new
 				// cast can begin.
-				this.bms.afy.animation.cullingType = this.blt;
-				if (this.bms.ahd != null)
+				this.bms.mSoldier.animation.cullingType = this.blt;
+				if (this.bms.mSkillCollider != null)
 				{
-					if (!this.bms.ahd.IsIndependent)
+					if (!this.bms.mSkillCollider.IsIndependent)
 					{
-						this.bms.ahd.Halt();
+						this.bms.mSkillCollider.Halt();
 					}
 				}
-				this.bms.ahl = false;
-				this.bms.aga = 0f;
-				this.bms.agb = 0;
-				this.bms.afy.adu = false;
-				this.bms.aho = true;
+				this.bms.mForbidPlayAgain = false;
+				this.bms.mTriggerTimePercent = 0f;
+				this.bms.mDelaySkillFramesCount = 0;
+				this.bms.mSoldier.isOutMeleeFrame = false;
+				this.bms.mFirstPlay = true;
 				if (SingletonBehaviour<LevelBehaviour>.instance.CurrentMode == LevelBehaviour.Mode.PVE_SHOWSKILL)
 				{
 					MsgCenterT<int>.instance.Broadcast(128, null);
@@ -1278,12 +1278,12 @@ public sealed partial class Soldier : AnimationBehaviour
 				switch (state)
 				{
 					case 0u:
-						this.bmv.agb++;
+						this.bmv.mDelaySkillFramesCount++;
 						this.bmu = new WaitForSeconds(this.A);
 						this.bmt = 1;
 						return true;
 					case 1u:
-						this.bmv.agb--;
+						this.bmv.mDelaySkillFramesCount--;
 						this.bmt = -1;
 						break;
 				}
@@ -1333,7 +1333,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 			internal void A()
 			{
-				List<Soldier> soldiers = SingletonBehaviour<LevelBehaviour>.instance.B(this.cxv.afy.acp);
+				List<Soldier> soldiers = SingletonBehaviour<LevelBehaviour>.instance.B(this.cxv.mSoldier.myCamp);
 				for (int i = 0; i < soldiers.Count; i++)
 				{
 					soldiers[i].A(this.cxv);
@@ -1350,7 +1350,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 			internal void C()
 			{
-				this.cxv.ahi.ForEach(new Action<Soldier>(this.A));
+				this.cxv.mBoxScopeTargets.ForEach(new Action<Soldier>(this.A));
 			}
 
 			internal void A(Soldier A)
@@ -1381,12 +1381,12 @@ public sealed partial class Soldier : AnimationBehaviour
 
 			internal void A(Soldier A)
 			{
-				if (this.cxw && !A.abx)
+				if (this.cxw && !A.isRange)
 				{
 					return;
 				}
 				// Dividing by aco.life assumes a max life that is not zero.
-				float num = this.B ? ((float)A.acn.life / (float)A.aco.life) : ((float)A.acn.life);
+				float num = this.B ? ((float)A.fightData.life / (float)A.initialFightData.life) : ((float)A.fightData.life);
 				if (num < this.cxx)
 				{
 					this.cxy = A;
@@ -1406,7 +1406,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			internal void A(Soldier A)
 			{
 				// Counts soldiers whose abx is not set.
-				if (!A.abx)
+				if (!A.isRange)
 				{
 					cxz++;
 				}

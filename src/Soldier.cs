@@ -172,7 +172,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return buffs.Get((int)Buffs.State.Knockdown).isActive;
+            return buffs.Get((int)Buffs.State.Knockdown).IsActive;
         }
     }
 
@@ -180,11 +180,11 @@ public sealed partial class Soldier : AnimationBehaviour
         get
         {
             return hitSkillState == HitBySkillState.Air || hitSkillState == HitBySkillState.Floating
-                || buffs.Get((int)Buffs.State.Stun).isActive
-                || buffs.Get((int)Buffs.State.TurnForward).isActive
-                || buffs.Get((int)Buffs.State.TurnLeft).isActive
-                || buffs.Get((int)Buffs.State.TurnRight).isActive
-                || buffs.Get((int)Buffs.State.Freeze).isActive;
+                || buffs.Get((int)Buffs.State.Stun).IsActive
+                || buffs.Get((int)Buffs.State.TurnForward).IsActive
+                || buffs.Get((int)Buffs.State.TurnLeft).IsActive
+                || buffs.Get((int)Buffs.State.TurnRight).IsActive
+                || buffs.Get((int)Buffs.State.Freeze).IsActive;
         }
     }
 
@@ -215,7 +215,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Petrify).isActive && skillManager.mainSoldier;
+            return !buffs.Get((int)Buffs.State.Petrify).IsActive && skillManager.mainSoldier;
         }
     }
 
@@ -223,7 +223,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Petrify).isActive;
+            return !buffs.Get((int)Buffs.State.Petrify).IsActive;
         }
     }
 
@@ -231,7 +231,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Die).isActive;
+            return !buffs.Get((int)Buffs.State.Die).IsActive;
         }
     }
 
@@ -240,7 +240,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return LevelBehaviour.instance.mode == LevelBehaviour.Mode.PVP || myCamp == CampType.Player || isMainBossRole;
+            return LevelBehaviour.instance.mode == LevelBehaviour.Mode.PVP || myCamp == CampType.Player || myIsMainBossRole;
         }
     }
     public void Disappear()
@@ -283,7 +283,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
     private bool IsStepTypeDefault(int step)
     {
-        int ast = skillManager.AStep;
+        int ast = skillManager.Count;
         // Step ids 9 up to 9 + AStep - 1 count as default steps; with AStep 0 none do.
         return ast > 0 && 9 <= step && step < 9 + ast;
     }
@@ -325,7 +325,7 @@ public sealed partial class Soldier : AnimationBehaviour
         Soldier atkActor = Create(data, back.myCamp);
         atkActor.myCamp = back.myCamp;
         atkActor.isModel = back.isModel;
-        if (back.isMainBossRole)
+        if (back.myIsMainBossRole)
         {
             atkActor.SetIsMainBossRoleState();
 

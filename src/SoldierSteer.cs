@@ -84,7 +84,7 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calCharacterAvoidVec(Vector2 characterPos)
 	{
-		Vector2 dir = (characterPos - _owner.position).normalized * _owner.Speed;
+		Vector2 dir = (characterPos - _owner.pos).normalized * _owner.Speed;
 		return dir - _owner.velocity;
 	}
 
@@ -93,7 +93,7 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calCharacterHeaderAvoidVec(Vector2 characterPos)
 	{
-		Vector2 dir = (_owner.position - characterPos).normalized * _owner.Speed;
+		Vector2 dir = (_owner.pos - characterPos).normalized * _owner.Speed;
 		return dir - _owner.velocity;
 	}
 
@@ -103,14 +103,14 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calAvoidVec(Soldier other)
 	{
-		float t = (other.position - _owner.position).magnitude / _owner.Speed;
-        return _calCharacterAvoidVec(other.position + other.velocity * t);
+		float t = (other.pos - _owner.pos).magnitude / _owner.Speed;
+        return _calCharacterAvoidVec(other.pos + other.velocity * t);
 	}
 
 	Vector2 _calOtherHeaderAvoidVec(Soldier other)
 	{
-		float t = (other.position - _owner.position).magnitude / _owner.Speed;
-        return _calCharacterHeaderAvoidVec(other.position + other.velocity * t);
+		float t = (other.pos - _owner.pos).magnitude / _owner.Speed;
+        return _calCharacterHeaderAvoidVec(other.pos + other.velocity * t);
 	}
 
 	/// <summary>
@@ -120,7 +120,7 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calSimpleAvoidVec(Vector2 pos)
 	{
-		Vector2 dis = pos - _owner.position;
+		Vector2 dis = pos - _owner.pos;
 		float length = dis.magnitude;
 		if (Utils.IsZero(length, 0.001f)) {
             return Vector2.zero;
@@ -161,16 +161,16 @@ public class SoldierSteer
 	Vector2 _calFieldColliderAvoidVec(float l, float r)
 	{
 		//front
-		Vector2 frontPos = _owner.position + _normalizedVelocity * 0.5f;
+		Vector2 frontPos = _owner.pos + _normalizedVelocity * 0.5f;
 		Vector2 v = Vector2.zero;
 		_onCollideTest(l, r, frontPos, ref v);
 
 		//left
-		Vector2 leftPos = _owner.position + LocalUtils.AdditionalMath.MathUtil.Rotate(_normalizedVelocity, -45.0f) * 0.5f / 2.0f;
+		Vector2 leftPos = _owner.pos + LocalUtils.AdditionalMath.MathUtil.Rotate(_normalizedVelocity, -45.0f) * 0.5f / 2.0f;
 		_onCollideTest(l, r, leftPos, ref v);
 
 		//right
-		Vector2 rightPos = _owner.position + LocalUtils.AdditionalMath.MathUtil.Rotate(_normalizedVelocity, 45.0f) * 0.5f / 2.0f;
+		Vector2 rightPos = _owner.pos + LocalUtils.AdditionalMath.MathUtil.Rotate(_normalizedVelocity, 45.0f) * 0.5f / 2.0f;
 		_onCollideTest(l, r, rightPos, ref v);
 		return v;
 	}
@@ -185,7 +185,7 @@ public class SoldierSteer
         SingletonBehaviour<LevelBehaviour>.instance.ForeachSoldiers(_owner.camp, true, false, ((other) => {
             if (other != _owner)
             {
-				Vector2 p = _owner.position - other.position;
+				Vector2 p = _owner.pos - other.pos;
 				if (p.sqrMagnitude == 0.0f)
 				{
 					return;
@@ -227,11 +227,11 @@ public class SoldierSteer
 	/// </summary>
 	Vector2 _calKeepUpVec(float height)
 	{
-        Vector2 pos = _owner.position;
+        Vector2 pos = _owner.pos;
         if (Mathf.Abs(pos.x - height) < DOWN_DISTANCE_L) return Vector2.zero;
 
-        Vector2 tempPos = new Vector2(height, _owner.position.y + _owner.velocity.y * Time.deltaTime);
-        Vector2 dir = (tempPos - _owner.position).normalized * _owner.Speed;
+        Vector2 tempPos = new Vector2(height, _owner.pos.y + _owner.velocity.y * Time.deltaTime);
+        Vector2 dir = (tempPos - _owner.pos).normalized * _owner.Speed;
         return dir;
 	}
 	
@@ -239,7 +239,7 @@ public class SoldierSteer
 	{
 		Vector2 downDir = _owner.camp != Soldier.CampType.A ? - Vector2.up : Vector2.up;
 		//越底部，input越小
-		float dot = Vector2.Dot(new Vector2(0, down1) - _owner.position, downDir);
+		float dot = Vector2.Dot(new Vector2(0, down1) - _owner.pos, downDir);
 
 		if (dot > down2)
 		{
@@ -258,7 +258,7 @@ public class SoldierSteer
 	{
 		//将input方向的速度给改掉
         Vector2 downDir = _owner.camp != Soldier.CampType.A ? -Vector2.up : Vector2.up;
-        float dot = Vector2.Dot(new Vector2(0, down1) - _owner.position, downDir);
+        float dot = Vector2.Dot(new Vector2(0, down1) - _owner.pos, downDir);
 		if (dot > TIMESCALE_TH)
 		{
             _owner.velocity = new Vector2(_owner.velocity.x, _owner.velocity.y * FRICTION_DECAY);

@@ -106,14 +106,14 @@ public class TestBattleUIManager : MonoBehaviour
 	{
 		Soldier person = (Soldier)obj;
 		// The HUD sits 0.2 above the soldier's height. For example, a height of 1.8 gives 2.0.
-		float bottom = person.Height+0.2f;
+		float bottom = person.CurrentHeight+0.2f;
 
 		HUDText text = SingletonBehaviour<HUDTextManager>.instance.CreateHudText (this.battleCamera, person.gameObject, 
 			"ui_item_decreasebloodtext", bottom, 16);
 
 		HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle (this.battleCamera, person.gameObject, 
 			"ui_item_hudblood", 
-			new object[]{person.Weak, person.Guard, person.OriWeak}, 
+			new object[]{person.MaxLife, person.Type, person.Life}, 
 			bottom, typeof(HudBloodTitle)); 
 
 		// Only camp A soldiers get a portrait.

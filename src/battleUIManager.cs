@@ -258,7 +258,7 @@ public class battleUIManager : BattleBaseUIManager {
 		}
 
 		// Only hits on enemy soldiers feed the combo counter.
-		if (soldier.caimp == Soldier.CampType.ENEMY) {
+		if (soldier.Camp == Soldier.CampType.ENEMY) {
 			this.comboCount++;
 			this.lastTime = Time.time;
 			this.ShowCombo();
@@ -342,22 +342,22 @@ public class battleUIManager : BattleBaseUIManager {
 	void DecreaseBossBlood() {
 		// Integer hp is cast to float first; for example 300 of 1200 hp gives a fill of 0.25. A
 		// bossTotalHp of 0 would divide by zero, so OnBoss must set it before this runs.
-		this.bossXue.fillAmount = (float)this.bossSoldier.currentHp / this.bossTotalHp;
+		this.bossXue.fillAmount = (float)this.bossSoldier.Life / this.bossTotalHp;
 	}
 
 	IEnumerator ShowBoss() {
 		this.boss.SetActive(true);
-		while (this.enabled && this.bossSoldier.isActive) {
+		while (this.enabled && this.bossSoldier.IsBossDead) {
 			yield return null;
 		}
 		this.boss.SetActive(false);
 	}
 
 	IEnumerator BossNuqi() {
-		while (this.enabled && this.bossSoldier.isActive) {
+		while (this.enabled && this.bossSoldier.IsBossDead) {
 			// Skips writes when the sprite fill is already within 0.02 of the rage value.
-			if (!Utils.Equals(this.bossNuqi.fillAmount, this.bossSoldier.nuqi, 0.02f)) {
-				this.bossNuqi.fillAmount = this.bossSoldier.nuqi;
+			if (!Utils.Equals(this.bossNuqi.fillAmount, this.bossSoldier.CurSkillReqPower, 0.02f)) {
+				this.bossNuqi.fillAmount = this.bossSoldier.CurSkillReqPower;
 			}
 			yield return null;
 		}
@@ -366,7 +366,7 @@ public class battleUIManager : BattleBaseUIManager {
 	void OnBoss(object obj) {
 		this.boss.SetActive(true);
 		this.bossSoldier = (Soldier)obj;
-		this.bossTotalHp = this.bossSoldier.totalHp;
+		this.bossTotalHp = this.bossSoldier.MaxLife;
 		this.bossXue.fillAmount = 1;
 		this.bossNuqi.fillAmount = 0;
 		this.bossName.text = ResTableFullNameWrapper.GetItem("actor", this.bossSoldier.name, "title");
@@ -374,7 +374,7 @@ public class battleUIManager : BattleBaseUIManager {
 
 		// Rage is tracked only for bosses that have a rage name; the coroutines are stopped by
 		// name before restarting so only one copy runs.
-		if (!string.IsNullOrEmpty(this.bossSoldier.nuqiName)) {
+		if (!string.IsNullOrEmpty(this.bossSoldier.CurSkillName)) {
 			StopCoroutine("BossNuqi");
 			StartCoroutine("BossNuqi");
 		}

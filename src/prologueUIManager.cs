@@ -138,13 +138,13 @@ public class prologueUIManager : UIManager
 		}
 
 		// The HUD offset is F plus 0.2, raising the text slightly above that height.
-		float adjusttype = soldier.Height + 0.2f;
+		float adjusttype = soldier.CurrentHeight + 0.2f;
 
         HUDText dec = SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", adjusttype, 16);
 
 		if(soldier.soldierType != ESoldierType.REFERENCE_ONEWJ){
 			if (soldier.isBoss == true) {
-		        HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.HP, soldier.soldierType ,soldier.MP}, adjusttype, typeof(HudBloodTitle));
+		        HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.MaxLife, soldier.soldierType ,soldier.Life}, adjusttype, typeof(HudBloodTitle));
 			}
 		}
     }
@@ -199,7 +199,7 @@ public class prologueUIManager : UIManager
     private void DecreaseBossBlood()
     {
         // C over the total taken at boss entry, e.g. 300 of 1200 gives a quarter-full bar.
-        bossXue.fillAmount = bossSoldier.currentHp / (float)bossTotalHp;
+        bossXue.fillAmount = bossSoldier.Life / (float)bossTotalHp;
     }
 
     private IEnumerator ShowBoss()
@@ -208,7 +208,7 @@ public class prologueUIManager : UIManager
 
         // Polls every frame while R is true and hides the bar once it turns false or the window is
         // disabled.
-        while (bossSoldier.isActive == true && enabled)
+        while (bossSoldier.IsBossDead == true && enabled)
         {
             DecreaseBossBlood();
 
@@ -220,12 +220,12 @@ public class prologueUIManager : UIManager
 
     private IEnumerator BossNuqi()
     {
-        for (; bossSoldier.isActive == true && enabled; )
+        for (; bossSoldier.IsBossDead == true && enabled; )
         {
 			// Only rewrites the fill when it differs by more than 0.02, avoiding a redraw each
 			// frame.
-			if(!LocalUtils.Utils.Equals(bossNuqi.fillAmount,bossSoldier.nuqi,0.02f))
-            bossNuqi.fillAmount = bossSoldier.nuqi;
+			if(!LocalUtils.Utils.Equals(bossNuqi.fillAmount,bossSoldier.CurSkillReqPower,0.02f))
+            bossNuqi.fillAmount = bossSoldier.CurSkillReqPower;
 
             yield return null;
         }
@@ -237,7 +237,7 @@ public class prologueUIManager : UIManager
 
         bossSoldier = (Soldier)obj;
         // Total HP is captured once at entry; later changes to D do not rescale the bar.
-        bossTotalHp = bossSoldier.totalHp;
+        bossTotalHp = bossSoldier.MaxLife;
 
         bossXue.fillAmount = 1.0f;
 
@@ -246,7 +246,7 @@ public class prologueUIManager : UIManager
         bossName.text = ResTableFullNameWrapper.GetItem("actor", bossSoldier.name, "title");
         AtlasHelper.BindDropSprite(bossIcon, bossSoldier.name);
 
-        if (string.IsNullOrEmpty(bossSoldier.nuqiName) == false)
+        if (string.IsNullOrEmpty(bossSoldier.CurSkillName) == false)
         {
             // Started by name so StopCoroutine by the same name can cancel an earlier run before
             // restarting.

@@ -137,17 +137,17 @@ public class pvpbattleUIManager : BattleBaseUIManager {
 
         var soldier = (Soldier)obj;
 
-        if(soldier.caimp == Soldier.CampType.my)
+        if(soldier.Camp == Soldier.CampType.my)
         {
             mySoldiers.Add(soldier);
             // Each bar's denominator is the sum of D over all soldiers added for that side; a side
             // with no soldiers divides by zero.
-            myTotalLife += soldier.HP;
+            myTotalLife += soldier.MaxLife;
         }
         else
         {
             enemySoldiers.Add(soldier);
-            enemyTotalLife += soldier.HP;
+            enemyTotalLife += soldier.MaxLife;
         }
     }
 
@@ -157,7 +157,7 @@ public class pvpbattleUIManager : BattleBaseUIManager {
 
         var soldier = (Soldier)((object[])obj)[0];
 
-        if(soldier.caimp == Soldier.CampType.my)
+        if(soldier.Camp == Soldier.CampType.my)
         {
             int my = 0;
             // The sum of current C over the side is recomputed each hit, so the fill is the share
@@ -166,7 +166,7 @@ public class pvpbattleUIManager : BattleBaseUIManager {
             {
                 if(mySoldiers[i] != null)
                 {
-                    my += mySoldiers[i].MP;
+                    my += mySoldiers[i].Life;
                 }
             }
             myBlood.fillAmount = (float)my / myTotalLife;
@@ -178,7 +178,7 @@ public class pvpbattleUIManager : BattleBaseUIManager {
             {
                 if(enemySoldiers[i] != null)
                 {
-                    enemy += enemySoldiers[i].MP;
+                    enemy += enemySoldiers[i].Life;
                 }
             }
             enemyBlood.fillAmount = (float)enemy / enemyTotalLife;

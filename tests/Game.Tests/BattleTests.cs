@@ -104,7 +104,7 @@ public class BattleTests : GameTest
 
         Assert.NotNull(end);
         Soldier loser = Assert.Single(dead);
-        Assert.Equal(end.isWin ? Soldier.CampType.B : Soldier.CampType.A, loser.MyCampType);
+        Assert.Equal(end.isWin ? Soldier.CampType.B : Soldier.CampType.A, loser.Camp);
         Assert.True(loser.Life <= 0);
         // Every hit went through the weapon trigger: 300 life at about 98 a hit is four hits.
         List<object[]> onLoser = hpChanges.FindAll(c => c[0] == loser);
@@ -122,7 +122,7 @@ public class BattleTests : GameTest
         Fight(Duel(archer, SwordFighter()), 60f);
 
         Soldier swordsman = Assert.Single(dead);
-        Assert.Equal(Soldier.CampType.B, swordsman.MyCampType);
+        Assert.Equal(Soldier.CampType.B, swordsman.Camp);
         Assert.True(end.isWin);
         Assert.Same(swordsman, hpChanges[0][0]);
     }

@@ -163,7 +163,7 @@ public class CampaignTests : GameTest
         BattleEndInfo end = Fight(true, (s, damage) =>
         {
             // A tapped skill strikes with four times the attack; a plain hit is about 160.
-            if (s.MyCampType == Soldier.CampType.B && damage > 400) skillHits++;
+            if (s.Camp == Soldier.CampType.B && damage > 400) skillHits++;
             // The boss's blood bar follows the hits (it hides itself again 0.8 s after one).
             foreach (UISlider bar in GameObject.Find("HudTitleRoot").GetComponentsInChildren<UISlider>(true))
                 bossBar |= bar.value < 1f && bar.transform.parent.gameObject.activeSelf;
