@@ -89,7 +89,7 @@ public class HitListener : DecorateBehaviour
 	/// </summary>
 	void OnTriggerEnter(Collider other)
     {
-        if( !Soldier.Evil(owner) )
+        if( !Soldier.ValueValid(owner) )
             return;
 		var life = other.gameObject.layer;
         var weapon = gameObject.layer;
@@ -100,7 +100,7 @@ public class HitListener : DecorateBehaviour
             var wb = other.gameObject.GetComponent<WeaponBinder>() as WeaponBinder;
             if (wb != null)
             {
-				if( !Soldier.Evil( wb.Owner ) )
+				if( !Soldier.ValueValid( wb.Owner ) )
 				{
 					return;
 				}
@@ -113,16 +113,16 @@ public class HitListener : DecorateBehaviour
                     remContainer[wb.Owner.key] = wb.Owner.round;
                     if (wb.skill == null)
                     {
-                        owner.NormalHit(wb.Owner);
+                        owner.GiveDamage(wb.Owner);
                     }
                     else
                     {
-                        owner.ExecuteSkillBuff(wb.skill);
+                        owner.GiveDamage(wb.skill);
                         // When the skill has destroyWeaponOnTouch set, only the skill buff applies
                         // and no normal hit.
                         if (!wb.skill.IsNoDupTargetScope)
                         {
-                            owner.NormalHit(wb.Owner);
+                            owner.GiveDamage(wb.Owner);
                         }
                     }
                 }
@@ -134,7 +134,7 @@ public class HitListener : DecorateBehaviour
                 {
                     int round;
                     var atker = scb.skill.adder;
-                    if (!Soldier.Evil(atker))
+                    if (!Soldier.ValueValid(atker))
                     {
                         return;
                     }
@@ -142,7 +142,7 @@ public class HitListener : DecorateBehaviour
                     if (!remContainer.TryGetValue(atker.key, out round) || round < atker.round)
                     {
                         remContainer[atker.key] = atker.round;
-                        owner.ExecuteSkillBuff(scb.skill);
+                        owner.GiveDamage(scb.skill);
                     }
                 }
                 else
@@ -150,7 +150,7 @@ public class HitListener : DecorateBehaviour
                     var fb = other.gameObject.GetComponent<FlyBinder>() as FlyBinder;
                     if (fb != null)
                     {
-						if( !Soldier.Evil( fb.Owner ) )
+						if( !Soldier.ValueValid( fb.Owner ) )
 						{
 							return;
 						}
@@ -162,14 +162,14 @@ public class HitListener : DecorateBehaviour
                             remContainer[fb.Owner.key] = fb.round;
                             if (fb.skill == null)
                             {
-                                owner.NormalHit(fb.Owner);
+                                owner.GiveDamage(fb.Owner);
                             }
                             else
                             {
-                                owner.ExecuteSkillBuff(fb.skill);
+                                owner.GiveDamage(fb.skill);
                                 if (!fb.skill.IsNoDupTargetScope)
                                 {
-                                    owner.NormalHit(fb.Owner);
+                                    owner.GiveDamage(fb.Owner);
                                 }
                             }
                             // Lets a projectile that carries no skill switch itself off after a

@@ -192,7 +192,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             // rec.warriorId indexes the camp's warrior list, so callers only pass entries with
             // warriorId >= 0.
             Soldier soldier = SingletonBehaviour<LevelBehaviour>.instance.GenSoldier(CampType, warriorList[rec.warriorId]);
-            soldier.SetPosAndDir(pos.x, pos.y, lookDir);
+            soldier.SetPosition(pos.x, pos.y, lookDir);
             soldier.MyFightMode = fightMode;
             if (rec.isBoss) {
                 soldier.SetCampType_BOSS();
@@ -414,7 +414,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         /// </summary>
         private void ForwardAfterStart(Soldier s) {
             s.MyFightMode = Soldier.FightMode.ActiveAndMove;
-            s.ForwardStart();
+            s.MoveForward();
         }
 
         private Vector2 WorldPos(Vector2 posInFlock, float y, bool newRow) {
@@ -698,7 +698,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                 SingletonBehaviour<InitBehaviour>.instance.Intensity = intensity;
             }
             // Divided by the global intensity. For example, Bold gives 1.5 / 0.3 = 5.
-            s.Highlight(factor / intensity);
+            s.SetLocalIntensity(factor / intensity);
             list.Add(s);    
         }
 
@@ -729,8 +729,8 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         public void Clear() {
             for (int i = list.Count - 1; i >= 0; --i) {
                 // Soldiers released since the push are skipped.
-                if (Soldier.IsValid(list[i])) {
-                    list[i].Highlight(1f);
+                if (Soldier.ValueValid(list[i])) {
+                    list[i].SetLocalIntensity(1f);
                 }
             }
             list.Clear();
@@ -863,8 +863,8 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         object[] objArray = wrappedMsg as object[];
         Soldier s = objArray[0] as Soldier;
         bool flag = (bool)objArray[1];
-        if (Soldier.IsValid(s)) {
-            s.ToPos(flag);
+        if (Soldier.ValueValid(s)) {
+            s.ChangeTintColorLightState(flag);
         }
     }
 
@@ -890,7 +890,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                 // A press over a Body-layer collider asks the UI to show that soldier.
                 if (Physics.Raycast(ray_0, out hit_0, Mathf.Infinity, (1 << LayerManager.Body))) {
                     Soldier so_take_colider = hit_0.collider.gameObject.GetComponent<Soldier>();
-                    if (Soldier.IsValid(so_take_colider)) {
+                    if (Soldier.ValueValid(so_take_colider)) {
                         MsgCenterT<int>.instance.Broadcast((int)MsgTypeOutLevelBehaviour.AddSoldierUIWithColider, so_take_colider);
                     }
                 }
@@ -902,7 +902,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                 if(p.z > 28f) {
                     if(PrologueStage == 0) {
                         PrologueStage = 1;
-                        soldierA.ForEach(s => { s.StartWalk(); });
+                        soldierA.ForEach(s => { s.MoveForward(); });
                         warriorA.ForEach(s => {
                             // Changes the shared WarriorData skill entries, so this affects every
                             // soldier built from them.
@@ -926,7 +926,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                         soldierA.ForEach(s => {
                             // Matches the soldier's GameObject name, not warriorName.
                             if(s.name == "wujiang_sunjian") {
-                                s.StartWalk();
+                                s.MoveForward();
                             }
                         });
                     }
@@ -963,7 +963,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     /// GenSoldier and FreeZombieSoldier use.
     /// </summary>
     private void FreeSoldier(Soldier s) {
-        s.ResetSoldier();
+        s.ReturnToPool();
         var key = s.Camp + s.name;
         var root = s.gameObject;
         List<GameObject> cache;
@@ -1071,7 +1071,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     }
 
     private void StartSoldier(Soldier soldier) {
-        soldier.FinalStart();
+        soldier.RestoreFightState();
         MsgCenterT<int>.instance.Broadcast((int)MsgTypeOutLevelBehaviour.SoldierCreated, soldier);
     }
 
@@ -1467,7 +1467,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
                     SingletonBehaviour<FXManager>.instance.PlayFX("fx_ui_leidian1", boss.transform, null, null);
                     boss.StopAiControl();
                     boss.StopAllCoroutines();
-                    boss.PlayAnimation(9, null, null, () => {
+                    boss.AsyncPlayAni(9, null, null, () => {
                         GlobalDelegate.debate.Invoke("PVE_PROLOGUE_END", null, () => {
                             MsgCenterT<int>.instance.Broadcast((int)MsgTypeInGlobal.PrologueEnd, null);
                         }, string.Empty, true);
@@ -1625,13 +1625,13 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
     /// only when keepScene is set.
     /// </summary>
     private void _OO_HandleQuitBattle(object msg) {
-        soldierB.ForEach(s => { s.Release(); });
+        soldierB.ForEach(s => { s.ReturnToPool(); });
         soldierB.Clear();
-        soldierA.ForEach(s => { s.Release(); });
+        soldierA.ForEach(s => { s.ReturnToPool(); });
         soldierA.Clear();
         extraSoldier.ForEach(s => {
             if (s != null) {
-                s.Release();
+                s.ReturnToPool();
             }
         });
         extraSoldier.Clear();
@@ -1958,14 +1958,14 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         var count = 0;
 
         for (int i = soldierA.Count - 1; i >= 0; --i) {
-            if (Soldier.IsValid(soldierA[i])) {
+            if (Soldier.ValueValid(soldierA[i])) {
                 ++count;
                 center = center + soldierA[i].pos;
             }
         }
 
         for (int i = soldierB.Count - 1; i >= 0; --i) {
-            if (Soldier.IsValid(soldierB[i])) {
+            if (Soldier.ValueValid(soldierB[i])) {
                 ++count;
                 center = center + soldierB[i].pos;
             }

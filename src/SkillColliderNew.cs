@@ -41,17 +41,17 @@ public class SkillColliderNew : ISkillCollider
 		// loop.
 		int startId = ++runningId;
 		// The loop also stops when the owner is no longer running, and then calls Halt.
-		while (Soldier.IsRunning(skill.owner) && runningId == startId) {
+		while (Soldier.ValueValid(skill.owner) && runningId == startId) {
 			currentTime = Time.time - startTime;
 			switch(frameTest.Test(currentTime, false))
 			{
 				case LocalUtils.FrameTest.Type.FirstEnable:
-					skill.owner.SetDirty (false);
+					skill.owner.RestartAtkTimeDelta (false);
 					skill.RegisterAttackEffect ();
 					// The weapon layer is chosen from the owner's camp when the hit box turns on.
 					gameObject.layer = LayerManager.GetWeaponLayer (_skill.owner.camp);
 					LocalUtils.Utils.SetActive (gameObject, true);
-					skill.PlayAttackSound();
+					skill.PlayHitCameraShake();
 					break;
 				case LocalUtils.FrameTest.Type.FirstDisable:
 					LocalUtils.Utils.SetActive (gameObject, false);

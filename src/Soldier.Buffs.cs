@@ -84,16 +84,16 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         void On_Perform_DefSect(BuffRec record) {
-            var val = m_Soldier.GetDam(m_Soldier.initialFightData.IsPhyAtk ? Soldier.DamType.Phy : Soldier.DamType.Mag, record.value);
-            m_Soldier.OnHitDamage(val, Soldier.HitDamType.Buff);
+            var val = m_Soldier.ApplyDefense(m_Soldier.initialFightData.IsPhyAtk ? Soldier.DamType.Phy : Soldier.DamType.Mag, record.value);
+            m_Soldier.ShowFightHUDInfoInBloodHPEngin(val, Soldier.HitDamType.Buff);
         }
 
         void On_Perform_Exorcism(BuffRec record) {
-            m_Soldier.skillManager.ModifyCd(record.value);
+            m_Soldier.skillManager.ChangeHighlightIntensity(record.value);
         }
 
         void On_Perform_AttSect(BuffRec record) {
-            m_Soldier.skillManager.ModifyCd(-record.value);
+            m_Soldier.skillManager.ChangeHighlightIntensity(-record.value);
         }
     }
 
@@ -106,7 +106,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         private IEnumerator CountCo(BuffRec record) {
             records.Add(record);
             if (record.duration < 0) {
-                while (Soldier.IsAlive(owner) && Soldier.IsAlive(record.caster)) {
+                while (Soldier.ValueValid(owner) && Soldier.ValueValid(record.caster)) {
                     yield return null;
                 }
             }
@@ -116,13 +116,13 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             // 如果過程中殺掉後直接跳出
-            if (!Soldier.IsAlive(owner)) yield break;
+            if (!Soldier.ValueValid(owner)) yield break;
 
             // Searched from the end, and only this exact record is removed; other records stay
             // even if they have equal values.
             for (int i = records.Count -1; i >= 0; --i) {
                 if (records[i] == record) {
-                    Remove(i);
+                    RemoveAt(i);
                     break;
                 }
             }
@@ -134,7 +134,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         private IEnumerator RepeatCo(Action action, float interval) {
             var wait = interval > 0 ? new WaitForSeconds(interval) : null;
-            while (Soldier.IsAlive(owner)) {
+            while (Soldier.ValueValid(owner)) {
                 action();
                 yield return wait;
             }
@@ -154,14 +154,14 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
             set {
                 if (records.Count == 0) {
-                    c_.LogError("running is null, can't set it's val.");
+                    c_.ShowDebugInfo("running is null, can't set it's val.");
                     return;
                 }
 
                 // Setting zero or below ends the whole buff. This is how shields and charges run
                 // out.
                 if (value <= 0)
-                    Remove();
+                    Cancel();
                 else
                     records[0].value = value;
             }
@@ -182,10 +182,10 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         internal override void Apply(BuffRec record) {
             if (records.Count == 1) {
-                End(records[0]);
+                Remove(records[0]);
             }
             base.Apply(record);
-            if (m_OnPerform != null) Repeat(OnPerform, 1);
+            if (m_OnPerform != null) StartTick(OnPerform, 1);
         }
 
         private Action<BuffRec> m_OnPerform;
@@ -232,10 +232,10 @@ public sealed partial class Soldier : AnimationBehaviour {
             // Later stacks go through Add alone.
             if (record.duration >= 0 && !wasRunning) {
                 if (IsActive)
-                    Update();
+                    Begin();
             }
 
-            if (m_OnPerform != null) Repeat(OnPerform, 1);
+            if (m_OnPerform != null) StartTick(OnPerform, 1);
         }
 
         private Action<BuffRec> m_OnPerform;
@@ -269,7 +269,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                     if (onAdd != null) onAdd(m_Running);
                 }
                 else
-                    Finish();
+                    End();
             }
         }
 
@@ -278,10 +278,10 @@ public sealed partial class Soldier : AnimationBehaviour {
             if (m_Running == null) {
                 m_Running = record;
                 onAdd(m_Running);
-                Update();
+                Begin();
             }
             else if (record.value > m_Running.value) {
-                End(m_Running);
+                Remove(m_Running);
                 m_Running = record;
                 onAdd(m_Running);
             }
@@ -289,7 +289,7 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         protected override void Clear() {
             m_Running = null;
-            Remove();
+            Cancel();
         }
 
         public override void EndAll() {
@@ -301,7 +301,7 @@ public sealed partial class Soldier : AnimationBehaviour {
     private sealed class Invincible : ReplaceBuff {
         public Invincible(Soldier soldier) : base(soldier, null, null, null) {
             onStart = On_Invincible_Begin;
-            onEnd = OnEnd;
+            onEnd = HideBuffTip;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         private void On_Invincible_Begin(int index) {
             if (SingletonBehaviour<LevelBehaviour>.instance.m_Mode != LevelBehaviour.Mode.PVE_PROLOGUE
                 || c_.name != "wujiang_bosszhangjiao") {
-                    base.OnBegin(index);
+                    base.ShowBuffTip(index);
             }
         }
     }
@@ -403,8 +403,8 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class PhyBite : ReplaceBuff {
         public PhyBite(Soldier soldier) : base(soldier, null, null, null) {
-            onStart = OnBegin;
-            onEnd = OnEnd;
+            onStart = ShowBuffTip;
+            onEnd = HideBuffTip;
         }
 
         /// <summary>
@@ -443,13 +443,13 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// example, 0.05 of 800 hp moves 40 hp to the source, capped at the source's max.
         /// </summary>
         private void Perform() {
-            if (!Soldier.IsAlive(c_) || !SingletonBehaviour<LevelBehaviour>.instance.m_OnBattle) {
+            if (!Soldier.ValueValid(c_) || !SingletonBehaviour<LevelBehaviour>.instance.m_OnBattle) {
                 return;
             }
 
             // Runs backwards so that Remove(i) for a dead source does not skip the next record.
             for (int i = records.Count -1; i >= 0; --i) {
-                if (Soldier.IsAlive(records[i].caster)) {
+                if (Soldier.ValueValid(records[i].caster)) {
                     var hp = Mathf.RoundToInt(records[i].value*c_.fightData.life);
                     if (hp > 0) {
                         records[i].caster.fightData.life = Mathf.Min(records[i].caster.fightData.life + hp, records[i].caster.initialFightData.life);
@@ -467,12 +467,12 @@ public sealed partial class Soldier : AnimationBehaviour {
                             Soldier.HitDamType.Buff, hp });
                     }
                 }
-                else Remove(i);
+                else RemoveAt(i);
             }
         }
 
         internal override void Apply(BuffRec record) {
-            if (!Soldier.IsAlive(record.caster)) return;
+            if (!Soldier.ValueValid(record.caster)) return;
 
             base.Apply(record);
 
@@ -482,11 +482,11 @@ public sealed partial class Soldier : AnimationBehaviour {
             GameObject ob;
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[2])) {
                 ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[2], c_.transform,
-                    () => record.m_Active <= 0 || !Soldier.IsAlive(c_) || !Soldier.IsAlive(record.caster), null);
+                    () => record.m_Active <= 0 || !Soldier.ValueValid(c_) || !Soldier.ValueValid(record.caster), null);
                 var fxConnector = FXConnector.Connect(ob.transform, record.caster.transform, c_.height);
             }
 
-            Repeat(Perform, 1);
+            StartTick(Perform, 1);
         }
 
         protected override void EndToRecord(BuffRec record) {
@@ -497,7 +497,7 @@ public sealed partial class Soldier : AnimationBehaviour {
 
     private sealed class Taunted : ReplaceBuff {
         public Taunted(Soldier soldier) : base(soldier, null, null, null) {
-            onStart = OnBegin;
+            onStart = ShowBuffTip;
             onEnd = On_Taunted_End;
         }
 
@@ -507,9 +507,9 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         private void On_Taunted_End(int index) {
             if (c_.myFightMode == Soldier.FightMode.Warnning)
-                c_.StartAttack();
+                c_.RestoreFightState();
             else
-                c_.StartWarn();
+                c_.RestoreFightState();
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             base.Apply(record);
-            c_.UpdateHateTarget(record.caster);
+            c_.MoveToTarget(record.caster);
         }
     }
 
@@ -555,7 +555,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             if (records.Count == 1) {
-                End(records[0]);
+                Remove(records[0]);
             }
 
             base.Apply(record);
@@ -577,7 +577,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             m_Push *= Mathf.Min(mag, record.value) / mag;
 
             // Zero interval, so the position is updated every frame.
-            Repeat(Perform, 0);
+            StartTick(Perform, 0);
         }
     }
 
@@ -594,7 +594,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             if (c_.hitSkillState != Soldier.HitBySkillState.None) {
                 return;
             }
-            c_.PlayAnimate(Ani_Soldier.N, false, true);
+            c_.PlayAni(Ani_Soldier.N, false, true);
             c_.steer.MoveToOppPos();
             c_.steer.Update();
 
@@ -618,12 +618,12 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             if (records.Count == 1) {
-                End(records[0]);
+                Remove(records[0]);
             }
 
             base.Apply(record);
 
-            Repeat(Perform, 0);
+            StartTick(Perform, 0);
         }
     }
 
@@ -633,9 +633,9 @@ public sealed partial class Soldier : AnimationBehaviour {
         internal override void Apply(BuffRec record) {
             // Applied at once and never kept. The duration field carries the damage type.
             var type = (DamType)(int)record.duration;
-            var val = c_.GetDam(type, record.value);
+            var val = c_.ApplyDefense(type, record.value);
             if (val > 0) {
-                c_.OnHitDamage(val, Soldier.HitDamType.Buff);
+                c_.ShowFightHUDInfoInBloodHPEngin(val, Soldier.HitDamType.Buff);
             }
         }
     }
@@ -649,14 +649,14 @@ public sealed partial class Soldier : AnimationBehaviour {
             const int percent = 10000;
             var val = (int)record.value;
             
-            c_.buffs.On_BuffStatus(val/percent, record.caster, record.skill, (val%percent > 0) ? 0.001f * (val%percent) : -(val%percent), record.duration);
+            c_.buffs.AddBuff(val/percent, record.caster, record.skill, (val%percent > 0) ? 0.001f * (val%percent) : -(val%percent), record.duration);
         }
     }
 
     private sealed class ReflectBuff : ReplaceBuff {
         public ReflectBuff(Soldier soldier) : base(soldier, null, null, null) {
-            onStart = OnBegin;
-            onEnd = OnEnd;
+            onStart = ShowBuffTip;
+            onEnd = HideBuffTip;
         }
 
         /// <summary>
@@ -667,8 +667,8 @@ public sealed partial class Soldier : AnimationBehaviour {
             if (!IsActive) return;
             if (type == DamType.Real) return;
             var fx = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[9], c_.transform, null, null);
-            var val = src.GetDam(type, damage*Value);
-            src.OnHitDamage(val, Soldier.HitDamType.Buff);
+            var val = src.ApplyDefense(type, damage*Value);
+            src.ShowFightHUDInfoInBloodHPEngin(val, Soldier.HitDamType.Buff);
         }
     }
 
@@ -681,14 +681,14 @@ public sealed partial class Soldier : AnimationBehaviour {
         internal override void Apply(BuffRec record) {
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[3]))
                 SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[3], c_.pos, null, null);
-            c_.buffs.Purify();
+            c_.buffs.Release();
         }
     }
 
     private sealed class ScaleBuff : Buff {
         public ScaleBuff(Soldier soldier) : base(soldier, null, null) {
-            onStart = OnBegin;
-            onEnd = OnEnd;
+            onStart = ShowBuffTip;
+            onEnd = HideBuffTip;
         }
 
         private void SetSize(float F, float collider_r, float attackDist) {
@@ -721,7 +721,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 m_OrgColR * scale, 
                 m_OrgAttackDist * scale);
 
-            c_.ChangeRenderShaderTo(ShaderType.Highlight);
+            c_.SetShader(ShaderType.Highlight);
         }
 
         protected override void EndToRecord(BuffRec record) {
@@ -731,7 +731,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 m_OrgColR, 
                 m_OrgAttackDist);
             
-            c_.ChangeRenderShaderTo(ShaderType.Default);
+            c_.SetShader(ShaderType.Default);
             base.EndToRecord(record);
         }
     }
@@ -743,14 +743,14 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         private void OnBegin(int index) {
-            c_.ChangeRenderShaderTo(ShaderType.Invisible);
-            c_.PlayAnimate(Ani_Soldier.M, false, true);
+            c_.SetShader(ShaderType.Invisible);
+            c_.PlayAni(Ani_Soldier.M, false, true);
             // The controller is disabled while hidden and re-enabled at the end.
             c_.character.enabled = false;
         }
 
         private void OnEnd(int index) {
-            c_.ChangeRenderShaderTo(ShaderType.Default);
+            c_.SetShader(ShaderType.Default);
             c_.character.enabled = true;
         }
     }
@@ -827,7 +827,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         private void OnEnd(int index) {
-            c_.RecoverAi();
+            c_.ResumeAll();
         }
 
         public override void EndAll() {
@@ -928,7 +928,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         private void On_Freeze_End(int index) {
-            c_.RecoverAi();
+            c_.ResumeAll();
             c_.RecoverAttackEffect();
         }
 
@@ -950,12 +950,12 @@ public sealed partial class Soldier : AnimationBehaviour {
 
         private void On_Enchant_Begin(int index) {
             c_.StopAttackEffect();
-            base.OnBegin(index);
+            base.ShowBuffTip(index);
         }
 
         private void On_Enchant_End(int index) {
             c_.RecoverAttackEffect();
-            base.OnEnd(index);
+            base.HideBuffTip(index);
         }
 
         /// <summary>

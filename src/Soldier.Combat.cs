@@ -135,12 +135,12 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				GlobalDelegate.showFightHUDText(c_.gameObject, c_.myCamp, SingletonBehaviour<LevelBehaviour>.instance.eai(c_.myCamp), (!IsDebuff) ? FightHUDInfoType.BUFF : FightHUDInfoType.DEBUFF, buffId);
 			}
-			owner.buffs.ebd(buffId);
+			owner.buffs.play_buff_fx(buffId);
 		}
 
 		protected void HideBuffTip(int buffId)
 		{
-			owner.buffs.B(buffId);
+			owner.buffs.stop_buff_fx(buffId);
 		}
 
 		protected void RemoveAt(int index)
@@ -221,7 +221,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 		protected void StartRecord(BuffRec rec)
 		{
-			rec.coroutine = ebb(rec);
+			rec.coroutine = CountCo(rec);
 			c_.StartCoroutine(rec.coroutine);
 		}
 
@@ -234,7 +234,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return;
 			}
-			tickCoroutine = F(action, interval);
+			tickCoroutine = RepeatCo(action, interval);
 			c_.StartCoroutine(tickCoroutine);
 		}
 
@@ -407,7 +407,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		deathSeq++;
 		if (restoreSkill)
 		{
-			skillManager.A();
+			skillManager.UpdatePassivePerformanceUntouched();
 		}
 	}
 
@@ -426,7 +426,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		int damage = TakeHit(attacker);
 		if (damage > 0)
 		{
-			string text = dzo(3);
+			string text = GetFxNameById(3);
 			if (!string.IsNullOrEmpty(text))
 			{
 				GameObject hitFx = SingletonBehaviour<FXManager>.instance.A(text, bodyBone, null, null);
@@ -465,7 +465,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	private void BeEffectedBySkillBSDone()
 	{
 		hitSkillState = HitBySkillState.None;
-		if (buffs.A(34).IsActive)
+		if (buffs.GetBuff(34).IsActive)
 		{
 			base.A(14, false, true);
 		}
@@ -477,7 +477,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			return;
 		}
-		skill.D(this);
+		skill.ApplyHit(this);
 	}
 
 	public void RestoreFightState()
@@ -490,7 +490,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			base.B(4, new object[0]);
 		}
-		skillManager.C();
+		skillManager.OnTutorialStart();
 	}
 
 	public CollisionFlags MoveTo()
@@ -544,7 +544,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		base.A(12, false, true);
 		if (myCamp == CampType.Player || isInBossMode)
 		{
-			string text = dzo(12);
+			string text = GetFxNameById(12);
 			if (!string.IsNullOrEmpty(text))
 			{
 				GameObject eatFx = SingletonBehaviour<FXManager>.instance.A(text, base.transform, null, null);
@@ -558,7 +558,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void BeEaten(bool eatOrNot)
 	{
-		UnityEngine.Coroutine coroutine = StartCoroutine(eaw(eatOrNot));
+		UnityEngine.Coroutine coroutine = StartCoroutine(WaitToAttack(eatOrNot));
 	}
 
 	public void BeSalary()
@@ -579,7 +579,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 		for (int j = 0; j < skillManager.Count; j++)
 		{
-			base.D(skillManager.ebu(j).UseCount, -1);
+			base.D(skillManager.GetSkill(j).UseCount, -1);
 		}
 	}
 
@@ -595,7 +595,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		Skill currentSkill = skillManager.Active;
 		if (currentSkill != null)
 		{
-			currentSkill.L();
+			currentSkill.ResetTrigger();
 		}
 	}
 
@@ -800,7 +800,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return false;
 			}
-			return skillManager.Active.ebg();
+			return skillManager.Active.ShouldAutoTrigger();
 		}
 	}
 
@@ -809,7 +809,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		get
 		{
 			Skill currentSkill = skillManager.Active;
-			if (currentSkill != null && currentSkill.ebg())
+			if (currentSkill != null && currentSkill.ShouldAutoTrigger())
 			{
 				return currentSkill.HasDamage;
 			}
@@ -825,7 +825,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return false;
 			}
-			return skillManager.Active.C();
+			return skillManager.Active.Playable();
 		}
 	}
 
@@ -833,7 +833,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		if (skillManager.Active != null)
 		{
-			skillManager.Active.F();
+			skillManager.Active.Launch();
 		}
 	}
 
@@ -850,7 +850,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return 0f;
 			}
-			return skillManager.Active.ebf();
+			return skillManager.Active.TriggerTimePercent();
 		}
 	}
 
@@ -1144,7 +1144,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcSkillHit(Soldier attacker, Skill skill, out int damage)
 	{
-		if (buffs.A(SkillData.BuffIds.invincible).IsActive)
+		if (buffs.GetBuff(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
@@ -1193,7 +1193,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		// Physical and magic damage scale by the matching defence percent; any other type keeps
 		// full value.
 		float defense = (damType != DamType.Phi) ? ((damType == DamType.Mag) ? fightData.magDefPercent : 1f) : fightData.phyDefPercent;
-		float result = this.A(value, damType) * defense;
+		float result = this.DamageInfo(value, damType) * defense;
 		// Negative results clamp to 0; others round to the nearest int, so 12.5 rounds to 12
 		// (banker's rounding).
 		return (!(result < 0f)) ? Mathf.RoundToInt(result) : 0;
@@ -1201,7 +1201,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private HitDamType CalcHit(Soldier attacker, out int damage)
 	{
-		if (buffs.A(SkillData.BuffIds.invincible).IsActive)
+		if (buffs.GetBuff(SkillData.BuffIds.invincible).IsActive)
 		{
 			damage = 0;
 			return HitDamType.Normal;
@@ -1232,7 +1232,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		value *= UnityEngine.Random.Range(0.95f, 1.05f);
 		// Reflect runs on the pre-defence value, so the reflected amount ignores this unit's
 		// defence.
-		ReflectBuff reflectBuff = (ReflectBuff)buffs.A(17);
+		ReflectBuff reflectBuff = (ReflectBuff)buffs.GetBuff(17);
 		reflectBuff.Reflect(attacker, damType, value);
 		damage = ApplyDefense(damType, value);
 		return result;
@@ -1240,35 +1240,35 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void MoveToTarget(Soldier target)
 	{
-		eaf(8, new object[2] { MoveType.Target, target });
+		SendMsgToAllPublicRoutine(8, new object[2] { MoveType.Target, target });
 	}
 
 	public void MoveBack()
 	{
-		eaf(8, new object[1] { MoveType.Back });
+		SendMsgToAllPublicRoutine(8, new object[1] { MoveType.Back });
 	}
 
 	public void StartIdle()
 	{
-		eaf(4, new object[0]);
+		SendMsgToAllPublicRoutine(4, new object[0]);
 	}
 
 	public void MoveForward()
 	{
-		eaf(8, new object[1] { MoveType.Forward });
+		SendMsgToAllPublicRoutine(8, new object[1] { MoveType.Forward });
 	}
 
 	private int TakeHit(Soldier attacker)
 	{
 		int damage;
 		HitDamType hitType = CalcHit(attacker, out damage);
-		this.A(damage, hitType);
+		this.ShowFightHUDInfoInBloodHPEngin(damage, hitType);
 		// Dodges skip the adt update and the attacker's lifesteal; a normal hit that rounds to 0
 		// still runs both.
 		if (hitType != HitDamType.Dodge)
 		{
-			skillManager.A(damage);
-			PhyBite phyBite = (PhyBite)attacker.buffs.A(12);
+			skillManager.TutoredUpdate(damage);
+			PhyBite phyBite = (PhyBite)attacker.buffs.GetBuff(12);
 			// Lifesteal is driven by post-defence damage on the attacker's buff, not the target's.
 			phyBite.Bite(damage);
 		}

@@ -24,17 +24,17 @@ public sealed partial class Soldier : AnimationBehaviour
 			switch (frames.Test(state.time, true))
 			{
 				case FrameTest.Type.FirstEnable:
-					A(true);
-					B(false);
+					OnOffWeapon(true);
+					RestartAtkTimeDelta(false);
 					break;
 				case FrameTest.Type.FirstDisable:
-					A(false);
+					OnOffWeapon(false);
 					break;
 			}
 			return true;
 		}, delegate
 		{
-			A(false);
+			OnOffWeapon(false);
 			if (attackState == AttackState.A)
 			{
 				attackState = AttackState.B;
@@ -57,7 +57,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			if (!launched && state.time >= startF)
 			{
 				launched = true;
-				B(false);
+				RestartAtkTimeDelta(false);
 				StartCoroutine(FlyRoutine(aim, step, speed));
 			}
 			return true;
@@ -70,31 +70,8 @@ public sealed partial class Soldier : AnimationBehaviour
 		}, false, AtkSpeed);
 	}
 
-	private static void A(AudioSource source, string clipName, float time)
-	{
-		setFx(source, clipName, time);
-	}
-
-	private void eat(int id)
-	{
-		PlaySoundSingle(id);
-	}
-
-	private IEnumerator eaw(bool state)
-	{
-		return WaitToAttack(state);
-	}
-
-	private void P()
-	{
-		BeginTint();
-	}
-
-	public void SetDirty(bool restoreSkill) { RestartAtkTimeDelta(restoreSkill); }
-
 	// Skill 用到的
 	private bool InMyTurn { get { return !SingletonBehaviour<LevelBehaviour>.instance.IsLocalBattle(myCamp); } }
-	private void onError(string message) { ShowDebugInfo(message); }
 	private bool AmIOnFront { get { return !isRange; } }
 	private bool isMoving { get { return Check(RoutineId_Soldier.F) == State.A; } }
 	private Skill mSkillDbg_triggerBreakSkill1 { get { return skillManager.Active; } }
@@ -144,12 +121,12 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private void PlayFlyBuffSkillFyi(Soldier target)
 	{
-		SingletonBehaviour<FXManager>.instance.A(dzo(Ani_Soldier.D), bodyBone, null, null);
+		SingletonBehaviour<FXManager>.instance.A(GetFxNameById(Ani_Soldier.D), bodyBone, null, null);
 	}
 
 	private void PlayDebuffSkillFyi(Soldier target)
 	{
-		SingletonBehaviour<FXManager>.instance.A(target.dzo(Ani_Soldier.D), target.bodyBone, null, null);
+		SingletonBehaviour<FXManager>.instance.A(target.GetFxNameById(Ani_Soldier.D), target.bodyBone, null, null);
 	}
 
 	// LevelBehaviour 用到的
@@ -157,11 +134,6 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		myIsMainBossRole = true;
 		BossEnter();
-	}
-
-	private void SetIsMainBossRoleState()
-	{
-		SetCampType_BOSS();
 	}
 
 	private void ReturnToIdleState()
@@ -180,11 +152,6 @@ public sealed partial class Soldier : AnimationBehaviour
 		eat(isWinner);
 	}
 
-	public void ToPos(bool isStart)
-	{
-		ChangeTintColorLightState(isStart);
-	}
-
 	// 战斗界面用的
 	public bool IsHero { get { return skillManager.Active != null; } }
 	public bool needDeBuff { get { return skillManager.Active != null && skillManager.Active.IsAimSelected; } }
@@ -196,7 +163,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		if (skillManager.Active != null)
 		{
-			skillManager.Active.Trigger();
+			skillManager.Active.ForbidePlayAgain();
 		}
 	}
 
@@ -237,35 +204,15 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private sealed partial class SkillManager
 	{
-		public void Create(List<SkillData> skillDatas, int mainSkillIndex) { Setup(skillDatas, mainSkillIndex); }
-		public void Reset() { Clear(); }
 		public bool mainSoldier { get { return Active != null; } }
-		public Skill ebu(int index) { return GetSkill(index); }
-		public int ebv() { return TriggerRound(); }
-		public int ebs() { return TriggerPound(); }
-		public void A(int damage) { TutoredUpdate(damage); }
-		public void A() { UpdatePassivePerformanceUntouched(); }
-		public void C() { OnTutorialStart(); }
-		public void ModifyCd(float value) { ChangeHighlightIntensity(value); }
 	}
 
 	public partial class Skill
 	{
 		public int WatchConditionCount { get { return (int)TriggerValue; } }
 		public bool IsReady { get { return !Playable(); } }
-		internal void A(float value) { AddTrigger(value); }
-		private bool A(Soldier v) { return InScreen(v); }
-		public void Trigger() { ForbidePlayAgain(); }
-		public void onDestroy() { Release(); }
-		public void ChangeHighlightIntensity(float scale) { AddTrigger(scale); }
-		public void OnTutorialStart() { ResetTrigger(); }
-		public void TutoredUpdate(int damage) { AddTriggerByDamage(damage); }
-		public void UpdatePassiveAffectorUntouched() { UpdateTriggerByTime(); }
-		public void GetPassivePerformance(out float phyDam, out float skillDam, out float divisor) { CalcAvgDamage(out phyDam, out skillDam, out divisor); }
 		public void RegisterAttackEffect() { playActionFxForMissileSprite(); }
-		public void PlayAttackSound() { PlayHitCameraShake(); }
 		private void sendBuffFyi(Soldier target) { mSoldier.PlayFlyBuffSkillFyi(target); }
-		private void addHpLifeWhenTargetIsAlly(Soldier target) { ShowImpactFx(target); }
 
 		private void set_move_rotation(PointParabola p, float t)
 		{
@@ -312,14 +259,6 @@ public sealed partial class Soldier : AnimationBehaviour
 			wait.bmv = this;
 			wait.A = delay;
 			return wait;
-		}
-
-		/// <summary>
-		/// 按 scopeType 在 hitTime 后结算：1 单体，2 全体敌人，5/6 框内目标。
-		/// </summary>
-		internal void A(int scopeType, Soldier target, float hitTime, bool bScaleFlight)
-		{
-			DelaySkill(scopeType, target, hitTime, bScaleFlight);
 		}
 
 		private void OnDelayedHit(Soldier sender)

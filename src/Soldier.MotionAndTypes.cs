@@ -58,7 +58,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			        {
 				isSki = false;
 			},true,1f);
-			eat (8);
+			PlaySoundSingle (8);
 			break;
 		case Soldier.DieType.B:
 		case Soldier.DieType.C:
@@ -68,13 +68,13 @@ public sealed partial class Soldier : AnimationBehaviour
 			        {
 				isSki = false;
 			},true,1f);
-			eat (8);
+			PlaySoundSingle (8);
 			break;
 		}
 		case Soldier.DieType.D:
 		case Soldier.DieType.E:
 		{
-			AnimationBehaviour.AniInfo info = dzp (15);
+			AnimationBehaviour.AniInfo info = GetAnimationInfo (15);
 			float length = info.vj.length;
 			// Total flight time equals the clip length, split by riseRate: rate 0.5 on a 2 s clip
 			// gives 1 s rising and 1 s falling, each covering half of flyDistance.
@@ -83,7 +83,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			        {
 				isSki = false;
 			},false,1f);
-			eat (15);
+			PlaySoundSingle (15);
 			break;
 		}
 		}
@@ -107,7 +107,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				List<Soldier> dc = SingletonBehaviour<LevelBehaviour>.instance.B (Soldier.CampType.B);
 				dc.ForEach (delegate (Soldier soldier)
 				            {
-					soldier.H ();
+					soldier.ClearData ();
 				});
 				while (isSki)
 				{
@@ -195,7 +195,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				transform.position = new Vector3 (vA.x, 0f, vA.y);
 			}
-			E ();
+			CalcStepUnitForward ();
 			yield return null;
 			delTime += Time.deltaTime;
 		}
@@ -229,13 +229,13 @@ public sealed partial class Soldier : AnimationBehaviour
 		// The rigidbody travel is handed to the controller while the rigidbody is kinematic again.
 		transform.position = startPos;
 		character.Move (moved);
-		E ();
+		CalcStepUnitForward ();
 		isInMeleeFrame = false;
 	}
 
 	private IEnumerator WaitToAttack (bool state)
 	{
-		if (!C (this))
+		if (!ValueValid (this))
 		{
 			yield break;
 		}
@@ -244,7 +244,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			yield return null;
 		}
-		P ();
+		BeginTint ();
 		if (base.C (11))
 		{
 			bool animDone = false;
@@ -257,7 +257,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				yield return null;
 			}
 		}
-		C (state);
+		RestartAtkTimeDelta (state);
 	}
 
 	private enum AttackState

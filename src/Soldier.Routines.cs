@@ -170,9 +170,9 @@ public sealed partial class Soldier : AnimationBehaviour
 					((CoroutineBehaviour)this).B(next, args);
 					yield break;
 				}
-				if (A(next))
+				if (IsStepTypeDefault(next))
 				{
-					yield return eaa(handle, next, new object[0]);
+					yield return ClonedCoroutine(handle, next, new object[0]);
 					break;
 				}
 			}
@@ -180,14 +180,14 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				if (myFightMode != FightMode.A)
 				{
-					Soldier enemy = eaq();
+					Soldier enemy = NearestEnemyWithDependence();
 					if (enemy != null)
 					{
 						((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, enemy });
 						yield break;
 					}
 				}
-				Soldier attackTargetSoldier = eas();
+				Soldier attackTargetSoldier = AttackingEnemy();
 				if (attackTargetSoldier != null)
 				{
 					StartAttack(attackTargetSoldier);
@@ -218,7 +218,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		bool blocked = false;
 		bool canRetry = isStepping;
 		bool side;
-		Vector2 moveDirection = A(direction, out side);
+		Vector2 moveDirection = FlushDirectionSafe(direction, out side);
 		int turns = 0;
 		int stuckFrames = 0;
 		int waitFrames = 0;
@@ -241,22 +241,22 @@ public sealed partial class Soldier : AnimationBehaviour
 					((CoroutineBehaviour)this).B(next, args);
 					yield break;
 				}
-				if (A(next))
+				if (IsStepTypeDefault(next))
 				{
-					yield return eaa(handle, next, new object[0]);
+					yield return ClonedCoroutine(handle, next, new object[0]);
 					break;
 				}
 			}
 			if (!IsKinematic)
 			{
-				if (Soldier.C(target))
+				if (Soldier.ValueValid(target))
 				{
-					if (eax(target))
+					if (IsInAttackingRange(target))
 					{
 						StartAttack(target);
 						break;
 					}
-					else if (A(target) == null)
+					else if (RaycastHit(target) == null)
 					{
 						((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, target });
 						break;
@@ -264,10 +264,10 @@ public sealed partial class Soldier : AnimationBehaviour
 					else
 					{
 						direction = (target.myPosition - myPosition).normalized;
-						moveDirection = K(direction, side);
+						moveDirection = FlushDirectionUnsafe(direction, side);
 					}
 				}
-				else if (A(SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp), 2f) == null)
+				else if (RaycastHit(SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp), 2f) == null)
 				{
 					((CoroutineBehaviour)this).B(8, new object[] { MoveType.A });
 					break;
@@ -279,12 +279,12 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					if (allies[i] != target)
 					{
-						if (B(allies[i]))
+						if (ValidBody(allies[i]))
 						{
 							float distance = Vector2.Dot(allies[i].myPosition - myPosition, forward);
 							if (distance <= reach)
 							{
-								if (A(allies[i]) == null)
+								if (RaycastHit(allies[i]) == null)
 								{
 									blocker = allies[i];
 									break;
@@ -306,10 +306,10 @@ public sealed partial class Soldier : AnimationBehaviour
 					blocked = canRetry ? turns > 8 : (turns > -1 || stuckFrames > 12);
 					if (!blocked)
 					{
-						bool hit = A(moveDirection, 2f) != null;
+						bool hit = RaycastHit(moveDirection, 2f) != null;
 						if (hit || stuckFrames > 4 || steer.A || steer.isCollideRight)
 						{
-							if (A(-moveDirection, 2f) == null)
+							if (RaycastHit(-moveDirection, 2f) == null)
 							{
 								moveDirection = -moveDirection;
 								turns += 1;
@@ -323,7 +323,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					steer.ecg(moveDirection);
 					steer.ecc(-acv, acv);
 					steer.Update();
-					F();
+					CalcNextUnitForward();
 					((AnimationBehaviour)this).A(13, false, true);
 					if (nIsArrive)
 					{
@@ -350,7 +350,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (blocked)
 					{
 						((AnimationBehaviour)this).A(6, false, true);
-						if (Soldier.C(target))
+						if (Soldier.ValueValid(target))
 						{
 							transform.rotation = Quaternion.LookRotation(new Vector3(direction.x, 0f, direction.y));
 						}
@@ -406,9 +406,9 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					break;
 				}
-				if (A(next))
+				if (IsStepTypeDefault(next))
 				{
-					yield return eaa(handle, next, new object[0]);
+					yield return ClonedCoroutine(handle, next, new object[0]);
 					break;
 				}
 			}
@@ -421,9 +421,9 @@ public sealed partial class Soldier : AnimationBehaviour
 			}
 			if (!IsKinematic)
 			{
-				if (Soldier.C(target))
+				if (Soldier.ValueValid(target))
 				{
-					if (eax(target))
+					if (IsInAttackingRange(target))
 					{
 						StartAttack(target);
 						speed = WALK_SPEED;
@@ -434,7 +434,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				// target in reach is taken before anything else.
 				if (stuckFrames > 5 || !canMove)
 				{
-					Soldier attackTarget = eas();
+					Soldier attackTarget = AttackingEnemy();
 					if (attackTarget != null)
 					{
 						StartAttack(attackTarget);
@@ -452,7 +452,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				if (moveType != MoveType.B)
 				{
-					Soldier enemy = eaq();
+					Soldier enemy = NearestEnemyWithDependence();
 					if (enemy != null)
 					{
 						target = enemy;
@@ -470,7 +470,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							for (int i = comrades.Count - 1; i >= 0; i -= 1)
 							{
 								Soldier other = comrades[i];
-								if (!Soldier.C(other))
+								if (!Soldier.ValueValid(other))
 								{
 									continue;
 								}
@@ -503,7 +503,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					break;
 				case MoveType.B:
-					if (B(target) == false)
+					if (ValidBody(target) == false)
 					{
 						if (myFightMode == FightMode.B)
 						{
@@ -527,7 +527,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					Soldier first = null;
 					Soldier left = null;
 					Soldier right = null;
-					A(out first, out left, out right);
+					GetCampFrontAndBack(out first, out left, out right);
 					if (isRange)
 					{
 						if (first != null)
@@ -571,10 +571,10 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				else
 				{
-					A(moveType);
+					CalcMovementElocity(moveType);
 					steer.ecc(-acv, acv);
 					steer.Update();
-					F();
+					CalcNextUnitForward();
 					((AnimationBehaviour)this).A(13, false, true);
 					if (nIsArrive)
 					{
@@ -656,7 +656,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				// A queued action is stored in ady and played on a later frame rather than right
 				// away.
-				if (A(next))
+				if (IsStepTypeDefault(next))
 				{
 					prevRoadL = next;
 					break;
@@ -701,24 +701,24 @@ public sealed partial class Soldier : AnimationBehaviour
 				if (prevRoadL >= 0)
 				{
 					attackState = AttackState.A;
-					yield return eaa(handle, prevRoadL, new object[] { target });
+					yield return ClonedCoroutine(handle, prevRoadL, new object[] { target });
 					prevRoadL = -1;
 					// The action may have picked a new target through ads; if so the attack
 					// follows it.
-					if (Soldier.C(prevKiller))
+					if (Soldier.ValueValid(prevKiller))
 					{
 						target = prevKiller;
 					}
 					// Once the action is over, the unit attacks again if the target is still
 					// valid; otherwise it goes idle.
-					attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+					attackState = Soldier.ValueValid(target) ? AttackState.B : AttackState.C;
 					astepCount = 0;
 				}
 				else
 				{
 					if (attackState != AttackState.A)
 					{
-						if (!Soldier.C(target))
+						if (!Soldier.ValueValid(target))
 						{
 							if (myFightMode == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.IsEnemyCleared)
 							{
@@ -736,7 +736,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							if (myFightMode == FightMode.B)
 							{
 								Soldier other;
-								if (A(out other))
+								if (NearestEnemy2(out other))
 								{
 									((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 									break;
@@ -754,7 +754,7 @@ public sealed partial class Soldier : AnimationBehaviour
 								break;
 							}
 						}
-						if (!eax(target))
+						if (!IsInAttackingRange(target))
 						{
 							if (myFightMode == FightMode.B)
 							{
@@ -778,17 +778,17 @@ public sealed partial class Soldier : AnimationBehaviour
 							attackState = AttackState.A;
 							if (isRange)
 							{
-								prevRoadL = skillManager.ebv();
+								prevRoadL = skillManager.TriggerRound();
 								if (prevRoadL >= 0)
 								{
 									attackState = AttackState.A;
-									yield return eaa(5, prevRoadL, new object[] { target, 2 });
+									yield return ClonedCoroutine(5, prevRoadL, new object[] { target, 2 });
 									prevRoadL = -1;
-									if (Soldier.C(prevKiller))
+									if (Soldier.ValueValid(prevKiller))
 									{
 										target = prevKiller;
 									}
-									attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+									attackState = Soldier.ValueValid(target) ? AttackState.B : AttackState.C;
 									astepCount = 0;
 								}
 								else
@@ -799,26 +799,26 @@ public sealed partial class Soldier : AnimationBehaviour
 							else
 							{
 								int skill;
-								if (A(out skill))
+								if (PrepareMultiAttack(out skill))
 								{
-									prevRoadL = skillManager.ebs();
+									prevRoadL = skillManager.TriggerPound();
 								}
 								// If no skill action was given, a normal action is tried next; if
 								// neither exists, a direct hit is used.
 								if (prevRoadL < 0)
 								{
-									prevRoadL = skillManager.ebv();
+									prevRoadL = skillManager.TriggerRound();
 								}
 								if (prevRoadL >= 0)
 								{
 									attackState = AttackState.A;
-									yield return eaa(5, prevRoadL, new object[] { target, skill, meleeStartFArrayLength - 1 });
+									yield return ClonedCoroutine(5, prevRoadL, new object[] { target, skill, meleeStartFArrayLength - 1 });
 									prevRoadL = -1;
-									if (Soldier.C(prevKiller))
+									if (Soldier.ValueValid(prevKiller))
 									{
 										target = prevKiller;
 									}
-									attackState = Soldier.C(target) ? AttackState.B : AttackState.C;
+									attackState = Soldier.ValueValid(target) ? AttackState.B : AttackState.C;
 									astepCount = 0;
 								}
 								else

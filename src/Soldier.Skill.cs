@@ -37,7 +37,7 @@ public sealed partial class Soldier
 						// but the loop goes on.
 						if (mSkillData.enbuffs[li + 3] == -1) // 持续时间为无限
 						{
-							this.mSoldier.buffs.A(16, this.mSoldier, this,
+							this.mSoldier.buffs.AddBuff(16, this.mSoldier, this,
 							               mSkillData.enbuffs[li + 2],
 							               mSkillData.enbuffs[li + 3] * 0.001f);
 							ahq = true;
@@ -48,10 +48,10 @@ public sealed partial class Soldier
 				{
 					// Configure the teleport atom with the target and direction before it is
 					// applied, so the apply call uses those values.
-					Teleport td = (Teleport)this.mSoldier.buffs.A(36);
+					Teleport td = (Teleport)this.mSoldier.buffs.GetBuff(36);
 					td.SetData(target, mTargetPos);
 					this.mSoldier.prevKiller = target;
-					this.mSoldier.buffs.A(36, this.mSoldier, this, 0f, 0f);
+					this.mSoldier.buffs.AddBuff(36, this.mSoldier, this, 0f, 0f);
 					ahq = true;
 				}
 			}
@@ -69,7 +69,7 @@ public sealed partial class Soldier
 			// currently active.
 			if (ahq)
 			{
-				return this.mSoldier.buffs.A(16).IsActive;
+				return this.mSoldier.buffs.GetBuff(16).IsActive;
 			}
 			return false;
 		}
@@ -94,12 +94,12 @@ public sealed partial class Soldier
 						for (int i = combatLeagueA.Count - 1; i >= 0; i--)
 						{
 							Soldier soldier = combatLeagueA[i];
-							if (!Soldier.C(soldier))
+							if (!Soldier.ValueValid(soldier))
 							{
 								combatLeagueA.RemoveAt(i);
 								continue;
 							}
-							if (this.A(soldier)) return true;
+							if (this.InScreen(soldier)) return true;
 						}
 					}
 				}
@@ -125,7 +125,7 @@ public sealed partial class Soldier
 			{
 				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
 			}
-			Soldier.A(target.speakS, mLauchFxAngleDir, mLauchFxSpeedPercent);
+			Soldier.setFx(target.speakS, mLauchFxAngleDir, mLauchFxSpeedPercent);
 		}
 
 		private void ShowHitFx(Soldier target)
@@ -151,12 +151,12 @@ public sealed partial class Soldier
 					if (target.CanAstep) {
 						target.hitSkillState = HitBySkillState.B;
 						if (target.IsStunned) {
-							target.K ();
+							target.BeEffectedBySkillBSDone ();
 						} else {
 							// 判定是否已经播放
-							bool played = target.buffs.A (8).IsActive || (IsSkillDam && target.buffs.A (9).IsActive);
+							bool played = target.buffs.GetBuff (8).IsActive || (IsSkillDam && target.buffs.GetBuff (9).IsActive);
 							if (!played) {
-								target.A (3, new Action (target.K));
+								target.PlayLoopAnimation (3, new Action (target.BeEffectedBySkillBSDone));
 							}
 						}
 					}
@@ -169,7 +169,7 @@ public sealed partial class Soldier
 			mStage++;
 			// On each new stage the enbuffs are reapplied with this.A as the callback.
 			if (mSkillData.enbuffs.Count > 0) {
-				this.A(new Action<Soldier, Skill, int, Soldier>(this.A), true);
+				this.HandleBuffTarget(new Action<Soldier, Skill, int, Soldier>(this.AddEnBuffToTarget), true);
 			}
 		}
 
@@ -196,7 +196,7 @@ public sealed partial class Soldier
                         if (mSkillData.debuffs[li + 3] != mStage - 1) continue;
                     }
                     // The duration is converted from milliseconds to seconds: 2000 gives 2.0.
-                    target.buffs.A(mSkillData.debuffs[li], this.mSoldier, this, mSkillData.debuffs[li + 1], 0.001f * mSkillData.debuffs[li + 2]);
+                    target.buffs.AddBuff(mSkillData.debuffs[li], this.mSoldier, this, mSkillData.debuffs[li + 1], 0.001f * mSkillData.debuffs[li + 2]);
                 }
             }
             // 技能伤害计算
@@ -204,13 +204,13 @@ public sealed partial class Soldier
             HitDamType hitType;
             if (HasDamage)
             {
-				hitType = target.A (mSoldier, this, out damage);
+				hitType = target.CalcSkillHit (mSoldier, this, out damage);
 				// adt only receives the damage when the hit type is not A. The target's own
 				// A(damage, hitType) call always runs.
 				if (hitType != HitDamType.A) {
-					target.skillManager.A (damage);
+					target.skillManager.TutoredUpdate (damage);
 				}
-				target.A (damage, hitType);
+				target.ShowFightHUDInfoInBloodHPEngin (damage, hitType);
 			} else {
 				// A skill with no damage factor still applies debuffs, effects and death checks,
 				// using zero damage and hit type A.
@@ -256,9 +256,9 @@ public sealed partial class Soldier
 								// about 30% of hits. After that, a control shield or an immunity
 								// to this reaction type can still block it.
 								if (SingletonBehaviour<LevelBehaviour>.instance.RandomGenerator.Randf() < mHitReactionRadius) {
-									CtrlShield shield = (CtrlShield)target.buffs.A (10);
+									CtrlShield shield = (CtrlShield)target.buffs.GetBuff (10);
 									if (!shield.TryBlock ()) {
-										ImmuneDebuff immune = (ImmuneDebuff)target.buffs.A (40);
+										ImmuneDebuff immune = (ImmuneDebuff)target.buffs.GetBuff (40);
 										if (!immune.IsImmune (mHitReactionType)) {
 											reacted = true;
 											// Animation 3 is the default reaction; only a launch
@@ -271,7 +271,7 @@ public sealed partial class Soldier
 													// The knockback coroutine is not started while aen
 													// is set, but the state still changes to C.
 													if (!target.isInMeleeFrame) {
-														target.StartCoroutine (target.A (mSoldier.Direction, mHitReactionPeriod, mHitReactionWeakTime, true));
+														target.StartCoroutine (target.GotoMoveSpeed (mSoldier.Direction, mHitReactionPeriod, mHitReactionWeakTime, true));
 													}
 													break;
 												//（近距离）击退
@@ -279,7 +279,7 @@ public sealed partial class Soldier
 													target.hitSkillState = HitBySkillState.C;
 													if (!target.isInMeleeFrame) {
 														Vector2 pushDir = (target.myPosition - mSoldier.myPosition).normalized;
-														target.StartCoroutine (target.A (pushDir, mHitReactionPeriod, mHitReactionWeakTime, true));
+														target.StartCoroutine (target.GotoMoveSpeed (pushDir, mHitReactionPeriod, mHitReactionWeakTime, true));
 													}
 													break;
 												// 被击飞
@@ -291,7 +291,7 @@ public sealed partial class Soldier
 													target.hitSkillState = HitBySkillState.E;
 													break;
 											}
-											target.A (anim, new Action (target.K));
+											target.PlayLoopAnimation (anim, new Action (target.BeEffectedBySkillBSDone));
 										}
 									}
 								}
@@ -303,7 +303,7 @@ public sealed partial class Soldier
 					if (!reacted && !target.isOutMeleeFrame) {
 						ApplyHitStiff (target);
 					}
-				} else if (target.buffs.A (34).IsActive) {
+				} else if (target.buffs.GetBuff (34).IsActive) {
 					// 竟然还能接受到攻击
 					((AnimationBehaviour)target).A (14, false, true);
 				}
@@ -498,7 +498,7 @@ public sealed partial class Soldier
 						if (skill.mSkillData.TargetFriend) {
 							return new HintEnbuff(skill);
 						} else {
-							skill.ebh("skill setting is wrong. it's neither dam & debuff skill, nor enbuffs.");
+							skill.reportError("skill setting is wrong. it's neither dam & debuff skill, nor enbuffs.");
 							return null;
 						}
 				}
@@ -638,7 +638,7 @@ public sealed partial class Soldier
 				}
 				else
 				{
-					skill.ebh("collider type " + component.GetType().Name + " is not supported");
+					skill.reportError("collider type " + component.GetType().Name + " is not supported");
 				}
 			}
 
@@ -698,7 +698,7 @@ public sealed partial class Soldier
 				}
 				else
 				{
-					skill.ebh("collider type " + gameObject.collider.GetType().Name + " is not supported");
+					skill.reportError("collider type " + gameObject.collider.GetType().Name + " is not supported");
 					num2 = 0f;
 				}
 				this.hintObj.transform.SetScale(num2, 1f, num);
@@ -730,7 +730,7 @@ public sealed partial class Soldier
 				if (!skill.mSkillData.IsParamBox)
 				{
 					// 数据配置问题
-					skill.ebh("HintParamBox can only support ParamBox type  rather than " + skill.mSkillData.scopeType);
+					skill.reportError("HintParamBox can only support ParamBox type  rather than " + skill.mSkillData.scopeType);
 					return;
 				}
 				switch (skill.mSkillData.paramBoxData.type)
@@ -753,7 +753,7 @@ public sealed partial class Soldier
 							this.CreateHalfCircle(skill.mSkillData.paramBoxData.param[2]);
 							return;
 						}
-						skill.ebh("Unsupported degree " + num + " for hint");
+						skill.reportError("Unsupported degree " + num + " for hint");
 						return;
 					}
 					case 3:
@@ -877,7 +877,7 @@ public sealed partial class Soldier
 				}
 				// Passing false collects the targets that the enbuffs would affect through
 				// CollectTarget, presumably without applying the buffs.
-				base.skill.A(new Action<Soldier, Skill, int, Soldier>(this.CollectTarget), false);
+				base.skill.HandleBuffTarget(new Action<Soldier, Skill, int, Soldier>(this.CollectTarget), false);
 				int num = 0;
 				while (num < this.targets.Count)
 				{

@@ -188,7 +188,7 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             // Ids of 41 and above are dropped here, before afv[id] could index past the buff
             // table.
-            if (!Soldier.CheckActiveAndDieStatus(m_Soldier) || id >= 41)
+            if (!Soldier.ValueValid(m_Soldier) || id >= 41)
             {
                 return;
             }
@@ -233,7 +233,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
             // The caster and skill are stored with the record so the buff can be traced back to
             // its source.
-            b.AddBuff(new BuffRec(who, sk, time, context));
+            b.Add(new BuffRec(who, sk, time, context));
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 if (m_Buffs[i].IsDebuff)
                 {
-                    m_Buffs[i].Release();
+                    m_Buffs[i].Cancel();
                 }
             }
         }
@@ -403,7 +403,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 // A value of -1 means there is no action hit frame. playActionFxForMissileSprite
                 // treats values below 20 as a buff-hit slot index.
                 hitActionFramesCount = 20 + skill_id;
-                owner.AddHitFrame(hitActionFramesCount, mSkActionName, 0.15f);
+                owner.AddAnimation(hitActionFramesCount, mSkActionName, 0.15f);
             }
             else
             {
@@ -413,7 +413,7 @@ public sealed partial class Soldier : AnimationBehaviour
             if (!string.IsNullOrEmpty(mBodyActionResources))
             {
                 hitBodyFramesCount = 30 + skill_id;
-                owner.AddHitFrame(hitBodyFramesCount, mBodyActionResources, 0.15f);
+                owner.AddAnimation(hitBodyFramesCount, mBodyActionResources, 0.15f);
             }
             else
             {
@@ -489,7 +489,7 @@ public sealed partial class Soldier : AnimationBehaviour
         private void AbilitySkill(object arg)
         {
             Soldier v = (Soldier)arg;
-            if (!mSoldier.IsEnemy(v))
+            if (!mSoldier.CheckCampDiff(v))
             {
                 return;
             }
@@ -856,7 +856,7 @@ public sealed partial class Soldier : AnimationBehaviour
             if (!mForbidPlayAgain)
             {
                 mForbidPlayAgain = true;
-                mSoldier.PlayOperation(delaySkillOperation, new object[0]);
+                mSoldier.SendMsgToAllPublicRoutine(delaySkillOperation, new object[0]);
             }
         }
 
@@ -876,7 +876,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         int cnt = 0;
                         for (int i = 0; i < enemy.Count; ++i)
                         {
-                            if (Soldier.CheckActiveAndDieStatus(enemy[i]))
+                            if (Soldier.ValueValid(enemy[i]))
                             {
                                 float dy = Mathf.Abs(enemy[i].pos.y - mSoldier.pos.y);
                                 if (dy <= mSkillData.effectDist)
@@ -1014,7 +1014,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
         public bool Playable()
         {
-            return Soldier.CheckActiveAndDieStatus(mSoldier) && mDelaySkillFramesCount > 0;
+            return Soldier.ValueValid(mSoldier) && mDelaySkillFramesCount > 0;
         }
 
         private bool trigggerSkActionHitDamage(UnityEngine.AnimationState state)
@@ -1024,7 +1024,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
         private bool QueryToDieIn()
         {
-            return mReadyDeactive || !Soldier.CheckActiveAndDieStatus(mSoldier);
+            return mReadyDeactive || !Soldier.ValueValid(mSoldier);
         }
 
         private bool DeactiveWhenNotInShowSkillTime()
@@ -1227,7 +1227,7 @@ public sealed partial class Soldier : AnimationBehaviour
                             if (p != null)
                             {
                                 onTarget(mSoldier, this, targetId, p);
-                                addHpLifeWhenTargetIsAlly(p);
+                                ShowImpactFx(p);
                             }
 
                             continue;
@@ -1273,7 +1273,7 @@ public sealed partial class Soldier : AnimationBehaviour
                             if (targetOrFalse != null)
                             {
                                 onTarget(mSoldier, this, targetId, targetOrFalse);
-                                addHpLifeWhenTargetIsAlly(targetOrFalse);
+                                ShowImpactFx(targetOrFalse);
                             }
                             continue;
                         }
@@ -1284,7 +1284,7 @@ public sealed partial class Soldier : AnimationBehaviour
                             if (p != null)
                             {
                                 onTarget(mSoldier, this, targetId, p);
-                                addHpLifeWhenTargetIsAlly(p);
+                                ShowImpactFx(p);
                             }
                             continue;
                         }

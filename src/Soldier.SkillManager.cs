@@ -83,7 +83,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				if (skills[i].TriggerType == 1)
 				{
-					skills[i].ChangeHighlightIntensity(scale);
+					skills[i].AddTrigger(scale);
 				}
 			}
 		}
@@ -94,7 +94,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				if (skills[i].TriggerType == 1)
 				{
-					skills[i].OnTutorialStart();
+					skills[i].ResetTrigger();
 				}
 			}
 		}
@@ -105,7 +105,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				if (skills[i].TriggerType == 1)
 				{
-					skills[i].TutoredUpdate(id);
+					skills[i].AddTriggerByDamage(id);
 				}
 			}
 		}
@@ -117,7 +117,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			for (int i = 0; i < skills.Count; i++)
 			{
-				skills[i].onDestroy();
+				skills[i].Release();
 			}
 			skills.Clear();
 			pound = 0;
@@ -137,7 +137,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			// as main.
 			if (0 <= A && A < skills.Count && (skills[A].TriggerType == 3 || skills[A].TriggerType == 2))
 			{
-				soldier.onError("Pound or Round skill can't be setup as main" + soldier.name + "," + skills[A].TriggerType);
+				soldier.ShowDebugInfo("Pound or Round skill can't be setup as main" + soldier.name + "," + skills[A].TriggerType);
 			}
 			this.main = A;
 		}
@@ -162,9 +162,9 @@ public sealed partial class Soldier : AnimationBehaviour
 					case 2:
 						break;
 					default:
-						if (skills[i].IsTriggered())
+						if (skills[i].ShouldAutoTrigger())
 						{
-							skills[i].Trigger();
+							skills[i].ForbidePlayAgain();
 						}
 						break;
 				}
@@ -269,7 +269,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			for (int i = 0; i < skills.Count; i++)
 			{
-				skills[i].UpdatePassiveAffectorUntouched();
+				skills[i].UpdateTriggerByTime();
 			}
 		}
 
@@ -289,7 +289,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				float ta;
 				float td;
 				float tc;
-				skills[i].GetPassivePerformance(out ta, out td, out tc);
+				skills[i].CalcAvgDamage(out ta, out td, out tc);
 				if (i != main)
 				{
 					// A round skill is weighted by its watch count; a pound skill is weighted by 3
@@ -400,7 +400,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				if (state == 1u)
 				{
 					// If C() fails after the delay, the effect is not spawned.
-					if (!this.blp.C())
+					if (!this.blp.Playable())
 					{
 						return false;
 					}
@@ -508,12 +508,12 @@ public sealed partial class Soldier : AnimationBehaviour
 						{//arrive
 							// The hit is applied only if the target is still valid and within one
 							// step of the arrival point; otherwise it misses.
-							if (Soldier.C(blg))
+							if (Soldier.ValueValid(blg))
 							{
 								this.G = (this.blg.myPosition - this.blf).sqrMagnitude;
 								if (this.G < this.E)
 								{
-									this.blp.A(this.blp.mSkillData.scopeType, this.blg, 0f, true);
+									this.blp.DelaySkill(this.blp.mSkillData.scopeType, this.blg, 0f, true);
 								}
 							}
 							break;
@@ -547,10 +547,10 @@ public sealed partial class Soldier : AnimationBehaviour
 							if (this.blp.mSkillData.scopeType == 6)
 							{
 								this.blj = this.bld.transform.rotation * UnityEngine.Vector3.forward;
-								this.blp.J(blb, new Vector2(blj.x, blj.z));
-								this.blp.A((Vector3)blb);
+								this.blp.resizeWorldPos(blb, new Vector2(blj.x, blj.z));
+								this.blp.createFxAtWorldPos((Vector3)blb);
 							}
-							this.blp.A(this.blp.mSkillData.scopeType, (Soldier)null, 0f, true);
+							this.blp.DelaySkill(this.blp.mSkillData.scopeType, (Soldier)null, 0f, true);
 							break;
 						}
 						else
@@ -610,7 +610,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						return true;
 					case 1u:
 						// Waits one frame, then calls A with the stored value once.
-						bls.A(A);
+						bls.AddTrigger(A);
 						blq = -1;
 						break;
 				}
@@ -801,12 +801,12 @@ public sealed partial class Soldier : AnimationBehaviour
 					{
 						if (this.bms.mSkillData.lockType == 5 || this.bms.mSkillData.lockType == 8)
 						{//没有敌人也要转向
-							this.bms.mTargetPos = this.bms.A(this.bms.mSkillData.lockType);
+							this.bms.mTargetPos = this.bms.CollectAreas(this.bms.mSkillData.lockType);
 							this.blx = null;
 						}
 						else
 						{
-							this.blx = this.bms.ebk(this.blw);
+							this.blx = this.bms.SearchLockTarget2(this.blw);
 							if (this.blx != null)
 							{
 								this.bms.mTargetPos = this.blx.myPosition;
@@ -850,7 +850,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							MsgCenterT<int>.instance.Broadcast(132, this.bms);
 							SingletonBehaviour<BattleCamera>.instance.StartCloseup(this.bms.mSoldier, this.blz);
 							this.bmc = SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.Scale;
-							this.bms.A(this.bmc, this.bmb);
+							this.bms.playLaunchEffects(this.bmc, this.bmb);
 
 							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, delegate (UnityEngine.AnimationState A)
 							{
@@ -871,7 +871,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 						else
 						{
-							this.bms.A(1f, false);
+							this.bms.playLaunchEffects(1f, false);
 							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, (Action<UnityEngine.AnimationState>)null, (UnityEngine.AnimationState A) => this.bms.mVisible, (Action)null, false, 1f);
 						}
 
@@ -898,13 +898,13 @@ public sealed partial class Soldier : AnimationBehaviour
 				{
 					// If the soldier becomes invalid or is interrupted, or the target cannot be
 					// reached, the wind-up ends and the cast is marked as cut short.
-					if (!Soldier.C(this.bms.mSoldier))
+					if (!Soldier.ValueValid(this.bms.mSoldier))
 					{
 						((CoroutineBehaviour)this.bms.mSoldier).B(6, new object[0]);
 						this.bmd = true;
 					}
 					else if (this.bms.mSoldier.Controlled ||
-						(this.blx != null && !this.bms.mSoldier.B(this.blx)))
+						(this.blx != null && !this.bms.mSoldier.ValidBody(this.blx)))
 					{
 						this.bms.mReadyDeactive = true;
 						this.bmd = true;
@@ -957,7 +957,7 @@ public sealed partial class Soldier : AnimationBehaviour
 													this.bmi = this.bmh.Current;
 													if (this.bmi.name == "wujiang_sunshangxiang")
 													{
-														this.bmi.skillManager.Active.ChangeHighlightIntensity(300f);
+														this.bmi.skillManager.Active.AddTrigger(300f);
 														break;
 													}
 												}
@@ -995,12 +995,12 @@ public sealed partial class Soldier : AnimationBehaviour
 					//prepareAnimKey动画结束，prepareSec计时结束
 					this.bms.mFirstPlay = this.bms.mSkillData.breakableAfterPrepare;
 					// B(target) decides whether to wait in state 3 before firing.
-					state = this.bms.B(this.blx) ? 3u : 6u;
+					state = this.bms.TryTeleport(this.blx) ? 3u : 6u;
 				}
 
 				if (state == 3u)
 				{
-					if (this.bms.ebm())
+					if (this.bms.IsTeleportInvincible())
 					{
 						this.bmp = null;
 						this.bmo = 3;
@@ -1023,7 +1023,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						// and Clear is still called on ahg right after.
 						if (this.bms.mSkillAutoTriggerTest == null)
 						{
-							this.bms.ebh("no weaponFrame Data find. check job.xlsx.");
+							this.bms.reportError("no weaponFrame Data find. check job.xlsx.");
 						}
 						this.bms.mSkillAutoTriggerTest.Clear();
 						if (this.bms.mSoldier.leftWpnBinder != null)
@@ -1036,7 +1036,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, delegate (UnityEngine.AnimationState A)
 						{
-							if (!this.bms.C())
+							if (!this.bms.Playable())
 							{
 								return false;
 							}
@@ -1045,18 +1045,18 @@ public sealed partial class Soldier : AnimationBehaviour
 							switch (this.bms.mSkillAutoTriggerTest.Test(A.time, true))
 							{
 								case LocalUtils.FrameTest.Type.FirstEnable:
-									this.bms.mSoldier.A(true);
-									this.bms.mSoldier.B(false);
+									this.bms.mSoldier.OnOffWeapon(true);
+									this.bms.mSoldier.RestartAtkTimeDelta(false);
 									break;
 								case LocalUtils.FrameTest.Type.FirstDisable:
-									this.bms.mSoldier.A(false);
+									this.bms.mSoldier.OnOffWeapon(false);
 									break;
 							}
 							return true;
 						}, delegate
 						{
 							//disable all wpn collider
-							this.bms.mSoldier.A(false);
+							this.bms.mSoldier.OnOffWeapon(false);
 
 							if (this.bms.mSoldier.leftWpnBinder != null)
 							{
@@ -1074,9 +1074,9 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					else if (this.bms.hitActionFramesCount >= 0)
 					{
-						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, new Func<UnityEngine.AnimationState, bool>(this.bms.A), delegate
+						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, new Func<UnityEngine.AnimationState, bool>(this.bms.trigggerSkActionHitDamage), delegate
 						{
-							this.bms.G();
+							this.bms.DelayFramesCount();
 						}, true, 1f);//ATTACK!!!
 					}
 					else
@@ -1086,12 +1086,12 @@ public sealed partial class Soldier : AnimationBehaviour
 						this.bms.mDelaySkillFramesCount--;
 					}
 
-					this.bms.I();
+					this.bms.playActionFxForMissileSprite();
 					if (this.bms.mSkillData.IsFlySkill)
 					{
 						if (this.bms.mSkillData.flyInfo.Count == 0)
 						{
-							this.bms.mSoldier.B(false);
+							this.bms.mSoldier.RestartAtkTimeDelta(false);
 							UnityEngine.Coroutine flyToTarget = this.bms.mSoldier.StartCoroutine(this.bms.A(this.blx, this.bms.mTargetPos, this.bms.mSkillData.flyStart, this.bms.mSkillData.flySpeed, this.bms.mSoldier.deathSeq));
 						}
 						else
@@ -1103,8 +1103,8 @@ public sealed partial class Soldier : AnimationBehaviour
 							// odd count would read past the end of the list.
 							while (this.bmk < this.bmj)
 							{
-								this.bms.mSoldier.B(false);
-								this.bms.K();
+								this.bms.mSoldier.RestartAtkTimeDelta(false);
+								this.bms.NextStage();
 								UnityEngine.Coroutine flyToTarget = this.bms.mSoldier.StartCoroutine(this.bms.A(this.blx, this.bms.mTargetPos, this.bms.mSkillData.flyInfo[this.bmk], this.bms.mSkillData.flyInfo[this.bmk + 1], this.bms.mSoldier.deathSeq));
 								this.bmk += 2;
 							}
@@ -1117,7 +1117,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							if (this.bms.mIsWorldFlyBinder)
 							{
 								this.bms.mSkillCollider.transform.position = new Vector3(this.bms.mTargetPos.x, 0f, this.bms.mTargetPos.y);
-								this.bms.A((Vector3)this.bms.mTargetPos);
+								this.bms.createFxAtWorldPos((Vector3)this.bms.mTargetPos);
 							}
 							this.bms.mStage = 0;
 							this.bms.mSkillCollider.StartTest();
@@ -1127,25 +1127,25 @@ public sealed partial class Soldier : AnimationBehaviour
 							if (this.bms.mSkillData.scopeType == 5)
 							{
 								var rotation = this.bms.mSoldier.transform.rotation;
-								this.bms.J(this.bms.mSoldier.myPosition, LocalUtils.Utils.ToVec2(rotation * UnityEngine.Vector3.forward));
+								this.bms.resizeWorldPos(this.bms.mSoldier.myPosition, LocalUtils.Utils.ToVec2(rotation * UnityEngine.Vector3.forward));
 							}
 							else if (this.bms.mSkillData.scopeType == 6)
 							{
-								this.bms.J(this.bms.mTargetPos, SingletonBehaviour<LevelBehaviour>.instance.eaj(this.bms.mSoldier.myCamp));
+								this.bms.resizeWorldPos(this.bms.mTargetPos, SingletonBehaviour<LevelBehaviour>.instance.eaj(this.bms.mSoldier.myCamp));
 							}
-							this.bms.mSoldier.B(false);
-							this.bms.A(this.bms.mSkillData.scopeType, this.blx, this.bms.mSkillData.hitTime, false);
+							this.bms.mSoldier.RestartAtkTimeDelta(false);
+							this.bms.DelaySkill(this.bms.mSkillData.scopeType, this.blx, this.bms.mSkillData.hitTime, false);
 							// The point effect is placed only when a target point exists.
 							if (this.bms.mTargetPos.x < float.MaxValue)
 							{
-								this.bms.A((Vector3)this.bms.mTargetPos);
+								this.bms.createFxAtWorldPos((Vector3)this.bms.mTargetPos);
 							}
 						}
 						if (this.bms.mSkillData.TargetFriend)
 						{
 							if (!this.bms.mSkillData.IsMultiStage)
 							{
-								this.bms.ebo(this.bms.mSkillData.hitTime, new System.Action(this.bms.H), false);
+								this.bms.StartWaitFrames(this.bms.mSkillData.hitTime, new System.Action(this.bms.hitSkActionBuffHit), false);
 							}
 						}
 					}
@@ -1154,7 +1154,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 				if (state == 4u)
 				{
-					if (Soldier.C(this.bms.mSoldier))
+					if (Soldier.ValueValid(this.bms.mSoldier))
 					{
 						if (this.bms.mSoldier.Controlled)
 						{
@@ -1336,15 +1336,15 @@ public sealed partial class Soldier : AnimationBehaviour
 				List<Soldier> soldiers = SingletonBehaviour<LevelBehaviour>.instance.B(this.cxv.mSoldier.myCamp);
 				for (int i = 0; i < soldiers.Count; i++)
 				{
-					soldiers[i].A(this.cxv);
+					soldiers[i].GiveDamage(this.cxv);
 				}
 			}
 
 			internal void B()
 			{
-				if (Soldier.C(this.cxu))
+				if (Soldier.ValueValid(this.cxu))
 				{
-					this.cxu.A(this.cxv);
+					this.cxu.GiveDamage(this.cxv);
 				}
 			}
 
@@ -1355,9 +1355,9 @@ public sealed partial class Soldier : AnimationBehaviour
 
 			internal void A(Soldier A)
 			{
-				if (Soldier.C(A))
+				if (Soldier.ValueValid(A))
 				{
-					A.A(this.cxv);
+					A.GiveDamage(this.cxv);
 				}
 			}
 		}

@@ -172,7 +172,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return buffs.Get((int)Buffs.State.Knockdown).IsActive;
+            return buffs.GetBuff((int)Buffs.State.Knockdown).IsActive;
         }
     }
 
@@ -180,11 +180,11 @@ public sealed partial class Soldier : AnimationBehaviour
         get
         {
             return hitSkillState == HitBySkillState.Air || hitSkillState == HitBySkillState.Floating
-                || buffs.Get((int)Buffs.State.Stun).IsActive
-                || buffs.Get((int)Buffs.State.TurnForward).IsActive
-                || buffs.Get((int)Buffs.State.TurnLeft).IsActive
-                || buffs.Get((int)Buffs.State.TurnRight).IsActive
-                || buffs.Get((int)Buffs.State.Freeze).IsActive;
+                || buffs.GetBuff((int)Buffs.State.Stun).IsActive
+                || buffs.GetBuff((int)Buffs.State.TurnForward).IsActive
+                || buffs.GetBuff((int)Buffs.State.TurnLeft).IsActive
+                || buffs.GetBuff((int)Buffs.State.TurnRight).IsActive
+                || buffs.GetBuff((int)Buffs.State.Freeze).IsActive;
         }
     }
 
@@ -215,7 +215,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Petrify).IsActive && skillManager.mainSoldier;
+            return !buffs.GetBuff((int)Buffs.State.Petrify).IsActive && skillManager.mainSoldier;
         }
     }
 
@@ -223,7 +223,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Petrify).IsActive;
+            return !buffs.GetBuff((int)Buffs.State.Petrify).IsActive;
         }
     }
 
@@ -231,7 +231,7 @@ public sealed partial class Soldier : AnimationBehaviour
     {
         get
         {
-            return !buffs.Get((int)Buffs.State.Die).IsActive;
+            return !buffs.GetBuff((int)Buffs.State.Die).IsActive;
         }
     }
 
@@ -260,8 +260,8 @@ public sealed partial class Soldier : AnimationBehaviour
     private void Destroy()
     {
         fightData = null;
-        skillManager.Reset();
-        buffs.Reset();
+        skillManager.Clear();
+        buffs.ClearNew();
         OnOffWeapon(false);
         collider.enabled = false;
         character.enabled = false;
@@ -327,7 +327,7 @@ public sealed partial class Soldier : AnimationBehaviour
         atkActor.isModel = back.isModel;
         if (back.myIsMainBossRole)
         {
-            atkActor.SetIsMainBossRoleState();
+            atkActor.SetCampType_BOSS();
 
         }
         atkActor.myFightMode = back.myFightMode;
@@ -338,7 +338,7 @@ public sealed partial class Soldier : AnimationBehaviour
         if (LevelBehaviour.instance.mode == LevelBehaviour.Mode.PVE_PROLOGUE
             && atkActor.name == "wujiang_bosszhangjiao")
         {
-            atkActor.buffs.Attach((int)Buffs.State.Petrify, atkActor, null, 0f, 10000f);
+            atkActor.buffs.AddBuff((int)Buffs.State.Petrify, atkActor, null, 0f, 10000f);
         }
         else
             MsgCenterT<int>.instance.Broadcast((int)MsgType.OnSpawnSoldier, atkActor);
@@ -357,7 +357,7 @@ public sealed partial class Soldier : AnimationBehaviour
         // rate carries over from the pooled object.
         atkActorObj.combatAbility = CombatAbility.Create(atkActor.data, 1f / atkActorObj.attackInterval);
         atkActorObj.warriorSerialNumber = ++Global_SerialNumber;
-        atkActorObj.skillManager.Create(atkActor.skill, atkActor.mainSkillId);
+        atkActorObj.skillManager.Setup(atkActor.skill, atkActor.mainSkillId);
         HitListener[] listeners = atkActorObj.GetComponentsInChildren<HitListener>(true);
         // Takes the first HitListener found, including inactive ones; a model without one throws
         // here.
@@ -480,7 +480,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 fxCount++;
                 if (fxCount >= 50)
                 {
-                    ASSERT(string.Format("table 'job' contains invalid rows with key {0}", myWarriorName));
+                    ShowDebugInfo(string.Format("table 'job' contains invalid rows with key {0}", myWarriorName));
                     break;
                 }
             }
@@ -571,7 +571,7 @@ public sealed partial class Soldier : AnimationBehaviour
         CreateFX();
 
         // attach skills
-        skillManager.Create(data.skill, data.mainSkillId);
+        skillManager.Setup(data.skill, data.mainSkillId);
         SetVoiceFx(name);
     }
 
@@ -701,7 +701,7 @@ public sealed partial class Soldier : AnimationBehaviour
         // any other length skips state setup and the attack interval entirely.
         if (anim.Length != 17)
         {
-            ASSERT("Default Animation unmatched. " + anim.Length);
+            ShowDebugInfo("Default Animation unmatched. " + anim.Length);
             return;
         }
         table = ResTableContainer.Get("actor_res");
@@ -727,19 +727,19 @@ public sealed partial class Soldier : AnimationBehaviour
             // Slot 1 is left without a state for ranged units.
             if (i == 1 && isRange)
                 continue;
-            AddState(i, anim[i], 0.1f, fxAnim[i]);
+            AddAnimation(i, anim[i], 0.1f, fxAnim[i]);
         }
 
         attackInterval = 0f;
         int count = 0;
         if (isRange)
-            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.G), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetAnimationState(Ani_Soldier.G), ref attackInterval, ref count);
         else
         {
-            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.G), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.A), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.B), ref attackInterval, ref count);
-            ModeAnimationStandardCalc(GetActionState(Ani_Soldier.C), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetAnimationState(Ani_Soldier.G), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetAnimationState(Ani_Soldier.A), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetAnimationState(Ani_Soldier.B), ref attackInterval, ref count);
+            ModeAnimationStandardCalc(GetAnimationState(Ani_Soldier.C), ref attackInterval, ref count);
         }
         // Average of the sampled clip lengths doubled, never shorter than the table's attack
         // interval; e.g. four clips totalling 4s give 4*2/4 = 2s. If no clip is found, count is 0
@@ -762,13 +762,13 @@ public sealed partial class Soldier : AnimationBehaviour
     private float DamageInfo(float atkValue, DamType type)
     {
         float realAtkValue = atkValue;
-        var magShield = (MagShield)buffs.Get((int)Buffs.State.MagShield);
+        var magShield = (MagShield)buffs.GetBuff((int)Buffs.State.MagShield);
         realAtkValue = magShield.Hitted(realAtkValue, type);
 
         // The HP shield only absorbs what the magic shield lets through.
         if (realAtkValue != 0)
         {
-            var hpShield = (HpShield)buffs.Get((int)Buffs.State.HpShield);
+            var hpShield = (HpShield)buffs.GetBuff((int)Buffs.State.HpShield);
             realAtkValue = hpShield.Hitted(realAtkValue);
         }
         
@@ -809,7 +809,7 @@ public sealed partial class Soldier : AnimationBehaviour
                 type = FightHUDInfoType.CritHit;
                 break;
             default:
-                ASSERT("Unreachable state");
+                ShowDebugInfo("Unreachable state");
                 type = FightHUDInfoType.Miss;
                 break;
         }
