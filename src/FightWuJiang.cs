@@ -164,7 +164,7 @@ public class FightWuJiang : MonoBehaviour {
 			}
 			yield return null;
 
-			if (!soldier.IsBossDead) {
+			if (!soldier.IsAlive) {
 				stopped = true;
 			}
 			if (stopped) {
@@ -182,7 +182,7 @@ public class FightWuJiang : MonoBehaviour {
 	void DoOnClick(GameObject obj) {
 		// With auto release on, taps never cast; the prologue step still advances.
 		if (!autoRelease) {
-			if (! stopped && soldier.IsWaitingForAtk && soldier.IsBossDead) {
+			if (! stopped && soldier.IsWaitingForAtk && soldier.IsAlive) {
 				PlayClickFX();
 				ReleaseSkill();
 			}

@@ -195,7 +195,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         public BreakBuff(Soldier soldier, Action<BuffRec> onAdd, Action<BuffRec> onRemove) : base(soldier, onAdd, onRemove, null) { }
 
         internal override void Apply(BuffRec record) {
-            if (!c_.IsBossDead) return;
+            if (!c_.IsAlive) return;
             // The record value is the chance to apply, compared with a combat random value. For
             // example, 0.3 lands when the random value is 0.3 or less.
             if (SingletonBehaviour<LevelBehaviour>.instance.RandomCombat.Randf() > record.value) return;
@@ -548,7 +548,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         internal override void Apply(BuffRec record) {
-            if (!c_.IsBossDead) return;
+            if (!c_.IsAlive) return;
             var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {
                 return;
@@ -610,7 +610,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         }
 
         internal override void Apply(BuffRec record) {
-            if (!c_.IsBossDead) return;
+            if (!c_.IsAlive) return;
 
             var shield = (CtrlShield)c_.buffs.GetBuff(10);
             if (shield.TryBlock()) {

@@ -959,7 +959,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 	}
 
-	public bool IsBossDead
+	public bool IsAlive
 	{
 		get
 		{
@@ -1139,7 +1139,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	private bool ShouldPlay(AnimationState state)
 	{
-		return IsBossDead;
+		return IsAlive;
 	}
 
 	private HitDamType CalcSkillHit(Soldier attacker, Skill skill, out int damage)

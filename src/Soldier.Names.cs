@@ -34,7 +34,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	public void StopAiControl() { StopState(RoutineId_Soldier.D); }
 	private void StopAttackEffect() { OnOffWeapon(false); }
 	private void RecoverAttackEffect() { }
-	private bool isRendering { get { return IsBossDead && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
+	private bool isRendering { get { return IsAlive && SingletonBehaviour<LevelBehaviour>.instance.IsStarted; } }
 
 	// SoldierSteer、FlyBinder、HitListener 用的名字
 	public CampType camp { get { return Camp; } }

@@ -155,7 +155,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	{
 		while (true)
 		{
-			if (!IsBossDead)
+			if (!IsAlive)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				yield break;
@@ -228,7 +228,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
-			if (!IsBossDead)
+			if (!IsAlive)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				break;
@@ -378,7 +378,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		float acv = SingletonBehaviour<LevelBehaviour>.instance.HalfRoadWidth;
 		while (true)
 		{
-			if (!IsBossDead)
+			if (!IsAlive)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				yield break;
@@ -691,7 +691,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				break;
 			}
-			if (!IsBossDead)
+			if (!IsAlive)
 			{
 				((CoroutineBehaviour)this).B(6, new object[0]);
 				break;

@@ -347,14 +347,14 @@ public class battleUIManager : BattleBaseUIManager {
 
 	IEnumerator ShowBoss() {
 		this.boss.SetActive(true);
-		while (this.enabled && this.bossSoldier.IsBossDead) {
+		while (this.enabled && this.bossSoldier.IsAlive) {
 			yield return null;
 		}
 		this.boss.SetActive(false);
 	}
 
 	IEnumerator BossNuqi() {
-		while (this.enabled && this.bossSoldier.IsBossDead) {
+		while (this.enabled && this.bossSoldier.IsAlive) {
 			// Skips writes when the sprite fill is already within 0.02 of the rage value.
 			if (!Utils.Equals(this.bossNuqi.fillAmount, this.bossSoldier.CurSkillReqPower, 0.02f)) {
 				this.bossNuqi.fillAmount = this.bossSoldier.CurSkillReqPower;

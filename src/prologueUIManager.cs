@@ -208,7 +208,7 @@ public class prologueUIManager : UIManager
 
         // Polls every frame while R is true and hides the bar once it turns false or the window is
         // disabled.
-        while (bossSoldier.IsBossDead == true && enabled)
+        while (bossSoldier.IsAlive == true && enabled)
         {
             DecreaseBossBlood();
 
@@ -220,7 +220,7 @@ public class prologueUIManager : UIManager
 
     private IEnumerator BossNuqi()
     {
-        for (; bossSoldier.IsBossDead == true && enabled; )
+        for (; bossSoldier.IsAlive == true && enabled; )
         {
 			// Only rewrites the fill when it differs by more than 0.02, avoiding a redraw each
 			// frame.
