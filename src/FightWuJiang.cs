@@ -89,7 +89,7 @@ public class FightWuJiang : MonoBehaviour {
 		totalBlood = soldier.MaxLife;
 		currentBlood = soldier.Life;
 		
-		// Health fraction; with hp 0 this divides by zero, so hp must be positive.
+		// Health fraction; with MaxLife 0 this divides by zero, so MaxLife must be positive.
 		blood.value = currentBlood / (float)totalBlood;
 		icon.color = Color.white;
 		MarkChangedHelper.MarkChanged(gameObject);

@@ -1263,7 +1263,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		int damage;
 		HitDamType hitType = CalcHit(attacker, out damage);
 		this.ShowFightHUDInfoInBloodHPEngin(damage, hitType);
-		// Dodges skip the adt update and the attacker's lifesteal; a normal hit that rounds to 0
+		// Dodges skip the skillManager update and the attacker's lifesteal; a normal hit that rounds to 0
 		// still runs both.
 		if (hitType != HitDamType.Dodge)
 		{

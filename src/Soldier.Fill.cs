@@ -10,7 +10,7 @@ using LocalUtils;
 public sealed partial class Soldier : AnimationBehaviour
 {
 	/// <summary>
-	/// 近战一击：播第 step 段攻击动作，在 aca 记的帧窗口里开关武器；动作放完回到待攻击状态。
+	/// 近战一击：播第 step 段攻击动作，在 meleeTestFrameArray 记的帧窗口里开关武器；动作放完回到待攻击状态。
 	/// </summary>
 	private void A(Soldier target, int step)
 	{
@@ -251,7 +251,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		}
 
 		/// <summary>
-		/// 延时 delay 秒，期间技能多占一个 agb 计数。
+		/// 延时 delay 秒，期间技能多占一个 mDelaySkillFramesCount 计数。
 		/// </summary>
 		internal IEnumerator B(float delay)
 		{

@@ -173,7 +173,7 @@ public sealed partial class Soldier : AnimationBehaviour
 	private IEnumerator GotoMoveSpeed (Vector2 direction, float distance, float duration, bool useController)
 	{
 		Vector2 apA = myPosition;
-		// aen stays set for the whole slide and is cleared only if the coroutine runs to its end.
+		// isInMeleeFrame stays set for the whole slide and is cleared only if the coroutine runs to its end.
 		isInMeleeFrame = true;
 		float delTime = 0f;
 		while (delTime < duration)
@@ -239,7 +239,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			yield break;
 		}
-		// Waits until adu is clear and the attack state has left A.
+		// Waits until isOutMeleeFrame is clear and the attack state has left A.
 		while (isOutMeleeFrame || attackState == AttackState.A)
 		{
 			yield return null;

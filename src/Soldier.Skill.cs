@@ -205,7 +205,7 @@ public sealed partial class Soldier
             if (HasDamage)
             {
 				hitType = target.CalcSkillHit (mSoldier, this, out damage);
-				// adt only receives the damage when the hit type is not A. The target's own
+				// skillManager only receives the damage when the hit type is not A. The target's own
 				// A(damage, hitType) call always runs.
 				if (hitType != HitDamType.A) {
 					target.skillManager.TutoredUpdate (damage);

@@ -186,7 +186,7 @@ public sealed partial class Soldier : AnimationBehaviour
         /// </summary>
         public void AddBuff(int id, Soldier who, Skill sk, float context, float time)
         {
-            // Ids of 41 and above are dropped here, before afv[id] could index past the buff
+            // Ids of 41 and above are dropped here, before m_Buffs[id] could index past the buff
             // table.
             if (!Soldier.ValueValid(m_Soldier) || id >= 41)
             {

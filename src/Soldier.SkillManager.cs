@@ -728,7 +728,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						this.blt = bms.mSoldier.animation.cullingType;
 						this.blu = this.bms.mSoldier.skillManager.Active;
 
-						// agb counts the outstanding parts of the cast: it starts at 2, each
+						// mDelaySkillFramesCount counts the outstanding parts of the cast: it starts at 2, each
 						// finished part takes one off, and state 4 waits while it is above 1.
 						bms.mDelaySkillFramesCount = 2;
 						// A soldier for whom D is already set is marked as interrupted and goes
@@ -1011,7 +1011,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 				if (state == 6u)
 				{
-					// A delayed part gets its own coroutine, which holds an agb count for as long
+					// A delayed part gets its own coroutine, which holds an mDelaySkillFramesCount count for as long
 					// as it runs.
 					if (this.bms.mBootTime > 0f)
 					{
@@ -1067,7 +1067,7 @@ public sealed partial class Soldier : AnimationBehaviour
 								this.bms.mSoldier.rightWpnBinder.skill = null;
 							}
 							// The melee animation's end callback turns all weapon colliders off,
-							// unlinks the skill from the weapons, and releases this part's agb
+							// unlinks the skill from the weapons, and releases this part's mDelaySkillFramesCount
 							// count.
 							this.bms.mDelaySkillFramesCount--;
 						}, false, this.bms.mSoldier.AtkSpeed);//ATTACK!!!
@@ -1081,7 +1081,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					else
 					{
-						// With no attack animation, the animation's share of agb is released right
+						// With no attack animation, the animation's share of mDelaySkillFramesCount is released right
 						// away.
 						this.bms.mDelaySkillFramesCount--;
 					}
