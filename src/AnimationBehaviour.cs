@@ -75,13 +75,13 @@ public class AnimationBehaviour : CoroutineBehaviour
     if (!string.IsNullOrEmpty(info.fxName))
     {
       if (needPlayEndFx)
-        FXManager.instance.CreateFX(info.fxName, transform, setParticleSystems, () =>
+        FXManager.instance.PlayFX(info.fxName, transform, setParticleSystems, () =>
         {
 
           return !isPlayingDoing;
         }, null, setParticleSystems != null);
       else
-        FXManager.instance.CreateFX(info.fxName, transform, setParticleSystems, null, null, setParticleSystems != null);
+        FXManager.instance.PlayFX(info.fxName, transform, setParticleSystems, null, null, setParticleSystems != null);
     }
     // isFxPlay is passed as the isCrossFade argument, so it chooses between a cross-fade and a
     // hard play.
@@ -330,7 +330,7 @@ public class AnimationBehaviour : CoroutineBehaviour
     GameObject fx = null;
     if (!string.IsNullOrEmpty(info.fxName))
     {
-      fx = FXManager.instance.CreateFX(info.fxName, pos, setParticleSystems, loopTag, onFinish, false);
+      fx = FXManager.instance.PlayFX(info.fxName, pos, setParticleSystems, loopTag, onFinish, false);
     }
     return fx;
   }
@@ -375,7 +375,7 @@ public class AnimationBehaviour : CoroutineBehaviour
   {
     if (!string.IsNullOrEmpty(info.fxName))
     {
-      FXManager.instance.CreateFX(info.fxName, transform, loopTag, onFinish);
+      FXManager.instance.PlayFX(info.fxName, transform, loopTag, onFinish);
     }
   }
 

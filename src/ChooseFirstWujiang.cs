@@ -178,7 +178,7 @@ public class ChooseFirstWujiang : UIManager
 		MonoBehaviour.Destroy(cfwCam);
 		cfwCam = null;
 		
-		FXManager.instance.ClearCache();
+		FXManager.instance.StopFXsImmediately();
 		if(UI3DHelper.instance != null)
 		{
 			UI3DHelper.instance.RecycleAll();

@@ -26,17 +26,6 @@ public partial class FXManager
         return PlayFX(name, trans, expire, onEnd);
     }
 
-    public GameObject A(string name, Vector3 pos, System.Func<bool> expire, System.Action onEnd)
-    {
-        return PlayFX(name, pos, expire, onEnd);
-    }
-
-    public GameObject A(string name, Vector3 pos, System.Action<GameObject, List<ParticleSystem>> onPrepared,
-        System.Func<bool> expire, System.Action onEnd, bool loop = false)
-    {
-        return PlayFX(name, pos, onPrepared, expire, onEnd, loop);
-    }
-
     public GameObject Add(string name, Transform trans)
     {
         return PlayFX(name, trans, null, null);
@@ -47,23 +36,6 @@ public partial class FXManager
         return PlayFX(name, trans, null, null);
     }
 
-    public GameObject CreateFX(string name, Transform trans, System.Func<bool> expire, System.Action onEnd)
-    {
-        return PlayFX(name, trans, expire, onEnd);
-    }
-
-    public GameObject CreateFX(string name, Transform trans, System.Action<GameObject, List<ParticleSystem>> onPrepared,
-        System.Func<bool> expire, System.Action onEnd, bool loop = false)
-    {
-        return PlayFX(name, trans, onPrepared, expire, onEnd, loop);
-    }
-
-    public GameObject CreateFX(string name, Vector3 pos, System.Action<GameObject, List<ParticleSystem>> onPrepared,
-        System.Func<bool> expire, System.Action onEnd, bool loop = false)
-    {
-        return PlayFX(name, pos, onPrepared, expire, onEnd, loop);
-    }
-
     public GameObject Play(string name, Transform trans, Vector3 localPos, Quaternion localRot,
         System.Action<GameObject, List<ParticleSystem>> onPrepared, System.Func<bool> expire, System.Action onEnd = null,
         bool loop = false)
@@ -71,42 +43,9 @@ public partial class FXManager
         return PlayFX(name, trans, localPos, localRot, onPrepared, expire, onEnd, loop);
     }
 
-    public GameObject PlayCustomFX(string name, Transform trans, System.Func<bool> expire, System.Action onEnd)
-    {
-        return PlayFX(name, trans, expire, onEnd);
-    }
-
-    public GameObject PlayCustomFX(string name, Vector3 pos, System.Func<bool> expire, System.Action onEnd)
-    {
-        return PlayFX(name, pos, expire, onEnd);
-    }
-
-    public GameObject Assemble(string name, Transform trans, System.Func<bool> expire, System.Action onEnd)
-    {
-        return PlayFX(name, trans, expire, onEnd);
-    }
-
-    public GameObject Assemble(string name, Transform trans, System.Action<GameObject, List<ParticleSystem>> onPrepared,
-        System.Func<bool> expire, System.Action onEnd, bool loop = false)
-    {
-        return PlayFX(name, trans, onPrepared, expire, onEnd, loop);
-    }
-
-    public GameObject Assemble(string name, Vector3 pos, System.Action<GameObject, List<ParticleSystem>> onPrepared,
-        System.Func<bool> expire, System.Action onEnd, bool loop = false)
-    {
-        return PlayFX(name, pos, onPrepared, expire, onEnd, loop);
-    }
-
     public GameObject Assemble(string name, Vector3 pos)
     {
         return PlayFX(name, pos, null, null);
-    }
-
-    public GameObject PlayLocalFx(string fxFullName, Transform parent, System.Action<GameObject, List<ParticleSystem>> onStart,
-        System.Func<bool> userHalt, System.Action onFinish, bool needPs = false)
-    {
-        return PlayFX(fxFullName, parent, onStart, userHalt, onFinish, needPs);
     }
 
     /// <summary>
@@ -122,25 +61,5 @@ public partial class FXManager
                 onTrigger(param.target);
             }
         });
-    }
-
-    public void ReleaseWarmFX()
-    {
-        StopFXsImmediately();
-    }
-
-    public void ClearCache()
-    {
-        StopFXsImmediately();
-    }
-
-    public void CloseFX()
-    {
-        StopFXsImmediately();
-    }
-
-    public void A()
-    {
-        StopFXsImmediately();
     }
 }

@@ -200,7 +200,7 @@ public class InitScene {
 			SysDelegate.OnSubmit = SingletonBehaviour<UIController>.instance.OnSubmit;
 			SysDelegate.getLocalStr = Localization.instance.Get;
 			SysDelegate.playUISound = SingletonBehaviour<AudioManager>.instance.PlayUI;
-			SysDelegate.playLocalFx = SingletonBehaviour<FXManager>.instance.PlayLocalFx;
+			SysDelegate.playLocalFx = SingletonBehaviour<FXManager>.instance.PlayFX;
 			GlobalDelegate.returnHome = SingletonBehaviour<UIController>.instance.ReturnHome;
 		},
 		"alertview",

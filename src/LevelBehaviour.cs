@@ -1302,7 +1302,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
             });
         }
 
-        SingletonBehaviour<FXManager>.instance.ReleaseWarmFX();
+        SingletonBehaviour<FXManager>.instance.StopFXsImmediately();
         // Seeded from the level so battle randomness follows the level's randomSeed.
         rnd = new XSRandom(info.randomSeed);
         // A per-battle group name, so ClearGroup at quit frees only this battle's assets.
@@ -1641,7 +1641,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
         warriorB.Clear();
         waveList.Clear();
         FreeAllCache();
-        SingletonBehaviour<FXManager>.instance.ReleaseWarmFX();
+        SingletonBehaviour<FXManager>.instance.StopFXsImmediately();
         SingletonBehaviour<AudioManager>.instance.HaltAll();
         hl.Clear();
         SingletonBehaviour<InitBehaviour>.instance.ShowMode = true;

@@ -481,7 +481,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             record.m_Active = 1;
             GameObject ob;
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[2])) {
-                ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[2], c_.transform,
+                ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[2], c_.transform,
                     () => record.m_Active <= 0 || !Soldier.ValueValid(c_) || !Soldier.ValueValid(record.caster), null);
                 var fxConnector = FXConnector.Connect(ob.transform, record.caster.transform, c_.height);
             }
@@ -666,7 +666,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         public void Reflect(Soldier src, DamType type, float damage) {
             if (!IsActive) return;
             if (type == DamType.Real) return;
-            var fx = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[9], c_.transform, null, null);
+            var fx = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[9], c_.transform, null, null);
             var val = src.ApplyDefense(type, damage*Value);
             src.ShowFightHUDInfoInBloodHPEngin(val, Soldier.HitDamType.Buff);
         }
@@ -680,7 +680,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         /// </summary>
         internal override void Apply(BuffRec record) {
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[3]))
-                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[3], c_.pos, null, null);
+                SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[3], c_.pos, null, null);
             c_.buffs.Release();
         }
     }
@@ -770,7 +770,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             }
 
             if (!string.IsNullOrEmpty(SpecialFX.sf_name[0]))
-                SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[0], c_.transform.position, null, null);
+                SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[0], c_.transform.position, null, null);
 
             Vector2 pos;
             if (m_Target == null) {
@@ -853,7 +853,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         {
             if (!IsActive)    return false;
             Value--;
-			GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[8], c_.transform, null, null);
+			GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[8], c_.transform, null, null);
             return true;
         }
     }
@@ -881,7 +881,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                     val = 0;
                     else
                     val = -val;
-                    GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[7], c_.transform, null, null);
+                    GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[7], c_.transform, null, null);
             	}
 			}
 			return val;
@@ -910,7 +910,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 val = 0;
                 else
                 val = -val;
-                GameObject ob = SingletonBehaviour<FXManager>.instance.PlayCustomFX(SpecialFX.sf_name[6], c_.transform, null, null);
+                GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[6], c_.transform, null, null);
             }
             return val;
         }

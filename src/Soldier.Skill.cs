@@ -123,7 +123,7 @@ public sealed partial class Soldier
 			}
 			if (!string.IsNullOrEmpty(mHitFxPrefabName))
 			{
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
+				GameObject fxObj = SingletonBehaviour<FXManager>.instance.PlayFX (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
 			}
 			Soldier.setFx(target.speakS, mLauchFxAngleDir, mLauchFxSpeedPercent);
 		}

@@ -1438,7 +1438,7 @@ public sealed partial class Soldier : AnimationBehaviour
             float activeIntensity = 1f / SingletonBehaviour<InitBehaviour>.instance.Intensity;
             float accumTime = 0f;
 
-            GameObject o = SingletonBehaviour<FXManager>.instance.Assemble(effPrefabPath, trans, (obj, mList) =>
+            GameObject o = SingletonBehaviour<FXManager>.instance.PlayFX(effPrefabPath, trans, (obj, mList) =>
             {
                 // update shader uv time
                 (new LocalUtils.TimeScroll(mList, s => accumTime + s * v_uv_speed,
@@ -1465,7 +1465,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[0]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[0], mSoldier.transform,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionHit[0], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1475,7 +1475,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[1]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[1], mSoldier.transform,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionHit[1], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1485,7 +1485,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[2]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[2], mSoldier.transform,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionHit[2], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1495,7 +1495,7 @@ public sealed partial class Soldier : AnimationBehaviour
                         {
                             if (!string.IsNullOrEmpty(mBuffActionHit[3]))
                             {
-                                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionHit[3], mSoldier.transform,
+                                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionHit[3], mSoldier.transform,
                                     QueryToDieIn, null);
                             }
                             break;
@@ -1509,17 +1509,17 @@ public sealed partial class Soldier : AnimationBehaviour
                 // end.
                 if (mSkillData.triggerType == 5)
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.transform, null, null);
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionFxName, mSoldier.transform, null, null);
                 }
                 else
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mBuffActionFxName, mSoldier.transform, QueryToDieIn, null);
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mBuffActionFxName, mSoldier.transform, QueryToDieIn, null);
                 }
             }
 
             if (!string.IsNullOrEmpty(mSkActionFxName))
             {
-                GameObject g = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionFxName, mSoldier.transform.position,
+                GameObject g = SingletonBehaviour<FXManager>.instance.PlayFX(mSkActionFxName, mSoldier.transform.position,
                         createHeadBodyAndFootFXForSkAction,
                         QueryToDieIn,
                         null,
@@ -1529,19 +1529,19 @@ public sealed partial class Soldier : AnimationBehaviour
 
             if (!string.IsNullOrEmpty(mSkActionBodyFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionBodyFxName, mSoldier.bodyBone,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mSkActionBodyFxName, mSoldier.bodyBone,
                     QueryToDieIn, null);
             }
 
             if (!string.IsNullOrEmpty(mSkActionLFootFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionLFootFxName, mSoldier.footL,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mSkActionLFootFxName, mSoldier.footL,
                     QueryToDieIn, null);
             }
 
             if (!string.IsNullOrEmpty(mSkActionRFootFxName))
             {
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mSkActionRFootFxName, mSoldier.footR,
+                GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mSkActionRFootFxName, mSoldier.footR,
                     QueryToDieIn, null);
             }
 
@@ -1616,25 +1616,25 @@ public sealed partial class Soldier : AnimationBehaviour
             {
                 if (!string.IsNullOrEmpty(mFxHeadPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxHeadPrefabName, mSoldier.transform,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mFxHeadPrefabName, mSoldier.transform,
                         QueryToDieIn, null);
                 }
 
                 if (!string.IsNullOrEmpty(mFxBodyPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxBodyPrefabName, mSoldier.bodyBone,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mFxBodyPrefabName, mSoldier.bodyBone,
                         QueryToDieIn, null);
                 }
 
                 if (!string.IsNullOrEmpty(mFxLFootPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxLFootPrefabName, mSoldier.footL,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mFxLFootPrefabName, mSoldier.footL,
                         QueryToDieIn, null);
                 }
 
                 if (!string.IsNullOrEmpty(mFxRFootPrefabName))
                 {
-                    GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mFxRFootPrefabName, mSoldier.footR,
+                    GameObject obj = SingletonBehaviour<FXManager>.instance.PlayFX(mFxRFootPrefabName, mSoldier.footR,
                         QueryToDieIn, null);
                 }
             }

@@ -422,7 +422,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					// The spawn callback attaches a FlyBinder to box effects and points the effect
 					// along the flight direction.
-					this.bld = SingletonBehaviour<FXManager>.instance.A(this.blp.mBodyMeshMatName, this.blp.mSoldier.swordBone.position, delegate (UnityEngine.GameObject A, List<UnityEngine.ParticleSystem> B)
+					this.bld = SingletonBehaviour<FXManager>.instance.PlayFX(this.blp.mBodyMeshMatName, this.blp.mSoldier.swordBone.position, delegate (UnityEngine.GameObject A, List<UnityEngine.ParticleSystem> B)
 					{
 						if (this.blp.mSkillData.scopeType == 7)//box
 						{

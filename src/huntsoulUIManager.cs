@@ -134,7 +134,7 @@ public class huntsoulUIManager : UIManager {
 		// next open create a fresh one.
 		Destroy (cfwCam);
 		cfwCam = null;
-		SingletonBehaviour<FXManager>.instance.CloseFX ();
+		SingletonBehaviour<FXManager>.instance.StopFXsImmediately ();
 		if (SingletonBehaviour<UI3DHelper>.instance != null) {
 			SingletonBehaviour<UI3DHelper>.instance.RecycleAll ();
 		}

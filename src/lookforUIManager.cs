@@ -117,7 +117,7 @@ public class lookforUIManager : UIManager
     protected override void DeActive() {
         GameObject.Destroy(cfwCam);
         cfwCam = null;
-        SingletonBehaviour<FXManager>.instance.A();
+        SingletonBehaviour<FXManager>.instance.StopFXsImmediately();
 		if (SingletonBehaviour<UI3DHelper>.instance != null) {
 			SingletonBehaviour<UI3DHelper>.instance.RecycleAll();
 		}
@@ -505,12 +505,12 @@ public class lookforUIManager : UIManager
         // effect.
         if (showfirstzhaohuanzhen)
         {
-            GameObject fx = SingletonBehaviour<FXManager>.instance.A("fx_scene_zhaohuanzhen01_1", Vector3.zero, () =>
+            GameObject fx = SingletonBehaviour<FXManager>.instance.PlayFX("fx_scene_zhaohuanzhen01_1", Vector3.zero, () =>
             {
                 return stopMen;
             }, () =>
             {
-                GameObject fx2 = SingletonBehaviour<FXManager>.instance.A("fx_scene_zhaohuanzhen01", Vector3.zero, () =>
+                GameObject fx2 = SingletonBehaviour<FXManager>.instance.PlayFX("fx_scene_zhaohuanzhen01", Vector3.zero, () =>
                 {
                     return stopMen2;
                 }, () =>
@@ -520,7 +520,7 @@ public class lookforUIManager : UIManager
                 });
             });
         } else { 
-            GameObject fx = SingletonBehaviour<FXManager>.instance.A("fx_scene_zhaohuanzhen01", Vector3.zero, () =>
+            GameObject fx = SingletonBehaviour<FXManager>.instance.PlayFX("fx_scene_zhaohuanzhen01", Vector3.zero, () =>
             {
                 return stopMen2;
             }, () =>
