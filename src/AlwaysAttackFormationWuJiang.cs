@@ -32,7 +32,7 @@ public class AlwaysAttackFormationWuJiang : FormationBaseWuJiang<AlwaysAttackWuJ
         {
             blood.gameObject.SetActive(true);
             // The fraction is current over total health. For example, 300 of 1200 gives 0.25.
-            blood.value = (float)data.currentBlood / (float)data.totalBlood;
+            blood.value = data.currentBlood / (float)data.totalBlood;
         }
     }
 

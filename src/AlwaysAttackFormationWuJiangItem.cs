@@ -40,7 +40,7 @@ public class AlwaysAttackFormationWuJiangItem : FormationBaseListItem<AlwaysAtta
             else
             {
                 isDead.SetActive(false);
-                blood.value = (float)val.wuJiangEx.currentBlood / (float)val.wuJiangEx.totalBlood;
+                blood.value = val.wuJiangEx.currentBlood / (float)val.wuJiangEx.totalBlood;
             }
 
             // The cover uses the same rule as isSkipSelect, so what looks disabled matches what

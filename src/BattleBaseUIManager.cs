@@ -94,7 +94,7 @@ public class BattleBaseUIManager : UIManager
 		AddAsset(assetList,"ui_item_hudblood");
 
         var cache = SingletonBehaviour<ObjectCache>.instance;
-		cache.CacheAssets(false,groupName, (Action<float>)null,delegate {
+		cache.CacheAssets(false,groupName, null,delegate {
             // Warms up pooled health bars and damage numbers before the fight so they need not be
             // created mid-battle.
             cache.WarmupGameObject("ui_item_hudblood", 30);
@@ -134,7 +134,7 @@ public class BattleBaseUIManager : UIManager
             var position = Vector3.zero;
             for (var i = 0; i < fightWuJiangs.Count; i++)
             {
-                position.x = (float)(startItermixX + i * 120);
+                position.x = startItermixX + i * 120;
                 this.fightWuJiangs[i].transform.localPosition = position;
                 Utils.SetLayer(this.fightWuJiangs[i].gameObject, wuJiangParent.layer);
                 this.fightWuJiangs[i].gameObject.SetActive(true);
@@ -210,7 +210,7 @@ public class BattleBaseUIManager : UIManager
         {
             if (fightWuJiangs[i].BindSoldier == soldier)
             {
-                fightWuJiangs[i].DecreaseBlood((int)realDamage);
+                fightWuJiangs[i].DecreaseBlood(realDamage);
                 break;
             }
         }

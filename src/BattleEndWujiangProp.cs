@@ -70,7 +70,7 @@ public class BattleEndWujiangProp : ListItemBase<BattleEndWuJiang>
 	private IEnumerator expMoving(BattleEndWuJiang wuJiang)
 	{
 		float totalGain = 0f;
-		totalGain = ((wuJiang.newLevel <= wuJiang.oldLevel) ? (wuJiang.newExpRate - wuJiang.oldExpRate) : ((float)(wuJiang.newLevel - wuJiang.oldLevel) * 1f - wuJiang.oldExpRate + wuJiang.newExpRate));
+		totalGain = ((wuJiang.newLevel <= wuJiang.oldLevel) ? (wuJiang.newExpRate - wuJiang.oldExpRate) : ((wuJiang.newLevel - wuJiang.oldLevel) * 1f - wuJiang.oldExpRate + wuJiang.newExpRate));
 		float rate = wuJiang.oldExpRate;
 		expBar.fillAmount = rate;
 		float step = totalGain / 10f;

@@ -21,7 +21,7 @@ public abstract class DecorateBehaviour : MonoBehaviour
 		{
 			LocalUtils.Utils.SetActiveHierarchy(gb, true);
 		}
-		T com = (T)gb.AddComponent<T>();
+		T com = gb.AddComponent<T>();
 		return com;
 	}
 }

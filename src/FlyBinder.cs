@@ -11,7 +11,7 @@ public class FlyBinder : DecorateBehaviour
     /// </summary>
     public static FlyBinder Decorate(GameObject flyFx)
     {
-        FlyBinder fb = flyFx.GetComponent<FlyBinder>() as FlyBinder;
+        FlyBinder fb = flyFx.GetComponent<FlyBinder>();
         if (fb == null)
         {
             Rigidbody body = Utils.GetOrAddComponent<Rigidbody>(flyFx);

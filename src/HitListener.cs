@@ -97,7 +97,7 @@ public class HitListener : DecorateBehaviour
         // checks them.
         if ( LayerManager.HitBody(life, weapon) )
 		{
-            var wb = other.gameObject.GetComponent<WeaponBinder>() as WeaponBinder;
+            var wb = other.gameObject.GetComponent<WeaponBinder>();
             if (wb != null)
             {
 				if( !Soldier.ValueValid( wb.Owner ) )
@@ -129,7 +129,7 @@ public class HitListener : DecorateBehaviour
             }
             else
             {
-                var scb = other.gameObject.GetComponent<ISkillCollider>() as ISkillCollider;
+                var scb = other.gameObject.GetComponent<ISkillCollider>();
                 if (scb != null)
                 {
                     int round;
@@ -147,7 +147,7 @@ public class HitListener : DecorateBehaviour
                 }
                 else
                 {
-                    var fb = other.gameObject.GetComponent<FlyBinder>() as FlyBinder;
+                    var fb = other.gameObject.GetComponent<FlyBinder>();
                     if (fb != null)
                     {
 						if( !Soldier.ValueValid( fb.Owner ) )

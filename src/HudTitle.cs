@@ -38,7 +38,7 @@ public class HudTitle : MonoBehaviour
         // indices that are still to come.
         for (int i = transform.childCount - 1; i >= 0; i--)
         {
-            cache.Recycle((GameObject)transform.GetChild(i).gameObject);
+            cache.Recycle(transform.GetChild(i).gameObject);
         }
     }
 

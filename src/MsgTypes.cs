@@ -61,8 +61,8 @@ public partial class MsgCenterT<TMessage>
 {
 	public enum MSG_TYPE
 	{
-		BATTLE_START = (int)MsgTypeInLevelBehaviour.PVEBattleStarted,
-		SOLDIER_DEL = (int)MsgTypeInGlobal.LevelStart,
+		BATTLE_START = MsgTypeInLevelBehaviour.PVEBattleStarted,
+		SOLDIER_DEL = MsgTypeInGlobal.LevelStart,
 		SET_BOSS = GlobalMsgT.Battle_Boss_Enter,
 	}
 }
@@ -71,6 +71,6 @@ public static class GameCommon
 {
 	public enum TipType
 	{
-		LevelLoaded = (int)MsgTypeInLevelBehaviour.SendWD,
+		LevelLoaded = MsgTypeInLevelBehaviour.SendWD,
 	}
 }

@@ -371,7 +371,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 
     private void PlayFx(GameObject fxPrefab, Transform parent)
     {
-        GameObject obj = Instantiate(fxPrefab) as GameObject;
+        GameObject obj = Instantiate(fxPrefab);
         LocalUtils.Utils.MakeDirectRelation(obj.transform, parent);
 
 		LocalUtils.Utils.SetLayer(obj, parent.gameObject.layer);
@@ -422,7 +422,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 		// The highlighted button is a clone placed in the guide overlay. Its own UIEvent and
 		// drag-scroll are removed so that a click reaches only onClick, which later replays the
 		// original handler through currentHint.onClick.
-		GameObject clonedObj = Instantiate (step.clickObj) as GameObject;
+		GameObject clonedObj = Instantiate (step.clickObj);
 		UIEvent uiEvent = clonedObj.GetComponent<UIEvent> ();
 		if (uiEvent != null) {
 			Destroy (uiEvent);

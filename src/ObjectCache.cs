@@ -55,7 +55,7 @@ public sealed class ObjectCache : SingletonBehaviour<ObjectCache> {
 						// its last frame.
 						if (assetName.Contains("@"))
 						{
-							AnimationClip tClip = Instantiate((res as GameObject).animation.clip) as AnimationClip;
+							AnimationClip tClip = Instantiate((res as GameObject).animation.clip);
 							tClip.name = assetName;
 							if (tClip.wrapMode == WrapMode.Default || tClip.wrapMode == WrapMode.Once)
 							{
@@ -205,7 +205,7 @@ public sealed class ObjectCache : SingletonBehaviour<ObjectCache> {
 		}
 
 		for (int i = 0; i < count; i++) {
-			GameObject gb = Object.Instantiate (refGb) as GameObject;
+			GameObject gb = Object.Instantiate (refGb);
 			gb.name	= name;
 			gb.SetActiveSelf(false);
 			objlist.Add(gb);
@@ -344,7 +344,7 @@ public sealed class ObjectCache : SingletonBehaviour<ObjectCache> {
 		if(res == null)
 			obj = UnityEngine.Object.Instantiate(cache.CachedObject);
 		else {
-			obj = (GameObject)Object.Instantiate(res); 
+			obj = Object.Instantiate(res); 
 			Utils.SetActive((GameObject)obj, createActive);
 		}
 		// Instantiate renames copies, so the key name is restored for Recycle.

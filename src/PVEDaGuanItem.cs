@@ -58,7 +58,7 @@ public class PVEDaGuanItem : CheckedItemBase<DaGuanIndex>
         if (val.locked)
         {
             lockSprite.SetActive(true);
-            btnLabel.color = (Color)new Color32(0x85, (byte)0x89, (byte)0x94, (byte)0xFF);
+            btnLabel.color = (Color)new Color32(0x85, 0x89, 0x94, 0xFF);
             // Locked labels shift 8 units right, presumably to clear the lock icon, and return to
             // 0 when unlocked.
             btnLabel.transform.localPosition = new Vector3(8, btnLabel.transform.localPosition.y, 1);
@@ -66,7 +66,7 @@ public class PVEDaGuanItem : CheckedItemBase<DaGuanIndex>
         else
         {
             lockSprite.SetActive(false);
-            btnLabel.color = (Color)new Color32(0x84, (byte)0xA2, (byte)0xD6, (byte)0xFF);
+            btnLabel.color = (Color)new Color32(0x84, 0xA2, 0xD6, 0xFF);
             btnLabel.transform.localPosition = new Vector3(0, btnLabel.transform.localPosition.y, 1);
         }
     }

@@ -236,7 +236,7 @@ public class PVPPlayerDetailBaseUIManager : UIManager
                     SingletonBehaviour<HudTitleManager>.instance.UpdateValue(obj);
 
                     DoAni(obj, infos);
-                    SingletonBehaviour<UI3DHelper>.instance.LoadWuJiangFx(obj as GameObject, wuJiang.wuJiangName, wuJiang.star, string.Empty);
+                    SingletonBehaviour<UI3DHelper>.instance.LoadWuJiangFx(obj, wuJiang.wuJiangName, wuJiang.star, string.Empty);
                     StartCoroutine(SingletonBehaviour<UI3DHelper>.instance.SetPosition(obj, pos));
                 }
             });

@@ -46,7 +46,7 @@ public sealed class PlaneShadow : DecorateBehaviour
     void Bind(GameObject gb)
     {
         GameObject shadowPrefab = Resources.Load("PlaneShadow/ShadowPlane") as GameObject;
-        shadow = Instantiate(shadowPrefab) as GameObject;
+        shadow = Instantiate(shadowPrefab);
 
         owner = gb.transform;
         transform.rotation = Quaternion.identity;

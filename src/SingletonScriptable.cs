@@ -17,7 +17,7 @@ public abstract class SingletonScriptable<T> : ScriptableObject
             if(_instance == null)
             {
                 _instance = ScriptableObject.CreateInstance<T>();
-                (_instance as T).AfterCreate();
+                _instance.AfterCreate();
             }
             return _instance;
         }
@@ -28,7 +28,7 @@ public abstract class SingletonScriptable<T> : ScriptableObject
         if (_instance == null)
         {
             _instance = ScriptableObject.CreateInstance<T>();
-            (_instance as T).AfterCreate();
+            _instance.AfterCreate();
         }
     }
 

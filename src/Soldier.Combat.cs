@@ -26,13 +26,13 @@ public sealed partial class Soldier : AnimationBehaviour
 			CombatAbility result = default(CombatAbility);
 			// Defence and dodge inflate effective HP: 800 normal defence doubles hp, 400 dodge
 			// doubles it again. Example: life 1000, def 800, dodge 0 gives hp 2000.
-			float phyDefFactor = 1f + (float)data.normalDefense / 800f;
-			float magDefFactor = 1f + (float)data.magicDefense / 800f;
-			float dodgeFactor = 1f + (float)data.dodgeRate / 400f;
-			result.hp = (float)data.life * phyDefFactor * dodgeFactor;
-			result.mp = (float)data.life * magDefFactor * dodgeFactor;
-			result.atkPhi = (float)data.normalDamage * atkScale;
-			result.atkMag = (float)data.magicDamage * atkScale;
+			float phyDefFactor = 1f + data.normalDefense / 800f;
+			float magDefFactor = 1f + data.magicDefense / 800f;
+			float dodgeFactor = 1f + data.dodgeRate / 400f;
+			result.hp = data.life * phyDefFactor * dodgeFactor;
+			result.mp = data.life * magDefFactor * dodgeFactor;
+			result.atkPhi = data.normalDamage * atkScale;
+			result.atkMag = data.magicDamage * atkScale;
 			// Score grows with squared effective HP over total attack. Example: hp+mp 4000, attack
 			// 200 gives 0.001*16,000,000/200 = 80. Zero total attack divides by zero and yields
 			// infinity, so invScore becomes 0.
@@ -1128,7 +1128,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		get
 		{
 			// Divides by aco.life; zero gives infinity or NaN.
-			return (float)Life / (float)initialFightData.life;
+			return Life / (float)initialFightData.life;
 		}
 	}
 

@@ -180,7 +180,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			{
 				return;
 			}
-			float v = mLeft ? ((float)s.fightData.life / (float)s.initialFightData.life) : (float)s.fightData.life;
+			float v = mLeft ? (s.fightData.life / (float)s.initialFightData.life) : s.fightData.life;
 			if (v < mVal)
 			{
 				mSoldier = s;

@@ -92,7 +92,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			// In the prologue the body is never sunk or its shadow hidden, and this branch
 			// broadcasts no 113.
-			if ((int)myCamp == 0)
+			if (myCamp == 0)
 			{
 				flag = true;
 				while (isSki)

@@ -157,17 +157,17 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			if (!IsAlive)
 			{
-				((CoroutineBehaviour)this).B(6, new object[0]);
+				this.B(6, new object[0]);
 				yield break;
 			}
 			int next;
 			// All pending requests are drained before idle logic runs; a move request (8) ends
 			// this routine at once.
-			while (((CoroutineBehaviour)this).A(handle, out next, out args))
+			while (this.A(handle, out next, out args))
 			{
 				if (next == 8)
 				{
-					((CoroutineBehaviour)this).B(next, args);
+					this.B(next, args);
 					yield break;
 				}
 				if (IsStepTypeDefault(next))
@@ -183,7 +183,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					Soldier enemy = NearestEnemyWithDependence();
 					if (enemy != null)
 					{
-						((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, enemy });
+						this.B(8, new object[] { MoveType.B, enemy });
 						yield break;
 					}
 				}
@@ -193,7 +193,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					StartAttack(attackTargetSoldier);
 					yield break;
 				}
-				((AnimationBehaviour)this).A(6, true, true);
+				this.A(6, true, true);
 			}
 			yield return null;
 			// aer grows with idle time; DetourRoutine and AttackRoutine reset it to zero.
@@ -230,15 +230,15 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			if (!IsAlive)
 			{
-				((CoroutineBehaviour)this).B(6, new object[0]);
+				this.B(6, new object[0]);
 				break;
 			}
 			int next;
-			while (((CoroutineBehaviour)this).A(handle, out next, out args))
+			while (this.A(handle, out next, out args))
 			{
 				if (next == 8)
 				{
-					((CoroutineBehaviour)this).B(next, args);
+					this.B(next, args);
 					yield break;
 				}
 				if (IsStepTypeDefault(next))
@@ -258,7 +258,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					else if (RaycastHit(target) == null)
 					{
-						((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, target });
+						this.B(8, new object[] { MoveType.B, target });
 						break;
 					}
 					else
@@ -269,7 +269,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				else if (RaycastHit(SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp), 2f) == null)
 				{
-					((CoroutineBehaviour)this).B(8, new object[] { MoveType.A });
+					this.B(8, new object[] { MoveType.A });
 					break;
 				}
 				List<Soldier> allies = SingletonBehaviour<LevelBehaviour>.instance.B(myCamp);
@@ -295,7 +295,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				if (blocker != null)
 				{
-					((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, blocker });
+					this.B(8, new object[] { MoveType.B, blocker });
 					break;
 				}
 				if (!blocked)
@@ -324,7 +324,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					steer.ecc(-acv, acv);
 					steer.Update();
 					CalcNextUnitForward();
-					((AnimationBehaviour)this).A(13, false, true);
+					this.A(13, false, true);
 					if (nIsArrive)
 					{
 						stuckFrames += 1;
@@ -349,7 +349,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					if (blocked)
 					{
-						((AnimationBehaviour)this).A(6, false, true);
+						this.A(6, false, true);
 						if (Soldier.ValueValid(target))
 						{
 							transform.rotation = Quaternion.LookRotation(new Vector3(direction.x, 0f, direction.y));
@@ -380,16 +380,16 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			if (!IsAlive)
 			{
-				((CoroutineBehaviour)this).B(6, new object[0]);
+				this.B(6, new object[0]);
 				yield break;
 			}
 			int next;
 			bool handedOver = false;
-			while (((CoroutineBehaviour)this).A(handle, out next, out args))
+			while (this.A(handle, out next, out args))
 			{
 				if (next == 4)
 				{
-					((CoroutineBehaviour)this).B(next, args);
+					this.B(next, args);
 					handedOver = true;
 					break;
 				}
@@ -446,7 +446,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				// current target.
 				if (stuckFrames > 5)
 				{
-					((CoroutineBehaviour)this).B(7, new object[] { target });
+					this.B(7, new object[] { target });
 					speed = WALK_SPEED;
 					yield break;
 				}
@@ -511,7 +511,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						}
 						else
 						{
-							((CoroutineBehaviour)this).B(4, new object[0]);
+							this.B(4, new object[0]);
 							speed = WALK_SPEED;
 							yield break;
 						}
@@ -566,7 +566,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				if (!canMove)
 				{
-					((AnimationBehaviour)this).A(6, false, true);
+					this.A(6, false, true);
 					waitFrames += 1;
 				}
 				else
@@ -575,7 +575,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					steer.ecc(-acv, acv);
 					steer.Update();
 					CalcNextUnitForward();
-					((AnimationBehaviour)this).A(13, false, true);
+					this.A(13, false, true);
 					if (nIsArrive)
 					{
 						stuckFrames += 1;
@@ -604,7 +604,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		Vector3 start = swordBone.position;
 		Vector3 direction = (target - start).normalized;
 		FlyBinder binder = null;
-		GameObject effect = ((AnimationBehaviour)this).A(effectId, start, (gameObject, particleSystems) =>
+		GameObject effect = this.A(effectId, start, (gameObject, particleSystems) =>
 		{
 			binder = FlyBinder.Decorate(gameObject);
 			binder.SetOwner(this);
@@ -652,7 +652,7 @@ public sealed partial class Soldier : AnimationBehaviour
 		{
 			int next;
 			bool handedOver = false;
-			while (((CoroutineBehaviour)this).A(handle, out next, out args))
+			while (this.A(handle, out next, out args))
 			{
 				// A queued action is stored in ady and played on a later frame rather than right
 				// away.
@@ -663,7 +663,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				}
 				if (next == 4)
 				{
-					((CoroutineBehaviour)this).B(next, args);
+					this.B(next, args);
 					handedOver = true;
 					break;
 				}
@@ -681,7 +681,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					if (switchTarget)
 					{
-						((CoroutineBehaviour)this).B(next, args);
+						this.B(next, args);
 						handedOver = true;
 						break;
 					}
@@ -693,7 +693,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			}
 			if (!IsAlive)
 			{
-				((CoroutineBehaviour)this).B(6, new object[0]);
+				this.B(6, new object[0]);
 				break;
 			}
 			if (!IsRandMove)
@@ -722,11 +722,11 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							if (myFightMode == FightMode.B && !SingletonBehaviour<LevelBehaviour>.instance.IsEnemyCleared)
 							{
-								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
+								this.B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 							}
 							else
 							{
-								((CoroutineBehaviour)this).B(4, new object[0]);
+								this.B(4, new object[0]);
 							}
 							break;
 						}
@@ -738,19 +738,19 @@ public sealed partial class Soldier : AnimationBehaviour
 								Soldier other;
 								if (NearestEnemy2(out other))
 								{
-									((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
+									this.B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 									break;
 								}
 								if (other != null)
 								{
-									((CoroutineBehaviour)this).B(8, new object[] { MoveType.B, other });
+									this.B(8, new object[] { MoveType.B, other });
 									break;
 								}
 								attackState = AttackState.B;
 							}
 							else
 							{
-								((CoroutineBehaviour)this).B(4, new object[0]);
+								this.B(4, new object[0]);
 								break;
 							}
 						}
@@ -758,11 +758,11 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							if (myFightMode == FightMode.B)
 							{
-								((CoroutineBehaviour)this).B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
+								this.B(8, new object[] { MoveType.A, SingletonBehaviour<LevelBehaviour>.instance.eaj(myCamp) });
 							}
 							else
 							{
-								((CoroutineBehaviour)this).B(4, new object[0]);
+								this.B(4, new object[0]);
 							}
 							break;
 						}
@@ -831,7 +831,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					// The idle animation is played between swings unless aeu is set.
 					if (attackState == AttackState.B && !hasRandomMove)
 					{
-						((AnimationBehaviour)this).A(6, false, true);
+						this.A(6, false, true);
 					}
 				}
 			}

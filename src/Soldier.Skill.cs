@@ -227,23 +227,23 @@ public sealed partial class Soldier
 				Vector2 dir;
 				switch (mDieHitType) {
 					case DieType.A:
-						((CoroutineBehaviour)target).B (6);
+						target.B (6);
 						break;
 					case DieType.B:
-						((CoroutineBehaviour)target).B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxX, mBodyActionBoxY);
+						target.B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxX, mBodyActionBoxY);
 						break;
 					case DieType.C:
 						// Types C and E push the target along the line from the attacker to the
 						// target. Types B and D use the attacker's own direction, afy.A.
 						dir = (target.myPosition - mSoldier.myPosition).normalized;
-						((CoroutineBehaviour)target).B (6, mDieHitType, dir, mBodyActionBoxX, mBodyActionBoxY);
+						target.B (6, mDieHitType, dir, mBodyActionBoxX, mBodyActionBoxY);
 						break;
 					case DieType.D:
-						((CoroutineBehaviour)target).B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
+						target.B (6, mDieHitType, mSoldier.Direction, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
 						break;
 					case DieType.E:
 						dir = (target.myPosition - mSoldier.myPosition).normalized;
-						((CoroutineBehaviour)target).B (6, mDieHitType, dir, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
+						target.B (6, mDieHitType, dir, mBodyActionBoxZ, mBodyActionOffX, mBodyActionOffY);
 						break;
 				}
 			} else if (target.CanAstep) {
@@ -305,7 +305,7 @@ public sealed partial class Soldier
 					}
 				} else if (target.buffs.GetBuff (34).IsActive) {
 					// 竟然还能接受到攻击
-					((AnimationBehaviour)target).A (14, false, true);
+					target.A (14, false, true);
 				}
 			}
 		}

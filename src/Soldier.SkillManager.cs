@@ -179,7 +179,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			// The skill fires when the counter equals the watch count exactly, and the counter
 			// then goes back to 0. With a watch count of 3 it fires on the 3rd, 6th, 9th call and
 			// so on. A watch count of 0 or less never matches once counting has begun.
-			int totalCondition = (int)(skills[A].WatchConditionCount);
+			int totalCondition = skills[A].WatchConditionCount;
 			if (pound_count == totalCondition)
 			{
 				pound_count = 0;
@@ -226,7 +226,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 		private bool TryActiavteRound(int A)
 		{
-			int totalCondition = (int)(skills[A].WatchConditionCount);
+			int totalCondition = skills[A].WatchConditionCount;
 			if (round_count == totalCondition)
 			{
 				round_count = 0;
@@ -297,7 +297,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					if (skills[i].TriggerType == 2)
 					{
 						tmpc++;
-						tmpt += (int)skills[i].WatchConditionCount;
+						tmpt += skills[i].WatchConditionCount;
 					}
 					else if (skills[i].TriggerType == 3)
 					{
@@ -444,7 +444,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							return this.blp.mFlyBinder == null || !this.blp.mFlyBinder.enabled;
 						}
 						return false;
-					}, (Action)null, false);
+					}, null, false);
 
 					// Scope 1 flies to one target, scopes 2 and 6 fly to a point, scope 7 (box)
 					// just moves forward, and any other scope ends at once.
@@ -550,7 +550,7 @@ public sealed partial class Soldier : AnimationBehaviour
 								this.blp.resizeWorldPos(blb, new Vector2(blj.x, blj.z));
 								this.blp.createFxAtWorldPos((Vector3)blb);
 							}
-							this.blp.DelaySkill(this.blp.mSkillData.scopeType, (Soldier)null, 0f, true);
+							this.blp.DelaySkill(this.blp.mSkillData.scopeType, null, 0f, true);
 							break;
 						}
 						else
@@ -834,7 +834,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 					// Only the main (active) skill gets the wind-up sequence; other skills go
 					// straight to state 5.
-					if ((object)this.blu == this.bms)
+					if (blu == this.bms)
 					{
 						SingletonBehaviour<LevelBehaviour>.instance.B(this.bms.mSoldier);
 						this.bma = this.bms.HasDamage;
@@ -852,7 +852,7 @@ public sealed partial class Soldier : AnimationBehaviour
 							this.bmc = SingletonBehaviour<LevelBehaviour>.instance.SlowTimer.Scale;
 							this.bms.playLaunchEffects(this.bmc, this.bmb);
 
-							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, delegate (UnityEngine.AnimationState A)
+							this.bms.mSoldier.A(this.bms.hitBodyFramesCount, delegate (UnityEngine.AnimationState A)
 							{
 								// The wind-up animation runs at 1/scale so it keeps its real-time
 								// length during slow motion.
@@ -867,12 +867,12 @@ public sealed partial class Soldier : AnimationBehaviour
 								// global time scale.
 								A.speed = 1f;//Match the global time scale!!!
 								return false;
-							}, (Action)null, false, 1f);
+							}, null, false, 1f);
 						}
 						else
 						{
 							this.bms.playLaunchEffects(1f, false);
-							((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitBodyFramesCount, (Action<UnityEngine.AnimationState>)null, (UnityEngine.AnimationState A) => this.bms.mVisible, (Action)null, false, 1f);
+							this.bms.mSoldier.A(this.bms.hitBodyFramesCount, null, (UnityEngine.AnimationState A) => this.bms.mVisible, null, false, 1f);
 						}
 
 						this.bmd = false;
@@ -900,7 +900,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					// reached, the wind-up ends and the cast is marked as cut short.
 					if (!Soldier.ValueValid(this.bms.mSoldier))
 					{
-						((CoroutineBehaviour)this.bms.mSoldier).B(6, new object[0]);
+						this.bms.mSoldier.B(6, new object[0]);
 						this.bmd = true;
 					}
 					else if (this.bms.mSoldier.Controlled ||
@@ -1034,7 +1034,7 @@ public sealed partial class Soldier : AnimationBehaviour
 						{
 							this.bms.mSoldier.rightWpnBinder.skill = this.bms;
 						}
-						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, delegate (UnityEngine.AnimationState A)
+						this.bms.mSoldier.A(this.bms.hitActionFramesCount, null, delegate (UnityEngine.AnimationState A)
 						{
 							if (!this.bms.Playable())
 							{
@@ -1074,7 +1074,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					}
 					else if (this.bms.hitActionFramesCount >= 0)
 					{
-						((AnimationBehaviour)this.bms.mSoldier).A(this.bms.hitActionFramesCount, (Action<UnityEngine.AnimationState>)null, new Func<UnityEngine.AnimationState, bool>(this.bms.trigggerSkActionHitDamage), delegate
+						this.bms.mSoldier.A(this.bms.hitActionFramesCount, null, new Func<UnityEngine.AnimationState, bool>(this.bms.trigggerSkActionHitDamage), delegate
 						{
 							this.bms.DelayFramesCount();
 						}, true, 1f);//ATTACK!!!
@@ -1165,9 +1165,9 @@ public sealed partial class Soldier : AnimationBehaviour
 							bool interrupted = false;
 							// A sub-skill waits until the active skill's event shows up in the
 							// soldier's queue, and is interrupted when it does.
-							if ((object)this.blu != this.bms)
+							if (blu != this.bms)
 							{
-								while (((CoroutineBehaviour)this.bms.mSoldier).A(this.bml, out this.bmm, out this.bmn))
+								while (this.bms.mSoldier.A(this.bml, out this.bmm, out this.bmn))
 								{
 									if (this.bmm == this.blu.delaySkillOperation)
 									{
@@ -1189,7 +1189,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 				// Cleanup runs on every path, including interruption. Only the main skill releases
 				// the level slot and shows the "Interrupted" text.
-				if ((object)blu == this.bms)
+				if (blu == this.bms)
 				{
 					SingletonBehaviour<LevelBehaviour>.instance.C(bms.mSoldier);
 					if (this.bms.mReadyDeactive)
@@ -1386,7 +1386,7 @@ public sealed partial class Soldier : AnimationBehaviour
 					return;
 				}
 				// Dividing by aco.life assumes a max life that is not zero.
-				float num = this.B ? ((float)A.fightData.life / (float)A.initialFightData.life) : ((float)A.fightData.life);
+				float num = this.B ? (A.fightData.life / (float)A.initialFightData.life) : A.fightData.life;
 				if (num < this.cxx)
 				{
 					this.cxy = A;

@@ -10,7 +10,7 @@ public class TestDestroy2 : MonoBehaviour {
 	void Start () {
 		GameObject original = Resources.Load ("art/fx_person_buff_baoji") as GameObject;
 
-		fx = Instantiate (original) as GameObject;
+		fx = Instantiate (original);
 		fx.SetActive (true);
 
 		fx1 = fx;

@@ -95,7 +95,7 @@ public class dropguidesaodangUIManager : UIManager
         this.AddAsset(list, "ui_win_battleend_wujiangContent");
         // UI setup waits for the list item assets to be cached, so onFinished fires only after the
         // lists can build their rows.
-        SingletonBehaviour<ObjectCache>.instance.CacheAssets((Action<float>) null, () => {
+        SingletonBehaviour<ObjectCache>.instance.CacheAssets(null, () => {
             this.InitValue();
             this.goAdd.SetActive(false);
             this.InitWujiangList(SingletonBehaviour<HttpWrapper>.instance.BattleFormation.wuJiangs);

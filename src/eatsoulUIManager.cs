@@ -253,7 +253,7 @@ public class eatsoulUIManager : UIManager {
 			}else{
 				// Float division; integer division would give 0 until the bar is full, e.g. 30/120
 				// gives 0.25.
-				this.exp.value = (float)fightSoul.curExp / (float)fightSoul.needExp;
+				this.exp.value = fightSoul.curExp / (float)fightSoul.needExp;
 				this.expVal.text = fightSoul.curExp+"/" +fightSoul.needExp;
 			}
 			

@@ -169,7 +169,7 @@ public class freepowerUIManager : UIManager {
     {
         var fromPos = new Vector3(-100, pos.y, pos.z);
         var wuJiang = currentWuJiang;
-        var gameObj = (GameObject)ModelWrapper.CreateModel3D(wuJiang.name,Soldier.CampType.A);
+        var gameObj = ModelWrapper.CreateModel3D(wuJiang.name,Soldier.CampType.A);
         gameObj.name = wuJiang.name;
         PlaneShadow.Decorate(gameObj);
         InitObj(gameObj, fromPos, rotate, scale);

@@ -90,7 +90,7 @@ public class hengsaoxiaoguanUIManager : UIManager {
 
     private void OnCloseBtnClick(GameObject sender )
     {
-        ReturnBack(gameObject, (System.Action)null);
+        ReturnBack(gameObject, null);
     }
 
     protected override void DoAfterEnable()

@@ -193,7 +193,7 @@ public class mainUIManager : BaseUIManager
 	/// </summary>
 	private void initTopWindowBack()
 	{
-		float num = (float)Screen.width / SingletonBehaviour<ScaleManager>.instance.Scale;
+		float num = Screen.width / SingletonBehaviour<ScaleManager>.instance.Scale;
 		powerBack.width = (goldBack.width = (silverBack.width = Mathf.CeilToInt(num / 6.2f)));
 	}
 
@@ -532,7 +532,7 @@ public class mainUIManager : BaseUIManager
 	private void InitPlayerInfo(PlayerInfo info)
 	{
 		level.text = string.Empty + info.Level;
-		exp.value = (float)info.Exp / (float)info.NextExp;
+		exp.value = info.Exp / (float)info.NextExp;
 		nickName.text = info.nickName;
 		BindVip(info);
 		silver.text = info.silver.ToString();
@@ -546,7 +546,7 @@ public class mainUIManager : BaseUIManager
 	private void UpdatePlayerInfo(PlayerInfo info)
 	{
 		level.text = string.Empty + info.Level;
-		exp.value = (float)info.Exp / (float)info.NextExp;
+		exp.value = info.Exp / (float)info.NextExp;
 		nickName.text = info.nickName;
 		BindVip(info);
 		// Only increases are animated; decreases and equal values are written at once. Each label
@@ -656,7 +656,7 @@ public class mainUIManager : BaseUIManager
 		{
 			float rate = (UnityEngine.Time.realtimeSinceStartup - start) / duration;
 			float value = LocalUtils.Animations.MyTween.Linear(startCount, finalCount, Mathf.Clamp01(rate));
-			if (value < (float)startCount)
+			if (value < startCount)
 			{
 				value = startCount;
 			}
@@ -675,7 +675,7 @@ public class mainUIManager : BaseUIManager
 		PlayerInfo info = SingletonBehaviour<HttpWrapper>.instance.PlayerInfo;
 		while (info.power < info.maxPower)
 		{
-			yield return new WaitForSeconds((float)SingletonBehaviour<HttpWrapper>.instance.NextPowerTime / 1000f);
+			yield return new WaitForSeconds(SingletonBehaviour<HttpWrapper>.instance.NextPowerTime / 1000f);
 			power.text = info.power.ToString();
 		}
 	}

@@ -94,7 +94,7 @@ public class qunxiongxiaoguanUIManager : UIManager {
 
     private void OnCloseBtnClick(GameObject sender )
     {
-        ReturnBack(gameObject, (System.Action)null);
+        ReturnBack(gameObject, null);
     }
 
     protected override void DoAfterEnable()

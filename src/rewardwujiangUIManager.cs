@@ -218,7 +218,7 @@ public class rewardwujiangUIManager : UIManager
                             aniIndex += 1;
                             // When action 1 ends: with two actions it goes back to idle, with
                             // three it moves to index 2, which the branch below plays.
-                            aniBehaviour.A(aniIndex, (Action<AnimationState>)null, (Func<AnimationState, bool>)null, () => {
+                            aniBehaviour.A(aniIndex, null, null, () => {
                                 if (obj != null)
                                 {
                                     if (obj.activeInHierarchy)

@@ -129,7 +129,7 @@ public class viplevelupUIManager : UIManager
         GameObject go = sender;
         // The callback runs after ReturnBack and expects the screen underneath to be a
         // payUIManager; if it is some other screen, the cast gives null and the call throws.
-        toDo = toDo ?? (Action)delegate()
+        toDo = toDo ?? delegate()
         {
             (SingletonBehaviour<UIController>.instance.uiManager as payUIManager).OnVipBtnClick(SingletonBehaviour<UIController>.instance.uiManager.gameObject);
         };

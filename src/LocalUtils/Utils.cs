@@ -197,7 +197,7 @@ namespace LocalUtils
       // 0, 0.25, 0.5, 0.75 and 1. nCnt must be positive, because 0 divides 0 by 0.
       for (int i=0;i<=nCnt;++i)
       {
-        var rate = (float)i/(float)nCnt;
+        var rate = i / (float)nCnt;
         handler(rate);
         yield return null;
       }
@@ -282,7 +282,7 @@ namespace LocalUtils
           t = t.parent;
         }
       }
-      return (T)comp;
+      return comp;
     } 
 
     /// <summary> 设置 pointsColNode 、WP 这种的节点对齐原有节点 </summary>
@@ -759,7 +759,7 @@ namespace LocalUtils
     {
       var gb = UnityEngine.Resources.Load(gbName) as UnityEngine.GameObject;
       // If nothing loads under gbName, gb is null and Instantiate throws.
-      return UnityEngine.Object.Instantiate(gb) as UnityEngine.GameObject;
+      return UnityEngine.Object.Instantiate(gb);
     }
 
     /// <summary>
