@@ -73,7 +73,7 @@ class AudioChannel
         }
 
 		isHalt = false;
-		var c = owner.StartCoroutine(DoPlaySoundDelay(clip, delaySec, volume));
+		owner.StartCoroutine(DoPlaySoundDelay(clip, delaySec, volume));
 	}
 
 	/// <summary>
@@ -142,7 +142,7 @@ class AudioChannel
 		}
 
 		isHalt = false;
-        var c = owner.StartCoroutine(DoPlayMusic(clip, isLoop, fadeSec));
+        owner.StartCoroutine(DoPlayMusic(clip, isLoop, fadeSec));
     }
 
 	/// <summary>

@@ -71,7 +71,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
 		channel[uiChannel].priority = 64;
         channel[bgChannel].priority = 128;
 
-		var listener = gameObject.AddComponent<AudioListener>();
+		gameObject.AddComponent<AudioListener>();
 	}
 
     /// <summary>

@@ -165,14 +165,14 @@ public class BattleBaseUIManager : UIManager
         var obj2 = (Soldier)obj;
         var soldier = obj2;
         var yOffset = soldier.CurrentHeight + 0.2f;
-        var hudText = SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", yOffset, 16f);
+        SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", yOffset, 16f);
         if (soldier.Type != 0)
         {
             if (soldier.IsHero || SingletonBehaviour<LevelBehaviour>.instance.mode == LevelBehaviour.Mode.PVE_LIEZHUAN ||
                 SingletonBehaviour<LevelBehaviour>.instance.mode == LevelBehaviour.Mode.PVP ||
                 SingletonBehaviour<LevelBehaviour>.instance.mode == LevelBehaviour.Mode.PVP_TONGTIAN)
             {
-                var hudTitle = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.MaxLife, soldier.Type, soldier.Life }, yOffset, typeof(HudBloodTitle));
+                SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.MaxLife, soldier.Type, soldier.Life }, yOffset, typeof(HudBloodTitle));
             }
         }
     }

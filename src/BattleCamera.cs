@@ -235,7 +235,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 		public static CamRotation GetCamRotation(LevelBehaviour.Mode mode)
 		{
 			CamRotation info = null;
-			bool result = m_map.TryGetValue(mode, out info);
+			m_map.TryGetValue(mode, out info);
 
 			return info;
 		}
@@ -272,7 +272,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 		public static CamZoom GetCamZoom(LevelBehaviour.Mode mode)
 		{
 			CamZoom info = null;
-			bool result = m_map.TryGetValue(mode, out info);
+			m_map.TryGetValue(mode, out info);
 
 			return info;
 		}
@@ -1026,7 +1026,7 @@ public class BattleCamera : SingletonBehaviour<BattleCamera>
 			Ray ray = new Ray(m_initPos, transform.rotation * Vector3.forward);
 
 			float enter;
-			bool res = plane.Raycast(ray, out enter);
+			plane.Raycast(ray, out enter);
 
 			// The camera ray is cast down to the ground plane y = 0. m_theta is the vector from
 			// that hit point back to the camera, and m_focus is the hit point.

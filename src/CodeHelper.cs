@@ -18,7 +18,7 @@ public class CodeHelper : SingletonBehaviour<CodeHelper>
 
 		// The ResourceManager object must exist before LoadCode is reached through its singleton.
 		GameObject resGo = new GameObject("ResourceManager");
-		ResourceManager res = resGo.AddComponent<ResourceManager>();
+		resGo.AddComponent<ResourceManager>();
 
 		byte[] codeBuf = SingletonBehaviour<ResourceManager>.instance.LoadCode();
 		if (codeBuf.Length > 0)

@@ -113,7 +113,7 @@ public class DownloadManager : SingletonBehaviour<DownloadManager>
             path = path + "/" + pathArray[i];
             if (!Directory.Exists(path))
             {
-                DirectoryInfo t = System.IO.Directory.CreateDirectory(path);
+                System.IO.Directory.CreateDirectory(path);
             }
         }
     }

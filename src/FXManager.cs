@@ -53,7 +53,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
             return null;
         }
 
-        Coroutine temp = StartCoroutine(DoPlayFX(go, pos, Quaternion.identity, null, null, expire, onEnd, false));
+        StartCoroutine(DoPlayFX(go, pos, Quaternion.identity, null, null, expire, onEnd, false));
 
         return go;
     }
@@ -68,7 +68,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
             return null;
         }
 
-        Coroutine temp = StartCoroutine(DoPlayFX(go, pos, Quaternion.identity, null, onPrepared, expire, onEnd, loop));
+        StartCoroutine(DoPlayFX(go, pos, Quaternion.identity, null, onPrepared, expire, onEnd, loop));
 
         return go;
     }
@@ -85,7 +85,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
             return null;
         }
 
-        Coroutine temp = StartCoroutine(DoPlayFX(go, Vector3.zero, Quaternion.identity, trans, null, expire, onEnd, false));
+        StartCoroutine(DoPlayFX(go, Vector3.zero, Quaternion.identity, trans, null, expire, onEnd, false));
 
         return go;
     }
@@ -101,7 +101,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
             return null;
         }
 
-        Coroutine temp = StartCoroutine(DoPlayFX(go, localPos, localRot, trans, onPrepared, expire, onEnd, loop));
+        StartCoroutine(DoPlayFX(go, localPos, localRot, trans, onPrepared, expire, onEnd, loop));
 
         return go;
     }
@@ -116,7 +116,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
             return null;
         }
 
-        Coroutine temp = StartCoroutine(DoPlayFX(go, Vector3.zero, Quaternion.identity, trans, onPrepared, expire, onEnd, loop));
+        StartCoroutine(DoPlayFX(go, Vector3.zero, Quaternion.identity, trans, onPrepared, expire, onEnd, loop));
 
         return go;
     }
@@ -192,7 +192,7 @@ public partial class FXManager : SingletonBehaviour<FXManager>
 
             LocalUtils.Utils.SetActive(fx, true);
 
-            var destroy = DestroyOnDisable.Decorate(fx, onEnd);
+            DestroyOnDisable.Decorate(fx, onEnd);
 
             List<ParticleSystem> children;
             if (permanent)

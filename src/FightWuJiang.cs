@@ -101,7 +101,7 @@ public class FightWuJiang : MonoBehaviour {
 		nuqi.value = 0;
 		// The ready effect is allowed again one frame later; a loop that finds the skill ready in
 		// that frame stops this so the effect does not replay.
-		Coroutine co = StartCoroutine("SetCanPlaySkillFX");
+		StartCoroutine("SetCanPlaySkillFX");
 
 		StopClickFX();
 		StopInterruptFX();
@@ -116,7 +116,7 @@ public class FightWuJiang : MonoBehaviour {
 		stopped = false;
 		DoReset();
 		if ( gameObject.activeInHierarchy) {
-			Coroutine co = StartCoroutine(CanUseShowing());
+			StartCoroutine(CanUseShowing());
 		}
 	}
 

@@ -62,7 +62,7 @@ public class FloatView : SingletonBehaviour<FloatView> {
         MarkChangedHelper.ResetAnchor(gameObject);
 		window.gameObject.SetActive(true);
 		window.alpha = 1;
-		Coroutine co = StartCoroutine("DoShowFloatView");
+		StartCoroutine("DoShowFloatView");
 		
 	}
 

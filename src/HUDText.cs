@@ -99,7 +99,7 @@ public class HUDText : MonoBehaviour {
 
     private void Delete(Entry ent)
     {
-        var result = mList.Remove(ent);
+        mList.Remove(ent);
         ObjectCache.instance.Recycle(ent.script.gameObject);
     }
 
@@ -148,7 +148,7 @@ public class HUDText : MonoBehaviour {
                 front.pars = null;
 
                 mList.Add(front);
-                var dummy = waitQueue.Dequeue();
+                waitQueue.Dequeue();
             }
         }
 

@@ -70,7 +70,7 @@ public class HUDTextManager : SingletonBehaviour<HUDTextManager> {
         if (!HudTextDict.ContainsKey(targetGameObj)) return;
 
         var result = HudTextDict[targetGameObj];
-        var ret = HudTextDict.Remove(targetGameObj);
+        HudTextDict.Remove(targetGameObj);
 
         result.ClearText();
         ObjectCache.instance.Recycle(result.gameObject);

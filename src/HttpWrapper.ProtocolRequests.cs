@@ -37,9 +37,9 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
 
             // The formation is loaded before the heroes. Later callers read wuJCache.formation
             // directly when building the result.
-            Formation formation = wuJCache.UpdateFormation(resp.resp.formation);
-            List<WuJiangBase> temp1 = wuJCache.UpdateWuJiangs(resp.wuJiangs);
-            List<PackageItemInfo> temp2 = wuJCache.UpdatePackageItems(resp.packageItems);
+            wuJCache.UpdateFormation(resp.resp.formation);
+            wuJCache.UpdateWuJiangs(resp.wuJiangs);
+            wuJCache.UpdatePackageItems(resp.packageItems);
             wuJCache.UpdateWuJiangDetails(resp.wuJiangDetails);
             wuJCache.UpdateLieZhuanItems(resp.lieZhuans);
             // This replaces the stage index list outright, while the details on the next line are
@@ -49,17 +49,17 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             pveCache.currentDaGuanIndex = resp.currentDaGuanID;
             pveCache.currentXiaoGuanIndex = resp.currentXiaoGuanID;
             wuJCache.UpdateStoreRefreshItems(resp.storeRefreshItems);
-            List<YaoShuiItem> temp3 = wuJCache.UpdateYaoShuis(resp.yaoShuis);
-            List<GiftItem> gifts = payCache.UpdateGifts(resp.gifts);
-            PayGiftResp giftResp = payCache.UpdatePayGiftResp(resp.payGiftResp);
-            BuyResp bp = payCache.UpdateBuyPower(resp.buyPower);
-            BuyResp bs = payCache.UpdateBuySilver(resp.buySilver);
-            FirstPayGiftResp firstPay = payCache.UpdateFirstPayGift(resp.firstPayGift);
-            MonthCardResp monthCard = payCache.UpdateMonthCard(resp.monthCard);
-            VIPGiftResp vipGift = payCache.UpdateVIPGiftResp(resp.vipGiftResp);
-            VIPLevelGiftResp vipLevelGift = payCache.UpdateVIPLevelGiftResp(resp.vipLevelGiftResp);
+            wuJCache.UpdateYaoShuis(resp.yaoShuis);
+            payCache.UpdateGifts(resp.gifts);
+            payCache.UpdatePayGiftResp(resp.payGiftResp);
+            payCache.UpdateBuyPower(resp.buyPower);
+            payCache.UpdateBuySilver(resp.buySilver);
+            payCache.UpdateFirstPayGift(resp.firstPayGift);
+            payCache.UpdateMonthCard(resp.monthCard);
+            payCache.UpdateVIPGiftResp(resp.vipGiftResp);
+            payCache.UpdateVIPLevelGiftResp(resp.vipLevelGiftResp);
             payCache.UpdateGrowthFunds(resp.growthFundResps);
-            PVPInfo pvp = pvpCache.UpdatePvpInfo(resp.pvpInfo);
+            pvpCache.UpdatePvpInfo(resp.pvpInfo);
             pvpCache.AddRewardRecords(resp.rewards);
 
             
@@ -74,11 +74,11 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             sysInfo = resp.sysInfo;
             refreshTime = resp.refreshTime;
 
-            AlwaysAttackInfo alwaysAttack = alwaysAttackCache.UpdateAlwaysAttackInfo(resp.alwaysAttackInfo);
+            alwaysAttackCache.UpdateAlwaysAttackInfo(resp.alwaysAttackInfo);
             alwaysAttackCache.AddDaGuans(resp.alwaysAttackDaGuans);
             alwaysAttackCache.UpdateAlwaysAttackWuJiangs(resp.alwaysAttackWuJiangs);
              
-            SignInitResp sign = signCache.UpdateSignInitResp(resp.signInitResp);
+            signCache.UpdateSignInitResp(resp.signInitResp);
             hengsaoCache.UpdateAll(resp.hengSaoInitPb);
             qunxiongCache.UpdateAll(resp.qunxiong);
             moWangCache.UpdateMoWangResp(resp.mowang);
@@ -119,7 +119,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             reStart = false;
             Debug.Log("MAIN_INIT Finish.");
 
-            Coroutine co = StartCoroutine("CheckTimer");
+            StartCoroutine("CheckTimer");
 
             if (onFinished != null)
             {

@@ -660,7 +660,7 @@ public partial class HttpWrapper : SingletonBehaviour<HttpWrapper>
             {
                 for (int i = 0; i < floors.Count; i++)
                 {
-                    TongTianFloorItem floorItem = UpdateFloorItem(floors[i]);
+                    UpdateFloorItem(floors[i]);
                 }
             }
         }

@@ -79,7 +79,7 @@ public class HudTitleManager : SingletonBehaviour<HudTitleManager> {
         }
 
         HudTitle HudTitle = HudTextDict[targetGameObj];
-        bool removeRes = HudTextDict.Remove(targetGameObj);
+        HudTextDict.Remove(targetGameObj);
         // The title is cleared before going back to the pool so a reused instance does not carry
         // the old target's text.
         HudTitle.ClearTitle();

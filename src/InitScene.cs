@@ -39,7 +39,7 @@ public class InitScene {
 		UICamera uiCamera = obj.AddComponent<UICamera>();
 		uiCamera.eventType = UICamera.EventType.UI;
 		uiCamera.eventReceiverMask = cullingMask;
-		InitCamera init = obj.AddComponent<InitCamera>();
+		obj.AddComponent<InitCamera>();
 	}
 
 	/// <summary>
@@ -48,7 +48,7 @@ public class InitScene {
 	/// </summary>
 	void createBattleCamera(string name, int depth, int cullingMask, float view, float near, float far, Vector3 position, Vector3 rotation) {
 		GameObject obj = createCamera(name , depth, cullingMask, view, 0, near, far, position, rotation, false);
-		BattleCamera init = obj.AddComponent<BattleCamera>();
+		obj.AddComponent<BattleCamera>();
 		// Read through the singleton, so this relies on the BattleCamera just added having
 		// registered itself as the instance.
 		SingletonBehaviour<BattleCamera>.instance.Deactivate();

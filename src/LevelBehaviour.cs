@@ -1788,7 +1788,7 @@ public sealed class LevelBehaviour : SingletonBehaviour<LevelBehaviour>, MsgCent
 		List<Soldier> pickUpX = null;
         pickUpX = RecondingList(s.Camp);
 		
-		var ok = pickUpX.Remove(s);
+		pickUpX.Remove(s);
 		
 	}
 

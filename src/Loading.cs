@@ -69,7 +69,7 @@ public class Loading : SingletonBehaviour<Loading>
         NGUITools.SetActive(shadow, true);
         MarkChangedHelper.Reshow(gameObject);
         // Started by name so LateUpdate can stop it with StopCoroutine using the same string.
-        Coroutine coroutine = StartCoroutine("ShowLoadAni");
+        StartCoroutine("ShowLoadAni");
     }
 
     private IEnumerator ShowLoadAni()

@@ -329,7 +329,7 @@ public static class ModelWrapper
         if (!string.IsNullOrEmpty(fxFullName))
         {
             // The fx is parented under the weapon so it follows it.
-            GameObject fxGb = SingletonBehaviour<FXManager>.instance.Create(fxFullName, wepBinder.transform);
+            SingletonBehaviour<FXManager>.instance.Create(fxFullName, wepBinder.transform);
         }
 
         return wepBinder;

@@ -67,7 +67,7 @@ public partial class MsgCenterT<TMessage> : MonoBehaviour
         List<System.Action<object>> list;
         if (msgDict.TryGetValue(msg, out list))
         {
-            bool res = list.Remove(action);
+            list.Remove(action);
         }
     }
 

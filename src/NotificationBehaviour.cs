@@ -142,7 +142,7 @@ public class NotificationBehaviour : SingletonBehaviour<NotificationBehaviour>
 		get 
 		{			
 			strBuf.Length = 0;
-			int bufSize = strBuf.EnsureCapacity(BUF_SIZE);				
+			strBuf.EnsureCapacity(BUF_SIZE);				
 			return strBuf.ToString();			
 		}
 	}

@@ -87,6 +87,6 @@ public class ObjectPicker : MonoBehaviour
 
     public void Remove(GameObject tag)
     {
-        bool removed = listener.Remove(tag);
+        listener.Remove(tag);
     }
 }

@@ -365,7 +365,7 @@ public class ScrollList<T> : MonoBehaviour {
 			var _bg = go.GetComponent(ItemType);
 
 			if(_bg == null){
-				var bbb = go.AddComponent(ItemType);
+				go.AddComponent(ItemType);
 			}
 			go.SetActive(false);
 			go.transform.parent = grid.transform;

@@ -70,7 +70,7 @@ public class SkillColliderNew : ISkillCollider
 
 	public override void StartTest ()
 	{
-		Coroutine co = skill.owner.StartCoroutine (DoTest ());
+		skill.owner.StartCoroutine (DoTest ());
 	}
 
 	public override void Halt ()

@@ -542,7 +542,7 @@ public sealed partial class Soldier : AnimationBehaviour {
             // Moves by the difference from the current RVO position, so the controller's collision
             // still applies each frame.
             var v2 = newVal - c_.myPosition;
-            var collisionFlags = c_.character.Move(new Vector3(v2.x, 0, v2.y));
+            c_.character.Move(new Vector3(v2.x, 0, v2.y));
             var pos = c_.transform.position;
             c_.myPosition = new Vector2(pos.x, pos.z);
         }
@@ -666,7 +666,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         public void Reflect(Soldier src, DamType type, float damage) {
             if (!IsActive) return;
             if (type == DamType.Real) return;
-            var fx = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[9], c_.transform, null, null);
+            SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[9], c_.transform, null, null);
             var val = src.ApplyDefense(type, damage*Value);
             src.ShowFightHUDInfoInBloodHPEngin(val, Soldier.HitDamType.Buff);
         }
@@ -853,7 +853,7 @@ public sealed partial class Soldier : AnimationBehaviour {
         {
             if (!IsActive)    return false;
             Value--;
-			GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[8], c_.transform, null, null);
+			SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[8], c_.transform, null, null);
             return true;
         }
     }
@@ -881,7 +881,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                     val = 0;
                     else
                     val = -val;
-                    GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[7], c_.transform, null, null);
+                    SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[7], c_.transform, null, null);
             	}
 			}
 			return val;
@@ -910,7 +910,7 @@ public sealed partial class Soldier : AnimationBehaviour {
                 val = 0;
                 else
                 val = -val;
-                GameObject ob = SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[6], c_.transform, null, null);
+                SingletonBehaviour<FXManager>.instance.PlayFX(SpecialFX.sf_name[6], c_.transform, null, null);
             }
             return val;
         }

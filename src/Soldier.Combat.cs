@@ -547,7 +547,7 @@ public sealed partial class Soldier : AnimationBehaviour
 			string text = GetFxNameById(12);
 			if (!string.IsNullOrEmpty(text))
 			{
-				GameObject eatFx = SingletonBehaviour<FXManager>.instance.A(text, base.transform, null, null);
+				SingletonBehaviour<FXManager>.instance.A(text, base.transform, null, null);
 			}
 		}
 		if (eat)
@@ -558,7 +558,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
 	public void BeEaten(bool eatOrNot)
 	{
-		UnityEngine.Coroutine coroutine = StartCoroutine(WaitToAttack(eatOrNot));
+		StartCoroutine(WaitToAttack(eatOrNot));
 	}
 
 	public void BeSalary()
@@ -650,7 +650,7 @@ public sealed partial class Soldier : AnimationBehaviour
 				SetShader(ShaderType.Normal);
 				if (!string.IsNullOrEmpty(SpecialFX.sf_name[1]))
 				{
-					GameObject endFx = SingletonBehaviour<FXManager>.instance.A(SpecialFX.sf_name[1], SpinAsixTransform, null, null);
+					SingletonBehaviour<FXManager>.instance.A(SpecialFX.sf_name[1], SpinAsixTransform, null, null);
 				}
 			}
 		}

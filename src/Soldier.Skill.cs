@@ -111,19 +111,19 @@ public sealed partial class Soldier
 		{
 			if (!string.IsNullOrEmpty(mHitBodyFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mHitBodyFxPrefabName, target.transform, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mHitBodyFxPrefabName, target.transform, null, null);
 			}
 			if (!string.IsNullOrEmpty(mFootFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mFootFxPrefabName, target.adl, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mFootFxPrefabName, target.adl, null, null);
 			}
 			if (!string.IsNullOrEmpty(mAreaBodyFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mAreaBodyFxPrefabName, target.bodyBone, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mAreaBodyFxPrefabName, target.bodyBone, null, null);
 			}
 			if (!string.IsNullOrEmpty(mHitFxPrefabName))
 			{
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.PlayFX (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
+				SingletonBehaviour<FXManager>.instance.PlayFX (mHitFxPrefabName, target.myPosition.ToVec3 (), null , null);
 			}
 			Soldier.setFx(target.speakS, mLauchFxAngleDir, mLauchFxSpeedPercent);
 		}
@@ -132,15 +132,15 @@ public sealed partial class Soldier
 		{
 			if (!string.IsNullOrEmpty(mPassiveCameraShakeRes))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mPassiveCameraShakeRes, target.transform, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mPassiveCameraShakeRes, target.transform, null, null);
 			}
 			if (!string.IsNullOrEmpty(mBodyActionFxPrefabName))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mBodyActionFxPrefabName, target.adl, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mBodyActionFxPrefabName, target.adl, null, null);
 			}
 			if (!string.IsNullOrEmpty(mBodyCircleSFXPrefab))
 			{	// 在身上的特效，跟随玩家
-				GameObject fxObj = SingletonBehaviour<FXManager>.instance.A(mBodyCircleSFXPrefab, target.bodyBone, null, null);
+				SingletonBehaviour<FXManager>.instance.A(mBodyCircleSFXPrefab, target.bodyBone, null, null);
 			}
 		}
 

@@ -1684,7 +1684,7 @@ public sealed partial class Soldier : AnimationBehaviour
             if (!string.IsNullOrEmpty(mHitFxPrefabName))
             {
                 // The 2D y coordinate becomes the world z coordinate, and height is fixed at 0.
-                GameObject obj = SingletonBehaviour<FXManager>.instance.Assemble(mHitFxPrefabName, new UnityEngine.Vector3(tarPos.x, 0f, tarPos.y));
+                SingletonBehaviour<FXManager>.instance.Assemble(mHitFxPrefabName, new UnityEngine.Vector3(tarPos.x, 0f, tarPos.y));
             }
         }
     }

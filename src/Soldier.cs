@@ -599,31 +599,31 @@ public sealed partial class Soldier : AnimationBehaviour
         {
             if (!string.IsNullOrEmpty(fxNames[0]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[0], headBone);
+                FXManager.instance.Add(fxNames[0], headBone);
             }
             if (!string.IsNullOrEmpty(fxNames[1]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[1], bodyBone);
+                FXManager.instance.Add(fxNames[1], bodyBone);
             }
             if (!string.IsNullOrEmpty(fxNames[2]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[2], shBone);
+                FXManager.instance.Add(fxNames[2], shBone);
             }
             if (!string.IsNullOrEmpty(fxNames[3]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[3], shZBone);
+                FXManager.instance.Add(fxNames[3], shZBone);
             }
             if (!string.IsNullOrEmpty(fxNames[4]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[4], wsBone);
+                FXManager.instance.Add(fxNames[4], wsBone);
             }
             if (!string.IsNullOrEmpty(fxNames[5]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[5], faLBone);
+                FXManager.instance.Add(fxNames[5], faLBone);
             }
             if (!string.IsNullOrEmpty(fxNames[6]))
             {
-                GameObject go1 = FXManager.instance.Add(fxNames[6], faRBone);
+                FXManager.instance.Add(fxNames[6], faRBone);
             }
         }
     }
@@ -1044,7 +1044,7 @@ public sealed partial class Soldier : AnimationBehaviour
 
     private void StartAttack(Soldier target)
     {
-        UnityEngine.Coroutine coroutine = EasyCoroutine(RoutineId_Soldier.C, target);
+        EasyCoroutine(RoutineId_Soldier.C, target);
     }
 
     private void CalcNextUnitForward()

@@ -374,7 +374,7 @@ public class SoldierSteer
         {
             _changeGravityVelocity(_swingInput);
         }
-        CollisionFlags c = _owner.MoveTo();
+        _owner.MoveTo();
 
 		// Resetting here makes every request last a single frame. _keepUpVec is reset because
 		// KeepFriction adds to it rather than replacing it.

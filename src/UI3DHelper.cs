@@ -42,7 +42,7 @@ public class UI3DHelper : SingletonBehaviour<UI3DHelper>
             // entry is dropped, while every other child is freed outright.
             if (UI3dSceneCache.instance.scenes.ContainsKey(child.gameObject.name)) {
                 ObjectCache.instance.Recycle(child.gameObject);
-                bool r = UI3dSceneCache.instance.scenes.Remove(child.gameObject.name);
+                UI3dSceneCache.instance.scenes.Remove(child.gameObject.name);
             } else {
                 Utils.Free(child.gameObject);
             }
@@ -91,7 +91,7 @@ public class UI3DHelper : SingletonBehaviour<UI3DHelper>
 
     public void ShowScene(string name, Vector3 pos, Vector3 rotate, LightmapTime day = LightmapTime.Day)
     {
-        Coroutine r = StartCoroutine(DoShowScene(name, pos, rotate, day));
+        StartCoroutine(DoShowScene(name, pos, rotate, day));
     }
 
     #endregion

@@ -134,7 +134,7 @@ public class WXBehaviour : SingletonBehaviour<WXBehaviour>
   private WXErrCode GetErrCode(string code)
   {
     int err_code = -1;
-    bool conv_ret = int.TryParse(code, out err_code);
+    int.TryParse(code, out err_code);
     return (WXErrCode)err_code;
   }
 

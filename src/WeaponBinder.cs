@@ -88,7 +88,7 @@ public class WeaponBinder : DecorateBehaviour {
 		newWep.transform.position = Vector3.zero;
 		newWep.transform.rotation = Quaternion.Euler(0, -90, 90);
 		newWep.layer = LayerManager.GetWeaponLayer(camp);
-		var mtBinder = MatBinder.Decorate(newWep, matFullName, true);
+		MatBinder.Decorate(newWep, matFullName, true);
 		LocalUtils.Utils.MakeRelation(newWep, pivot, true);
 		return newWep;
 	}

@@ -133,8 +133,7 @@ public class alwaysattackUIManager : UIManager
         {
             StopCoroutine(hintCor);
         }
-        Coroutine cor = StartCoroutine(ShowCurrentHint(info.currentDaGuan));
-        hintCor = cor;
+        hintCor = StartCoroutine(ShowCurrentHint(info.currentDaGuan));
     }
 
     /// <summary>

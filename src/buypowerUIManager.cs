@@ -72,7 +72,7 @@ public class buypowerUIManager : UIManager {
 	protected override void DoEnable ()
 	{
 		// Started by name so DeActive can stop it by the same name string.
-		var coroutine = StartCoroutine ("ShowPowerTime");
+		StartCoroutine ("ShowPowerTime");
 	}
 
 	protected override void DeActive ()

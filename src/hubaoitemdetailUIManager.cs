@@ -85,7 +85,7 @@ public class hubaoitemdetailUIManager : UIManager {
 		this.iconTotal.MakePixelPerfect ();
 
 		// Started by name so it can be stopped by name; each LoadValue starts one more countdown.
-		Coroutine coroutin = StartCoroutine ("ShowTime");
+		StartCoroutine ("ShowTime");
 
 		for (int i = 0; i < wuJiangs.Count; i++) {
 			// Formation positions are 1-based, so slot i shows position i + 1; an empty position

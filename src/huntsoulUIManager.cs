@@ -200,7 +200,7 @@ public class huntsoulUIManager : UIManager {
 		silverFirstTenDesp.SetActive (myInitResp.isFirstSilverTen);
 		// Each call starts a new RandomFX loop, and several calls can run while the panel stays
 		// active. The loops all stop together when StopCoroutine is called by name.
-		Coroutine coro = StartCoroutine ("RandomFX");
+		StartCoroutine ("RandomFX");
 	}
 
 	IEnumerator RandomFX(){

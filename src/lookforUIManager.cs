@@ -152,10 +152,10 @@ public class lookforUIManager : UIManager
 	protected override void DoShowUI() {
         base.DoShowUI();
         if (ShowFreeTime) {
-            Coroutine coroutine = StartCoroutine("ShowTime");
+            StartCoroutine("ShowTime");
         }
         if (ShowSilverFreeTime) {
-            Coroutine coroutine = StartCoroutine("ShowSilverTime");
+            StartCoroutine("ShowSilverTime");
         }
     }
 

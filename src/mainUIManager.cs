@@ -330,7 +330,7 @@ public class mainUIManager : BaseUIManager
 		}
 		PlayAni(obj, 2);
 		string name = obj.name;
-		Coroutine item = StartCoroutine(ShowWuJiangDetail(name));
+		StartCoroutine(ShowWuJiangDetail(name));
 	}
 
 	/// <summary>
@@ -922,7 +922,7 @@ public class mainUIManager : BaseUIManager
 	protected override void DoShow3D()
 	{
 		SingletonBehaviour<MainSceneLoader>.instance.ShowScene(true);
-		Coroutine item = StartCoroutine(ShowWuJiangs());
+		StartCoroutine(ShowWuJiangs());
 	}
 
 	private IEnumerator ShowWuJiangs()

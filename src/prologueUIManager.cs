@@ -140,11 +140,11 @@ public class prologueUIManager : UIManager
 		// The HUD offset is F plus 0.2, raising the text slightly above that height.
 		float adjusttype = soldier.CurrentHeight + 0.2f;
 
-        HUDText dec = SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", adjusttype, 16);
+        SingletonBehaviour<HUDTextManager>.instance.CreateHudText(battleCamera, soldier.gameObject, "ui_item_decreasebloodtext", adjusttype, 16);
 
 		if(soldier.soldierType != ESoldierType.REFERENCE_ONEWJ){
 			if (soldier.isBoss == true) {
-		        HudTitle title = SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.MaxLife, soldier.soldierType ,soldier.Life}, adjusttype, typeof(HudBloodTitle));
+		        SingletonBehaviour<HudTitleManager>.instance.CreateHudTitle(battleCamera, soldier.gameObject, "ui_item_hudblood", new object[] { soldier.MaxLife, soldier.soldierType ,soldier.Life}, adjusttype, typeof(HudBloodTitle));
 			}
 		}
     }

@@ -263,7 +263,7 @@ public class startUIManager : UIManager
         else
         {
             setU9GameBtnStatus(false);
-            Coroutine c1 = StartCoroutine(DoConnectAndLogin());
+            StartCoroutine(DoConnectAndLogin());
         }
     }
 
@@ -408,7 +408,7 @@ public class startUIManager : UIManager
         else
         {
             setU9GameBtnStatus(false);
-            Coroutine c1 = StartCoroutine(DoConnectAndLogin());
+            StartCoroutine(DoConnectAndLogin());
         }
     }
 

@@ -418,8 +418,7 @@ public class storeUIManager : BaseUIManager
 
     private List<RewardItem> getRewardItems()
     {
-        List<RewardItem> rewardItems;
-        return rewardItems = new List<RewardItem>
+        return new List<RewardItem>
         {
             new RewardItem
             {

@@ -249,14 +249,14 @@ public class summonUIManager : UIManager {
         Vector3 tempPos = new Vector3(-100f, pos.y, pos.z);
         GameObject obj = ModelWrapper.CreateModel3D(currentWuJiang.name, Soldier.CampType.A);
         obj.name = currentWuJiang.name;
-        PlaneShadow p = PlaneShadow.Decorate(obj);
+        PlaneShadow.Decorate(obj);
 
         InitObj(obj, tempPos, rotate, scale);
         string[] ani = LoadAni(currentWuJiang.name);
         AnimationBehaviour ab = ModelWrapper.BindAni(obj, Playing, ani[0], 0.1f);
         // The kneel clip is bound now so the recruit animation can play it later on this same
         // model.
-        AnimationBehaviour aKneelS = ModelWrapper.BindAni(obj, Kneel, ani[2], 0.1f);
+        ModelWrapper.BindAni(obj, Kneel, ani[2], 0.1f);
         ab.PlayCycle(Playing);//待机之类的
         yield return null;
 

@@ -111,7 +111,7 @@ namespace LocalUtils
       // The sender is wrapped as the single argument, so the target method must take exactly one
       // parameter or Invoke throws. Case is ignored by default, and overloads with the same name
       // make GetMethod throw.
-      var ret = sendMethod.Invoke(obj, new object[]{sender});
+      sendMethod.Invoke(obj, new object[]{sender});
       return true;
     }
 
@@ -563,7 +563,7 @@ namespace LocalUtils
       p.StartInfo.Arguments = arguments;
       p.StartInfo.UseShellExecute = true;
       // Returns as soon as the process starts; nothing waits for it to exit.
-      bool flag = p.Start();
+      p.Start();
     }
 
     /// <summary>
@@ -740,7 +740,7 @@ namespace LocalUtils
     {
       // The coroutine belongs to mb and stops if mb's object is disabled or destroyed.
       // WaitForSeconds uses scaled time, so a timeScale of 0 delays the call indefinitely.
-      var workObj = mb.StartCoroutine(DoWaitFor(sec, onTime));
+      mb.StartCoroutine(DoWaitFor(sec, onTime));
     }
 
     /// <summary>
