@@ -8,9 +8,9 @@ using Xunit;
 /// </summary>
 public class HeroesTests : GameTest
 {
-    void OpenHeroes()
+    void OpenHeroes(System.Action change = null)
     {
-        EnterMain();
+        EnterMain(change);
         Assert.True(Click("BottomList/WuJiang"));
         Engine.Run(2f);
         Assert.IsType<wujiangdetailUIManager>(Window);
@@ -30,9 +30,7 @@ public class HeroesTests : GameTest
     [Fact]
     public void AtTheEquipmentCapTheCurrentValuesStayAndOnlyTheNextLevelsHide()
     {
-        EnterMain(() => Change("syncMainInfo", "\"maxEquipLevel\": 80", "\"maxEquipLevel\": 5"));
-        Assert.True(Click("BottomList/WuJiang"));
-        Engine.Run(2f);
+        OpenHeroes(() => Change("syncMainInfo", "\"maxEquipLevel\": 80", "\"maxEquipLevel\": 5"));
         Assert.True(Click("BtnWindow/Equipup"));
         Assert.NotNull(GameObject.Find("ui_win_equipupgrade/Main/Window/BeforeVal"));
         Assert.Null(GameObject.Find("ui_win_equipupgrade/Main/Window/AfterProp"));
@@ -241,9 +239,7 @@ public class HeroesTests : GameTest
     [Fact]
     public void TheDropGuidesLastSweepOfAStageShowsTheResetEvenAfterTheTopBarRefreshes()
     {
-        EnterMain(() => Change("PVESaoDang", "\"needPower\": 6, \"leaveCount\": 2", "\"needPower\": 6, \"leaveCount\": 0"));
-        Assert.True(Click("BottomList/WuJiang"));
-        Engine.Run(2f);
+        OpenHeroes(() => Change("PVESaoDang", "\"needPower\": 6, \"leaveCount\": 2", "\"needPower\": 6, \"leaveCount\": 0"));
         Assert.True(Click("BtnWindow/Levelup"));
         Assert.True(Click("ui_item_exp/Icon"));
         Engine.Run(2f);
