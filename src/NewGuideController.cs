@@ -100,12 +100,10 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
                 else
                     item.pause = false;
                 ival = 0;
-                // When "sub" does not parse, sub keeps its default and count is reset to 0
-                // instead.
                 if (int.TryParse(values[7], out ival))
                     item.sub = ival;
                 else
-                    item.count = 0;
+                    item.sub = 0;
                 item.parent = guide;
                 item.dialogName = values[8];
                 if (values[9] == "1")
@@ -179,11 +177,11 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
                     for (int i = index + 1; i < retIndex; ++i)
                         guideItem.steps[i].finished = true;
                 }
-                else
+                else if (retIndex >= 0)
                 {
                     // A return point at or behind the last finished step rewinds: those steps are
                     // unfinished again so the guide replays them, except steps flagged skipReset.
-                    // With retIndex -1 this loop would start at -1 and throw.
+                    // An unknown return step (retIndex -1) rewinds nothing.
                     for (int i = retIndex; i <= index; ++i)
                     {
                         if (!guideItem.steps[i].skipReset)
@@ -569,7 +567,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 					int trueIndex = -1;
 					for (int i = 0; i < currentGuideSteps.Count; ++i) {
 						if (!currentGuideItem.finished) {
-							if (Invoke (currentGuideSteps [i].clickObj, currentGuideItem.hintCond)) {
+							if (!currentGuideSteps [i].finished && Invoke (currentGuideSteps [i].clickObj, currentGuideItem.hintCond)) {
 								trueIndex = i;
 								break;
 							}
@@ -693,11 +691,11 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 			if (!guideList [i].isUnlocked) {
 				if (!guideList [i].isFinished) {
 					// A locked, unfinished guide starts here if its first step belongs to this
-					// window, or if the first step's returnStep (not 1 and in range) points to a
+					// window, or if the first step's returnStep (past 1 and in range) points to a
 					// step in this window. For example returnStep 3 on a 5-step guide checks
 					// steps[2].
 					if (guideList [i].steps [0].windowName.Equals (winName) ||
-						(guideList [i].steps [0].returnStep != 1 && 
+						(guideList [i].steps [0].returnStep > 1 && 
 							guideList [i].steps [0].returnStep <= guideList [i].steps.Count &&
 							guideList [i].steps [guideList [i].steps [0].returnStep - 1].windowName.Equals (winName))) {
 						if (isUnlocked (guideList [i])) {
@@ -745,7 +743,7 @@ public class NewGuideController : SingletonBehaviour<NewGuideController>
 			if (!currentGuide.steps [i].finished) {
 				if (isChangeWindow) {
 					if (currentGuide.steps [i].returnStep != i + 1) {
-						if (currentGuide.steps [i].returnStep <= currentGuide.steps.Count) {
+						if (currentGuide.steps [i].returnStep > 0 && currentGuide.steps [i].returnStep <= currentGuide.steps.Count) {
 							// This compares with the field winName, not the windowName parameter.
 							// Both hold the same value when called from doRefresh.
 							if (currentGuide.steps [currentGuide.steps [i].returnStep - 1].windowName.Equals (winName)) {

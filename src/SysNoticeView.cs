@@ -117,17 +117,15 @@ public class SysNoticeView : SingletonBehaviour<SysNoticeView> {
 		}
 		
 		notice.transform.localPosition = endPos;
+		isLabelMoving = false;
 		if (sysNoticeList == null)	{
 			yield break;
 		}
 		if (sysNoticeList.Count > 0)	{
 			if(gameObject.activeSelf) {
-				// Chains the next notice; isLabelMoving is then cleared below while the new scroll
-				// runs, since StartCoroutine runs it up to its first yield immediately.
+				// Chains the next notice, which sets isLabelMoving again while it scrolls.
 				StartCoroutine (noticeLabelMoving ());
 			}
 		}
-		
-		isLabelMoving = false;
 	}
 }

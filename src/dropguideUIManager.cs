@@ -161,10 +161,6 @@ public class dropguideUIManager : UIManager
             }
             else
             {
-                // current is set before the status checks, so a click on a locked or placeholder
-                // row still replaces it. The sweep and go buttons then act on that row.
-                current = item;
-
                 if (item.dropSource.status == -1)
                 {
                     return;
@@ -177,6 +173,8 @@ public class dropguideUIManager : UIManager
                 }
                 else
                 {
+                    // Only a shown source becomes current, the one the sweep and go buttons act on.
+                    current = item;
                     detailTitle.text = string.Format("[ffcd00]{0}[-]", dropGuideItem.DropTitle(item));
                     xiaoguanTitle.text = dropGuideItem.DropXiaoGuanTitle(item);
 

@@ -73,14 +73,15 @@ public abstract class GameTest : IDisposable
     /// <summary>
     /// The README's start on the shipped files: boots against a copy of stubs/GameServer/data (a test changes it
     /// first through <see cref="Answer"/>, in the setup it passes), closes the notice (the SDK login), enters the zone
-    /// and runs until the main window is up. folder names another shipped data folder (newplayer: the nickname window).
+    /// and runs until the main window is up. folder names another shipped data folder (newplayer: the nickname window);
+    /// prefabs go beside the shipped ones as in <see cref="Boot"/>.
     /// </summary>
-    protected void EnterMain(Action setup = null, string folder = "data")
+    protected void EnterMain(Action setup = null, string folder = "data", IDictionary<string, string> prefabs = null)
     {
         Data = Path.Combine(Persistent, "data");
         Copy(Path.Combine(RepoRoot, "stubs", "GameServer", folder), Data);
         if (setup != null) setup();
-        Boot(Data);
+        Boot(Data, prefabs);
         Server.Log = line => { lock (Served) Served.Add(line); };
         Assert.True(Click("ui_win_notice/CloseBtn"));
         Engine.Run(2f);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -261,5 +262,22 @@ public class PlayerWindowsTests : GameTest
         Assert.Equal((silver - 100).ToString(), Label("ui_win_main/Silver/Label"));
         Assert.Equal((gold - 10).ToString(), Label("topwindow/Gold/Label"));
         Assert.Equal((silver - 100).ToString(), Label("topwindow/Silver/Label"));
+    }
+
+    [Fact]
+    public void ANoticeSyncDuringAChainedScrollLeavesTheScrollingNoticeAlone()
+    {
+        // The main window starts the banner once a run (a static flag); each test is a new run.
+        typeof(mainUIManager).GetField("MoveSysNotice", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+        EnterMain(() => Change("syncSysInfo", "[\"一区今晚八点停机维护。\"]", "[\"甲\", \"乙\", \"丙\"]"));
+        SysNoticeView view = SingletonBehaviour<SysNoticeView>.instance;
+        UILabel notice = view.transform.Find("Window/Notice").GetComponent<UILabel>();
+        for (int frame = 0; frame < 900 && notice.text != "乙"; frame++) Engine.Step();
+        Engine.Run(1f);
+        // Back from a pause the notices are synced again, while 乙 scrolls.
+        view.SendMessage("OnApplicationPause");
+        view.SendMessage("OnApplicationFocus");
+        Engine.Run(1f);
+        Assert.Equal("乙", notice.text);
     }
 }

@@ -1,12 +1,24 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
+/// <summary>A window for the guide's rules: a grid of rows that keep the window when touched, every row ready for a hint.</summary>
+public class TestGuideUIManager : UIManager
+{
+    public List<string> touched = new List<string>();
+
+    void OnRowClick(GameObject sender) { touched.Add(sender.name); }
+
+    bool Ready(GameObject sender) { return true; }
+}
+
 /// <summary>
 /// The new player of stubs/GameServer/newplayer: the nickname, the prologue battle (Assets/Tables/firstBattle.json) with
 /// its dialogs and the hints of guide 1, then the guides 2 and 7 (Assets/Tables/guide*.csv) over the campaign and the
-/// heroes window; the README's player (CheckGuide answers every guide finished) is never hinted.
+/// heroes window; the README's player (CheckGuide answers every guide finished) is never hinted, unless a test gives it a
+/// guide 2 of its own rows.
 /// </summary>
 public class PrologueGuideTests : GameTest
 {
@@ -117,6 +129,38 @@ public class PrologueGuideTests : GameTest
         EnterMain(() => Answer("doChooseZone", "{\"type\": \"LoginZoneResponse\", \"obj\": {\"needNickName\": false}}"), "newplayer");
     }
 
+    /// <summary>
+    /// Guide 2 of the README's player (no hint so far) made of these rows (cells as in Assets/Tables/guide_2.csv): the tables
+    /// reloaded with them, the guides read again and checked with the server, which answers guide 2 open with these steps finished.
+    /// </summary>
+    void Guide2(string finishedSteps, params string[] rows)
+    {
+        Answer("CheckGuide", "{\"type\": \"GuideListPB\", \"obj\": {\"guides\": [{\"index\": 1, \"finished\": true}, {\"index\": 2, \"finished\": false, \"unlockLevel\": 1,"
+            + " \"unlockLevelId\": -1, \"steps\": [" + finishedSteps + "]}, {\"index\": 7, \"finished\": true}]}}");
+        SysDelegate.LoadResRoot load = SysDelegate.loadResRoot;
+        SysDelegate.loadResRoot = (name, decode) =>
+        {
+            ResTableContainer.ResRoot root = load(name, decode);
+            List<ResTableContainer.ResItem> columns = root.tableFile[root.tableNames.IndexOf("guide_2")].items;
+            foreach (ResTableContainer.ResItem column in columns) column.values.Clear();
+            foreach (string row in rows)
+                for (int c = 0; c < columns.Count; c++) columns[c].values.Add(row.Split(',')[c]);
+            return root;
+        };
+        ResTableContainer.Reset();
+        Guide.InitGuide();
+        CheckGuide();
+    }
+
+    /// <summary>Checks the guides with the server, as entering the game does, and asserts that the check ran to its end.</summary>
+    static void CheckGuide()
+    {
+        bool checkedGuide = false;
+        Guide.CheckGuide(() => checkedGuide = true);
+        Engine.Run(1f);
+        Assert.True(checkedGuide);
+    }
+
     [Fact]
     public void TheGuideTakesTheNewPlayerToTheFirstBattleAndAfterTheWinToTheHeroesLevelUp()
     {
@@ -186,5 +230,46 @@ public class PrologueGuideTests : GameTest
         Assert.Null(RunToHint(lines, 3f));
         Assert.Empty(lines);
         Assert.Equal(0, Guide.CurrentGuideID);
+    }
+
+    [Fact]
+    public void AStepOnAGridWithACountAndNoSubHintsThatManyRowsInTurn()
+    {
+        EnterMain(null, "data", new Dictionary<string, string>
+        {
+            ["ui_win_testguide"] = @"{""components"": [{""type"": ""UIPanel""}, {""type"": ""TestGuideUIManager""}], ""children"": [{""name"": ""Grid"", ""components"": [{""type"": ""UIGrid""}], ""children"": ["
+                + string.Join(", ", new[] { "Row1", "Row2", "Row3" }.Select(row => @"{""name"": """ + row + @""", ""components"": [{""type"": ""UIWidget"", ""width"": 100, ""height"": 40}, {""type"": ""BoxCollider""}, {""type"": ""UIEvent"", ""clickEvent"": ""OnRowClick""}]}"))
+                + "]}]}",
+        });
+        Guide2("", "1,ui_win_testguide,Grid,Ready,点这一行,1,2,0,,,");
+        SingletonBehaviour<UIController>.instance.ShowWindow(Window.gameObject, "ui_win_testguide", null);
+        // Row 1 stays ready once touched; row 2 is hinted next, and the count of 2 leaves row 3 out.
+        List<string> lines = new List<string>();
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Equal("点这一行", RunToHint(lines, 3f));
+            Tap();
+        }
+        Assert.Null(RunToHint(lines, 3f));
+        Assert.Equal(new[] { "Row1", "Row2" }, Assert.IsType<TestGuideUIManager>(Window).touched);
+    }
+
+    [Fact]
+    public void AGuideWhoseStepsHaveNoReturnStepGoesOnAtItsNextStep()
+    {
+        EnterMain();
+        Guide2("{\"step\": 1, \"finished\": true}", "1,ui_win_main,BottomList/Chuzheng,ShowHint,点击出征，讨伐黄巾余党,,0,0,0,,",
+            "2,ui_win_pve,XiaoGuans/Stage1,,选择第一关,,0,0,0,,");
+        List<string> lines = new List<string>();
+        // The guide starts again only on its first step's window, and from there waits for its next step's window.
+        Assert.True(Click("BottomList/Chuzheng"));
+        Assert.Null(RunToHint(lines, 3f));
+        Assert.True(Click("ui_win_pve/CloseBtn"));
+        Assert.Null(RunToHint(lines, 3f));
+        // The open guide's finished step 1 has no step to return to: a check leaves it finished.
+        CheckGuide();
+        Assert.True(Click("BottomList/Chuzheng"));
+        Assert.Equal("选择第一关", RunToHint(lines));
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
     }
 }

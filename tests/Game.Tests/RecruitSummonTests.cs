@@ -240,6 +240,8 @@ public class RecruitSummonTests : GameTest
         Assert.Equal("魏延将魂", Label("ui_win_dropguide/Main/Title"));
         Assert.Equal("[ff0000]12[-][ffcd00]/50[-]", Label("ui_win_dropguide/Main/Count"));
         Assert.Equal("斩华雄", Label("ui_win_dropguide/Detail/XiaoGuanTitle"));
+        // A touch on the locked stage below only says so; the shown source stays the one to go to.
+        Assert.True(UICamera.Click(GameObject.Find("Main/List/Grid").transform.GetChild(1).Find("Bg").gameObject));
 
         // The source's stage opens on the map; going back leads to the summon window.
         Assert.True(Click("ui_win_dropguide/Detail/TiaoZhan"));
